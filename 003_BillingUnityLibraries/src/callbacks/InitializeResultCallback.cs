@@ -1,0 +1,3 @@
+namespace BillingUnityLibraries.callbacks {
+	public delegate void InitializeResultCallback(bool result, string errorMessage);
+}

@@ -1,0 +1,10 @@
+namespace Wellezo.Core.Net
+{
+    public enum WebMethod
+    {
+        Get,
+        Post,
+        Put,
+        Delete
+    }
+}

@@ -1,0 +1,11 @@
+namespace Wellezo.Core.UnityUtil
+{
+    /// <summary>
+    /// Name and version constants for this package, compiled into callers as literals.
+    /// </summary>
+    public static class PackageInfo
+    {
+        public const string PackageName = "Wellezo.Core.UnityUtil";
+        public const string PackageVersion = "1.0.46";
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace net.fendenor.ginrummy
+{
+	/// <summary>
+	/// Carries only the base fields.
+	/// </summary>
+	[Serializable]
+	public class AutoPickRoomResponse : GinRummyResponse
+	{
+	}
+}

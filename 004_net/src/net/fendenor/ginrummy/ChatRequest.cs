@@ -1,0 +1,15 @@
+namespace net.fendenor.ginrummy
+{
+    /// <summary>
+    /// Command 1011.
+    /// </summary>
+    public class ChatRequest : GinRummyRequest
+    {
+        public string message;
+
+        public ChatRequest()
+        {
+            command = 1011;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace net.fendenor.ginrummy
+{
+    /// <summary>
+    /// Marker component with no members.
+    /// </summary>
+    public class ChestInfoPage : MonoBehaviour
+    {
+    }
+}

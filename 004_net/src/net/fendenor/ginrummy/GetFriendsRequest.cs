@@ -1,0 +1,14 @@
+namespace net.fendenor.ginrummy
+{
+	/// <summary>
+	/// Command 2024. The reply is GetFriendsResponse.
+	/// </summary>
+	public class GetFriendsRequest : GinRummyRequest
+	{
+		
+		public GetFriendsRequest()
+		{
+			command = 2024;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+namespace net.fendenor.ginrummy
+{
+	/// <summary>
+	/// Command 2016.
+	/// </summary>
+	public class InboxCountRequest : GinRummyRequest
+	{
+		public InboxCountRequest()
+		{
+			command = 2016;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+namespace net.fendenor.ginrummy
+{
+    /// <summary>
+    /// Command 6200.
+    /// </summary>
+    public class InboxMessageCountRequest : GinRummyRequest
+	{
+		public InboxMessageCountRequest()
+		{
+			command = 6200;
+		}
+	}
+}

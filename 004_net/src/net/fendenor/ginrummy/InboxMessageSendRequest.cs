@@ -1,0 +1,15 @@
+namespace net.fendenor.ginrummy
+{
+	/// <summary>
+	/// Command 6201.
+	/// </summary>
+	public class InboxMessageSendRequest : GinRummyRequest
+	{
+		public long toUid;
+		public string text;
+		public InboxMessageSendRequest()
+		{
+			command = 6201;
+		}
+	}
+}

@@ -1,0 +1,15 @@
+namespace net.fendenor.ginrummy
+{
+	/// <summary>
+	/// Command 6203.
+	/// </summary>
+	public class InboxMessageThreadContentRequest : GinRummyRequest
+	{
+		public long threadId;
+		public InboxMessageThreadContentRequest(long threadId)
+		{
+			command = 6203;
+			this.threadId = threadId;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+namespace net.fendenor.ginrummy
+{
+	/// <summary>
+	/// Command 6202.
+	/// </summary>
+	public class InboxMessageThreadsRequest : GinRummyRequest
+	{
+		public InboxMessageThreadsRequest()
+		{
+			command = 6202;
+		}
+	}
+}

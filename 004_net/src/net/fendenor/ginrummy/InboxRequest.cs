@@ -1,0 +1,13 @@
+namespace net.fendenor.ginrummy
+{
+	/// <summary>
+	/// Command 2015.
+	/// </summary>
+	public class InboxRequest : GinRummyRequest
+	{
+		public InboxRequest()
+		{
+			command = 2015;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+namespace net.fendenor.ginrummy
+{
+	/// <summary>
+	/// Command 2004.
+	/// </summary>
+	public class InvitableUserListRequest : GinRummyRequest
+	{
+		public InvitableUserListRequest()
+		{
+			command = 2004;
+		}
+	}
+}

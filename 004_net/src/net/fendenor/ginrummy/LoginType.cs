@@ -1,0 +1,9 @@
+namespace net.fendenor.ginrummy {
+  /// <summary>
+  /// How the user signed in.
+  /// </summary>
+  public enum LoginType {
+    FACEBOOK,
+    GUEST
+  }
+}

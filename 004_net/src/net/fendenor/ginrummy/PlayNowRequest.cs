@@ -1,0 +1,13 @@
+namespace net.fendenor.ginrummy
+{
+	/// <summary>
+	/// Command 1022.
+	/// </summary>
+	public class PlayNowRequest : GinRummyRequest
+	{
+		public PlayNowRequest()
+		{
+			command = 1022;
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using net.fendenor.gaminglib.util;
+
+namespace net.fendenor.ginrummy
+{
+	/// <summary>
+	/// Command 3003.
+	/// </summary>
+	public class QuestEventSpinRequest : GinRummyRequest
+	{
+		public QuestEventSpinRequest()
+		{
+			command = 3003;
+		}
+	}
+}

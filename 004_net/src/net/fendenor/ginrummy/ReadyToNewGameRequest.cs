@@ -1,0 +1,13 @@
+namespace net.fendenor.ginrummy
+{
+	/// <summary>
+	/// Command 2014.
+	/// </summary>
+	public class ReadyToNewGameRequest : GinRummyRequest
+	{
+		public ReadyToNewGameRequest()
+		{
+			command = 2014;
+		}
+	}
+}

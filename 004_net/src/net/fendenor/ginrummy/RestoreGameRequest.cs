@@ -1,0 +1,13 @@
+namespace net.fendenor.ginrummy
+{
+	/// <summary>
+	/// Command 2023.
+	/// </summary>
+	public class RestoreGameRequest : GinRummyRequest
+	{
+		public RestoreGameRequest()
+		{
+			command = 2023;
+		}
+	}
+}

@@ -1,0 +1,83 @@
+using System;
+using XPlatform.Tuple;
+
+namespace net.fendenor.ginrummy
+{
+    /// <summary>
+    /// User update pushed by the server. The place field tells what caused it.
+    /// </summary>
+    [Serializable]
+    public class UserInfoChangeResponse : GinRummyResponse
+    {
+        public const string GAME_START = "GAME_START";
+        public const string LEVEL_UP = "LEVEL_CHANGE";
+        public const string GAME_END = "GAME_END";
+        public const string TIME_BONUS = "TIME_BONUS";
+        public const string DAILY_BONUS = "DAILY_BONUS";
+        public const string REWARDED_AD_NO_CHIPS = "REWARDED_AD_LOBBY_AFTER_LOST_CHIPS";
+        public const string REWARDED_AD = "REWARDED_AD";
+        public const string GiftReceived = "GIFT_RECEIVED";
+        public const string GiftRemoved = "GIFT_DELETED";
+        public const string SURVEY_PRIZE = "SURVEY_PRIZE";
+        public const string WIN_LOSE_RESET = "WIN_LOSE_RESET";
+
+        public User user;
+        public string place;
+        public long eventId;
+
+        public bool IsLevelUp
+        {
+            get { return LEVEL_UP.Equals(place); }
+        }
+
+        public bool IsGameEnd
+        {
+            get { return GAME_END.Equals(place); }
+        }
+
+        public bool IsTimeBonus
+        {
+            get { return TIME_BONUS.Equals(place); }
+        }
+
+        public bool IsDailyBonus
+        {
+            get { return DAILY_BONUS.Equals(place); }
+        }
+
+        /// <summary>
+        /// This checks whether REWARDED_AD contains place, not the reverse. So the longer
+        /// REWARDED_AD_NO_CHIPS place does not match, while any substring of REWARDED_AD does.
+        /// </summary>
+        public bool IsRewardedAd
+        {
+            get { return REWARDED_AD.Contains(place); }
+        }
+
+        public bool IsGiftReceived
+        {
+            get { return GiftReceived.Equals(place); }
+        }
+
+        public bool IsGiftRemoved
+        {
+            get { return GiftRemoved.Equals(place); }
+        }
+
+        public bool IsSurveyPrize
+        {
+            get
+            {
+                return SURVEY_PRIZE.Equals(place);
+            }
+        }
+
+        public bool IsWinStreak
+        {
+            get
+            {
+                return WIN_LOSE_RESET.Equals(place);
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace net.fendenor.ginrummy
+{
+    public class UserInput : IUserInput
+    {
+        public Vector3 mousePosition() {
+            return Input.mousePosition;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace net.fendenor.ginrummy
+{
+	/// <summary>
+	/// Command 1101.
+	/// </summary>
+	public class UserUpdateRequest : GinRummyRequest
+	{
+		public UserUpdateRequest()
+		{
+			command = 1101;
+		}
+	}
+}

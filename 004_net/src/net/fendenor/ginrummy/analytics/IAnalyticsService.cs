@@ -1,0 +1,15 @@
+namespace net.fendenor.ginrummy.analytics
+{
+  /// <summary>
+  /// Attribution and analytics backend.
+  /// </summary>
+  public interface IAnalyticsService
+  {
+    void StartServiceInMode();
+    /// <summary>
+    /// With onlyFirstTime set, the event is meant to be sent once per install.
+    /// </summary>
+    void TrackEvent(string key, string amount = null, string currency = null, string transactionId = null, bool onlyFirstTime = false);
+    string GetDeepLinkUrl();
+  }
+}

@@ -1,0 +1,111 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using IntegrationTest;
+using UnityEngine;
+using net.fendenor.gaminglib.util;
+using net.fendenor.ginrummy;
+using I2.Loc;
+using net.fendenor.ginrummy.director;
+using net.fendenor.ginrummy.notification;
+using net.fendenor.ginrummy.wheeloffortune;
+using UnityEngine.EventSystems;
+
+namespace net.fendenor.ginrummy.test
+{
+    [DynamicTest(TestConstants.RootScene)]
+    [ExcludePlatform(RuntimePlatform.Android, RuntimePlatform.IPhonePlayer)]
+    [Timeout(120f)]
+    public class WheelOfFortuneTestAutoOpenCompletion : IntegrationTestBase
+    {
+        /// <summary>
+        /// Same flow as WheelOfFortuneTest but without the lobby tab check. Here the wheel is
+        /// expected to open on its own from this recording.
+        /// </summary>
+        protected override IEnumerator RunTest()
+        {
+            PlayerPrefs.SetInt("WheelOfFortuneTutorialKey", 1);
+            PlayerPrefs.SetInt("WheelOfFortuneInfoKey", 1);
+            // For WOF: we set the PlayNowTutorialKey to 1 to return from lobbyModel.IsTutorial().
+            PlayerPrefs.SetInt("PlayNowTutorialKey", 1);
+            // Stored as not played yet, so the wheel is shown after login.
+            PlayerPrefsUtil.SetBool("PWFNNEverPlayed", false);
+
+            var actions = new[]
+            {
+                LoginAsGuest(),
+
+                WaitForScreen(60, SceneMeta.Type.WHEEL_OF_FORTUNE),
+
+                AssertNotFound("LeaveButton", 20f), // wheel of fortune normal flow close button check 
+                AssertActive("InfoButton", true, 20f),
+                AssertActive("Hand", true, 20f),
+
+                Swipe(),
+
+                AssertNotFound("InfoButton", 20f), // wheel of fortune normal flow close info button after drag check
+                ClickButton("CollectButton", 50, 0f),
+
+                WaitForScreen(60, SceneMeta.Type.LOBBY), // wheel of fortune normal flow check lobby view after collect check
+
+                TestPass()
+            };
+
+            foreach (var action in actions)
+            {
+                yield return action;
+            }
+        }
+
+        protected override string TestFile()
+        {
+            // The recorded session for the auto-open case. Other asserted states depend on it.
+            return "wheel_of_fortune_auto_open_completion.ginlog";
+        }
+
+        protected override string GetUserId()
+        {
+            // A fixed user id that must match the recorded session.
+            return "-1007";
+        }
+
+        protected override void SetUp()
+        {
+            base.SetUp();
+            // Set after base.SetUp so the base cannot overwrite it.
+            lobbyModel.didReceiveDailyBonusResponse = true;
+            PlayerPrefs.SetInt("pushNotificationListShown", 1);
+        }
+
+        protected override void TearDown()
+        {
+            base.TearDown();
+            // lobbyModel outlives this test, so the flag is reset after it.
+            lobbyModel.didReceiveDailyBonusResponse = false;
+        }
+
+        private IEnumerator Swipe()
+        {
+            // Throws if no object named WheelOfFortune exists when this step runs.
+            GameObject wheelObject = GameObject.Find("WheelOfFortune");
+            var wofRotation = wheelObject.GetComponent<WheelOfFortuneRotation>();
+
+            // Simulates a 100-pixel upward drag by calling the drag handlers directly, with no
+            // EventSystem.
+            PointerEventData beginData = new PointerEventData(null);
+            beginData.position = new Vector2(100, 100);
+            wofRotation.OnBeginDrag(beginData);
+
+            PointerEventData dragData = new PointerEventData(null);
+            dragData.delta = (new Vector2(0, 100));
+            dragData.position = new Vector2(100, 200);
+            wofRotation.OnDrag(dragData);
+
+            PointerEventData endData = new PointerEventData(null);
+            endData.position = new Vector2(100, 200);
+            wofRotation.OnEndDrag(endData);
+            // Gives one frame for the drag end to take effect.
+            yield return null;
+        }
+    }
+}

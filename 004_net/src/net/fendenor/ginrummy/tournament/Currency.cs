@@ -1,0 +1,8 @@
+namespace net.fendenor.ginrummy.tournament
+{
+    public enum Currency
+    {
+        Chip,
+        Gem
+    }
+}

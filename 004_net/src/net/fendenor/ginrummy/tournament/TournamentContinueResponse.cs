@@ -1,0 +1,9 @@
+using net.fendenor.ginrummy;
+
+namespace net.fendenor.ginrummy.tournament {
+	/// <summary>
+	/// Carries only the base success and error fields.
+	/// </summary>
+	public class TournamentContinueResponse : GinRummyResponse {
+	}
+}

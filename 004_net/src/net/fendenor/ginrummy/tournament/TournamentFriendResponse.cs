@@ -1,0 +1,7 @@
+namespace net.fendenor.ginrummy.tournament
+{
+    public class TournamentFriendResponse : GinRummyResponse
+    {
+        public TournamentFriend[] friendInfo;
+    }
+}

@@ -1,0 +1,10 @@
+namespace net.fendenor.ginrummy.tournament {
+    
+    public class TournamentStartRequest : GinRummyRequest {
+
+        public TournamentStartRequest() {
+            // Protocol command id the server uses for a start request.
+            command = 6002;
+        }
+    }
+}
