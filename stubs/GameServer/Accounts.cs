@@ -1,0 +1,200 @@
+// Stand-in of the game's server (not the game's own code): the players it knows, kept in memory.
+using System;
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+
+namespace GinRummy.GameServer
+{
+    public class Chest
+    {
+        public string Type;
+        public int Level = 1;
+        public bool Active;
+        public DateTime ReadyAt;
+        public long TotalSeconds;
+        public bool FromTournament;
+
+        public long RemainingSeconds(DateTime now)
+        {
+            if (!Active)
+            {
+                return TotalSeconds;
+            }
+            return Math.Max(0, (long)Math.Ceiling((ReadyAt - now).TotalSeconds));
+        }
+    }
+
+    public class InboxItem
+    {
+        public int Id;
+        public int Type;
+        public long FromUid;
+        public int Chips;
+        public string ExtraParams = "{}";
+        public DateTime Expires;
+        public bool Seen;
+    }
+
+    public class Account
+    {
+        public long Uid;
+        public string Name;
+        public string DeviceId;
+        public string FacebookId;
+        public bool IsBot;
+        public long Chips = 50000;
+        public long Gems = 20;
+        public int Level = 1;
+        public long Exp;
+        public int TotalExp;
+        public long GameCount;
+        public long WinCount;
+        public long GinCount;
+        public long RoundPlayed;
+        public long RoundWin;
+        public long Undercut;
+        public long BiggestWin;
+        public long DailyWinnings;
+        public DateTime MemberSince = DateTime.UtcNow;
+        public DateTime LastSeen = DateTime.UtcNow;
+        public bool NewInstall = true;
+        public bool ShowCrown;
+        public bool ShowFlag;
+
+        // Login
+        public string Hash;
+        public string WebToken;
+        public Session Session;
+
+        // Where the player is
+        public int RoomId = -1;
+        public GameTable Table;
+
+        // Social
+        public HashSet<long> Friends = new HashSet<long>();
+        public HashSet<long> FriendRequestsReceived = new HashSet<long>();
+        public HashSet<long> PushFriends = new HashSet<long>();
+        public List<InboxItem> Inbox = new List<InboxItem>();
+        public HashSet<long> ChipsSentToday = new HashSet<long>();
+        public int MessagesSentToday;
+
+        // Goods
+        public Chest[] Chests = new Chest[3];
+        public Dictionary<int, int> Gifts = new Dictionary<int, int>();
+        public HashSet<int> NewGifts = new HashSet<int>();
+        public int GiftId;
+        public DateTime GiftValidTill;
+        public long GiftSender;
+        public string GiftSenderName;
+        public HashSet<string> Features = new HashSet<string>();
+        public DateTime LastDailyBonus = DateTime.MinValue;
+        public DateTime LastTimeBonus = DateTime.UtcNow;
+        public int DailyBonusSequence;
+        public int AdWatchCount;
+        public bool SpinMade;
+        public bool PushNotifications = true;
+        public string DeviceToken;
+        public string PushPlayerId;
+        public Tournament Tournament;
+
+        public bool IsGuest { get { return Uid < 0; } }
+        public bool Online { get { return IsBot || Session != null; } }
+
+        public string LevelGroup
+        {
+            get
+            {
+                string[] groups = { "Rookie", "Amateur", "Pro", "Hitman", "Master" };
+                return groups[Math.Min(groups.Length - 1, (Level - 1) / 10)];
+            }
+        }
+
+        /// <summary>The client's User as JsonUtility reads it.</summary>
+        public JsonObject ToUser(int position)
+        {
+            JsonObject user = new JsonObject();
+            user["uid"] = Uid;
+            user["name"] = Name;
+            user["email"] = "";
+            user["locale"] = "en";
+            user["userType"] = IsGuest ? "GUEST" : "FACEBOOK";
+            user["chips"] = Chips;
+            user["gems"] = Gems;
+            user["level"] = Level;
+            user["levelGroup"] = LevelGroup;
+            user["exp"] = Exp;
+            user["status"] = Online ? 1 : 0;
+            user["totalExp"] = TotalExp;
+            user["last_seen"] = new DateTimeOffset(LastSeen).ToUnixTimeMilliseconds();
+            user["position"] = position;
+            user["score"] = 0;
+            JsonObject statistics = new JsonObject();
+            statistics["roundPlayed"] = RoundPlayed;
+            statistics["roundWin"] = RoundWin;
+            statistics["undercut"] = Undercut;
+            statistics["maxSafe"] = 0;
+            statistics["totalSafe"] = 0;
+            statistics["safeWinCount"] = 0;
+            user["statistics"] = statistics;
+            user["winCount"] = WinCount;
+            user["ginCount"] = GinCount;
+            user["gameCount"] = GameCount;
+            user["biggestWin"] = BiggestWin;
+            user["memberSince"] = (double)new DateTimeOffset(MemberSince).ToUnixTimeMilliseconds();
+            user["isInPrivate"] = Table != null && Table.IsPrivate;
+            JsonObject accessories = new JsonObject();
+            accessories["crown"] = Level >= 10 ? "crown_" + (Level / 10) : "";
+            accessories["showCrown"] = ShowCrown;
+            accessories["flag"] = "";
+            accessories["showFlag"] = ShowFlag;
+            accessories["lucky_vegas_count"] = 0;
+            user["accessories"] = accessories;
+            user["isOnFire"] = false;
+            user["winLoseCount"] = 0;
+            user["giftId"] = GiftValidTill > DateTime.UtcNow ? GiftId : 0;
+            user["giftValidTill"] = GiftValidTill > DateTime.UtcNow ? (long)(GiftValidTill - DateTime.UtcNow).TotalSeconds : 0;
+            user["giftSenderName"] = GiftSenderName ?? "";
+            user["giftSender"] = GiftSender;
+            return user;
+        }
+
+        /// <summary>The client's Friend: a User with where the friend is.</summary>
+        public JsonObject ToFriend()
+        {
+            JsonObject friend = ToUser(-1);
+            friend["online"] = Online;
+            friend["isInTable"] = Table != null;
+            friend["isInTournament"] = Tournament != null && Tournament.Started;
+            friend["fType"] = 0;
+            return friend;
+        }
+
+        public void AddExperience(int amount)
+        {
+            Exp += amount;
+            TotalExp += amount;
+            while (Exp >= ExpForNextLevel())
+            {
+                Exp -= ExpForNextLevel();
+                Level++;
+            }
+        }
+
+        public long ExpForNextLevel()
+        {
+            return 100 + 50 * (Level - 1);
+        }
+    }
+
+    public class Tournament
+    {
+        public int UserTournamentId;
+        public bool Started;
+        public int Wins;
+        public int Losses;
+        public int BestRecord;
+        public long EntryChips;
+        public HashSet<int> ClaimedSteps = new HashSet<int>();
+        public DateTime Created = DateTime.UtcNow;
+    }
+}

@@ -1,0 +1,489 @@
+// Stand-in of the game's server (not the game's own code): its in-memory state and the requests
+// that the client sends over the socket, each answered from the request and that state.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Threading;
+
+namespace GinRummy.GameServer
+{
+    public class Room
+    {
+        public int Id;
+        public string Name;
+        public long MinBet;
+        public long MaxBet;
+        public long MinEntry;
+    }
+
+    public class ThreadMessage
+    {
+        public long From;
+        public long To;
+        public string Text;
+        public DateTime Date;
+        public bool Read;
+    }
+
+    public class MessageThread
+    {
+        public long Id;
+        public long A;
+        public long B;
+        public List<ThreadMessage> Messages = new List<ThreadMessage>();
+    }
+
+    /// <summary>
+    /// Everything the stand-in knows. Requests and timers run one at a time under Sync.
+    /// </summary>
+    public partial class World
+    {
+        public readonly object Sync = new object();
+        public readonly Random Random = new Random();
+
+        // Pacing of the table (seconds); tests may shorten them.
+        public double BotJoinSeconds = 2;
+        public double GameStartSeconds = 3;
+        public double BotThinkSeconds = 1.5;
+        public double NextRoundSeconds = 8;
+        public int TurnSeconds = 30;
+        public double TimeBonusIntervalSeconds = 3600;
+
+        /// <summary>The socket port that the login data lists (set when the socket server started).</summary>
+        public int SocketPort;
+
+        public readonly Dictionary<long, Account> Accounts = new Dictionary<long, Account>();
+        public readonly List<Room> Rooms = new List<Room>();
+        public readonly List<GameTable> Tables = new List<GameTable>();
+        public readonly Dictionary<long, MessageThread> Threads = new Dictionary<long, MessageThread>();
+
+        /// <summary>Store transactions that a test approved; verification fails for all others.</summary>
+        public readonly HashSet<string> ApprovedPurchases = new HashSet<string>();
+
+        private readonly HashSet<Timer> timers = new HashSet<Timer>();
+        private volatile bool stopped;
+        private long nextGuestUid = -1001;
+        private long nextUserUid = 100001;
+        private long nextBotUid = 900000001;
+        private int nextTableId = 4001;
+        private int nextGameId = 50001;
+        private int nextInboxId = 1;
+        private long nextThreadId = 1;
+        private int nextTournamentId = 1;
+
+        public static readonly string[] GiftNames = { "Rose", "Coffee", "Cake", "Trophy", "Diamond", "Crown" };
+        private static readonly string[] BotNames = { "Alex T.", "Maria K.", "John D.", "Sofia R.", "Tom B.", "Nina P." };
+
+        public Action<string> Logger;
+
+        public World()
+        {
+            Rooms.Add(new Room { Id = 0, Name = "Rookie", MinBet = 100, MaxBet = 1000, MinEntry = 500 });
+            Rooms.Add(new Room { Id = 1, Name = "Classic", MinBet = 1000, MaxBet = 10000, MinEntry = 5000 });
+            Rooms.Add(new Room { Id = 2, Name = "Pro", MinBet = 10000, MaxBet = 100000, MinEntry = 50000 });
+            Rooms.Add(new Room { Id = 3, Name = "Vegas", MinBet = 100000, MaxBet = 1000000, MinEntry = 500000 });
+        }
+
+        public void Log(string line)
+        {
+            Action<string> logger = Logger;
+            if (logger != null)
+            {
+                logger(line);
+            }
+        }
+
+        #region Timers
+
+        /// <summary>Runs the action under Sync after the delay, unless the server stopped.</summary>
+        public void Schedule(double seconds, Action action)
+        {
+            Timer timer = null;
+            timer = new Timer(state =>
+            {
+                lock (timers)
+                {
+                    timers.Remove(timer);
+                }
+                timer.Dispose();
+                if (stopped)
+                {
+                    return;
+                }
+                lock (Sync)
+                {
+                    try
+                    {
+                        action();
+                    }
+                    catch (Exception e)
+                    {
+                        Log("timer failed: " + e);
+                    }
+                }
+            }, null, Timeout.Infinite, Timeout.Infinite);
+            lock (timers)
+            {
+                timers.Add(timer);
+            }
+            timer.Change(TimeSpan.FromSeconds(Math.Max(0, seconds)), Timeout.InfiniteTimeSpan);
+        }
+
+        public void StopTimers()
+        {
+            stopped = true;
+            lock (timers)
+            {
+                foreach (Timer timer in timers)
+                {
+                    timer.Dispose();
+                }
+                timers.Clear();
+            }
+        }
+
+        #endregion
+
+        #region Accounts
+
+        public static string Md5(string text)
+        {
+            byte[] hash = MD5.HashData(Encoding.UTF8.GetBytes(text));
+            return Convert.ToHexString(hash).ToLowerInvariant();
+        }
+
+        public static string NewSecret()
+        {
+            return Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
+        }
+
+        public Account FindByDevice(string deviceId)
+        {
+            return Accounts.Values.FirstOrDefault(a => a.FacebookId == null && !a.IsBot && a.DeviceId == deviceId);
+        }
+
+        public Account FindByFacebook(string facebookId)
+        {
+            return Accounts.Values.FirstOrDefault(a => a.FacebookId == facebookId);
+        }
+
+        public Account FindByToken(string token)
+        {
+            if (string.IsNullOrEmpty(token))
+            {
+                return null;
+            }
+            return Accounts.Values.FirstOrDefault(a => a.WebToken == token);
+        }
+
+        public Account Find(long uid)
+        {
+            Account account;
+            return Accounts.TryGetValue(uid, out account) ? account : null;
+        }
+
+        public Account Find(string uid)
+        {
+            long id;
+            return long.TryParse(uid, out id) ? Find(id) : null;
+        }
+
+        public Account CreateAccount(string deviceId, string facebookId)
+        {
+            Account account = new Account();
+            account.DeviceId = deviceId;
+            account.FacebookId = facebookId;
+            if (facebookId == null)
+            {
+                account.Uid = nextGuestUid--;
+                account.Name = "Guest";
+            }
+            else
+            {
+                account.Uid = nextUserUid++;
+                account.Name = "Player " + account.Uid;
+            }
+            account.Gifts[1] = 3;
+            account.Gifts[2] = 1;
+            account.NewGifts.Add(1);
+            account.NewGifts.Add(2);
+            account.Chests[0] = NewChest("FREE", false);
+            AddInboxItem(account, 1, 0, 1000, "{\"ad_type\":\"welcome\",\"level\":1}");
+            Accounts[account.Uid] = account;
+            return account;
+        }
+
+        public Account CreateBot()
+        {
+            Account bot = new Account();
+            bot.Uid = nextBotUid++;
+            bot.IsBot = true;
+            bot.Name = BotNames[(int)(bot.Uid % BotNames.Length)];
+            bot.Level = 5 + Random.Next(20);
+            bot.Chips = 10000000;
+            bot.NewInstall = false;
+            Accounts[bot.Uid] = bot;
+            return bot;
+        }
+
+        public Chest NewChest(string type, bool fromTournament)
+        {
+            Chest chest = new Chest();
+            chest.Type = type;
+            chest.FromTournament = fromTournament;
+            switch (type)
+            {
+                case "FREE": chest.TotalSeconds = 0; break;
+                case "SILVER": chest.TotalSeconds = 3600; break;
+                case "GOLD": chest.TotalSeconds = 3 * 3600; break;
+                default: chest.TotalSeconds = 900; break;
+            }
+            return chest;
+        }
+
+        public void AddInboxItem(Account account, int type, long fromUid, int chips, string extraParams)
+        {
+            InboxItem item = new InboxItem();
+            item.Id = nextInboxId++;
+            item.Type = type;
+            item.FromUid = fromUid;
+            item.Chips = chips;
+            item.ExtraParams = extraParams;
+            item.Expires = DateTime.UtcNow.AddDays(7);
+            account.Inbox.Add(item);
+        }
+
+        public int NextTableId() { return nextTableId++; }
+        public int NextGameId() { return nextGameId++; }
+
+        #endregion
+
+        #region Messages
+
+        public static JsonObject Message(int command, string name, int error)
+        {
+            JsonObject message = new JsonObject();
+            message["command"] = command;
+            message["command_name"] = name;
+            message["error_code"] = error;
+            return message;
+        }
+
+        public static JsonArray Array<T>(IEnumerable<T> items)
+        {
+            JsonArray array = new JsonArray();
+            foreach (T item in items)
+            {
+                array.Add(JsonValue.Create(item));
+            }
+            return array;
+        }
+
+        public static JsonArray Objects(IEnumerable<JsonObject> items)
+        {
+            JsonArray array = new JsonArray();
+            foreach (JsonObject item in items)
+            {
+                array.Add(item);
+            }
+            return array;
+        }
+
+        public static string Str(JsonObject request, string name)
+        {
+            JsonNode node = request[name];
+            if (node == null)
+            {
+                return null;
+            }
+            JsonValue value = node as JsonValue;
+            if (value == null)
+            {
+                return node.ToJsonString();
+            }
+            object raw = value.GetValue<object>();
+            return raw is System.Text.Json.JsonElement
+                ? ((System.Text.Json.JsonElement)raw).ToString()
+                : raw.ToString();
+        }
+
+        public static long Long(JsonObject request, string name)
+        {
+            long result;
+            return long.TryParse(Str(request, name), out result) ? result : 0;
+        }
+
+        public static int Int(JsonObject request, string name)
+        {
+            return (int)Long(request, name);
+        }
+
+        public static bool Bool(JsonObject request, string name)
+        {
+            string text = Str(request, name);
+            return text != null && (text.Equals("true", StringComparison.OrdinalIgnoreCase) || text == "1");
+        }
+
+        public static void Send(Account account, JsonObject message)
+        {
+            if (account != null && account.Session != null)
+            {
+                account.Session.Send(message);
+            }
+        }
+
+        public void SendUserInfo(Account account, string place)
+        {
+            JsonObject message = Message(1020, "USER_INFO_CHANGE", 0);
+            message["user"] = account.ToUser(account.Table != null ? account.Table.PositionOf(account) : -1);
+            message["place"] = place;
+            message["eventId"] = 0;
+            Send(account, message);
+        }
+
+        #endregion
+
+        #region Connection
+
+        public void Handle(Session session, JsonObject request)
+        {
+            int command = Int(request, "command");
+            if (command == 8888)
+            {
+                JsonObject pong = new JsonObject();
+                pong["command"] = 8888;
+                session.Send(pong);
+                return;
+            }
+            lock (Sync)
+            {
+                Log("socket <- " + request.ToJsonString());
+                if (command == 1000)
+                {
+                    Login(session, request);
+                    return;
+                }
+                Account account = session.Account;
+                if (account == null || account.Session != session)
+                {
+                    session.Send(Message(command, "NOT_LOGGED_IN", 1));
+                    return;
+                }
+                account.LastSeen = DateTime.UtcNow;
+                try
+                {
+                    Dispatch(account, command, request);
+                }
+                catch (Exception e)
+                {
+                    Log("request " + command + " failed: " + e);
+                    session.Send(Message(command, "ERROR", 1));
+                }
+            }
+        }
+
+        public void Disconnected(Session session)
+        {
+            lock (Sync)
+            {
+                Account account = session.Account;
+                if (account == null || account.Session != session)
+                {
+                    return;
+                }
+                account.Session = null;
+                account.LastSeen = DateTime.UtcNow;
+                NotifyFriendsOfStatus(account);
+            }
+        }
+
+        private void Login(Session session, JsonObject request)
+        {
+            Account account = Find(Str(request, "uid"));
+            string secret = Str(request, "secret");
+            if (account == null || account.IsBot || string.IsNullOrEmpty(secret) || secret != account.Hash)
+            {
+                JsonObject refused = Message(1000, "LOGIN", 1);
+                session.Send(refused);
+                return;
+            }
+            if (account.Session != null && account.Session != session)
+            {
+                account.Session.Send(Message(1990, "SECOND_CONNECTION", 0));
+                account.Session.Account = null;
+                account.Session.Close();
+            }
+            account.Session = session;
+            session.Account = account;
+            account.DeviceToken = Str(request, "deviceToken");
+
+            JsonObject response = Message(1000, "LOGIN", 0);
+            response["user"] = account.ToUser(-1);
+            response["rooms"] = Objects(Rooms.Select(RoomJson));
+            response["friends"] = Objects(FriendsOf(account).Select(f => f.ToFriend()));
+            response["notInstalled"] = new JsonArray();
+            JsonObject friendsData = new JsonObject();
+            friendsData["onlineCount"] = FriendsOf(account).Count(f => f.Online);
+            friendsData["uids"] = Array(account.Friends);
+            response["friendsData"] = friendsData;
+            response["timeBonusInterval"] = (uint)TimeBonusIntervalSeconds;
+            response["timeForNextEvent"] = SecondsToMidnight();
+            response["isInGame"] = account.Table != null;
+            response["isInTournament"] = account.Tournament != null && account.Tournament.Started;
+            response["tournament"] = TournamentDetails();
+            JsonObject legal = new JsonObject();
+            legal["tosUpdated"] = false;
+            legal["ppUpdated"] = false;
+            legal["type"] = "NONE";
+            response["legal"] = legal;
+            response["userChests"] = ChestsJson(account);
+            session.Send(response);
+            account.NewInstall = false;
+            NotifyFriendsOfStatus(account);
+        }
+
+        public JsonObject RoomJson(Room room)
+        {
+            JsonObject json = new JsonObject();
+            json["users"] = Accounts.Values.Count(a => a.Online && !a.IsBot && a.RoomId == room.Id);
+            json["roomId"] = room.Id;
+            json["name"] = room.Name;
+            json["maxBet"] = room.MaxBet;
+            json["minBet"] = room.MinBet;
+            json["minEntry"] = room.MinEntry;
+            json["maxEntryMultiplier"] = 10;
+            json["minLevelForMultiplier"] = 5;
+            return json;
+        }
+
+        public static int SecondsToMidnight()
+        {
+            DateTime now = DateTime.UtcNow;
+            return (int)(now.Date.AddDays(1) - now).TotalSeconds;
+        }
+
+        public List<Account> FriendsOf(Account account)
+        {
+            return account.Friends.Select(Find).Where(f => f != null).ToList();
+        }
+
+        private void NotifyFriendsOfStatus(Account account)
+        {
+            foreach (Account friend in FriendsOf(account))
+            {
+                JsonObject message = Message(3005, "FRIEND_STATUS_CHANGED", 0);
+                message["userId"] = account.Uid.ToString();
+                message["online"] = account.Online;
+                message["isInTable"] = account.Table != null;
+                message["isInTournament"] = account.Tournament != null && account.Tournament.Started;
+                message["isOnFire"] = false;
+                Send(friend, message);
+            }
+        }
+
+        #endregion
+    }
+}

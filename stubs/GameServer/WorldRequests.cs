@@ -1,0 +1,865 @@
+// Stand-in of the game's server (not the game's own code): the socket requests other than login
+// and ping, each answered from the request and the in-memory state.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GinRummy.GameServer
+{
+    public partial class World
+    {
+        // The client's constants class names these two pushes; the numbers are the ones it uses.
+        public int IncomingFriendshipCommand = ProtocolNumbers.IncomingFriendship;
+        public int SentFriendshipCommand = ProtocolNumbers.SentFriendship;
+
+        private void Dispatch(Account account, int command, JsonObject request)
+        {
+            GameTable table = account.Table;
+            switch (command)
+            {
+                case 1001: JoinRoom(account, Int(request, "room")); break;
+                case 1006: AutoPickRoom(account); break;
+                case 1011: Chat(account, Str(request, "message")); break;
+                case 1022: PlayNow(account); break;
+                case 1100: UserProfile(account, Str(request, "userId")); break;
+                case 1101: SendUserInfo(account, ""); break;
+                case 2000: CreateTable(account, request); break;
+                case 2002: LeaveTable(account); break;
+                case 2004: InvitableUsers(account); break;
+                case 2005: InviteUser(account, Str(request, "userId")); break;
+                case 2012: JoinFriendTable(account, Str(request, "userId"), Bool(request, "isInvited")); break;
+                case 2014: if (table != null) { table.ReadyToNewGame(account); } break;
+                case 2015: Inbox(account); break;
+                case 2016: InboxCount(account); break;
+                case 2022: Emoticon(account, Int(request, "id")); break;
+                case 2023: Restore(account); break;
+                case 2024: Friends(account, 2024, "GET_FRIENDS", false); break;
+                case 2025: Friends(account, 2025, "GET_ONLINE_FRIENDS", true); break;
+                case 2026: if (table != null) { table.ReadyToStart(account); } break;
+                case 2028: account.ShowCrown = Bool(request, "showCrown"); break;
+                case 2029: account.ShowFlag = Bool(request, "showFlag"); break;
+                case 3001: QuestEvent(account); break;
+                case 3003: QuestSpin(account); break;
+                case 3004: QuestInfo(account); break;
+                case 3006: AddFriend(account, Str(request, "userId")); break;
+                case 3007: RemoveFriend(account, Str(request, "userId")); break;
+                case 3008: FriendshipReply(account, Find(Str(request, "userId")), Int(request, "result") == 1); break;
+                case 4003:
+                    if (table != null) { table.Pass(account, Int(request, "turnId")); }
+                    else { Send(account, Message(4003, "PASS", 1)); }
+                    break;
+                case 4004:
+                    if (table != null)
+                    {
+                        table.Play(account, Int(request, "from"), Int(request, "cardId"), Int(request, "turnId"), Bool(request, "isMeld"));
+                    }
+                    else
+                    {
+                        Send(account, Message(4004, "PLAY", 1));
+                    }
+                    break;
+                case 4011: Log("feedback sent by " + account.Uid + ": " + Str(request, "uuid")); break;
+                case 6000: TournamentJoin(account); break;
+                case 6002: TournamentStart(account); break;
+                case 6003: TournamentEnd(account, 6003, "TOURNAMENT_CANCEL", true); break;
+                case 6010: TournamentEnd(account, 6010, "TOURNAMENT_LEAVE", false); break;
+                case 6022: TournamentPlay(account); break;
+                case 6030: TournamentChanceToContinue(account); break;
+                case 6031: TournamentContinue(account, Int(request, "lives")); break;
+                case 6032: TournamentClaimGift(account, Int(request, "step")); break;
+                case 6033: TournamentPlayNowCancel(account); break;
+                case 6034: TournamentFriends(account); break;
+                case 6100: ChestOpen(account, Int(request, "chestIndex"), Bool(request, "watchedAds")); break;
+                case 6102: ChestActivate(account, Int(request, "chestIndex")); break;
+                case 6104: ChestInfo(account); break;
+                case 6200: MessageCount(account); break;
+                case 6201: SendPrivateMessage(account, Long(request, "toUid"), Str(request, "text")); break;
+                case 6202: MessageThreads(account); break;
+                case 6203: ThreadContent(account, Long(request, "threadId")); break;
+                case 6205: ReadThread(account, Long(request, "threadId")); break;
+                case 6300: GiftSend(account, Long(request, "targetUid"), Int(request, "giftId")); break;
+                case 6302: GiftGetAll(account); break;
+                case 6303: GiftGained(account); break;
+                case 6304: GiftRemove(account); break;
+                case 6969: TimeBonus(account); break;
+                case 7685: Cheat(account, request); break;
+                case 9000: Send(account, Message(9000, "TOURNAMENT_USER_AGREEMENT", 0)); break;
+                default:
+                    Log("socket: no handler for command " + command);
+                    Send(account, Message(command, "UNKNOWN_COMMAND", 1));
+                    break;
+            }
+        }
+
+        #region Rooms and tables
+
+        private void JoinRoom(Account account, int roomId)
+        {
+            Room room = Rooms.FirstOrDefault(r => r.Id == roomId);
+            JsonObject response = Message(1001, "CONNECT_ROOM", room == null ? 1 : 0);
+            if (room != null)
+            {
+                account.RoomId = room.Id;
+            }
+            response["roomId"] = roomId;
+            Send(account, response);
+        }
+
+        private void AutoPickRoom(Account account)
+        {
+            Room room = Rooms.Where(r => r.MinEntry <= account.Chips).OrderByDescending(r => r.MinEntry).FirstOrDefault();
+            if (room == null)
+            {
+                Send(account, Message(1006, "AUTO_PICK_ROOM", 4));
+                return;
+            }
+            JoinRoom(account, room.Id);
+            Send(account, Message(1006, "AUTO_PICK_ROOM", 0));
+        }
+
+        public Room RoomOf(Account account)
+        {
+            return Rooms.FirstOrDefault(r => r.Id == account.RoomId) ?? Rooms[0];
+        }
+
+        private void PlayNow(Account account)
+        {
+            Room room = RoomOf(account);
+            if (account.Chips < room.MinBet)
+            {
+                Send(account, Message(1022, "PLAY_NOW", 4));
+                return;
+            }
+            if (account.Table != null)
+            {
+                account.Table.Leave(account, false);
+            }
+            Send(account, Message(1022, "PLAY_NOW", 0));
+            GameTable waiting = Tables.FirstOrDefault(t => !t.IsPrivate && !t.IsTournament && t.RoomId == room.Id
+                && t.State == GameTable.StateStarting && t.FreeSeat() >= 0 && t.HumanCount() > 0);
+            if (waiting != null)
+            {
+                waiting.Seat(account);
+                return;
+            }
+            long bet = Math.Max(room.MinBet, Math.Min(room.MaxBet, account.Chips / 10 / room.MinBet * room.MinBet));
+            GameTable table = new GameTable(this, room.Id, bet, 0, false, false, false);
+            Tables.Add(table);
+            table.Seat(account);
+        }
+
+        private void CreateTable(Account account, JsonObject request)
+        {
+            long bet = Long(request, "bet");
+            int gameType = Int(request, "gameType");
+            Room room = Rooms.FirstOrDefault(r => r.Id == account.RoomId);
+            int error = 0;
+            if (room == null)
+            {
+                error = 1;
+            }
+            else if (account.Table != null)
+            {
+                error = 2;
+            }
+            else if (bet < room.MinBet || bet > room.MaxBet || gameType < 0 || gameType > 3)
+            {
+                error = 3;
+            }
+            else if (account.Chips < bet)
+            {
+                error = 4;
+            }
+            Send(account, Message(2000, "CREATE_TABLE", error));
+            if (error != 0)
+            {
+                return;
+            }
+            GameTable table = new GameTable(this, room.Id, bet, gameType, Bool(request, "isPrivate"), Bool(request, "isOnlyGin"), false);
+            Tables.Add(table);
+            table.Seat(account);
+        }
+
+        private void LeaveTable(Account account)
+        {
+            if (account.Table == null)
+            {
+                JsonObject response = Message(2002, "LEAVE_TABLE", 1);
+                response["tableId"] = 0;
+                Send(account, response);
+                return;
+            }
+            account.Table.Leave(account, true);
+        }
+
+        private void InvitableUsers(Account account)
+        {
+            JsonObject response = Message(2004, "INVITABLE_USER_LIST", 0);
+            long bet = account.Table != null ? account.Table.Bet : 0;
+            response["users"] = Objects(Accounts.Values
+                .Where(a => a != account && a.Session != null && a.Table == null)
+                .Select(a =>
+                {
+                    JsonObject user = a.ToFriend();
+                    user["containsSufficientChips"] = a.Chips >= bet;
+                    return user;
+                }));
+            Send(account, response);
+        }
+
+        private void InviteUser(Account account, string userId)
+        {
+            Account target = Find(userId);
+            if (account.Table == null || target == null || target.Session == null)
+            {
+                return;
+            }
+            JsonObject invitation = Message(2005, "INVITE_USER", 0);
+            invitation["invitingUser"] = account.ToUser(account.Table.PositionOf(account));
+            invitation["players"] = account.Table.PlayersJson();
+            invitation["isAuto"] = false;
+            invitation["table"] = account.Table.TableInfoJson();
+            Send(target, invitation);
+        }
+
+        private void JoinFriendTable(Account account, string userId, bool invited)
+        {
+            Account friend = Find(userId);
+            GameTable table = friend != null ? friend.Table : null;
+            int error = 0;
+            if (table == null || table.State != GameTable.StateStarting || !table.HasSeatFor(account))
+            {
+                error = 1;
+            }
+            else if (account.Chips < table.Bet)
+            {
+                error = 4;
+            }
+            Send(account, Message(2012, "JOIN_FRIEND_TABLE", error));
+            if (error != 0)
+            {
+                return;
+            }
+            if (account.Table != null)
+            {
+                account.Table.Leave(account, false);
+            }
+            table.Seat(account);
+        }
+
+        private void Restore(Account account)
+        {
+            JsonObject response = Message(2023, "RESTORE_GAME", account.Table == null ? 1 : 0);
+            if (account.Table != null)
+            {
+                response["game"] = account.Table.OngoingGameJson(account);
+            }
+            Send(account, response);
+        }
+
+        private void Chat(Account account, string text)
+        {
+            if (account.Table == null || string.IsNullOrEmpty(text))
+            {
+                return;
+            }
+            JsonObject message = Message(1011, "CHAT", 0);
+            message["message"] = text;
+            JsonObject from = new JsonObject();
+            from["uid"] = account.Uid;
+            from["name"] = account.Name;
+            message["fromUser"] = from;
+            account.Table.Broadcast(message);
+        }
+
+        private void Emoticon(Account account, int id)
+        {
+            if (account.Table == null)
+            {
+                return;
+            }
+            JsonObject message = Message(2022, "EMOTICON", 0);
+            message["id"] = id;
+            JsonObject from = new JsonObject();
+            from["uid"] = account.Uid;
+            from["name"] = account.Name;
+            message["fromUser"] = from;
+            account.Table.Broadcast(message);
+        }
+
+        private void TimeBonus(Account account)
+        {
+            JsonObject response = Message(6969, "TIME_BONUS", 0);
+            uint added = 0;
+            if (account.LastTimeBonus.AddSeconds(TimeBonusIntervalSeconds) <= DateTime.UtcNow)
+            {
+                added = (uint)(200 + 50 * account.Level);
+                account.Chips += added;
+                account.LastTimeBonus = DateTime.UtcNow;
+            }
+            response["result"] = added > 0 ? 1 : 0;
+            response["addedChips"] = added;
+            Send(account, response);
+            if (added > 0)
+            {
+                SendUserInfo(account, "TIME_BONUS");
+            }
+        }
+
+        private void Cheat(Account account, JsonObject request)
+        {
+            if (Bool(request, "winGame") && account.Table != null)
+            {
+                account.Table.ForceWin(account);
+            }
+            if (Bool(request, "addChests"))
+            {
+                for (int i = 0; i < account.Chests.Length; i++)
+                {
+                    if (account.Chests[i] == null)
+                    {
+                        account.Chests[i] = NewChest("BRONZE", false);
+                    }
+                }
+                SendChestUpdate(account);
+            }
+            if (Bool(request, "refreshChests"))
+            {
+                foreach (Chest chest in account.Chests.Where(c => c != null))
+                {
+                    chest.Active = true;
+                    chest.ReadyAt = DateTime.UtcNow;
+                }
+                SendChestUpdate(account);
+            }
+            if (account.Tournament != null && (Bool(request, "winTournament") || Bool(request, "loseTournament")))
+            {
+                if (Bool(request, "winTournament"))
+                {
+                    account.Tournament.Wins = TournamentSteps;
+                }
+                else
+                {
+                    account.Tournament.Losses = TournamentHearts;
+                }
+                JsonObject info = Message(6001, "TOURNAMENT_INFO", 0);
+                info["tournamentInfo"] = TournamentInfoJson(account);
+                Send(account, info);
+            }
+        }
+
+        #endregion
+
+        #region Users and friends
+
+        private void UserProfile(Account account, string userId)
+        {
+            Account user = Find(userId);
+            JsonObject response = Message(1100, "USER_PROFILE", user == null ? 1 : 0);
+            if (user != null)
+            {
+                response["user"] = user.ToUser(user.Table != null ? user.Table.PositionOf(user) : -1);
+                response["auto"] = false;
+            }
+            Send(account, response);
+        }
+
+        private void Friends(Account account, int command, string name, bool onlineOnly)
+        {
+            JsonObject response = Message(command, name, 0);
+            response["friends"] = Objects(FriendsOf(account).Where(f => !onlineOnly || f.Online).Select(f => f.ToFriend()));
+            Send(account, response);
+        }
+
+        private void AddFriend(Account account, string userId)
+        {
+            Account target = Find(userId);
+            if (target == null || target == account || account.Friends.Contains(target.Uid))
+            {
+                return;
+            }
+            if (target.IsBot)
+            {
+                Schedule(BotThinkSeconds, () => FriendshipReply(target, account, true));
+                target.FriendRequestsReceived.Add(account.Uid);
+                return;
+            }
+            target.FriendRequestsReceived.Add(account.Uid);
+            JsonObject incoming = Message(IncomingFriendshipCommand, "INCOMING_FRIENDSHIP", 0);
+            incoming["user"] = account.ToFriend();
+            Send(target, incoming);
+        }
+
+        /// <summary>The replier answers the friendship request that the requester sent.</summary>
+        private void FriendshipReply(Account replier, Account requester, bool accept)
+        {
+            if (requester == null || !replier.FriendRequestsReceived.Remove(requester.Uid))
+            {
+                return;
+            }
+            if (accept)
+            {
+                replier.Friends.Add(requester.Uid);
+                requester.Friends.Add(replier.Uid);
+            }
+            JsonObject sent = Message(SentFriendshipCommand, "SENT_FRIENDSHIP", 0);
+            sent["user"] = replier.ToFriend();
+            sent["result"] = accept ? 1 : 0;
+            Send(requester, sent);
+        }
+
+        private void RemoveFriend(Account account, string userId)
+        {
+            Account target = Find(userId);
+            if (target == null || !account.Friends.Remove(target.Uid))
+            {
+                Send(account, Message(3007, "REMOVE_FRIEND", 1));
+                return;
+            }
+            target.Friends.Remove(account.Uid);
+            JsonObject response = Message(3007, "REMOVE_FRIEND", 0);
+            response["userId"] = target.Uid.ToString();
+            Send(account, response);
+            JsonObject pushed = Message(3007, "REMOVE_FRIEND", 0);
+            pushed["userId"] = account.Uid.ToString();
+            Send(target, pushed);
+        }
+
+        #endregion
+
+        #region Inbox and private messages
+
+        public JsonObject InboxItemJson(InboxItem item)
+        {
+            JsonObject json = new JsonObject();
+            json["expireDate"] = (int)new DateTimeOffset(item.Expires).ToUnixTimeSeconds();
+            json["extraParams"] = item.ExtraParams;
+            json["avatarUid"] = (uint)Math.Max(0, item.FromUid);
+            json["seen"] = item.Seen;
+            json["chips"] = item.Chips;
+            json["id"] = item.Id;
+            json["type"] = item.Type;
+            return json;
+        }
+
+        private void Inbox(Account account)
+        {
+            account.Inbox.RemoveAll(i => i.Expires < DateTime.UtcNow);
+            JsonObject response = Message(2015, "INBOX", 0);
+            response["inbox"] = Objects(account.Inbox.Select(InboxItemJson));
+            response["processedItems"] = new JsonArray();
+            Send(account, response);
+            foreach (InboxItem item in account.Inbox)
+            {
+                item.Seen = true;
+            }
+        }
+
+        private void InboxCount(Account account)
+        {
+            JsonObject response = Message(2016, "INBOX_COUNT", 0);
+            response["inboxCount"] = account.Inbox.Count(i => !i.Seen && i.Expires >= DateTime.UtcNow);
+            response["messageCount"] = Threads.Values.Sum(t => t.Messages.Count(m => m.To == account.Uid && !m.Read));
+            Send(account, response);
+        }
+
+        private void MessageCount(Account account)
+        {
+            JsonObject response = Message(6200, "INBOX_MESSAGE_COUNT", 0);
+            response["count"] = account.MessagesSentToday;
+            response["maxMessagesPerDay"] = MaxMessagesPerDay;
+            Send(account, response);
+        }
+
+        public const int MaxMessagesPerDay = 20;
+
+        private MessageThread ThreadBetween(long a, long b)
+        {
+            MessageThread thread = Threads.Values.FirstOrDefault(t => (t.A == a && t.B == b) || (t.A == b && t.B == a));
+            if (thread == null)
+            {
+                thread = new MessageThread { Id = nextThreadId++, A = a, B = b };
+                Threads[thread.Id] = thread;
+            }
+            return thread;
+        }
+
+        private void SendPrivateMessage(Account account, long toUid, string text)
+        {
+            Account target = Find(toUid);
+            if (target == null || string.IsNullOrEmpty(text) || !account.Friends.Contains(toUid)
+                || account.MessagesSentToday >= MaxMessagesPerDay)
+            {
+                return;
+            }
+            account.MessagesSentToday++;
+            MessageThread thread = ThreadBetween(account.Uid, toUid);
+            ThreadMessage message = new ThreadMessage { From = account.Uid, To = toUid, Text = text, Date = DateTime.UtcNow };
+            thread.Messages.Add(message);
+            JsonObject pushed = Message(6204, "INBOX_MESSAGE_RECEIVE", 0);
+            pushed["text"] = text;
+            pushed["fromUid"] = account.Uid;
+            pushed["toUid"] = toUid;
+            pushed["threadId"] = thread.Id;
+            pushed["receivedDate"] = new DateTimeOffset(message.Date).ToUnixTimeMilliseconds();
+            pushed["fromName"] = account.Name;
+            pushed["lockedUntil"] = 0;
+            Send(target, pushed);
+        }
+
+        private void MessageThreads(Account account)
+        {
+            JsonObject response = Message(6202, "INBOX_MESSAGE_THREADS", 0);
+            response["messageThreads"] = Objects(Threads.Values
+                .Where(t => t.A == account.Uid || t.B == account.Uid)
+                .Select(t =>
+                {
+                    JsonObject json = new JsonObject();
+                    json["toUid"] = t.A == account.Uid ? t.B : t.A;
+                    json["threadId"] = t.Id;
+                    json["unreadCount"] = t.Messages.Count(m => m.To == account.Uid && !m.Read);
+                    json["latestMessageDate"] = t.Messages.Count == 0 ? 0 : new DateTimeOffset(t.Messages.Last().Date).ToUnixTimeMilliseconds();
+                    json["lockedUntil"] = 0;
+                    return json;
+                }));
+            Send(account, response);
+        }
+
+        private void ThreadContent(Account account, long threadId)
+        {
+            MessageThread thread;
+            bool found = Threads.TryGetValue(threadId, out thread) && (thread.A == account.Uid || thread.B == account.Uid);
+            JsonObject response = Message(6203, "INBOX_MESSAGE_THREAD_CONTENT", found ? 0 : 1);
+            response["threadId"] = threadId;
+            response["messages"] = Objects((found ? thread.Messages : new List<ThreadMessage>()).Select(m =>
+            {
+                JsonObject json = new JsonObject();
+                json["toUid"] = m.To;
+                json["fromUid"] = m.From;
+                json["isRead"] = m.Read;
+                json["text"] = m.Text;
+                json["messageDate"] = new DateTimeOffset(m.Date).ToUnixTimeMilliseconds();
+                return json;
+            }));
+            Send(account, response);
+        }
+
+        private void ReadThread(Account account, long threadId)
+        {
+            MessageThread thread;
+            if (Threads.TryGetValue(threadId, out thread))
+            {
+                foreach (ThreadMessage message in thread.Messages.Where(m => m.To == account.Uid))
+                {
+                    message.Read = true;
+                }
+            }
+        }
+
+        #endregion
+
+        #region Gifts
+
+        private void GiftGetAll(Account account)
+        {
+            JsonObject response = Message(6302, "GIFT_GET_ALL", 0);
+            response["gifts"] = Objects(GiftNames.Select((name, i) =>
+            {
+                JsonObject json = new JsonObject();
+                json["id"] = i + 1;
+                json["description"] = name;
+                json["group"] = i / 2;
+                return json;
+            }));
+            Send(account, response);
+        }
+
+        private void GiftGained(Account account)
+        {
+            JsonObject response = Message(6303, "GIFT_GAINED", 0);
+            response["gifts"] = Objects(account.Gifts.Where(g => g.Value > 0).Select(g =>
+            {
+                JsonObject json = new JsonObject();
+                json["id"] = g.Key;
+                json["quantity"] = g.Value;
+                json["isNewlyGained"] = account.NewGifts.Contains(g.Key);
+                return json;
+            }));
+            account.NewGifts.Clear();
+            Send(account, response);
+        }
+
+        private void GiftSend(Account account, long targetUid, int giftId)
+        {
+            Account target = Find(targetUid);
+            int owned;
+            account.Gifts.TryGetValue(giftId, out owned);
+            bool ok = target != null && owned > 0 && account.Table != null && target.Table == account.Table;
+            Send(account, Message(6300, "GIFT_SEND", ok ? 0 : 1));
+            if (!ok)
+            {
+                return;
+            }
+            account.Gifts[giftId] = owned - 1;
+            target.GiftId = giftId;
+            target.GiftSender = account.Uid;
+            target.GiftSenderName = account.Name;
+            target.GiftValidTill = DateTime.UtcNow.AddHours(1);
+            JsonObject received = Message(6301, "GIFT_RECEIVED", 0);
+            received["giftId"] = giftId;
+            received["senderUid"] = account.Uid;
+            received["targetUid"] = target.Uid;
+            received["isReadyMessage"] = false;
+            received["senderName"] = account.Name;
+            account.Table.Broadcast(received);
+            SendUserInfo(target, "GIFT_RECEIVED");
+        }
+
+        private void GiftRemove(Account account)
+        {
+            account.GiftId = 0;
+            account.GiftValidTill = DateTime.MinValue;
+            account.GiftSender = 0;
+            account.GiftSenderName = null;
+            SendUserInfo(account, "GIFT_DELETED");
+        }
+
+        #endregion
+
+        #region Chests
+
+        public JsonArray ChestsJson(Account account)
+        {
+            JsonArray array = new JsonArray();
+            for (int i = 0; i < account.Chests.Length; i++)
+            {
+                if (account.Chests[i] != null)
+                {
+                    array.Add(ChestJson(account.Chests[i], i));
+                }
+            }
+            return array;
+        }
+
+        public JsonObject ChestJson(Chest chest, int order)
+        {
+            JsonObject json = new JsonObject();
+            json["chestOrder"] = order;
+            json["remainingSeconds"] = chest.RemainingSeconds(DateTime.UtcNow);
+            json["totalTime"] = chest.TotalSeconds;
+            json["chestType"] = chest.Type;
+            json["isActive"] = chest.Active;
+            json["maxChipsReward"] = ChestMaxChips(chest);
+            json["maxXPReward"] = 20 * chest.Level;
+            json["randomRewardsCount"] = 1;
+            json["gemsToUnlock"] = GemsToUnlock(chest);
+            json["isFirstTimeChest"] = false;
+            json["isTournament"] = chest.FromTournament;
+            json["level"] = chest.Level;
+            return json;
+        }
+
+        private static long ChestMaxChips(Chest chest)
+        {
+            switch (chest.Type)
+            {
+                case "FREE": return 500;
+                case "SILVER": return 5000 * chest.Level;
+                case "GOLD": return 20000 * chest.Level;
+                default: return 2000 * chest.Level;
+            }
+        }
+
+        private static int GemsToUnlock(Chest chest)
+        {
+            return (int)Math.Ceiling(chest.RemainingSeconds(DateTime.UtcNow) / 600.0);
+        }
+
+        public void SendChestUpdate(Account account)
+        {
+            JsonObject update = Message(6101, "CHEST_UPDATE", 0);
+            update["userChests"] = ChestsJson(account);
+            Send(account, update);
+        }
+
+        private void ChestInfo(Account account)
+        {
+            JsonObject response = Message(6104, "CHEST_INFO", 0);
+            response["chests"] = Objects(new[] { "FREE", "BRONZE", "SILVER", "GOLD" }.Select(type =>
+            {
+                Chest sample = NewChest(type, false);
+                JsonObject json = new JsonObject();
+                json["chestType"] = type;
+                json["maxChips"] = ChestMaxChips(sample);
+                json["maxXP"] = 20;
+                json["rewardCount"] = 1;
+                return json;
+            }));
+            Send(account, response);
+        }
+
+        private void ChestActivate(Account account, int index)
+        {
+            Chest chest = index >= 0 && index < account.Chests.Length ? account.Chests[index] : null;
+            int error = chest == null ? 1 : chest.Active || account.Chests.Any(c => c != null && c.Active && c.RemainingSeconds(DateTime.UtcNow) > 0) ? 2 : 0;
+            JsonObject response = Message(6102, "CHEST_ACTIVATE", error);
+            response["chestIndex"] = index;
+            if (error == 0)
+            {
+                chest.Active = true;
+                chest.ReadyAt = DateTime.UtcNow.AddSeconds(chest.TotalSeconds);
+                response["activatedChest"] = ChestJson(chest, index);
+            }
+            Send(account, response);
+        }
+
+        private void ChestOpen(Account account, int index, bool watchedAds)
+        {
+            Chest chest = index >= 0 && index < account.Chests.Length ? account.Chests[index] : null;
+            JsonObject response;
+            if (chest == null)
+            {
+                Send(account, Message(6100, "CHEST_OPEN", 1));
+                return;
+            }
+            long remaining = chest.Active || chest.TotalSeconds == 0 ? chest.RemainingSeconds(DateTime.UtcNow) : chest.TotalSeconds;
+            int gemsCost = remaining > 0 ? Math.Max(1, (int)Math.Ceiling(remaining / 600.0)) : 0;
+            if (gemsCost > account.Gems)
+            {
+                Send(account, Message(6100, "CHEST_OPEN", 3));
+                return;
+            }
+            account.Gems -= gemsCost;
+            long chips = ChestMaxChips(chest) / 2 + Random.Next((int)(ChestMaxChips(chest) / 2) + 1);
+            int xp = 10 * chest.Level;
+            account.Chips += chips;
+            account.AddExperience(xp);
+            int gems = 1 + Random.Next(3);
+            account.Gems += gems;
+            account.Chests[index] = chest.Type == "FREE" ? NewChest("FREE", false) : null;
+            response = Message(6100, "CHEST_OPEN", 0);
+            response["chipsReward"] = chips;
+            response["xpReward"] = xp;
+            JsonObject reward = new JsonObject();
+            reward["type"] = "GEMS";
+            reward["amount"] = gems;
+            reward["flag"] = "";
+            reward["giftType"] = 0;
+            reward["isReadyMessage"] = false;
+            JsonArray rewards = new JsonArray();
+            rewards.Add(reward);
+            response["randomRewards"] = rewards;
+            response["chestType"] = chest.Type;
+            response["level"] = chest.Level;
+            response["gemsCost"] = gemsCost;
+            response["remainingTime"] = 0;
+            response["totalTime"] = chest.TotalSeconds;
+            Send(account, response);
+            SendUserInfo(account, "CHEST");
+        }
+
+        /// <summary>A won game fills the first free chest slot; returns the chest or null.</summary>
+        public Chest AwardChest(Account account, bool fromTournament, int gameId)
+        {
+            for (int i = 0; i < account.Chests.Length; i++)
+            {
+                if (account.Chests[i] == null)
+                {
+                    string[] types = { "BRONZE", "BRONZE", "SILVER", "GOLD" };
+                    Chest chest = NewChest(types[Random.Next(types.Length)], fromTournament);
+                    account.Chests[i] = chest;
+                    JsonObject won = Message(6105, "CHEST_WON", 0);
+                    won["chest"] = ChestJson(chest, i);
+                    won["status"] = "THIS_GAME_COUNTS";
+                    won["gameId"] = gameId;
+                    Send(account, won);
+                    return chest;
+                }
+            }
+            return null;
+        }
+
+        #endregion
+
+        #region Quests (wheel of fortune)
+
+        private static readonly int[] SpinnerValues = { 500, 1000, 2000, 5000, 10000, 25000 };
+
+        private JsonObject QuestJson(int order, int missionId, string text, long value, long target)
+        {
+            JsonObject quest = new JsonObject();
+            quest["bonusType"] = order < 2 ? "FREE" : "BOOSTER";
+            quest["id"] = order + 1;
+            quest["isCompleted"] = value >= target;
+            quest["missionData"] = "{}";
+            quest["missionId"] = missionId;
+            quest["missionText"] = text;
+            quest["questOrder"] = order;
+            quest["rivals"] = new JsonArray();
+            quest["value"] = Math.Min(value, target);
+            quest["valueToReach"] = target;
+            return quest;
+        }
+
+        private void QuestEvent(Account account)
+        {
+            JsonArray quests = new JsonArray();
+            quests.Add(QuestJson(0, 604, "Play 1 game", account.GameCount, 1));
+            quests.Add(QuestJson(1, 605, "Win 1 game", account.WinCount, 1));
+            quests.Add(QuestJson(2, 606, "Make a gin", account.GinCount, 1));
+            JsonObject wheel = new JsonObject();
+            wheel["eventId"] = DateTime.UtcNow.DayOfYear;
+            wheel["boosterValues"] = Array(new[] { "x2", "x3" });
+            wheel["remainingTime"] = SecondsToMidnight();
+            wheel["isCompleted"] = account.GameCount >= 1 && account.WinCount >= 1;
+            wheel["isSpinMade"] = account.SpinMade;
+            wheel["fk"] = false;
+            wheel["quests"] = quests;
+            wheel["spinnerValues"] = Array(SpinnerValues);
+            JsonObject response = Message(3001, "QUEST_EVENT", 0);
+            response["WOFEvent"] = wheel;
+            Send(account, response);
+        }
+
+        private void QuestSpin(Account account)
+        {
+            bool canSpin = !account.SpinMade && account.GameCount >= 1 && account.WinCount >= 1;
+            JsonObject response = Message(3003, "QUEST_EVENT_SPIN", canSpin ? 0 : 1);
+            if (canSpin)
+            {
+                long chips = SpinnerValues[Random.Next(SpinnerValues.Length)];
+                bool booster = account.GinCount >= 1;
+                long earned = booster ? chips * 2 : chips;
+                account.SpinMade = true;
+                account.Chips += earned;
+                account.AddExperience(25);
+                response["boosterResult"] = booster ? "x2" : "";
+                response["chipResult"] = chips;
+                response["earnedChips"] = earned;
+                response["earnedExperience"] = 25;
+                response["isBoosterActive"] = booster;
+            }
+            Send(account, response);
+            if (canSpin)
+            {
+                SendUserInfo(account, "WHEEL_OF_FORTUNE");
+            }
+        }
+
+        private void QuestInfo(Account account)
+        {
+            JsonObject response = Message(3004, "QUEST_INFO", 0);
+            response["missionDetails"] = Objects(new[] { 604, 605, 606 }.Select(id =>
+            {
+                JsonObject json = new JsonObject();
+                json["missionId"] = id;
+                json["text"] = id == 604 ? "Play a game in any room." : id == 605 ? "Win a game in any room." : "Finish a round with gin.";
+                return json;
+            }));
+            Send(account, response);
+        }
+
+        #endregion
+    }
+}
