@@ -257,6 +257,14 @@ namespace GinRummy.GameServer
             StartIfAllReady();
         }
 
+        private void ResetReady()
+        {
+            for (int i = 0; i < Seats.Length; i++)
+            {
+                ready[i] = Seats[i] != null && Seats[i].IsBot;
+            }
+        }
+
         private void StartIfAllReady()
         {
             if (FreeSeat() >= 0 || !ready.All(r => r))
@@ -392,7 +400,7 @@ namespace GinRummy.GameServer
             roundResults = new JsonArray();
             roundId = 0;
             autoPlays[0] = autoPlays[1] = 0;
-            ready[0] = ready[1] = false;
+            ResetReady();
             StartRound();
         }
 
@@ -811,7 +819,7 @@ namespace GinRummy.GameServer
             roundOver = true;
             awaitingMeld = false;
             epoch++;
-            ready[0] = ready[1] = false;
+            ResetReady();
             Account won = Seats[winner];
             Account lost = Seats[1 - winner];
             if (!IsTournament)
