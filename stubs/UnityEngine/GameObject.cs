@@ -1,0 +1,320 @@
+// Stand-in for the Unity engine's UnityEngine.GameObject: a named node that holds components and
+// a transform, with the active state and the static Find calls. No scene file is read: objects
+// are made by code, by Instantiate and by Resources.Load.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> m_Components = new List<Component>();
+        internal Transform m_Transform;
+        internal bool m_ActiveSelf = true;
+        internal bool m_DontDestroyOnLoad;
+        internal bool m_IsAsset;
+        internal int m_SceneHandle;
+        private string m_Tag = "Untagged";
+
+        public GameObject() : this("New Game Object")
+        {
+        }
+
+        public GameObject(string name) : this(name, true)
+        {
+        }
+
+        public GameObject(string name, params Type[] components) : this(name, true)
+        {
+            foreach (Type type in components)
+            {
+                AddComponent(type);
+            }
+        }
+
+        internal GameObject(string name, bool register)
+        {
+            this.name = name;
+            // Every object carries a RectTransform: the UI objects that scenes and prefabs would
+            // give one are made here by code.
+            m_Transform = new RectTransform();
+            m_Transform.m_GameObject = this;
+            m_Components.Add(m_Transform);
+            m_SceneHandle = SceneManagement.SceneManager.ActiveSceneHandle;
+            StandInPlayerLoop.Register(this);
+        }
+
+        public Transform transform
+        {
+            get { return m_Transform; }
+        }
+
+        public GameObject gameObject
+        {
+            get { return this; }
+        }
+
+        public int layer { get; set; }
+
+        public string tag
+        {
+            get { return m_Tag; }
+            set { m_Tag = value; }
+        }
+
+        public bool CompareTag(string tag)
+        {
+            return m_Tag == tag;
+        }
+
+        public SceneManagement.Scene scene
+        {
+            get { return new SceneManagement.Scene(transform.root.gameObject.m_SceneHandle); }
+        }
+
+        public bool activeSelf
+        {
+            get { return m_ActiveSelf; }
+        }
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (m_Destroyed || !m_ActiveSelf)
+                {
+                    return false;
+                }
+                Transform parent = m_Transform.m_Parent;
+                if ((object)parent == null)
+                {
+                    return !m_IsAsset;
+                }
+                return parent.m_GameObject.activeInHierarchy;
+            }
+        }
+
+        public void SetActive(bool value)
+        {
+            if (m_ActiveSelf == value || m_Destroyed)
+            {
+                return;
+            }
+            bool wasActive = activeInHierarchy;
+            m_ActiveSelf = value;
+            bool isActive = activeInHierarchy;
+            if (wasActive != isActive)
+            {
+                StandInPlayerLoop.ActiveChanged(this, isActive);
+            }
+        }
+
+        public T AddComponent<T>() where T : Component
+        {
+            return (T)AddComponent(typeof(T));
+        }
+
+        public Component AddComponent(Type componentType)
+        {
+            return StandInPlayerLoop.AddComponent(this, componentType, true);
+        }
+
+        public T GetComponent<T>()
+        {
+            foreach (Component component in m_Components)
+            {
+                if (component is T && !component.m_Destroyed)
+                {
+                    return (T)(object)component;
+                }
+            }
+            return default(T);
+        }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (Component component in m_Components)
+            {
+                if (type.IsInstanceOfType(component) && !component.m_Destroyed)
+                {
+                    return component;
+                }
+            }
+            return null;
+        }
+
+        public Component GetComponent(string type)
+        {
+            foreach (Component component in m_Components)
+            {
+                if (component.GetType().Name == type && !component.m_Destroyed)
+                {
+                    return component;
+                }
+            }
+            return null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            List<T> result = new List<T>();
+            foreach (Component component in m_Components)
+            {
+                if (component is T && !component.m_Destroyed)
+                {
+                    result.Add((T)(object)component);
+                }
+            }
+            return result.ToArray();
+        }
+
+        public T GetComponentInChildren<T>()
+        {
+            return GetComponentInChildren<T>(false);
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            T[] all = GetComponentsInChildren<T>(includeInactive);
+            return all.Length > 0 ? all[0] : default(T);
+        }
+
+        public T[] GetComponentsInChildren<T>()
+        {
+            return GetComponentsInChildren<T>(false);
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            List<T> result = new List<T>();
+            CollectInChildren(this, includeInactive, result);
+            return result.ToArray();
+        }
+
+        private static void CollectInChildren<T>(GameObject go, bool includeInactive, List<T> result)
+        {
+            if (!includeInactive && !go.activeInHierarchy)
+            {
+                return;
+            }
+            foreach (Component component in go.m_Components)
+            {
+                if (component is T && !component.m_Destroyed)
+                {
+                    result.Add((T)(object)component);
+                }
+            }
+            foreach (Transform child in go.m_Transform.m_Children.ToArray())
+            {
+                CollectInChildren(child.m_GameObject, includeInactive, result);
+            }
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = m_Transform; (object)t != null; t = t.m_Parent)
+            {
+                T found = t.m_GameObject.GetComponent<T>();
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return default(T);
+        }
+
+        public T[] GetComponentsInParent<T>()
+        {
+            List<T> result = new List<T>();
+            for (Transform t = m_Transform; (object)t != null; t = t.m_Parent)
+            {
+                result.AddRange(t.m_GameObject.GetComponents<T>());
+            }
+            return result.ToArray();
+        }
+
+        public void SendMessage(string methodName)
+        {
+            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+        }
+
+        public void SendMessage(string methodName, object value)
+        {
+            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+        }
+
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            bool received = false;
+            foreach (Component component in m_Components.ToArray())
+            {
+                MonoBehaviour behaviour = component as MonoBehaviour;
+                if ((object)behaviour != null && !behaviour.m_Destroyed)
+                {
+                    received |= StandInPlayerLoop.SendMessageTo(behaviour, methodName, value);
+                }
+            }
+            if (!received && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            }
+        }
+
+        public static GameObject Find(string name)
+        {
+            foreach (GameObject go in StandInPlayerLoop.AllGameObjects())
+            {
+                if (go.activeInHierarchy && MatchesPath(go, name))
+                {
+                    return go;
+                }
+            }
+            return null;
+        }
+
+        private static bool MatchesPath(GameObject go, string path)
+        {
+            string[] parts = path.Trim('/').Split('/');
+            Transform t = go.m_Transform;
+            for (int i = parts.Length - 1; i >= 0; i--)
+            {
+                if ((object)t == null || t.m_GameObject.name != parts[i])
+                {
+                    return false;
+                }
+                t = t.m_Parent;
+            }
+            return !path.StartsWith("/") || (object)t == null;
+        }
+
+        public static GameObject FindWithTag(string tag)
+        {
+            return FindGameObjectWithTag(tag);
+        }
+
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            GameObject[] all = FindGameObjectsWithTag(tag);
+            return all.Length > 0 ? all[0] : null;
+        }
+
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            List<GameObject> result = new List<GameObject>();
+            foreach (GameObject go in StandInPlayerLoop.AllGameObjects())
+            {
+                if (go.activeInHierarchy && go.m_Tag == tag)
+                {
+                    result.Add(go);
+                }
+            }
+            return result.ToArray();
+        }
+    }
+
+    public enum SendMessageOptions
+    {
+        RequireReceiver = 0,
+        DontRequireReceiver = 1
+    }
+}

@@ -1,0 +1,152 @@
+// Stand-in for the Unity engine's JsonUtility, handing on to Newtonsoft.Json with the engine's
+// field rules: public fields and [SerializeField] private fields, nested [Serializable] types,
+// arrays and lists; no properties, no dictionaries; unknown names ignored; null strings and
+// arrays written as empty ones.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+
+namespace UnityEngine
+{
+    public static class JsonUtility
+    {
+        private static readonly JsonSerializerSettings s_Settings = new JsonSerializerSettings
+        {
+            ContractResolver = new EngineContractResolver(),
+            MissingMemberHandling = MissingMemberHandling.Ignore,
+            NullValueHandling = NullValueHandling.Include,
+            ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+            ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
+            DateParseHandling = DateParseHandling.None,
+            TypeNameHandling = TypeNameHandling.None
+        };
+
+        private static readonly JsonSerializerSettings s_ReadSettings = new JsonSerializerSettings
+        {
+            ContractResolver = s_Settings.ContractResolver,
+            MissingMemberHandling = MissingMemberHandling.Ignore,
+            NullValueHandling = NullValueHandling.Ignore,
+            ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
+            DateParseHandling = DateParseHandling.None,
+            TypeNameHandling = TypeNameHandling.None
+        };
+
+        public static string ToJson(object obj)
+        {
+            return ToJson(obj, false);
+        }
+
+        public static string ToJson(object obj, bool prettyPrint)
+        {
+            if (obj == null)
+            {
+                return string.Empty;
+            }
+            return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, s_Settings);
+        }
+
+        public static T FromJson<T>(string json)
+        {
+            return (T)FromJson(json, typeof(T));
+        }
+
+        public static object FromJson(string json, Type type)
+        {
+            if (string.IsNullOrEmpty(json))
+            {
+                return type.IsValueType ? Activator.CreateInstance(type) : null;
+            }
+            try
+            {
+                return JsonConvert.DeserializeObject(json, type, s_ReadSettings);
+            }
+            catch (JsonException e)
+            {
+                throw new ArgumentException("JSON parse error: " + e.Message, e);
+            }
+        }
+
+        private sealed class EngineContractResolver : DefaultContractResolver
+        {
+            protected override List<MemberInfo> GetSerializableMembers(Type objectType)
+            {
+                List<MemberInfo> members = new List<MemberInfo>();
+                foreach (FieldInfo field in EngineSerialization.SerializedFields(objectType))
+                {
+                    if (!typeof(Object).IsAssignableFrom(field.FieldType) && !IsObjectCollection(field.FieldType))
+                    {
+                        members.Add(field);
+                    }
+                }
+                return members;
+            }
+
+            private static bool IsObjectCollection(Type type)
+            {
+                Type element = type.IsArray ? type.GetElementType() : (EngineSerialization.IsList(type) ? type.GetGenericArguments()[0] : null);
+                return element != null && typeof(Object).IsAssignableFrom(element);
+            }
+
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                JsonObjectContract contract = base.CreateObjectContract(objectType);
+                if (contract.DefaultCreator == null && !objectType.IsAbstract && !objectType.IsInterface)
+                {
+                    contract.DefaultCreator = () => EngineSerialization.NewInstance(objectType);
+                }
+                return contract;
+            }
+
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                JsonProperty property = base.CreateProperty(member, memberSerialization);
+                property.PropertyName = member.Name;
+                property.Readable = true;
+                property.Writable = true;
+                property.ValueProvider = new EmptyForNullProvider(property.ValueProvider, ((FieldInfo)member).FieldType);
+                return property;
+            }
+        }
+
+        private sealed class EmptyForNullProvider : IValueProvider
+        {
+            private readonly IValueProvider m_Inner;
+            private readonly Type m_Type;
+
+            public EmptyForNullProvider(IValueProvider inner, Type type)
+            {
+                m_Inner = inner;
+                m_Type = type;
+            }
+
+            public object GetValue(object target)
+            {
+                object value = m_Inner.GetValue(target);
+                if (value != null)
+                {
+                    return value;
+                }
+                if (m_Type == typeof(string))
+                {
+                    return string.Empty;
+                }
+                if (m_Type.IsArray)
+                {
+                    return Array.CreateInstance(m_Type.GetElementType(), 0);
+                }
+                if (EngineSerialization.IsList(m_Type))
+                {
+                    return Activator.CreateInstance(m_Type);
+                }
+                return null;
+            }
+
+            public void SetValue(object target, object value)
+            {
+                m_Inner.SetValue(target, value);
+            }
+        }
+    }
+}
