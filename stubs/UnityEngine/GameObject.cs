@@ -20,11 +20,7 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name) : this(name, true)
-        {
-        }
-
-        public GameObject(string name, params Type[] components) : this(name, true)
+        public GameObject(string name, params Type[] components) : this(name)
         {
             foreach (Type type in components)
             {
@@ -32,7 +28,7 @@ namespace UnityEngine
             }
         }
 
-        internal GameObject(string name, bool register)
+        public GameObject(string name)
         {
             this.name = name;
             // Every object carries a RectTransform: the UI objects that scenes and prefabs would

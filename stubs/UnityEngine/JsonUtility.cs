@@ -28,6 +28,7 @@ namespace UnityEngine
             ContractResolver = s_Settings.ContractResolver,
             MissingMemberHandling = MissingMemberHandling.Ignore,
             NullValueHandling = NullValueHandling.Ignore,
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
             ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
             DateParseHandling = DateParseHandling.None,
             TypeNameHandling = TypeNameHandling.None

@@ -17,7 +17,7 @@ namespace UnityEngine
         private static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         private static readonly List<InvokeCall> s_Invokes = new List<InvokeCall>();
         private static readonly List<PendingDestroy> s_PendingDestroys = new List<PendingDestroy>();
-        private static readonly Dictionary<string, MethodInfo> s_MethodCache = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> s_MethodCache = new Dictionary<Type, Dictionary<string, MethodInfo>>();
         private static readonly List<string> s_BuildScenes = new List<string>();
         private static bool s_QuitSent;
         private static bool s_InEndOfFrame;
@@ -361,9 +361,15 @@ namespace UnityEngine
         // parameterCount: 0 = no parameter only, 1 = one parameter preferred, -1 = either.
         private static MethodInfo FindMethod(Type type, string name, int parameterCount)
         {
-            string key = type.AssemblyQualifiedName + "|" + name + "|" + parameterCount;
+            Dictionary<string, MethodInfo> byName;
+            if (!s_MethodCache.TryGetValue(type, out byName))
+            {
+                byName = new Dictionary<string, MethodInfo>();
+                s_MethodCache[type] = byName;
+            }
+            string key = parameterCount + name;
             MethodInfo found;
-            if (s_MethodCache.TryGetValue(key, out found))
+            if (byName.TryGetValue(key, out found))
             {
                 return found;
             }
@@ -397,7 +403,7 @@ namespace UnityEngine
                     found = fallback;
                 }
             }
-            s_MethodCache[key] = found;
+            byName[key] = found;
             return found;
         }
 
@@ -571,6 +577,24 @@ namespace UnityEngine
                 if (!coroutine.m_Done && IsReady(coroutine, endOfFrame))
                 {
                     Advance(coroutine);
+                }
+            }
+            // A coroutine that waits on another one that ended in this pass goes on in the same
+            // frame.
+            for (int pass = 0; pass < 8 && !endOfFrame; pass++)
+            {
+                bool any = false;
+                foreach (Coroutine coroutine in s_Coroutines.ToArray())
+                {
+                    if (!coroutine.m_Done && coroutine.m_Wait == WaitKind.Coroutine && IsReady(coroutine, false))
+                    {
+                        any = true;
+                        Advance(coroutine);
+                    }
+                }
+                if (!any)
+                {
+                    return;
                 }
             }
         }
