@@ -2,6 +2,7 @@
 // (platform WindowsEditor, isEditor true), so the tree's editor proxies are the ones that run.
 // persistentDataPath comes from the GINRUMMY_DATA_DIR setting; OpenURL only logs; Quit sets
 // StandInPlayerLoop.QuitRequested.
+using System;
 using System.IO;
 
 namespace UnityEngine
@@ -100,12 +101,25 @@ namespace UnityEngine
             StandInPlayerLoop.QuitRequested = true;
         }
 
+        [ThreadStatic]
+        private static bool s_InLogHandler;
+
+        // A handler that logs does not reach the handlers again.
         internal static void RaiseLogMessage(string condition, string stackTrace, LogType type)
         {
             LogCallback handler = logMessageReceived;
-            if (handler != null)
+            if (handler == null || s_InLogHandler)
+            {
+                return;
+            }
+            s_InLogHandler = true;
+            try
             {
                 handler(condition, stackTrace, type);
+            }
+            finally
+            {
+                s_InLogHandler = false;
             }
         }
     }

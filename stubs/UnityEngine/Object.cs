@@ -53,7 +53,7 @@ namespace UnityEngine
         public override bool Equals(object other)
         {
             Object otherObject = other as Object;
-            if (otherObject == null && other != null)
+            if ((object)otherObject == null && other != null)
             {
                 return false;
             }
