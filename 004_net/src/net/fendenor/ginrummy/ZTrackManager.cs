@@ -18,6 +18,7 @@ using Wellezo.Dravalin.Services.Common;
 using Wellezo.Dravalin.Services.Track;
 using Environment = Wellezo.Metrics.Analytics.Environment;
 using DeviceInfo = Wellezo.Core.Platform.DeviceInfo;
+using Taxonomy = Wellezo.Dravalin.Services.Track.Taxonomy;
 
 namespace net.fendenor.ginrummy
 {
