@@ -116,11 +116,6 @@ namespace UnityEngine
             return false;
         }
 
-        public Color[] GetPixels()
-        {
-            return (Color[])Pixels.Clone();
-        }
-
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
             Color[] source = Pixels;
@@ -210,22 +205,12 @@ namespace UnityEngine
         {
             get { return m_Rect; }
         }
-
-        public Vector2 pivot
-        {
-            get { return m_Pivot; }
-        }
     }
 
     public sealed class AudioClip : Object
     {
         private AudioClip()
         {
-        }
-
-        public float length
-        {
-            get { return 0f; }
         }
     }
 
@@ -281,12 +266,6 @@ namespace UnityEngine
             m_Floats[nameID] = value;
         }
 
-        public float GetFloat(string name)
-        {
-            float value;
-            return m_Floats.TryGetValue(Shader.PropertyToID(name), out value) ? value : 0f;
-        }
-
         public void SetColor(string name, Color value)
         {
             SetColor(Shader.PropertyToID(name), value);
@@ -295,12 +274,6 @@ namespace UnityEngine
         public void SetColor(int nameID, Color value)
         {
             m_Colors[nameID] = value;
-        }
-
-        public Color GetColor(string name)
-        {
-            Color value;
-            return m_Colors.TryGetValue(Shader.PropertyToID(name), out value) ? value : Color.white;
         }
     }
 

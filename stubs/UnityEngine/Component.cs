@@ -27,11 +27,6 @@ namespace UnityEngine
             set { m_GameObject.tag = value; }
         }
 
-        public bool CompareTag(string tag)
-        {
-            return m_GameObject.CompareTag(tag);
-        }
-
         public T GetComponent<T>()
         {
             return m_GameObject.GetComponent<T>();
@@ -40,16 +35,6 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             return m_GameObject.GetComponent(type);
-        }
-
-        public Component GetComponent(string type)
-        {
-            return m_GameObject.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return m_GameObject.GetComponents<T>();
         }
 
         public T GetComponentInChildren<T>()
@@ -75,11 +60,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>()
         {
             return m_GameObject.GetComponentInParent<T>();
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            return m_GameObject.GetComponentsInParent<T>();
         }
 
         public void SendMessage(string methodName)
@@ -134,17 +114,6 @@ namespace UnityEngine
             return StandInPlayerLoop.StartCoroutine(this, routine);
         }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine(methodName, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            object result = StandInPlayerLoop.CallMethod(this, methodName, value);
-            return StartCoroutine(result as IEnumerator);
-        }
-
         public void StopCoroutine(IEnumerator routine)
         {
             StandInPlayerLoop.StopCoroutine(this, routine);
@@ -178,16 +147,6 @@ namespace UnityEngine
         public void CancelInvoke(string methodName)
         {
             StandInPlayerLoop.CancelInvoke(this, methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return StandInPlayerLoop.IsInvoking(this, methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 }

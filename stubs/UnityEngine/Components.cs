@@ -204,12 +204,6 @@ namespace UnityEngine
             m_Integers[id] = value;
         }
 
-        public int GetInteger(int id)
-        {
-            int value;
-            return m_Integers.TryGetValue(id, out value) ? value : 0;
-        }
-
         public void Play(string stateName)
         {
         }

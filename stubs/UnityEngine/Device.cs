@@ -53,7 +53,6 @@ namespace UnityEngine
     public struct Touch
     {
         public TouchPhase phase { get; set; }
-        public Vector2 position { get; set; }
     }
 
     public static class Input

@@ -58,11 +58,6 @@ namespace UnityEngine
             set { m_Tag = value; }
         }
 
-        public bool CompareTag(string tag)
-        {
-            return m_Tag == tag;
-        }
-
         public SceneManagement.Scene scene
         {
             get { return new SceneManagement.Scene(transform.root.gameObject.m_SceneHandle); }
@@ -139,31 +134,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component component in m_Components)
-            {
-                if (component.GetType().Name == type && !component.m_Destroyed)
-                {
-                    return component;
-                }
-            }
-            return null;
-        }
-
-        public T[] GetComponents<T>()
-        {
-            List<T> result = new List<T>();
-            foreach (Component component in m_Components)
-            {
-                if (component is T && !component.m_Destroyed)
-                {
-                    result.Add((T)(object)component);
-                }
-            }
-            return result.ToArray();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return GetComponentInChildren<T>(false);
@@ -217,16 +187,6 @@ namespace UnityEngine
                 }
             }
             return default(T);
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            List<T> result = new List<T>();
-            for (Transform t = m_Transform; (object)t != null; t = t.m_Parent)
-            {
-                result.AddRange(t.m_GameObject.GetComponents<T>());
-            }
-            return result.ToArray();
         }
 
         public void SendMessage(string methodName)

@@ -730,11 +730,6 @@ namespace UnityEngine
             s_Invokes.RemoveAll(call => (object)call.Owner == owner && (methodName == null || call.MethodName == methodName));
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-        {
-            return s_Invokes.Exists(call => (object)call.Owner == owner && call.MethodName == methodName);
-        }
-
         private static void RunInvokes()
         {
             foreach (InvokeCall call in s_Invokes.ToArray())

@@ -136,11 +136,6 @@ namespace UnityEngine
             m_Fields.Add(new KeyValuePair<string, string>(fieldName, value ?? string.Empty));
         }
 
-        public void AddField(string fieldName, int i)
-        {
-            AddField(fieldName, i.ToString());
-        }
-
         public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
         {
             m_Files.Add(new BinaryField { Name = fieldName, Contents = contents ?? new byte[0], FileName = fileName, MimeType = mimeType });

@@ -41,11 +41,6 @@ namespace UnityEngine.Networking
             this.uploadHandler = uploadHandler;
         }
 
-        public static UnityWebRequest Get(string uri)
-        {
-            return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
-        }
-
         public static UnityWebRequest Post(string uri, string postData)
         {
             byte[] data = string.IsNullOrEmpty(postData) ? null : Encoding.UTF8.GetBytes(Uri.EscapeDataString(postData));
@@ -75,16 +70,6 @@ namespace UnityEngine.Networking
             get { return m_Result == null ? null : m_Result.Error; }
         }
 
-        public bool isNetworkError
-        {
-            get { return m_Result != null && m_Result.NetworkError; }
-        }
-
-        public bool isHttpError
-        {
-            get { return m_Result != null && !m_Result.NetworkError && m_Result.Code >= 400; }
-        }
-
         public float uploadProgress
         {
             get { return isDone ? 1f : (m_Operation == null ? -1f : 0f); }
@@ -98,24 +83,6 @@ namespace UnityEngine.Networking
         public void SetRequestHeader(string name, string value)
         {
             m_Headers[name] = value;
-        }
-
-        public string GetResponseHeader(string name)
-        {
-            string value;
-            if (m_Result == null)
-            {
-                return null;
-            }
-            foreach (KeyValuePair<string, string> header in m_Result.Headers)
-            {
-                if (string.Equals(header.Key, name, StringComparison.OrdinalIgnoreCase))
-                {
-                    return header.Value;
-                }
-            }
-            value = null;
-            return value;
         }
 
         public Dictionary<string, string> GetResponseHeaders()
@@ -160,11 +127,6 @@ namespace UnityEngine.Networking
         public AsyncOperation Send()
         {
             return SendWebRequest();
-        }
-
-        public void Abort()
-        {
-            m_Cancel.Cancel();
         }
 
         public void Dispose()
