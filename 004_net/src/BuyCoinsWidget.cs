@@ -8,7 +8,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using strange.extensions.mediation.impl;
 using BillingUnityLibraries.helpers;
-using net.fendenor.ginrummy.assetprocess;
 using net.fendenor.ginrummy.signals;
 using net.fendenor.ginrummy.billing;
 using net.fendenor.ginrummy.campaign;

@@ -1,13 +1,11 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Board;
 using strange.extensions.mediation.impl;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using net.fendenor.ginrummy;
-using net.fendenor.util;
 using net.fendenor.ginrummy.signals;
 using net.fendenor.ginrummy.util;
 

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using net.fendenor.ginrummy;
-using net.fendenor.ginrummy.Wellezo.Core.Util;
 using net.fendenor.ginrummy.signals;
 using net.fendenor.ginrummy.director;
 using net.fendenor.ginrummy.util;
-using net.fendenor.peak.network;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

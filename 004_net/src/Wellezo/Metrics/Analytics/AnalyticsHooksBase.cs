@@ -3,8 +3,6 @@ using System;
 using Wellezo.Core.ErrorHandling;
 using Wellezo.Core.Util;
 using Wellezo.Core.Platform;
-using Wellezo.Core.Platform.Promotions;
-using Wellezo.Platform.Stripe.Model;
 
 namespace Wellezo.Metrics.Analytics
 {

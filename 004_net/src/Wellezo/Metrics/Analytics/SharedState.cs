@@ -1,6 +1,5 @@
 using System;
 using Wellezo.Core.ErrorHandling;
-using Wellezo.Core.Output;
 using Wellezo.Core.Platform;
 using Wellezo.Core.Util;
 using Wellezo.Metrics.Analytics.Adapters;

@@ -8,7 +8,6 @@ using EnhancedUI.EnhancedScroller;
 using net.fendenor.gaminglib.audio;
 using net.fendenor.gaminglib.util;
 using net.fendenor.ginrummy.director;
-using net.fendenor.ginrummy.PokerEvents;
 using net.fendenor.ginrummy.test;
 using net.fendenor.ginrummy.util;
 using Random = UnityEngine.Random;

@@ -1,6 +1,3 @@
-using enums;
-using com.peak.PopupManager;
-using net.fendenor.gaminglib.configurations;
 using net.fendenor.gaminglib.network;
 using net.fendenor.ginrummy.signals;
 using strange.extensions.command.impl;

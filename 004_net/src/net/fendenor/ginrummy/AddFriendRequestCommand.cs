@@ -1,4 +1,3 @@
-using enums;
 using net.fendenor.ginrummy.director;
 using net.fendenor.gaminglib.network;
 using net.fendenor.ginrummy.signals;

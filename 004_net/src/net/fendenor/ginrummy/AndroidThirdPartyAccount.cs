@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using net.fendenor.ginrummy;
-using net.fendenor.ginrummy.core.model.auth;
 using net.fendenor.ginrummy.signals;
 
 namespace net.fendenor.ginrummy

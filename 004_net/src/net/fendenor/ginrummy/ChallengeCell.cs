@@ -5,7 +5,6 @@ using EnhancedUI.EnhancedScroller;
 using net.fendenor.gaminglib.util;
 using UnityEngine.UI;
 using net.fendenor.ginrummy.util;
-using Holoville.HOTween;
 
 namespace net.fendenor.ginrummy 
 {

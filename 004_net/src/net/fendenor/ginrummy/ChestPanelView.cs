@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using DG.Tweening.Core;
-using DG.Tweening.Core.Enums;
-using DG.Tweening.Plugins.Core.PathCore;
 using DG.Tweening.Plugins.Options;
 using JetBrains.Annotations;
 using MovementEffects;

@@ -10,7 +10,6 @@ namespace net.fendenor.ginrummy
     using UnityEngine;
     using UnityEngine.UI;
     using TMPro;
-    using parts.adapter;
     using extensions;
     using signals;
 

@@ -2,7 +2,6 @@ using DG.Tweening;
 using net.fendenor.gaminglib.network;
 using net.fendenor.gaminglib.util;
 using net.fendenor.ginrummy;
-using net.fendenor.ginrummy.demand;
 using net.fendenor.ginrummy.signals;
 using net.fendenor.ginrummy.util;
 using strange.extensions.context.api;

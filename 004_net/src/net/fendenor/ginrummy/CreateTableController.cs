@@ -5,7 +5,6 @@ using net.fendenor.gaminglib.util;
 using Wellezo.GinRummyPlus.Analytics;
 using net.fendenor.ginrummy.billing;
 using net.fendenor.ginrummy.signals;
-using Wellezo.Weg.Analytics;
 
 namespace net.fendenor.ginrummy
 {

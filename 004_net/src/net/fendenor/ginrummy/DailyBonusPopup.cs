@@ -8,7 +8,6 @@ using DG.Tweening;
 using strange.extensions.context.api;
 using net.fendenor.ginrummy.signals;
 
-using net.fendenor.ginrummy.models;
 
 using net.fendenor.ginrummy.util;
 

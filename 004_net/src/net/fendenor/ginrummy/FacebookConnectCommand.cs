@@ -4,7 +4,6 @@ using net.fendenor.gaminglib.facebook;
 using net.fendenor.gaminglib.logger;
 using net.fendenor.gaminglib.util;
 using net.fendenor.ginrummy.signals;
-using net.fendenor.ginrummy.signals.transition;
 using net.fendenor.ginrummy.util;
 using strange.extensions.command.impl;
 using System.Runtime.InteropServices;

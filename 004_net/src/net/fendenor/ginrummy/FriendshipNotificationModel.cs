@@ -1,7 +1,6 @@
 using net.fendenor.gaminglib.util;
 using net.fendenor.ginrummy.util;
 using strange.extensions.mediation.impl;
-using Base.Http;
 using UnityEngine;
 
 namespace net.fendenor.ginrummy

@@ -13,7 +13,6 @@ using net.fendenor.gaminglib.util;
 using net.fendenor.ginrummy.signals;
 using net.fendenor.ginrummy.util;
 
-using net.fendenor.ginrummy.models;
 
 namespace net.fendenor.ginrummy {
     public class GameEndPopup : Popup {

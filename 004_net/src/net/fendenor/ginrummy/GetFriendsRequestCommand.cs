@@ -1,4 +1,3 @@
-using net.fendenor.ginrummy.request;
 using net.fendenor.gaminglib.network;
 using strange.extensions.command.impl;
 

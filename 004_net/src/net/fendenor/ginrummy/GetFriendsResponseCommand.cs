@@ -3,7 +3,6 @@ using net.fendenor.gaminglib.facebook;
 using net.fendenor.gaminglib.http;
 using net.fendenor.gaminglib.logger;
 using net.fendenor.ginrummy.signals;
-using net.fendenor.ginrummy.request;
 using net.fendenor.gaminglib.network;
 using strange.extensions.command.impl;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using net.fendenor.ginrummy.request;
 using net.fendenor.ginrummy.signals;
 using strange.extensions.command.impl;
 

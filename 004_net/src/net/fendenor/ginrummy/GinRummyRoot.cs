@@ -1,7 +1,6 @@
 using net.fendenor.gaminglib;
 using net.fendenor.gaminglib.build;
 using net.fendenor.gaminglib.caching;
-using net.fendenor.gaminglib.enums;
 using net.fendenor.gaminglib.image;
 using net.fendenor.gaminglib.logger;
 using net.fendenor.gaminglib.util;

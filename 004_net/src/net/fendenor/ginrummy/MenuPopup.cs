@@ -1,5 +1,4 @@
 using net.fendenor.gaminglib.util;
-using net.fendenor.ginrummy.controller.json;
 using net.fendenor.ginrummy.director;
 using net.fendenor.ginrummy.signals;
 using net.fendenor.ginrummy.util.statemachine;

@@ -7,8 +7,6 @@ using strange.extensions.context.api;
 using strange.extensions.injector.api;
 using System.Text;
 using net.fendenor.gaminglib.encryption;
-using net.fendenor.gaminglib.promotion.request;
-using net.fendenor.ginrummy.response;
 using net.fendenor.gaminglib.util;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,10 +1,8 @@
 using DG.Tweening;
 using net.fendenor.gaminglib.audio;
 using net.fendenor.gaminglib.logger;
-using net.fendenor.ginrummy.analyticsManager;
 using net.fendenor.ginrummy.billing;
 using net.fendenor.ginrummy.extensions;
-using net.fendenor.ginrummy.model.util;
 using net.fendenor.ginrummy.util;
 using System.Collections;
 using TMPro;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using net.fendenor.ginrummy.response;
 using System.Text.RegularExpressions;
 
 namespace net.fendenor.ginrummy

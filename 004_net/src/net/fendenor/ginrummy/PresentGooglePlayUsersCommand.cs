@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using net.fendenor.gaminglib.build;
 using net.fendenor.gaminglib.command;
 using net.fendenor.gaminglib.http;
-using net.fendenor.gaminglib.json;
 using net.fendenor.gaminglib.logger;
 using strange.extensions.command.impl;
 

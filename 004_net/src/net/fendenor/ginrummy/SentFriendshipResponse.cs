@@ -1,6 +1,5 @@
 using System;
 using net.fendenor.gaminglib.network;
-using XPlatform.Tuple;
 
 namespace net.fendenor.ginrummy
 {

@@ -1,7 +1,5 @@
 using net.fendenor.gaminglib.logger;
-using net.fendenor.ginrummy.settings;
 using net.fendenor.ginrummy.signals;
-using net.fendenor.ginrummy.signals.transition;
 using net.fendenor.ginrummy.util;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using net.fendenor.ginrummy.signals;
-using net.fendenor.ginrummy.signals.transition;
 
 namespace net.fendenor.ginrummy
 {

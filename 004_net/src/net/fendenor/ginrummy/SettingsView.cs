@@ -1,6 +1,5 @@
 using net.fendenor.gaminglib.audio;
 using net.fendenor.gaminglib.logger;
-using net.fendenor.ginrummy.settings;
 using net.fendenor.ginrummy.signals;
 using UnityEngine;
 using UnityEngine.UI;

@@ -10,7 +10,6 @@ namespace net.fendenor.ginrummy
     using System;
     using net.fendenor.ginrummy.analytics;
     using net.fendenor.ginrummy.director;
-    using net.fendenor.ginrummy.models.lobby;
 
     using Util;
     using Wellezo.Dravalin.Services.Track;

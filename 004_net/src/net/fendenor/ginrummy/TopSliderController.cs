@@ -1,7 +1,6 @@
 using strange.extensions.mediation.impl;
 using net.fendenor.ginrummy.signals;
 using BillingUnityLibraries.helpers;
-using BillingUnityLibraries.communication.requests;
 
 namespace net.fendenor.ginrummy {
 	/// <summary>

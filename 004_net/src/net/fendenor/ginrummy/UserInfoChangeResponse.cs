@@ -1,5 +1,4 @@
 using System;
-using XPlatform.Tuple;
 
 namespace net.fendenor.ginrummy
 {

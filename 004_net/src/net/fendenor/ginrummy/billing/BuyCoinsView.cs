@@ -10,20 +10,12 @@ using net.fendenor.ginrummy.signals;
 using net.fendenor.gaminglib.audio;
 using net.fendenor.gaminglib.build;
 using net.fendenor.gaminglib.logger;
-using net.fendenor.gaminglib.plugin;
-using net.fendenor.gaminglib.signal;
-using net.fendenor.gaminglib.stage;
-using net.fendenor.gaminglib.stage.model;
 using net.fendenor.gaminglib.util;
 using strange.extensions.mediation.impl;
 using UnityEngine;
 using UnityEngine.Scripting;
 using UnityEngine.UI;
 using net.fendenor.ginrummy.billing.templates;
-using net.fendenor.gaminglib.stage.position;
-using net.fendenor.gaminglib.stage.sensor;
-using net.fendenor.gaminglib.stage.target;
-using net.fendenor.gaminglib.stage.trigger;
 
 namespace net.fendenor.ginrummy.billing
 {

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using strange.extensions.command.impl;
-using net.fendenor.ginrummy.models;
 using net.fendenor.ginrummy.campaign;
 using net.fendenor.ginrummy.analytics;
 using net.fendenor.gaminglib.command;

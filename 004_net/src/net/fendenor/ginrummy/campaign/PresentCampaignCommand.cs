@@ -6,12 +6,9 @@ using strange.extensions.command.impl;
 using net.fendenor.gaminglib.http;
 using net.fendenor.gaminglib.logger;
 using net.fendenor.gaminglib.image;
-using net.fendenor.gaminglib.tools;
-using net.fendenor.ginrummy.models;
 using net.fendenor.ginrummy.billing;
 using net.fendenor.ginrummy.campaign;
 using net.fendenor.ginrummy.signals;
-using net.fendenor.ginrummy.constants;
 using net.fendenor.ginrummy.director;
 
 namespace net.fendenor.ginrummy.campaign

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using strange.extensions.command.impl;
 
-using net.fendenor.ginrummy.models;
 using net.fendenor.ginrummy.signals;
 using net.fendenor.ginrummy.util.statemachine;
 

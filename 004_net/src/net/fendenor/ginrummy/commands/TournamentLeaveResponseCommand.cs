@@ -1,4 +1,3 @@
-using net.fendenor.ginrummy.models;
 using net.fendenor.ginrummy.signals;
 using net.fendenor.ginrummy.tournament;
 using strange.extensions.command.impl;

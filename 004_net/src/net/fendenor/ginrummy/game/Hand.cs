@@ -11,7 +11,6 @@ using net.fendenor.ginrummy.signals;
 using net.fendenor.ginrummy.util;
 using net.fendenor.ginrummy.util.statemachine;
 using strange.extensions.mediation.impl;
-using Tutorial;
 using UnityEngine;
 
 namespace net.fendenor.ginrummy.game

@@ -1,4 +1,3 @@
-using Wellezo.Zlc4Unity.AssetHandling;
 
 namespace net.fendenor.ginrummy.signals
 {

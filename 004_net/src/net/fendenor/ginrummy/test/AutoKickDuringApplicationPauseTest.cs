@@ -1,19 +1,7 @@
 using System.Collections;
 using IntegrationTest;
-using net.fendenor.ginrummy.controller.inbox.buycoins;
-using net.fendenor.gaminglib.tracker.qrl;
-using net.fendenor.gaminglib.tracker.qrl.network;
-using net.fendenor.ginrummy.authentication.service.guest;
-using net.fendenor.ginrummy.controller;
-using net.fendenor.ginrummy.discard;
 using net.fendenor.ginrummy.game;
-using net.fendenor.ginrummy.game.networking;
-using net.fendenor.ginrummy.lobby;
-using net.fendenor.ginrummy.location;
-using net.fendenor.ginrummy.match;
 using net.fendenor.ginrummy.network;
-using net.fendenor.ginrummy.network.model.testing;
-using net.fendenor.ginrummy.stacked_icon_notification;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -1,14 +1,6 @@
 using System.Collections;
-using DefaultNamespace.Async;
 using IntegrationTest;
-using net.fendenor.gaminglib.tracker.qrl;
-using net.fendenor.gaminglib.tracker.qrl.network;
-using net.fendenor.ginrummy.authentication.service.guest;
-using net.fendenor.ginrummy.controller;
-using net.fendenor.ginrummy.discard;
-using net.fendenor.ginrummy.lobby;
 using net.fendenor.ginrummy.network;
-using net.fendenor.ginrummy.network.model.testing;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

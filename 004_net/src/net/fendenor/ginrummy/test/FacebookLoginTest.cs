@@ -1,6 +1,5 @@
 using System.Collections;
 using IntegrationTest;
-using net.fendenor.ginrummy.network.model.testing;
 
 namespace net.fendenor.ginrummy.test
 {

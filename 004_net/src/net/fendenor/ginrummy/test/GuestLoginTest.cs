@@ -1,9 +1,5 @@
 using System.Collections;
 using IntegrationTest;
-using net.fendenor.gaminglib.tracker.qrl;
-using net.fendenor.gaminglib.tracker.qrl.network;
-using net.fendenor.ginrummy.authentication.service.guest;
-using net.fendenor.ginrummy.network.model.testing;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;

@@ -1,8 +1,5 @@
 using System.Collections;
 using IntegrationTest;
-using net.fendenor.gaminglib.tracker.qrl;
-using net.fendenor.gaminglib.tracker.qrl.network;
-using net.fendenor.ginrummy.network.model.testing;
 using UnityEngine;
 
 namespace net.fendenor.ginrummy.test

@@ -1,7 +1,6 @@
 using System.Collections;
 using IntegrationTest;
 using net.fendenor.ginrummy.director;
-using net.fendenor.ginrummy.network.model.testing;
 using UnityEngine;
 using UnityEngine.UI;
 

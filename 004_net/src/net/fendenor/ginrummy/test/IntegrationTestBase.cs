@@ -18,7 +18,6 @@ using UnityTest.IntegrationTestRunner;
 using UnityTest;
 using System.Linq;
 using net.fendenor.ginrummy.director;
-using net.fendenor.ginrummy.social;
 using net.fendenor.ginrummy.campaign;
 using net.fendenor.ginrummy.tournament;
 using net.fendenor.ginrummy.billing;

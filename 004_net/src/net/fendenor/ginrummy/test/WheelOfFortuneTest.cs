@@ -5,9 +5,7 @@ using IntegrationTest;
 using UnityEngine;
 using net.fendenor.gaminglib.util;
 using net.fendenor.ginrummy;
-using I2.Loc;
 using net.fendenor.ginrummy.director;
-using net.fendenor.ginrummy.notification;
 using net.fendenor.ginrummy.wheeloffortune;
 using UnityEngine.EventSystems;
 

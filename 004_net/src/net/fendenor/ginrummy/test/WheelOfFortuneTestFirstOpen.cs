@@ -8,11 +8,8 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
-using UnityEngine.TestTools;
 using UnityEngine.UI;
 using UnityEngine.Networking;
-using net.fendenor.ginrummy.PokerEvents;
-using net.fendenor.ginrummy.enums;
 
 namespace net.fendenor.ginrummy.test
 {

@@ -1,5 +1,4 @@
 using System;
-using net.fendenor.ginrummy.models;
 using UnityEngine;
 
 namespace net.fendenor.ginrummy.tournament

@@ -4,7 +4,6 @@ using Facebook.Unity;
 using net.fendenor.ginrummy.billing;
 using net.fendenor.ginrummy.commands;
 using net.fendenor.ginrummy.director;
-using net.fendenor.ginrummy.rest;
 using net.fendenor.ginrummy.signals;
 using net.fendenor.gaminglib.audio;
 using net.fendenor.gaminglib.logger;

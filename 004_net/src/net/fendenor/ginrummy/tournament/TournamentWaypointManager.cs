@@ -1,14 +1,8 @@
 using System;
 using Fabric.Crashlytics;
 using net.fendenor.gaminglib;
-using net.fendenor.gaminglib.service;
 using net.fendenor.ginrummy;
-using net.fendenor.ginrummy.gui;
 using net.fendenor.ginrummy.signals;
-using net.fendenor.ginrummy.signals.ui;
-using net.fendenor.ginrummy.text;
-using net.fendenor.ginrummy.widget;
-using net.fendenor.util;
 using strange.extensions.mediation.impl;
 using UnityEngine;
 

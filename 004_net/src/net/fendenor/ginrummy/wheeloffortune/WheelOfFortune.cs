@@ -10,9 +10,6 @@ using net.fendenor.gaminglib.util;
 using Wellezo.GinRummyPlus.Analytics;
 using net.fendenor.gaminglib.audio;
 using net.fendenor.ginrummy.signals;
-using Core.Billing.Scripts.Utils.Extensions;
-using net.fendenor.ginrummy.integration;
-using net.fendenor.Toolbox.DeviceInfo;
 
 namespace net.fendenor.ginrummy.wheeloffortune
 {

@@ -1,6 +1,4 @@
 using System.Collections;
-using GinRummyClientModel;
-using net.fendenor.ginrummy.clientmodel.missions;
 using net.fendenor.ginrummy.util;
 using net.fendenor.gaminglib.util;
 using UnityEngine;
