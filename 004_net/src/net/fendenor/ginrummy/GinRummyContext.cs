@@ -21,6 +21,7 @@ using net.fendenor.gaminglib.http;
 using net.fendenor.gaminglib.image;
 using net.fendenor.gaminglib.network;
 using net.fendenor.gaminglib.util;
+using strange.extensions.command.api;
 using strange.extensions.injector.api;
 using UnityEngine;
 using Wellezo.GinRummyPlus;

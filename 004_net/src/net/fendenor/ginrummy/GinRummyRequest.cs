@@ -1,3 +1,4 @@
+using net.fendenor.gaminglib.network;
 namespace net.fendenor.ginrummy
 {
     /// <summary>

@@ -1,3 +1,4 @@
+namespace net.fendenor.gaminglib.network {
 public abstract class Request {
 
     protected Request() {
@@ -16,4 +17,5 @@ public abstract class Request {
         var stringData = UnityEngine.JsonUtility.ToJson(this);
         return stringData;
     }
+}
 }
