@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace net.fendenor.gaminglib.util
 {	
-	public class TextUtil {
+	public static class TextUtil {
 		public const long ONE_MILLION = 1000000L;
 		public const long ONE_BILLION = 1000000000L;
 		public static CultureInfo CULTURE_INFO = CultureInfo.InvariantCulture;
@@ -19,19 +19,21 @@ namespace net.fendenor.gaminglib.util
 		/// Millions only, grouped: 2500000000 shows "2.500 M" with the default separator.
 		/// </summary>
 		private const String BILLIONS_FORMAT_WITH_M = "#,##0,, M";	
+		private const String THOUSANDS_FORMAT = "#,##0,.## K";
 
-		public static String GetFormattedChipString(long value, string groupSeparator = ".", bool showBillions = true) {
+		public static String GetFormattedChipString(this long chips, string groupSeparator = ".", bool showThousands = false, bool showMillions = true, bool showBillions = true, bool doNotShorten = false) {
 			// This is set on the shared nfi, so it carries into later calls.
 			nfi.NumberGroupSeparator = groupSeparator;
-			if (value < ONE_MILLION) {
-				return value.ToString("N0", nfi);
-			} else if (value < ONE_BILLION) {
-				return value.ToString(MILLIONS_FORMAT, nfi);
-			} else if (showBillions) {
-				return value.ToString(BILLIONS_FORMAT, nfi);				
-			} else {
-				return value.ToString(BILLIONS_FORMAT_WITH_M, nfi);				
+			if (!doNotShorten && chips >= ONE_BILLION && showBillions) {
+				return chips.ToString(BILLIONS_FORMAT, nfi);
+			} else if (!doNotShorten && chips >= ONE_BILLION && showMillions) {
+				return chips.ToString(BILLIONS_FORMAT_WITH_M, nfi);
+			} else if (!doNotShorten && chips >= ONE_MILLION && showMillions) {
+				return chips.ToString(MILLIONS_FORMAT, nfi);
+			} else if (!doNotShorten && chips >= 1000 && showThousands) {
+				return chips.ToString(THOUSANDS_FORMAT, nfi);
 			}
+			return chips.ToString("N0", nfi);
 		}
 
 		private static StringBuilder sb = new StringBuilder();

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 namespace net.fendenor.ginrummy.util {
-	public class ViewUtil {
+	public static class ViewUtil {
 			/// <summary>
 			/// Dots per inch assumed for the screen when running in the editor, where the reported
 			/// dpi is not used.
@@ -50,7 +50,7 @@ namespace net.fendenor.ginrummy.util {
 	        /// including inactive-free children found by GetComponentsInChildren; SpriteRenderers
 	        /// are left alone here, unlike FadeCoroutine.
 	        /// </summary>
-	        public static void Fade(GameObject gObject, float fAlpha) {
+	        public static void Fade(this GameObject gObject, float fAlpha) {
 	        	Image[] childrenImages = gObject.GetComponentsInChildren<Image>();
 				RawImage[] childrenRawImages = gObject.GetComponentsInChildren<RawImage>();
 				TextMeshProUGUI[] childrenTexts = gObject.GetComponentsInChildren<TextMeshProUGUI>();
@@ -64,7 +64,7 @@ namespace net.fendenor.ginrummy.util {
 			/// Components are collected once before the fade starts, so children added during the
 			/// fade are not faded.
 			/// </summary>
-			public static IEnumerator FadeCoroutine(GameObject target, float iAlpha, float fAlpha, float duration, AnimationCurve interpolation = null, Action callback = null) {
+			public static IEnumerator FadeCoroutine(this GameObject target, float iAlpha, float fAlpha, float duration, AnimationCurve interpolation = null, Action callback = null) {
 				Image[] childrenImages = target.GetComponentsInChildren<Image>();
 				RawImage[] childrenRawImages = target.GetComponentsInChildren<RawImage>();
 				TextMeshProUGUI[] childrenTexts = target.GetComponentsInChildren<TextMeshProUGUI>();
@@ -96,12 +96,12 @@ namespace net.fendenor.ginrummy.util {
 			/// Starts from the scale the object has when the coroutine first runs, not when it was
 			/// created.
 			/// </summary>
-			public static IEnumerator ScaleCoroutine(GameObject target, Vector3 toScale, float duration, AnimationCurve interpolation = null, Action callback = null) {
+			public static IEnumerator ScaleCoroutine(this GameObject target, Vector3 toScale, float duration, AnimationCurve interpolation = null, Action callback = null) {
 				Vector3 initialScale = target.transform.localScale;
 				yield return ScaleCoroutine(target, initialScale, toScale, duration, interpolation, callback);
 			}
 
-			public static IEnumerator ScaleCoroutine(GameObject target, Vector3 fromScale, Vector3 toScale, float duration, AnimationCurve interpolation = null, Action callback = null) {
+			public static IEnumerator ScaleCoroutine(this GameObject target, Vector3 fromScale, Vector3 toScale, float duration, AnimationCurve interpolation = null, Action callback = null) {
 				PeakCoroutine scale = (t) => {
 					target.transform.localScale = Vector3.Lerp(fromScale, toScale, t);
 				};
@@ -112,7 +112,7 @@ namespace net.fendenor.ginrummy.util {
 			/// A RectTransform takes priority and moves by anchored position, so the local flag
 			/// only matters for objects without one.
 			/// </summary>
-			public static IEnumerator MoveCoroutine(GameObject target, Vector3 destination, float duration, bool local = false, AnimationCurve interpolation = null, Action callback = null) {
+			public static IEnumerator MoveCoroutine(this GameObject target, Vector3 destination, float duration, bool local = false, AnimationCurve interpolation = null, Action callback = null) {
 				RectTransform rect = target.GetComponent<RectTransform>();
 				PeakCoroutine move;
 				if(rect != null) {
@@ -237,7 +237,7 @@ namespace net.fendenor.ginrummy.util {
 				yield return BaseCoroutine(pulsate, duration, null, callback);
 			}
 
-			public static Color GetColorWithAlpha(Color alphaColor, float alpha) {
+			public static Color GetColorWithAlpha(this Color alphaColor, float alpha) {
 				alphaColor.a = alpha;
 				return alphaColor;
 			}
@@ -285,7 +285,7 @@ namespace net.fendenor.ginrummy.util {
 	        }
 
 			// set transform.gameObject and its all childs to specific layer level
-			public static void SetTransformLayer(Transform objectTransform, int layerLevel) {
+			public static void SetTransformLayer(this Transform objectTransform, int layerLevel) {
 				objectTransform.gameObject.layer = layerLevel;
 				foreach (Transform child in objectTransform) {
 					SetTransformLayer(child, layerLevel);

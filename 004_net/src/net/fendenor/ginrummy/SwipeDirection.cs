@@ -1,0 +1,8 @@
+namespace net.fendenor.ginrummy
+{
+    public enum SwipeDirection
+    {
+        left,
+        right
+    }
+}
