@@ -1,0 +1,29 @@
+using strange.extensions.signal.impl;
+
+namespace net.fendenor.ginrummy.signals
+{
+    /// <summary>
+    /// Inbox messages: requests, server responses and model updates.
+    /// </summary>
+    public class InboxMessageCountRequestSignal : Signal { }
+
+    public class InboxMessageCountResponseSignal : Signal<InboxMessageCountResponse> { }
+
+    public class InboxMessageModelAvailableSignal : Signal { }
+
+    public class InboxMessageReceiveResponseSignal : Signal<InboxMessageReceiveResponse> { }
+
+    public class InboxMessageReceiveSignal : Signal<InboxMessageThread, InboxMessage> { }
+
+    public class InboxMessageStartNewThreadSignal : Signal<Friend> { }
+
+    public class InboxMessageTabCountUpdateSignal : Signal { }
+
+    public class InboxMessageThreadContentAvailableSignal : Signal<long> { }
+
+    public class InboxMessageThreadContentResponseSignal : Signal<InboxMessageThreadContentResponse> { }
+
+    public class InboxMessageThreadSelectedSignal : Signal<long> { }
+
+    public class InboxMessageThreadsResponseSignal : Signal<InboxMessageThreadsResponse> { }
+}

@@ -1,0 +1,19 @@
+using strange.extensions.signal.impl;
+
+namespace net.fendenor.ginrummy.signals
+{
+    /// <summary>
+    /// Crown and flag display on the profile, and the Wellezo pin.
+    /// </summary>
+    public class ChangeCrownDisplayRequestSignal : Signal<bool> { }
+
+    public class ChangeCrownDisplaySignal : Signal<long, bool> { }
+
+    public class ChangeFlagDisplayRequestSignal : Signal<bool> { }
+
+    public class ChangeFlagDisplaySignal : Signal<long, bool> { }
+
+    public class WellezoPinRequestSignal : Signal { }
+
+    public class WellezoPinResponseSignal : Signal<bool> { }
+}
