@@ -11,6 +11,7 @@ namespace Wellezo.Core.Util
     public enum Snid
     {
         // Core game social networks
+        Unknown = 0,
         Facebook = 1,
         Twitter = 13,
         Wellezo = 18,

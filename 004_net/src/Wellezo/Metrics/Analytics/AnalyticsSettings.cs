@@ -160,7 +160,7 @@ namespace Wellezo.Metrics.Analytics
 
         public bool IsOffline { get; private set; }
         public Environment Environment { get; private set; }
-        public Adapters.UserAcquisitionAdapterBase UserAcquisitionAdapter { get; private set; }
+        public UserAcquisitionAdapterBase UserAcquisitionAdapter { get; private set; }
         public int ColdStartLoadTime { get; private set; }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System.Collections;
 using UnityEngine;
 using net.fendenor.gaminglib.logger;
 using net.fendenor.gaminglib.util;
+using net.fendenor.ginrummy.util;
 
 namespace net.fendenor.ginrummy {
 	/// <summary>

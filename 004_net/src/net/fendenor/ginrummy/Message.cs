@@ -5,11 +5,11 @@ namespace net.fendenor.ginrummy {
     public class Message {
         public long time;
         public string json;
-        public MessageType type;
+        public TestMessageType type;
         public int command;
         public bool batch;
 
-        public Message(long time, string json, MessageType type, int command) {
+        public Message(long time, string json, TestMessageType type, int command) {
             this.time = time;
             this.json = json;
             this.type = type;
@@ -17,22 +17,22 @@ namespace net.fendenor.ginrummy {
         }
 
         public static Message ApplicationPaused(long time) {
-            return new Message(time, null, MessageType.ApplicationPaused, 0);
+            return new Message(time, null, TestMessageType.ApplicationPaused, 0);
         }
 
         public static Message ApplicationResumed(long time) {
-            return new Message(time, null, MessageType.ApplicationResumed, 0);
+            return new Message(time, null, TestMessageType.ApplicationResumed, 0);
         }
 
         public bool IsRequest() {
-            return type == MessageType.Request;
+            return type == TestMessageType.Request;
         }
 
         /// <summary>
         /// Only a socket message with command 1 counts as a connection.
         /// </summary>
         public bool IsSocketConnection() {
-            return type == MessageType.Socket && command == 1;
+            return type == TestMessageType.Socket && command == 1;
         }
 
         public override string ToString() {

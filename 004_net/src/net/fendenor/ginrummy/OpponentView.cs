@@ -5,7 +5,6 @@ using net.fendenor.ginrummy.util;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using net.fendenor.ginrummy.metric;
 
 namespace net.fendenor.ginrummy
 {

@@ -4,7 +4,6 @@ using net.fendenor.gaminglib.util;
 using net.fendenor.ginrummy.signals;
 using net.fendenor.ginrummy.util;
 using net.fendenor.ginrummy.extensions;
-using net.fendenor.ginrummy.metric;
 using UnityEngine;
 using System;
 using UnityEngine.UI;

@@ -23,7 +23,7 @@ namespace net.fendenor.ginrummy
         public AppModel appModel { get; set; }
 
         [Inject]
-        public OneSignalInterface oneSignal { get; set; }
+        public IOneSignal oneSignal { get; set; }
 
         private String oneSignalPushToken;
 

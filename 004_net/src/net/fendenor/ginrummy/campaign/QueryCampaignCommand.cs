@@ -10,7 +10,7 @@ namespace net.fendenor.ginrummy.campaign
     public class QueryCampaignCommand : AttributedCommand
     {
         [Inject]
-        public CampaignType type { get; set; }
+        public Campaign.Type type { get; set; }
 
         [Inject]
         public CampaignModel campaignModel { get; set; }

@@ -85,5 +85,13 @@ namespace net.fendenor.ginrummy.extensions
             // it whole.
             return string.IsNullOrEmpty(value) ? string.Empty : value.Substring(0, Mathf.Min(value.Length, length));
         }
+
+        /// <summary>
+        /// The string with its first character in upper case; null or empty gives an empty string.
+        /// </summary>
+        public static string UppercaseFirstLetter(this string value)
+        {
+            return string.IsNullOrEmpty(value) ? string.Empty : char.ToUpperInvariant(value[0]) + value.Substring(1);
+        }
     }
 }

@@ -13,7 +13,7 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Notification = net.fendenor.gaminglib.notification.Notification;
+using Notification = net.fendenor.ginrummy.Notification;
 
 namespace net.fendenor.ginrummy.game
 {

@@ -1,10 +1,9 @@
-using net.fendenor.ginrummy.user;
 using net.fendenor.ginrummy.director;
 using net.fendenor.ginrummy.util;
 using net.fendenor.ginrummy.util.statemachine;
 using net.fendenor.ginrummy.wheeloffortune;
 using net.fendenor.ginrummy.billing;
-using net.fendenor.ginrummy.chest;
+using net.fendenor.ginrummy.popup;
 using net.fendenor.ginrummy.campaign;
 using net.fendenor.ginrummy.signals;
 using net.fendenor.ginrummy.tournament;
@@ -257,12 +256,12 @@ namespace net.fendenor.ginrummy.game
 				} else if (userModel.GetFriendWithUserId (opponent.uid) != null) {
 					view.WheelPopupNotification.transform.SetParent (view.HUD.uiComponents.transform, false);
 					SetWheelPopupNotificationActive (false);
-					notificationManager.ShowNotification("Oops...\nUnfortunately Lucky Spin events could not progress against friend.", 5, global::Notification.NotificationId.QuestEvent);
+					notificationManager.ShowNotification("Oops...\nUnfortunately Lucky Spin events could not progress against friend.", 5, Notification.NotificationId.QuestEvent);
 					view.WheelPanelButton.SetGray("Oops...\nUnfortunately Lucky Spin events could not progress against friend.");
 				} else if (gameModel.questEventResponse != null && !gameModel.questEventResponse.CanProgressAgainstUser (opponent.uid)) {
 					view.WheelPopupNotification.transform.SetParent (view.HUD.uiComponents.transform, false);
 					SetWheelPopupNotificationActive (false);
-					notificationManager.ShowNotification("Oops...\nUnfortunately Lucky Spin events could not progress against this rival.", 5, global::Notification.NotificationId.QuestEvent);
+					notificationManager.ShowNotification("Oops...\nUnfortunately Lucky Spin events could not progress against this rival.", 5, Notification.NotificationId.QuestEvent);
 					view.WheelPanelButton.SetGray("Oops...\nUnfortunately Lucky Spin events could not progress against this rival.");
 				} else if (notificationQuest != null) {
 					SetWheelPopupNotificationActive (true);
@@ -433,7 +432,7 @@ namespace net.fendenor.ginrummy.game
 				if (gameModel.IsTournamentTable) {
 					// In a tournament, a leave with no end-game response counts as a loss.
 					if (gameModel.endGameResponse == null){
-						gameModel.LastTournamentGameResult = LastTournamentGameResult.LOSE;
+						gameModel.LastTournamentGameResult = GameEndType.LOST_GAME_TOURNAMENT_SCENE;
 						ResetAndSwitchToTournamentScreen();
 					}
 				}
@@ -709,12 +708,12 @@ namespace net.fendenor.ginrummy.game
 					if (userModel.GetFriendWithUserId (opponent.uid) != null) {
 						view.WheelPopupNotification.transform.SetParent (view.HUD.uiComponents.transform, false);
 						SetWheelPopupNotificationActive (false);
-						notificationManager.ShowNotification("Oops...\nUnfortunately Lucky Spin events could not progress against friend.", 5, global::Notification.NotificationId.QuestEvent);
+						notificationManager.ShowNotification("Oops...\nUnfortunately Lucky Spin events could not progress against friend.", 5, Notification.NotificationId.QuestEvent);
 						view.WheelPanelButton.SetGray("Oops...\nUnfortunately Lucky Spin events could not progress against friend.");
 					} else if (gameModel.questEventResponse != null && !gameModel.questEventResponse.CanProgressAgainstUser (opponent.uid)) {
 						view.WheelPopupNotification.transform.SetParent (view.HUD.uiComponents.transform, false);
 						SetWheelPopupNotificationActive (false);
-						notificationManager.ShowNotification("Oops...\nUnfortunately Lucky Spin events could not progress against this rival.", 5, global::Notification.NotificationId.QuestEvent);
+						notificationManager.ShowNotification("Oops...\nUnfortunately Lucky Spin events could not progress against this rival.", 5, Notification.NotificationId.QuestEvent);
 						view.WheelPanelButton.SetGray("Oops...\nUnfortunately Lucky Spin events could not progress against this rival.");
 					}
 				}
@@ -835,7 +834,7 @@ namespace net.fendenor.ginrummy.game
 		private void SetWinTournamentPopupVars ()
 		{
 			bool hasWon = gameModel.endGameResponse.winner.Equals (userModel.user.uid.ToString ());
-			gameModel.LastTournamentGameResult = hasWon ? LastTournamentGameResult.WIN : LastTournamentGameResult.LOSE;
+			gameModel.LastTournamentGameResult = hasWon ? GameEndType.WON_GAME_TOURNAMENT_SCENE : GameEndType.LOST_GAME_TOURNAMENT_SCENE;
 			gameModel.IsOpponentLeft = gameModel.roundFinishResponse == null;
 		}
 
@@ -908,7 +907,7 @@ namespace net.fendenor.ginrummy.game
 			// cleared.
 			if (PlayerPrefsUtil.GetBool(FIRST_PRIVATE_TABLE, true) && gameModel.TableInfo.isPrivate) {
 				Notification notification = new Notification {
-					id = global::Notification.NotificationId.SamTip,
+					id = Notification.NotificationId.SamTip,
 					message = "CONGRATULATIONS!\nYou created your own private table with custom settings to challenge your friends, or any player of your choice! Let's select anyone you want to challenge...",
 					timeout = 20,
 					audioClipName = "PWF open first time",
@@ -1000,7 +999,7 @@ namespace net.fendenor.ginrummy.game
 				!view.HowToPlayManager.IsTutorialActive && opponent != null && questEventResponse != null && questEventResponse.DidProgressAgainstUser (opponent.uid) &&
 				questEventResponse.CanProgressAgainstUser (opponent.uid) && userModel.GetFriendWithUserId (opponent.uid) == null) {
 				didShowQuestCannotProgressNotification = true;
-				notificationManager.ShowNotification ("You already started a challenge with this rival, so some of your other challenges will not progress when playing against them.", 10, global::Notification.NotificationId.QuestEvent);
+				notificationManager.ShowNotification ("You already started a challenge with this rival, so some of your other challenges will not progress when playing against them.", 10, Notification.NotificationId.QuestEvent);
 			}
 		}
 

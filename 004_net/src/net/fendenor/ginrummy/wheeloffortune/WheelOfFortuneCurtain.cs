@@ -28,8 +28,8 @@ namespace net.fendenor.ginrummy.wheeloffortune
 
         void Start()
         {
-            nextScene = Camera.main.GetParameter<SceneMeta.Type>(targetSceneKey);
-            preOpenAction = Camera.main.GetParameter<Action>(preOpenActionKey);
+            nextScene = GinCamera.GetParameter<SceneMeta.Type>(targetSceneKey);
+            preOpenAction = GinCamera.GetParameter<Action>(preOpenActionKey);
 
             // Listens for the target scene and for the curtain scene; both are unregistered in
             // OnDestroy.
@@ -94,7 +94,7 @@ namespace net.fendenor.ginrummy.wheeloffortune
             {
                 // Once the curtain is shown, switch to the real target; the camera waits 1.2 s
                 // after placement.
-                Camera.main.SetScene(nextScene, null, CurtainCameraTranslation);
+                GinCamera.SetScene(nextScene, null, CurtainCameraTranslation);
             }
         }
 
@@ -137,7 +137,7 @@ namespace net.fendenor.ginrummy.wheeloffortune
             IDictionary<string, object> param = new Dictionary<string, object>();
             param.Add(targetSceneKey, sceneType);
             param.Add(preOpenActionKey, preopenAction);
-            Camera.main.SetScene(SceneMeta.Type.CURTAIN, param, OpenSceneCameraTranslation);
+            GinCamera.SetScene(SceneMeta.Type.CURTAIN, param, OpenSceneCameraTranslation);
         }
 
         private static System.Collections.IEnumerator OpenSceneCameraTranslation(Camera tCamera, SceneMeta sceneMeta)

@@ -152,7 +152,7 @@ namespace net.fendenor.ginrummy.util.feedback
             return CommonUtil.GetMD5FromString(this.uid + this.time + "FEEDBACK_HASH_SALT");
         }
 
-        private FeedbackModel.Source CalculateSource()
+        private Source CalculateSource()
         {
             // iOS is checked first; on other builds the Amazon market wins over plain Android.
             if (BuildInfo.isIOS()) return Source.ios;
