@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using Wellezo.Core.Platform;
+using AppPlatform = Wellezo.Core.Platform.Platform;
 using Wellezo.GinRummyPlus.Analytics;
 using Wellezo.Dravalin.Services.Track;
 

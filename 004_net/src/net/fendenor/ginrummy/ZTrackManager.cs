@@ -13,7 +13,7 @@ using Wellezo.Core.UnityUtil;
 using Wellezo.Core.Util;
 using Wellezo.Metrics.Analytics;
 using Wellezo.Metrics.Analytics.Adapters;
-using Wellezo.Metrics.Analytics.ExternalFacades.Implementations;
+using Wellezo.Metrics.Analytics.Adapters.Implementations;
 using Wellezo.Dravalin.Services.Common;
 using Wellezo.Dravalin.Services.Track;
 using Environment = Wellezo.Metrics.Analytics.Environment;
@@ -82,7 +82,7 @@ namespace net.fendenor.ginrummy
             // Track needs ServicesCommon, the heartbeat and Net, so this order must be kept.
             Track= new TrackPackage(ServicesCommon, ihb, Net, dispatcher, unityPrefs, Application.persistentDataPath);
 
-            var trackService = new DravalinTrackServiceWrapper(ServicesCommon.Client, Track.Service);
+            var trackService = new DravalinTrackServiceAdapter(ServicesCommon.Client, Track.Service);
             var env = isProductionServer ? Environment.PROD : Environment.DEV;
             var settingsAnalytics = new AnalyticsSettings.Builder(wellezoAppId, BuildInfo.BuildNumber)
             {
@@ -355,7 +355,7 @@ namespace net.fendenor.ginrummy
 
         private string GetDeviceId()
         {
-            return Wellezo.Core.UnityUtil.DeviceInfo.AndroidId;
+            return DeviceInfo.AndroidId;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using UBatcherSettings = Wellezo.Core.Util.BatcherSettings;
+using LogServiceBase = Wellezo.Metrics.Analytics.Adapters.LogServiceBase;
 
 namespace Wellezo.Dravalin.Services.Log
 {

@@ -1,6 +1,4 @@
 using System;
-using Log = Wellezo.Dravalin.LogUtil.Log;
-using JsonValue = Wellezo.Core.JsonUtil.JsonValue;
 
 namespace Wellezo.Dravalin.Services.Track
 {

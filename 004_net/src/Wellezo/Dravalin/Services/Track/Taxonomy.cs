@@ -1,6 +1,5 @@
 using System.Text;
 using System.Linq;
-using Log = Wellezo.Dravalin.LogUtil.Log;
 
 namespace Wellezo.Dravalin.Services.Track
 {

@@ -5,9 +5,7 @@ using System.Threading.Tasks;
 using UnityEngine;
 using Wellezo.Core.ErrorHandling;
 using Wellezo.Core.Util;
-using Wellezo.Dravalin.ServiceFactory;
 using Wellezo.Dravalin.Services.Common;
-using Log = Wellezo.Dravalin.LogUtil.Log;
 
 namespace Wellezo.Dravalin.Services.Track
 {

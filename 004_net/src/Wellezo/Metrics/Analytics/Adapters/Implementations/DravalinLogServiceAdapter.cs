@@ -23,7 +23,7 @@ namespace Wellezo.Metrics.Analytics.Adapters.Implementations
 	        this.mBatchLimit = batchLimit;
             // Begin-log events are forwarded only when the service derives from the Dravalin
             // LogServiceBase; other ILogService implementations raise none here.
-            var dravalinLogService = logService as Wellezo.Dravalin.Services.Log.LogServiceBase;
+            var dravalinLogService = logService as Wellezo.Metrics.Analytics.Adapters.LogServiceBase;
             if (dravalinLogService != null)
             {
                 dravalinLogService.BeginLog += this.RaiseBeginLog;
@@ -37,7 +37,7 @@ namespace Wellezo.Metrics.Analytics.Adapters.Implementations
         /// </summary>
         public override void ClearTelemetryEvents()
         {
-            var dravalinLogService = this.mLogService as Wellezo.Dravalin.Services.Log.LogServiceBase;
+            var dravalinLogService = this.mLogService as Wellezo.Metrics.Analytics.Adapters.LogServiceBase;
             if (dravalinLogService != null)
             {
                 dravalinLogService.BeginLog -= this.RaiseBeginLog;

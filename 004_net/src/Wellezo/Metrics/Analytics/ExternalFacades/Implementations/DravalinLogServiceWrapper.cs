@@ -24,7 +24,7 @@ namespace Wellezo.Metrics.Analytics.ExternalFacades.Implementations
             mLogService = logService;
             // Only the concrete Dravalin LogServiceBase exposes the events, so other ILogService
             // implementations are just not subscribed.
-            Wellezo.Dravalin.Services.Log.LogServiceBase logServiceBase = logService as Wellezo.Dravalin.Services.Log.LogServiceBase;
+            Wellezo.Metrics.Analytics.Adapters.LogServiceBase logServiceBase = logService as Wellezo.Metrics.Analytics.Adapters.LogServiceBase;
             if (logServiceBase != null)
             {
                 logServiceBase.BeginLog += RaiseBeginLog;
@@ -36,7 +36,7 @@ namespace Wellezo.Metrics.Analytics.ExternalFacades.Implementations
         {
             // Removes the handlers the constructor attached; the wrapper stays usable for logging
             // afterwards.
-            Wellezo.Dravalin.Services.Log.LogServiceBase logServiceBase = mLogService as Wellezo.Dravalin.Services.Log.LogServiceBase;
+            Wellezo.Metrics.Analytics.Adapters.LogServiceBase logServiceBase = mLogService as Wellezo.Metrics.Analytics.Adapters.LogServiceBase;
             if (logServiceBase != null)
             {
                 logServiceBase.BeginLog -= RaiseBeginLog;

@@ -1,0 +1,8 @@
+using System;
+
+namespace Wellezo.Core.Net
+{
+    public class WebRequestEventArgs : EventArgs
+    {
+    }
+}
