@@ -52,7 +52,7 @@ namespace net.fendenor.ginrummy
 
             // The command timer runs one second past the socket timeout (21000 ms against 20000
             // ms), so the network service normally reports its own failure first.
-            StartTimer(SOCKET_TIMEOUT + 1000f);
+            StartTimer((SOCKET_TIMEOUT + 1000f) / 1000f);
             socketStateChangeSignal.AddListener(OnSocketStateChange);
             ServerInfo server = appModel.GetNextServer();
             networkService.Connect(server.Host, server.Port, appModel.ping, SOCKET_TIMEOUT);

@@ -1,0 +1,29 @@
+using net.fendenor.ginrummy;
+using net.fendenor.ginrummy.signals;
+using strange.extensions.command.impl;
+
+namespace Wellezo.GinRummyPlus {
+	/// <summary>
+	/// Server answer to a recover request. Its error code tells the result: 0 recovered, 1 no
+	/// streak to recover, 2 not enough gems.
+	/// </summary>
+	public class WinStreakRecoverResponse : GinRummyResponse {
+	}
+
+	/// <summary>
+	/// Passes the server's error code on through WinStreakRecoverSignal, where the recover panel
+	/// waits for it.
+	/// </summary>
+	public class WinStreakRecoverResponseCommand : Command {
+
+		[Inject]
+		public WinStreakRecoverResponse WinStreakRecoverResponse { get; set; }
+
+		[Inject]
+		public WinStreakRecoverSignal WinStreakRecoverSignal { get; set; }
+
+		public override void Execute() {
+			WinStreakRecoverSignal.Dispatch(WinStreakRecoverResponse.error_code);
+		}
+	}
+}
