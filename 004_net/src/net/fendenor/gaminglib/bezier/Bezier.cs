@@ -4,7 +4,8 @@ namespace net.fendenor.gaminglib.bezier
 {
     /// <summary>
     /// Points on Bezier curves of any degree, by repeated interpolation between the control
-    /// points (de Casteljau). t is not clamped, so values past 1 extend the curve.
+    /// points (de Casteljau). Positions take t unclamped, so values past 1 extend the curve;
+    /// rotations clamp t to 0..1.
     /// </summary>
     public static class Bezier
     {
@@ -28,7 +29,7 @@ namespace net.fendenor.gaminglib.bezier
             {
                 for (int i = 0; i < count; i++)
                 {
-                    work[i] = Quaternion.SlerpUnclamped(work[i], work[i + 1], t);
+                    work[i] = Quaternion.Slerp(work[i], work[i + 1], t);
                 }
             }
             return work[0];

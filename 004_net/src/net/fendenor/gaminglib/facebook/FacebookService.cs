@@ -14,6 +14,8 @@ namespace net.fendenor.gaminglib.facebook
     public class FacebookService : IFacebookService
     {
         const string userInfoRequest = "?fields=id,first_name,last_name,email";
+        const string friendsRequest = "/me?fields=friends.limit(5000).fields(first_name,last_name,id)";
+        const string userPictureRequest = "/{0}/picture?redirect=false&width={1}&height={2}";
         const string invitableFriendsRequest = "/me?fields=invitable_friends.limit(100).fields(first_name,last_name,id,picture.width(140).height(140))";
         const string userPictureUrl = "https://graph.facebook.com/{0}/picture?width={1}&height={2}";
         const string openGraphUrl = "https://cardgame.example/static/og/";
@@ -28,6 +30,11 @@ namespace net.fendenor.gaminglib.facebook
             "public_profile",
             "email",
             "user_friends"
+        };
+
+        List<string> defaultWritePermissions = new List<string>
+        {
+            "publish_actions"
         };
 
         [Inject] public IPeakLogger logger { get; set; }
@@ -118,6 +125,96 @@ namespace net.fendenor.gaminglib.facebook
             });
         }
 
+        /// <summary>
+        /// Asks for publish permissions on top of the read login; failures are reported as in
+        /// ReadLogin.
+        /// </summary>
+        public void WriteLogin(LoginSuccessCallback callback, ErrorCallback errorCallback = null, List<string> extraWritePermissions = null)
+        {
+            List<string> permissions = new List<string>(defaultWritePermissions);
+            if (extraWritePermissions != null)
+            {
+                permissions.AddRange(extraWritePermissions);
+            }
+
+            FB.LogInWithPublishPermissions(permissions, delegate (ILoginResult writeLoginResult)
+            {
+                if (writeLoginResult.Error != null)
+                {
+                    CheckAccessToken(writeLoginResult);
+                    logger.I("Write Login Error: " + writeLoginResult.Error);
+                    if (errorCallback != null)
+                    {
+                        errorCallback(new FacebookError(FacebookError.kErrorFacebookSdk, writeLoginResult.Error));
+                    }
+                    return;
+                }
+
+                if (writeLoginResult.Cancelled || !FB.IsLoggedIn)
+                {
+                    logger.I("Write Login Error: Cancelled");
+                    if (errorCallback != null)
+                    {
+                        errorCallback(new FacebookError(writeLoginResult.Cancelled ? FacebookError.kErrorCancelled : FacebookError.kErrorLoginUnsuccessful));
+                    }
+                    return;
+                }
+
+                if (callback != null)
+                {
+                    callback();
+                }
+            });
+        }
+
+        /// <summary>
+        /// A permission already granted calls back at once; otherwise it is asked for through a
+        /// read login.
+        /// </summary>
+        public void GetReadPermission(string permission, PermissionSuccessCallback successCallback, ErrorCallback errorCallback)
+        {
+            if (IsPermissionGranted(permission))
+            {
+                if (successCallback != null)
+                {
+                    successCallback();
+                }
+                return;
+            }
+
+            ReadLogin(delegate
+            {
+                if (IsPermissionGranted(permission))
+                {
+                    if (successCallback != null)
+                    {
+                        successCallback();
+                    }
+                }
+                else if (errorCallback != null)
+                {
+                    errorCallback(new FacebookError(FacebookError.kErrorLoginUnsuccessful, "Permission not granted: " + permission));
+                }
+            }, errorCallback, new List<string> { permission });
+        }
+
+        public bool IsPermissionGranted(string permissionName)
+        {
+            AccessToken token = AccessToken.CurrentAccessToken;
+            if (token == null || token.Permissions == null)
+            {
+                return false;
+            }
+            foreach (string permission in token.Permissions)
+            {
+                if (permission == permissionName)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         void CheckAccessToken(ILoginResult readLoginResult)
         {
             if (readLoginResult.Error.Contains(accessTokenExpiredErrorCode))
@@ -176,6 +273,64 @@ namespace net.fendenor.gaminglib.facebook
                 if (callback != null)
                 {
                     callback(user);
+                }
+            });
+        }
+
+        public void GetFriends(FriendsSuccessCallback callback, ErrorCallback errorCallback = null)
+        {
+            InternalGetFriends(friendsRequest, callback, errorCallback);
+        }
+
+        /// <summary>
+        /// Posts the action on the object's Open Graph page, e.g. "me/ginrummy:win" with the
+        /// object "opponent" and its URL.
+        /// </summary>
+        public void SendOpenGraphPost(OpenGraphPost openGraphPost, OpenGraphCallback openGraphCallback = null)
+        {
+            var formData = new Dictionary<string, string>();
+            formData[openGraphPost.objectName] = GetOpenGraphObjectValue(openGraphPost.actionName, openGraphPost.objectName, openGraphPost.parameters);
+            if (openGraphPost.isExplicit)
+            {
+                formData["fb:explicitly_shared"] = "true";
+            }
+            string request = "me/" + openGraphPost.gameName + ":" + openGraphPost.actionName;
+            FB.API(request, HttpMethod.POST, delegate (IGraphResult result)
+            {
+                if (result.Error != null)
+                {
+                    logger.I("Open graph post error: " + result.Error);
+                }
+                if (openGraphCallback != null)
+                {
+                    openGraphCallback(result);
+                }
+            }, formData);
+        }
+
+        /// <summary>
+        /// Asks the Graph API where the picture is, instead of building the redirecting address
+        /// that GetUserPictureUrl gives.
+        /// </summary>
+        public void GetDirectUserPictureUrl(string uid, UserPictureUrlCallback callback, ErrorCallback errorCallback = null, float width = 256f, float height = 256f)
+        {
+            string request = string.Format(userPictureRequest, uid, width, height);
+            FB.API(request, HttpMethod.GET, delegate (IGraphResult result)
+            {
+                PictureUrlResponse response = result.Error == null ? JsonUtility.FromJson<PictureUrlResponse>(result.RawResult) : null;
+                if (response == null || response.data == null || string.IsNullOrEmpty(response.data.url))
+                {
+                    logger.I("User picture request error: " + result.Error);
+                    if (errorCallback != null)
+                    {
+                        errorCallback(new FacebookError(FacebookError.kErrorFacebookSdk, result.Error));
+                    }
+                    return;
+                }
+
+                if (callback != null)
+                {
+                    callback(response.data.url);
                 }
             });
         }

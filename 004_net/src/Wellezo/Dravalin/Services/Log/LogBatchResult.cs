@@ -1,0 +1,18 @@
+using Wellezo.Core.Util;
+
+namespace Wellezo.Dravalin.Services.Log
+{
+    /// <summary>
+    /// The outcome of logging a batch of entries or metrics as one call.
+    /// </summary>
+    public class LogBatchResult : Result
+    {
+        public LogBatchResult()
+        {
+        }
+
+        public LogBatchResult(ErrorInfo error) : base(error)
+        {
+        }
+    }
+}
