@@ -1,17 +1,7 @@
 using net.fendenor.gaminglib.network;
-using net.fendenor.ginrummy;
 using strange.extensions.command.impl;
 
 namespace Wellezo.GinRummyPlus {
-	/// <summary>
-	/// Asks the server to bring back the lost win streak for its gem price.
-	/// </summary>
-	public class WinStreakRecoverRequest : GinRummyRequest {
-		public WinStreakRecoverRequest() {
-			command = ProtocolConstants.WinStreakRecoverCommand;
-		}
-	}
-
 	/// <summary>
 	/// Sends one reused WinStreakRecoverRequest each time it runs; the answer comes back as a
 	/// WinStreakRecoverResponse.

@@ -1,15 +1,7 @@
-using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.signals;
 using strange.extensions.command.impl;
 
 namespace Wellezo.GinRummyPlus {
-	/// <summary>
-	/// Server answer to a recover request. Its error code tells the result: 0 recovered, 1 no
-	/// streak to recover, 2 not enough gems.
-	/// </summary>
-	public class WinStreakRecoverResponse : GinRummyResponse {
-	}
-
 	/// <summary>
 	/// Passes the server's error code on through WinStreakRecoverSignal, where the recover panel
 	/// waits for it.

@@ -3,14 +3,6 @@ using strange.extensions.command.impl;
 
 namespace Wellezo.GinRummyPlus {
 	/// <summary>
-	/// Server offer to bring back a lost win streak: the streak's win count and its price in gems.
-	/// </summary>
-	public class WinStreakShowRecoverResponse : GinRummyResponse {
-		public int winsCount;
-		public int gemsToContinue;
-	}
-
-	/// <summary>
 	/// Keeps the offer in the user model and opens the chance, so the table panel and the lobby
 	/// popup can show it.
 	/// </summary>
