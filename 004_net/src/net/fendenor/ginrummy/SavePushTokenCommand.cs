@@ -37,7 +37,7 @@ namespace net.fendenor.ginrummy
 
         public override void CommandTimeouted()
         {
-            logger.W("Save push token command timeout.", null, null);
+            logger.W("Save push token command timeout.");
             CleanUp();
         }
 

@@ -39,7 +39,7 @@ namespace net.fendenor.ginrummy.campaign
             Retain();
             StartTimer(30);
             
-            logger.I(String.Format("Campaign {0}: Query inventory for products.", campaign.Name), null, null);
+            logger.I(String.Format("Campaign {0}: Query inventory for products.", campaign.Name));
 
             billingHelper.StartQueryInventory(campaign.ProductIds, OnQueryInventoryResult);
         }
@@ -48,14 +48,14 @@ namespace net.fendenor.ginrummy.campaign
         {
             if (result && products != null)
             {
-                logger.I(String.Format("Campaign {0}: BillingLibrary inventory query is successful.", campaign.Name), null, null);
+                logger.I(String.Format("Campaign {0}: BillingLibrary inventory query is successful.", campaign.Name));
                 // Products are stored on the campaign only when the query succeeded and returned
                 // an array.
                 campaign.SetBillingProducts(products);
             }
             else
             {
-                logger.W(String.Format("Campaign {0}: BillingLibrary campaign query inventory failed.", campaign.Name), null, null);
+                logger.W(String.Format("Campaign {0}: BillingLibrary campaign query inventory failed.", campaign.Name));
                 this.Fail();
             }
 
@@ -64,7 +64,7 @@ namespace net.fendenor.ginrummy.campaign
 
         public override void CommandTimeouted()
         {
-            logger.W(String.Format("Campaign {0}: Query inventory products timeouted.", campaign.Name), null, null);
+            logger.W(String.Format("Campaign {0}: Query inventory products timeouted.", campaign.Name));
             Fail();
             CleanUp();
         }
