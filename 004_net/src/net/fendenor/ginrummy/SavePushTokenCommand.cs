@@ -23,7 +23,7 @@ namespace net.fendenor.ginrummy
         public AppModel appModel { get; set; }
 
         [Inject]
-        public OneSignalInterface oneSignal { get; set; }
+        public IOneSignal oneSignal { get; set; }
 
         private String oneSignalPushToken;
 
@@ -37,7 +37,7 @@ namespace net.fendenor.ginrummy
 
         public override void CommandTimeouted()
         {
-            logger.W("Save push token command timeout.", null, null);
+            logger.W("Save push token command timeout.");
             CleanUp();
         }
 

@@ -13,11 +13,12 @@ using Wellezo.Core.UnityUtil;
 using Wellezo.Core.Util;
 using Wellezo.Metrics.Analytics;
 using Wellezo.Metrics.Analytics.Adapters;
-using Wellezo.Metrics.Analytics.ExternalFacades.Implementations;
+using Wellezo.Metrics.Analytics.Adapters.Implementations;
 using Wellezo.Dravalin.Services.Common;
 using Wellezo.Dravalin.Services.Track;
 using Environment = Wellezo.Metrics.Analytics.Environment;
 using DeviceInfo = Wellezo.Core.Platform.DeviceInfo;
+using Taxonomy = Wellezo.Dravalin.Services.Track.Taxonomy;
 
 namespace net.fendenor.ginrummy
 {
@@ -81,7 +82,7 @@ namespace net.fendenor.ginrummy
             // Track needs ServicesCommon, the heartbeat and Net, so this order must be kept.
             Track= new TrackPackage(ServicesCommon, ihb, Net, dispatcher, unityPrefs, Application.persistentDataPath);
 
-            var trackService = new DravalinTrackServiceWrapper(ServicesCommon.Client, Track.Service);
+            var trackService = new DravalinTrackServiceAdapter(ServicesCommon.Client, Track.Service);
             var env = isProductionServer ? Environment.PROD : Environment.DEV;
             var settingsAnalytics = new AnalyticsSettings.Builder(wellezoAppId, BuildInfo.BuildNumber)
             {
@@ -354,7 +355,7 @@ namespace net.fendenor.ginrummy
 
         private string GetDeviceId()
         {
-            return Wellezo.Core.UnityUtil.DeviceInfo.AndroidId;
+            return DeviceInfo.AndroidId;
         }
     }
 }
