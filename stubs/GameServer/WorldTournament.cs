@@ -9,8 +9,8 @@ namespace GinRummy.GameServer
     /// <summary>Push numbers that the client's constants name and its requests do not carry.</summary>
     public static class ProtocolNumbers
     {
-        public const int IncomingFriendship = 3009;
-        public const int SentFriendship = 3010;
+        public const int IncomingFriendship = 3006;
+        public const int SentFriendship = 3008;
     }
 
     public partial class World
