@@ -266,6 +266,12 @@ namespace UnityEngine
             m_Floats[nameID] = value;
         }
 
+        public float GetFloat(string name)
+        {
+            float value;
+            return m_Floats.TryGetValue(Shader.PropertyToID(name), out value) ? value : 0f;
+        }
+
         public void SetColor(string name, Color value)
         {
             SetColor(Shader.PropertyToID(name), value);
