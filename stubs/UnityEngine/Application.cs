@@ -104,11 +104,12 @@ namespace UnityEngine
         [ThreadStatic]
         private static bool s_InLogHandler;
 
-        // A handler that logs does not reach the handlers again.
+        // As in the engine, the handlers hear the main thread's messages only; a handler that logs
+        // does not reach the handlers again.
         internal static void RaiseLogMessage(string condition, string stackTrace, LogType type)
         {
             LogCallback handler = logMessageReceived;
-            if (handler == null || s_InLogHandler)
+            if (handler == null || s_InLogHandler || !StandInPlayerLoop.IsMainThread)
             {
                 return;
             }

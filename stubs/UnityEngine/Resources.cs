@@ -32,15 +32,26 @@ namespace UnityEngine
                 return null;
             }
             Type type = systemTypeInstance ?? typeof(Object);
-            string key = path + "|" + type.FullName;
+            bool prefab = IsPrefabType(type);
+            // One prefab a path, whether asked for as an Object, a GameObject or a component.
+            string key = path + "|" + (prefab ? "prefab" : type.FullName);
             Object loaded;
-            if (s_Loaded.TryGetValue(key, out loaded) && loaded != null)
+            if (!s_Loaded.TryGetValue(key, out loaded) || loaded == null)
             {
-                return loaded;
+                loaded = LoadNew(path, type);
+                s_Loaded[key] = loaded;
             }
-            loaded = LoadNew(path, type);
-            s_Loaded[key] = loaded;
-            return loaded;
+            GameObject go = loaded as GameObject;
+            if (prefab && typeof(Component).IsAssignableFrom(type) && (object)go != null)
+            {
+                return go.GetComponent(type);
+            }
+            return type.IsInstanceOfType(loaded) ? loaded : null;
+        }
+
+        private static bool IsPrefabType(Type type)
+        {
+            return type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
         }
 
         private static Object LoadNew(string path, Type type)
@@ -53,20 +64,15 @@ namespace UnityEngine
                 asset.name = name;
                 return asset;
             }
-            if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            if (IsPrefabType(type))
             {
                 GameObject prefab = new GameObject(name);
                 prefab.m_IsAsset = true;
                 prefab.m_DontDestroyOnLoad = true;
                 Type behaviour = FindBehaviour(name);
-                Component component = null;
                 if (behaviour != null)
                 {
-                    component = prefab.AddComponent(behaviour);
-                }
-                if (typeof(Component).IsAssignableFrom(type))
-                {
-                    return component != null && type.IsInstanceOfType(component) ? component : prefab.GetComponent(type);
+                    prefab.AddComponent(behaviour);
                 }
                 return prefab;
             }

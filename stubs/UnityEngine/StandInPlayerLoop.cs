@@ -7,6 +7,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -21,6 +22,7 @@ namespace UnityEngine
         private static readonly List<string> s_BuildScenes = new List<string>();
         private static bool s_QuitSent;
         private static bool s_InEndOfFrame;
+        private static int s_MainThreadId;
 
         /// <summary>True once Application.Quit has been called; the player stops then.</summary>
         public static bool QuitRequested { get; internal set; }
@@ -35,6 +37,7 @@ namespace UnityEngine
         /// <summary>Runs one frame that advances the clock by the given seconds.</summary>
         public static void Step(float seconds)
         {
+            s_MainThreadId = Thread.CurrentThread.ManagedThreadId;
             Time.Advance(seconds < 0f ? 0f : seconds);
             SceneManagement.SceneManager.CompletePendingOperations();
             RunStarts();
@@ -63,6 +66,12 @@ namespace UnityEngine
                     }
                 }
             }
+        }
+
+        // The thread that runs the frames (any thread before the first frame).
+        internal static bool IsMainThread
+        {
+            get { return s_MainThreadId == 0 || s_MainThreadId == Thread.CurrentThread.ManagedThreadId; }
         }
 
         /// <summary>Sends OnApplicationPause to every active behaviour, as a device pause or
@@ -96,6 +105,7 @@ namespace UnityEngine
             s_PendingDestroys.Clear();
             QuitRequested = false;
             s_QuitSent = false;
+            s_MainThreadId = 0;
             Time.Reset();
             SceneManagement.SceneManager.ResetScenes();
             Resources.ResetCache();
