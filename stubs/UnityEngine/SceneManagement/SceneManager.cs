@@ -71,9 +71,15 @@ namespace UnityEngine.SceneManagement
         internal sealed class SceneData
         {
             public int Handle;
-            public string Name;
+            public string OwnName;
             public int BuildIndex;
             public bool IsLoaded;
+
+            // A scene of the build is named from the build list as it stands when asked.
+            public string Name
+            {
+                get { return BuildIndex >= 0 ? BuildName(BuildIndex) : OwnName; }
+            }
         }
 
         private static readonly List<SceneData> s_Scenes = new List<SceneData>();
@@ -102,7 +108,7 @@ namespace UnityEngine.SceneManagement
 
         private static SceneData Add(string name, int buildIndex)
         {
-            SceneData data = new SceneData { Handle = s_NextHandle++, Name = name, BuildIndex = buildIndex };
+            SceneData data = new SceneData { Handle = s_NextHandle++, OwnName = name, BuildIndex = buildIndex };
             s_Scenes.Add(data);
             return data;
         }
