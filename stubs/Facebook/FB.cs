@@ -15,7 +15,8 @@ namespace Facebook.Unity
 
     public enum HttpMethod
     {
-        GET
+        GET,
+        POST
     }
 
     // The project hands its values on and names none.
@@ -109,6 +110,17 @@ namespace Facebook.Unity
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
+            LogIn(permissions, callback);
+        }
+
+        public static void LogInWithPublishPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
+        {
+            LogIn(permissions, callback);
+        }
+
+        // The stand-in user signs in with the permissions asked for, added to those it holds.
+        private static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+        {
             Result result;
             if (standInUserId == null)
             {
@@ -116,8 +128,23 @@ namespace Facebook.Unity
             }
             else
             {
-                AccessToken.CurrentAccessToken = new AccessToken("stand-in-token-" + standInUserId, standInUserId, DateTime.Now.AddDays(60),
-                    permissions == null ? new List<string>() : new List<string>(permissions), DateTime.Now);
+                List<string> granted = new List<string>();
+                AccessToken current = AccessToken.CurrentAccessToken;
+                if (current != null && current.UserId == standInUserId && current.Permissions != null)
+                {
+                    granted.AddRange(current.Permissions);
+                }
+                if (permissions != null)
+                {
+                    foreach (string permission in permissions)
+                    {
+                        if (!granted.Contains(permission))
+                        {
+                            granted.Add(permission);
+                        }
+                    }
+                }
+                AccessToken.CurrentAccessToken = new AccessToken("stand-in-token-" + standInUserId, standInUserId, DateTime.Now.AddDays(60), granted, DateTime.Now);
                 Dictionary<string, object> values = new Dictionary<string, object>();
                 values["user_id"] = standInUserId;
                 values["access_token"] = AccessToken.CurrentAccessToken.TokenString;
@@ -135,7 +162,7 @@ namespace Facebook.Unity
         }
 
         // Answers "/me" or "/{id}" (with "?fields=...") with the signed-in user's fields, a friends
-        // query with no friends, and "?ids=..." with none of them installed.
+        // query with no friends, and "?ids=..." with none of them installed; posts fail.
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
             Result result;
@@ -144,6 +171,10 @@ namespace Facebook.Unity
             if (token == null)
             {
                 result = Result.MakeError("No user is logged in.");
+            }
+            else if (method == HttpMethod.POST)
+            {
+                result = Result.MakeError("The stand-in has no graph to post to.");
             }
             else if (query.Contains("friends"))
             {
