@@ -40,6 +40,9 @@ namespace net.fendenor.ginrummy.signals
 
     public class RewardedAdCompletedSignal : Signal<string> { }
 
+    /// <summary>
+    /// Carries the campaign link's result status and the chips it gave.
+    /// </summary>
     public class ShowCampaignNotificationSignal : Signal<int, long> { }
 
     public class SpreadFreeCoinsSignal : Signal { }

@@ -12,6 +12,9 @@ namespace net.fendenor.ginrummy.signals
 
     public class ChestActivateSignal : Signal<ChestActivateResponse> { }
 
+    /// <summary>
+    /// Carries the error code of the chest response that failed.
+    /// </summary>
     public class ChestErrorSignal : Signal<int> { }
 
     public class ChestInfoRequestSignal : Signal { }

@@ -33,6 +33,9 @@ namespace net.fendenor.ginrummy.signals
 
     public class OpponentReadyToStartSignal : Signal<OpponentReadyToStartResponse> { }
 
+    /// <summary>
+    /// Carries the permission type and the result the device gave for it.
+    /// </summary>
     public class PermissionResultSignal : Signal<int, PermissionResult> { }
 
     public class PlayNowRequestSignal : Signal { }
@@ -43,6 +46,9 @@ namespace net.fendenor.ginrummy.signals
 
     public class SaveDeviceIdSignal : Signal { }
 
+    /// <summary>
+    /// Carries the login type, the error type and the ban that stopped the login.
+    /// </summary>
     public class ShowVideoAdForBannedUserSignal : Signal<LoginType, int, UserBan> { }
 
     public class StartGuestAuthenticationSignal : Signal { }

@@ -4,7 +4,8 @@ using Wellezo.GinRummyPlus.Gifts;
 namespace net.fendenor.ginrummy.signals
 {
     /// <summary>
-    /// Gift requests, server responses and the events the gift views listen to.
+    /// Gift requests, server responses and the events the gift views listen to. GiftErrorSignal
+    /// carries the error code of the gift response that failed.
     /// </summary>
     public class GiftErrorSignal : Signal<int> { }
 
@@ -24,6 +25,9 @@ namespace net.fendenor.ginrummy.signals
 
     public class GiftRemoveRequestSignal : Signal { }
 
+    /// <summary>
+    /// Carries the receiver's uid and the gift to send.
+    /// </summary>
     public class GiftSendRequestSignal : Signal<long, GiftModel> { }
 
     public class GiftSendResponseSignal : Signal<GiftSendResponse> { }

@@ -19,10 +19,16 @@ namespace net.fendenor.ginrummy.signals
 
     public class InboxMessageTabCountUpdateSignal : Signal { }
 
+    /// <summary>
+    /// Carries the id of the thread whose messages arrived.
+    /// </summary>
     public class InboxMessageThreadContentAvailableSignal : Signal<long> { }
 
     public class InboxMessageThreadContentResponseSignal : Signal<InboxMessageThreadContentResponse> { }
 
+    /// <summary>
+    /// Carries the id of the selected thread.
+    /// </summary>
     public class InboxMessageThreadSelectedSignal : Signal<long> { }
 
     public class InboxMessageThreadsResponseSignal : Signal<InboxMessageThreadsResponse> { }

@@ -7,10 +7,16 @@ namespace net.fendenor.ginrummy.signals
     /// </summary>
     public class ChangeCrownDisplayRequestSignal : Signal<bool> { }
 
+    /// <summary>
+    /// Carries the user's uid and whether the crown is shown.
+    /// </summary>
     public class ChangeCrownDisplaySignal : Signal<long, bool> { }
 
     public class ChangeFlagDisplayRequestSignal : Signal<bool> { }
 
+    /// <summary>
+    /// Carries the user's uid and whether the flag is shown.
+    /// </summary>
     public class ChangeFlagDisplaySignal : Signal<long, bool> { }
 
     public class WellezoPinRequestSignal : Signal { }

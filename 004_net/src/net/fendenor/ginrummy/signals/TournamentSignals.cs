@@ -32,6 +32,9 @@ namespace net.fendenor.ginrummy.signals
 
     public class TournamentContinueResponseSignal : Signal<TournamentContinueResponse> { }
 
+    /// <summary>
+    /// Carries the error code of the tournament response that failed.
+    /// </summary>
     public class TournamentErrorSignal : Signal<int> { }
 
     public class TournamentFriendRequestSignal : Signal { }

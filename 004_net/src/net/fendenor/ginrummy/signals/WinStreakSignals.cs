@@ -14,6 +14,9 @@ namespace net.fendenor.ginrummy.signals
 
     public class WinStreakRecoverResponseSignal : Signal<WinStreakRecoverResponse> { }
 
+    /// <summary>
+    /// Carries the recover response's error code: 0 recovered, 1 no streak, 2 not enough gems.
+    /// </summary>
     public class WinStreakRecoverSignal : Signal<int> { }
 
     public class WinStreakShowRecoverResponseSignal : Signal<WinStreakShowRecoverResponse> { }
