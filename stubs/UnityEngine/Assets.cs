@@ -116,11 +116,6 @@ namespace UnityEngine
             return false;
         }
 
-        public Color[] GetPixels()
-        {
-            return (Color[])Pixels.Clone();
-        }
-
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
             Color[] source = Pixels;
@@ -210,22 +205,12 @@ namespace UnityEngine
         {
             get { return m_Rect; }
         }
-
-        public Vector2 pivot
-        {
-            get { return m_Pivot; }
-        }
     }
 
     public sealed class AudioClip : Object
     {
         private AudioClip()
         {
-        }
-
-        public float length
-        {
-            get { return 0f; }
         }
     }
 
@@ -295,12 +280,6 @@ namespace UnityEngine
         public void SetColor(int nameID, Color value)
         {
             m_Colors[nameID] = value;
-        }
-
-        public Color GetColor(string name)
-        {
-            Color value;
-            return m_Colors.TryGetValue(Shader.PropertyToID(name), out value) ? value : Color.white;
         }
     }
 
