@@ -23,11 +23,11 @@ namespace net.fendenor.ginrummy.billing
             BillingConfig config = new BillingConfig();
             if (BuildInfo.isAndroid()) {
                 // On other stores the market type stays at BillingConfig's default.
-                if (BuildInfo.DeviceType == DeviceType.GooglePlay) { 
+                if (BuildInfo.DeviceType == DeviceType.Android) { 
                     config.GooglePlayStorePublicKey = GOOGLE_PLAY_STORE_PUBLIC_KEY;
-                    config.MarketType = BillingConfig.Market.GooglePlayStore;
+                    config.MarketType = BillingConfig.Market.Google;
                 } else if (BuildInfo.DeviceType == DeviceType.Amazon) {
-                    config.MarketType = BillingConfig.Market.AmazonAppStore;
+                    config.MarketType = BillingConfig.Market.Amazon;
                 }
             }
             logger.I("Initialize billing library. " + config.MarketType);
