@@ -1,5 +1,7 @@
 using System;
 using System.Globalization;
+using System.Security.Cryptography;
+using System.Text;
 using UnityEngine;
 
 namespace Wellezo.Core.Platform
@@ -73,9 +75,19 @@ namespace Wellezo.Core.Platform
             get { return SystemInfo.deviceName; }
         }
 
+        /// <summary>
+        /// A stable id of this machine and user: the hex MD5 of their names.
+        /// </summary>
         public static string DeviceUniqueIdentifier
         {
-            get { return SystemInfo.deviceUniqueIdentifier; }
+            get
+            {
+                using (MD5 md5 = MD5.Create())
+                {
+                    byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName));
+                    return BitConverter.ToString(hash).Replace("-", string.Empty).ToLowerInvariant();
+                }
+            }
         }
 
         public static string OperatingSystem
@@ -88,7 +100,7 @@ namespace Wellezo.Core.Platform
         /// </summary>
         public static string AndroidId
         {
-            get { return SystemInfo.deviceUniqueIdentifier; }
+            get { return DeviceUniqueIdentifier; }
         }
 
         public static string GoogleAdvertisingId
@@ -118,7 +130,7 @@ namespace Wellezo.Core.Platform
 
         public static double DeviceMemoryMB
         {
-            get { return SystemInfo.systemMemorySize; }
+            get { return GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024.0 * 1024.0); }
         }
 
         /// <summary>

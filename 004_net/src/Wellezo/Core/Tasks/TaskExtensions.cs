@@ -57,17 +57,5 @@ namespace Wellezo.Core.Tasks
             }, TaskContinuationOptions.ExecuteSynchronously);
             return source.Task;
         }
-
-        /// <summary>
-        /// Observes the task's exception, so a failure is dropped rather than reported as
-        /// unobserved.
-        /// </summary>
-        public static Task IgnoreErrors<T>(this Task<T> task)
-        {
-            return task.ContinueWith(t =>
-            {
-                var ignored = t.Exception;
-            }, TaskContinuationOptions.ExecuteSynchronously);
-        }
     }
 }

@@ -164,7 +164,7 @@ namespace net.fendenor.ginrummy
 		/// </summary>
 		public static void SetGameScreen(bool isPrivate)
 		{
-			SceneMeta.Type sceneType = isPrivate ? SceneMeta.Type.PRIVATE_GAME : SceneMeta.Type.GAME;
+			SceneMeta.Type sceneType = isPrivate ? SceneMeta.Type.PRIVATE_GAME : SceneMeta.Type.PUBLIC_GAME;
 			var args = new Dictionary<string, object>()
 			{
 				{IS_PRIVATE, isPrivate}

@@ -922,7 +922,7 @@ namespace net.fendenor.ginrummy
 			}
 			else
 			{
-				SceneMeta.Type type = gameModel.TableInfo.isPrivate ? SceneMeta.Type.PRIVATE_GAME : SceneMeta.Type.GAME;
+				SceneMeta.Type type = gameModel.TableInfo.isPrivate ? SceneMeta.Type.PRIVATE_GAME : SceneMeta.Type.PUBLIC_GAME;
 				GinCamera.SetScene(type, null, MeldToGameTranslation);
 			}
 		}

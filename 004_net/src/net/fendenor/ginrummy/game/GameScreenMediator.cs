@@ -1704,7 +1704,7 @@ namespace net.fendenor.ginrummy.game
 			// card shows only once during the camera move.
 			Array.ForEach(playerCards, c => c.gameObject.SetActive(false));
 
-			SceneMeta.Type meldSceneType = gameModel.TableInfo.isPrivate ? SceneMeta.Type.MELD : SceneMeta.Type.STANDARD_MELD;
+			SceneMeta.Type meldSceneType = gameModel.TableInfo.isPrivate ? SceneMeta.Type.PRIVATE_MELD : SceneMeta.Type.PUBLIC_MELD;
 			IDictionary<string, object> parameters = new Dictionary<string, object>();
 			// The end-game response is passed to the meld scene only once; it is cleared here so a
 			// later round does not carry it along.
