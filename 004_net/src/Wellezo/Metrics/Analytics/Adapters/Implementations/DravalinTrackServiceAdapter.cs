@@ -107,8 +107,8 @@ namespace Wellezo.Metrics.Analytics.Adapters.Implementations
             }
             Task<Result> task = this.mDravalinTrackService.LogMessage(zids,
                                                                  channel: channel,
-                                                                 clientDeviceTs: clientDeviceTs,
-                                                                 taxonomy: ConvertToDravalin(taxonomy),
+                                                                 overrideFromTime: clientDeviceTs,
+                                                                 overrideTaxonomy: ConvertToDravalin(taxonomy),
                                                                  status: status
                                                                 );
 
@@ -124,9 +124,9 @@ namespace Wellezo.Metrics.Analytics.Adapters.Implementations
 		{
             Action<Task<Result>> callback = Callback.GetAction("LogMessageClick", channel, onSuccess);
             Task<Result> task = this.mDravalinTrackService.LogMessageClick(null,
-                                                                      channel: channel,
-                                                                      clickType: clickType,
-                                                                      taxonomy: ConvertToDravalin(taxonomy),
+                                                                      overrideChannel: channel,
+                                                                      clickType1: clickType,
+                                                                      overrideTaxonomy: ConvertToDravalin(taxonomy),
                                                                       clientDeviceTs:
                                                                       clientDeviceTs);
             task.Callback(callback);
@@ -157,7 +157,7 @@ namespace Wellezo.Metrics.Analytics.Adapters.Implementations
 	    public override void LogInstall(string channel, DateTime clientDeviceTs, Action onSuccess)
 	    {
             Action<Task<Result>> callback = Callback.GetAction("LogInstall", channel, onSuccess);
-            Task<Result> task = this.mDravalinTrackService.LogInstall(channel, clientDeviceTs : clientDeviceTs);
+            Task<Result> task = this.mDravalinTrackService.LogInstall(channel);
             task.Callback(callback);
 	    }
 
@@ -224,7 +224,7 @@ namespace Wellezo.Metrics.Analytics.Adapters.Implementations
             // The callback parameter is the literal "attribute", not the attribute value.
             Action<Task<Result>> callback = Callback.GetAction("LogAssociate", "attribute", onSuccess);
             Task<Result> task = this.mDravalinTrackService.LogAssociate(attribute: attribute,
-                                                                   value: value,
+                                                                   value1: value,
                                                                    taxonomy: ConvertToDravalin(taxonomy),
                                                                    clientDeviceTs:
                                                                    clientDeviceTs);
@@ -266,8 +266,6 @@ namespace Wellezo.Metrics.Analytics.Adapters.Implementations
                                                                   currency1,
                                                                  Provider.Android,
                                                                  transactionId,
-                                                                 receipt : null,
-                                                                 description : null,
                                                                  status : null,
                                                                  amount2 : (int)amount2,
                                                                  clientDeviceTs : clientDeviceTs);
