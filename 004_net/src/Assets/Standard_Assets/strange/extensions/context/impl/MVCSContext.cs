@@ -2,7 +2,6 @@ using net.fendenor.gaminglib.caching;
 using net.fendenor.gaminglib.logger;
 using net.fendenor.gaminglib.network;
 using net.fendenor.gaminglib.util;
-using net.fendenor.ginrummy.analytics;
 using net.fendenor.ginrummy.signals;
 using UnityEngine;
 
@@ -28,7 +27,6 @@ namespace Assets.Standard_Assets.strange.extensions.context.impl
             injectionBinder.Bind<INetworkService>().To<NetworkService>().ToSingleton().CrossContext();
             injectionBinder.Bind<IDiskCache>().To<DiskCache>().ToSingleton().CrossContext();
 
-            injectionBinder.Bind<AppPerformanceFunnel>().ToSingleton().CrossContext();
             injectionBinder.Bind<HideTutorialSignal>().ToSingleton().CrossContext();
             injectionBinder.Bind<DisplayPlayNowTutorialSignal>().ToSingleton().CrossContext();
         }
