@@ -40,7 +40,7 @@ namespace net.fendenor.ginrummy {
 			set;
 		}
 		
-		[Inject(LogFileType.IAP)]
+		[Inject(LogFileType.Iap)]
 		public IPeakLogger iapLogger {
 			get;
 			set;

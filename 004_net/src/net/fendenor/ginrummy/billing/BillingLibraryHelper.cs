@@ -17,7 +17,7 @@ namespace net.fendenor.ginrummy.billing
 		[Inject]
 		public IPeakLogger logger { get; set; }
 
-		[Inject(LogFileType.BILLING_LOG)]
+		[Inject(LogFileType.Iap)]
 		public IPeakLogger iapLogger { get; set; }
 
 		[Inject]

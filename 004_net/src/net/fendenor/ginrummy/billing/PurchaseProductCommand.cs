@@ -38,7 +38,7 @@ namespace net.fendenor.ginrummy.billing
         [Inject]
         public PurchaseFailedSignal purchaseFailedSignal { get; set; }
 
-        [Inject(LogFileType.IAP)]
+        [Inject(LogFileType.Iap)]
         public IPeakLogger iapLogger { get; set; }
 
         [Inject]

@@ -59,7 +59,7 @@ namespace net.fendenor.ginrummy.billing
         [Inject]
         public PurchaseVerifiedSignal purchaseVerifiedSignal { get; set; }
 
-        [Inject(LogFileType.IAP)]
+        [Inject(LogFileType.Iap)]
         public IPeakLogger iapLogger { get; set; }
 
         [Inject]

@@ -22,6 +22,7 @@ namespace Assets.Standard_Assets.strange.extensions.context.impl
             base.mapBindings();
 
             injectionBinder.Bind<IPeakLogger>().To<PeakLogger>().ToSingleton().CrossContext();
+            injectionBinder.Bind<IPeakLogger>().To<PeakLogger>().ToSingleton().ToName(LogFileType.Iap).CrossContext();
             injectionBinder.Bind<ICoroutineRunner>().ToValue(CoroutineRunner.Create()).CrossContext();
             injectionBinder.Bind<SocketStateChangeSignal>().ToSingleton().CrossContext();
             injectionBinder.Bind<INetworkService>().To<NetworkService>().ToSingleton().CrossContext();
