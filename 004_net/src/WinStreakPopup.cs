@@ -4,7 +4,6 @@ using DG.Tweening;
 using MovementEffects;
 using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.director;
-using net.fendenor.ginrummy.director.commands;
 using net.fendenor.ginrummy.util;
 using TMPro;
 using UnityEngine;

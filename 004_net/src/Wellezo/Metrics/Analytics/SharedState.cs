@@ -3,6 +3,7 @@ using Wellezo.Core.ErrorHandling;
 using Wellezo.Core.Platform;
 using Wellezo.Core.Util;
 using Wellezo.Metrics.Analytics.Adapters;
+using ClientId = Wellezo.Core.Platform.ClientId;
 
 namespace Wellezo.Metrics.Analytics
 {

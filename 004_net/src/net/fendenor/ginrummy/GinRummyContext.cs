@@ -4,7 +4,6 @@ using net.fendenor.ginrummy.analytics;
 using net.fendenor.ginrummy.billing;
 using net.fendenor.ginrummy.campaign;
 using net.fendenor.ginrummy.commands;
-using net.fendenor.ginrummy.controllers;
 using net.fendenor.ginrummy.director;
 using net.fendenor.ginrummy.leaderboard;
 using net.fendenor.ginrummy.signals;
@@ -27,7 +26,6 @@ using UnityEngine;
 using Wellezo.GinRummyPlus;
 using Wellezo.GinRummyPlus.Analytics;
 using Wellezo.GinRummyPlus.Gifts;
-using WellezoGinRummyPlus;
 
 namespace net.fendenor.ginrummy
 {

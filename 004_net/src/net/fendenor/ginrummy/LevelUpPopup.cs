@@ -13,7 +13,6 @@ using Wellezo.Dravalin.Services.Track;
 namespace net.fendenor.ginrummy
 {
         using gaminglib.util;
-        using console;
 
         public class LevelUpPopup : Popup
         {

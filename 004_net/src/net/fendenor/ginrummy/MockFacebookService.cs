@@ -54,6 +54,21 @@ namespace net.fendenor.ginrummy
 			}
 		}
 
+		public void WriteLogin (LoginSuccessCallback callback, ErrorCallback errorCallback = null, List<string> extraWritePermissions = null)
+		{
+			ReadLogin (callback, errorCallback, extraWritePermissions);
+		}
+
+		public bool IsPermissionGranted (string permissionName)
+		{
+			return true;
+		}
+
+		public void GetFriends (FriendsSuccessCallback callback, ErrorCallback errorCallback = null)
+		{
+			callback (new List<FacebookUser> ());
+		}
+
 		public void GetReadPermission (string permission, PermissionSuccessCallback successCallback, ErrorCallback errorCallback)
 		{
 			// no-op
@@ -100,6 +115,16 @@ namespace net.fendenor.ginrummy
 		public string GetUserPictureUrl (string uid, float width = 256, float height = 256)
 		{
 			return "fake_profile_picture_url";
+		}
+
+		public void GetDirectUserPictureUrl (string uid, UserPictureUrlCallback callback, ErrorCallback errorCallback = null, float width = 256f, float height = 256f)
+		{
+			callback (GetUserPictureUrl (uid, width, height));
+		}
+
+		public void GetInstalledUsers (List<string> uids, UserIdsCallback callback)
+		{
+			callback (new List<string> ());
 		}
 
 		#region IFacebookService implementation

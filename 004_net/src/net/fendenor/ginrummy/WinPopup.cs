@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using MovementEffects;
 using net.fendenor.gaminglib.util;
-using net.fendenor.ginrummy.director.commands;
 using net.fendenor.ginrummy.signals;
 using net.fendenor.ginrummy.util;
 using TMPro;

@@ -1,7 +1,6 @@
 using System.Collections;
 using IntegrationTest;
 using net.fendenor.ginrummy.game;
-using net.fendenor.ginrummy.network;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -1,6 +1,5 @@
 using System.Collections;
 using IntegrationTest;
-using net.fendenor.ginrummy.network;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
