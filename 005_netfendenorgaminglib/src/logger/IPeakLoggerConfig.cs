@@ -1,7 +1,8 @@
 namespace net.fendenor.gaminglib.logger
 {
     public enum LogFileType{
-        Iap = 0,
+        IAP = 0,
+        BILLING_LOG,
     }
 
     /// <summary>

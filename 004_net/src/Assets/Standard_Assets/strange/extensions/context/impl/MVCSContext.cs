@@ -21,7 +21,12 @@ namespace Assets.Standard_Assets.strange.extensions.context.impl
         {
             base.mapBindings();
 
-            injectionBinder.Bind<IPeakLogger>().To<PeakLogger>().ToSingleton().CrossContext();
+            // One logger, which StartAppCommand configures, also under the log file names that
+            // the billing code injects.
+            PeakLogger logger = new PeakLogger();
+            injectionBinder.Bind<IPeakLogger>().ToValue(logger).CrossContext();
+            injectionBinder.Bind<IPeakLogger>().ToValue(logger).ToName(LogFileType.IAP).CrossContext();
+            injectionBinder.Bind<IPeakLogger>().ToValue(logger).ToName(LogFileType.BILLING_LOG).CrossContext();
             injectionBinder.Bind<ICoroutineRunner>().ToValue(CoroutineRunner.Create()).CrossContext();
             injectionBinder.Bind<SocketStateChangeSignal>().ToSingleton().CrossContext();
             injectionBinder.Bind<INetworkService>().To<NetworkService>().ToSingleton().CrossContext();
