@@ -1,11 +1,6 @@
-using net.fendenor.ginrummy.appLoader.appConfigurations;
 using net.fendenor.gaminglib.network;
-using net.fendenor.ginrummy.appLoader.appConfigurations.data;
-using net.fendenor.ginrummy.network;
 using net.fendenor.ginrummy.tournament;
 using strange.extensions.command.impl;
-using net.fendenor.ginrummy.signals.network;
-using Server = net.fendenor.ginrummy.appLoader.appConfigurations.data.Server;
 
 namespace net.fendenor.ginrummy.commands
 {
