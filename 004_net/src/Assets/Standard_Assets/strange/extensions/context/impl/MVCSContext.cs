@@ -34,6 +34,7 @@ namespace Assets.Standard_Assets.strange.extensions.context.impl
 
             injectionBinder.Bind<HideTutorialSignal>().ToSingleton().CrossContext();
             injectionBinder.Bind<DisplayPlayNowTutorialSignal>().ToSingleton().CrossContext();
+            injectionBinder.Bind<ContinueFacebookLoginSignal>().ToSingleton().CrossContext();
         }
     }
 }
