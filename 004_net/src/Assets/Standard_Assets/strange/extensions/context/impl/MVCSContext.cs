@@ -2,7 +2,6 @@ using net.fendenor.gaminglib.caching;
 using net.fendenor.gaminglib.logger;
 using net.fendenor.gaminglib.network;
 using net.fendenor.gaminglib.util;
-using net.fendenor.ginrummy.analytics;
 using net.fendenor.ginrummy.signals;
 using UnityEngine;
 
@@ -22,15 +21,20 @@ namespace Assets.Standard_Assets.strange.extensions.context.impl
         {
             base.mapBindings();
 
-            injectionBinder.Bind<IPeakLogger>().To<PeakLogger>().ToSingleton().CrossContext();
+            // One logger, which StartAppCommand configures, also under the log file names that
+            // the billing code injects.
+            PeakLogger logger = new PeakLogger();
+            injectionBinder.Bind<IPeakLogger>().ToValue(logger).CrossContext();
+            injectionBinder.Bind<IPeakLogger>().ToValue(logger).ToName(LogFileType.IAP).CrossContext();
+            injectionBinder.Bind<IPeakLogger>().ToValue(logger).ToName(LogFileType.BILLING_LOG).CrossContext();
             injectionBinder.Bind<ICoroutineRunner>().ToValue(CoroutineRunner.Create()).CrossContext();
             injectionBinder.Bind<SocketStateChangeSignal>().ToSingleton().CrossContext();
             injectionBinder.Bind<INetworkService>().To<NetworkService>().ToSingleton().CrossContext();
             injectionBinder.Bind<IDiskCache>().To<DiskCache>().ToSingleton().CrossContext();
 
-            injectionBinder.Bind<AppPerformanceFunnel>().ToSingleton().CrossContext();
             injectionBinder.Bind<HideTutorialSignal>().ToSingleton().CrossContext();
             injectionBinder.Bind<DisplayPlayNowTutorialSignal>().ToSingleton().CrossContext();
+            injectionBinder.Bind<ContinueFacebookLoginSignal>().ToSingleton().CrossContext();
         }
     }
 }
