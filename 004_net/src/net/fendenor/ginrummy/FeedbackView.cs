@@ -40,7 +40,7 @@ namespace net.fendenor.ginrummy {
 			set;
 		}
 		
-		[Inject(LogFileType.Iap)]
+		[Inject(LogFileType.IAP)]
 		public IPeakLogger iapLogger {
 			get;
 			set;

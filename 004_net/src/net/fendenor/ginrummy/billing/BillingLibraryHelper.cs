@@ -17,7 +17,7 @@ namespace net.fendenor.ginrummy.billing
 		[Inject]
 		public IPeakLogger logger { get; set; }
 
-		[Inject(LogFileType.Iap)]
+		[Inject(LogFileType.BILLING_LOG)]
 		public IPeakLogger iapLogger { get; set; }
 
 		[Inject]
