@@ -260,7 +260,7 @@ namespace GinRummy.GameServer
             {
                 JsonObject json = new JsonObject();
                 json["banned_user_ad"] = false;
-                json["force_update_ad"] = call.Param("version") == "0";
+                json["force_update_ad"] = IsOutdated(call);
                 return json;
             }
             if (path.StartsWith("payment/get_products/", StringComparison.Ordinal))
@@ -412,7 +412,7 @@ namespace GinRummy.GameServer
             payment["total_coin_amount"] = 0;
             user["payment_info"] = payment;
             json["user"] = user;
-            json["force_update"] = false;
+            json["force_update"] = IsOutdated(call);
             json["new_version"] = false;
             json["features"] = Features(account);
             JsonObject gdpr = new JsonObject();
@@ -437,6 +437,13 @@ namespace GinRummy.GameServer
             json["config"] = config;
             json["payload"] = "";
             return json;
+        }
+
+        /// <summary>A client whose build number is below the world's minimum must update.</summary>
+        private bool IsOutdated(HttpCall call)
+        {
+            int build;
+            return int.TryParse(call.Param("version"), out build) && build < world.MinimumBuildNumber;
         }
 
         /// <summary>The host the client reached us by, when it is loopback; else loopback.</summary>

@@ -52,6 +52,9 @@ namespace GinRummy.GameServer
         public int TurnSeconds = 30;
         public double TimeBonusIntervalSeconds = 3600;
 
+        /// <summary>Clients with a lower build number are told to update (0: none are).</summary>
+        public int MinimumBuildNumber;
+
         /// <summary>The socket port that the login data lists (set when the socket server started).</summary>
         public int SocketPort;
 
