@@ -1,3 +1,6 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
 using net.fendenor.ginrummy;
 using UnityEngine;
 
@@ -5,16 +8,39 @@ namespace GinRummy.Player
 {
     /// <summary>
     /// What the engine does when it opens the root scene: the root GameObject with GinRummyRoot,
-    /// whose Awake creates the game's context. The player and the tests start the game here.
+    /// whose Awake creates the game's context; then frames in real time. The player and the tests
+    /// start and run the game here.
     /// </summary>
     public static class Game
     {
         public const string RootObjectName = "GinRummyRoot";
+        private const double FrameSeconds = 1.0 / 60.0;
 
         public static GinRummyRoot Start()
         {
             GameObject root = new GameObject(RootObjectName);
             return root.AddComponent<GinRummyRoot>();
+        }
+
+        /// <summary>
+        /// Runs frames in real time until the game quits, the condition holds, or the seconds
+        /// (negative: no limit) have passed.
+        /// </summary>
+        public static void Run(double seconds, Func<bool> until)
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            double last = 0;
+            while (!StandInPlayerLoop.QuitRequested && !until() && (seconds < 0 || clock.Elapsed.TotalSeconds < seconds))
+            {
+                double now = clock.Elapsed.TotalSeconds;
+                StandInPlayerLoop.Step((float)(now - last));
+                last = now;
+                double wait = FrameSeconds - (clock.Elapsed.TotalSeconds - now);
+                if (wait > 0)
+                {
+                    Thread.Sleep(TimeSpan.FromSeconds(wait));
+                }
+            }
         }
     }
 }

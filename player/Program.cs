@@ -1,8 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.Globalization;
-using System.Threading;
-using UnityEngine;
 
 namespace GinRummy.Player
 {
@@ -14,25 +11,12 @@ namespace GinRummy.Player
     public static class Program
     {
         public const string RunSecondsVariable = "GINRUMMY_RUN_SECONDS";
-        private const double FrameSeconds = 1.0 / 60.0;
 
         public static int Main(string[] args)
         {
             double runSeconds = RunSeconds();
             Game.Start();
-            Stopwatch clock = Stopwatch.StartNew();
-            double last = 0;
-            while (!StandInPlayerLoop.QuitRequested && (runSeconds < 0 || clock.Elapsed.TotalSeconds < runSeconds))
-            {
-                double now = clock.Elapsed.TotalSeconds;
-                StandInPlayerLoop.Step((float)(now - last));
-                last = now;
-                double wait = FrameSeconds - (clock.Elapsed.TotalSeconds - now);
-                if (wait > 0)
-                {
-                    Thread.Sleep(TimeSpan.FromSeconds(wait));
-                }
-            }
+            Game.Run(runSeconds, () => false);
             return 0;
         }
 
