@@ -19,9 +19,10 @@ namespace Facebook.Unity
         POST
     }
 
-    // The project hands its values on and names none.
+    // The project names SEND (app requests) and otherwise hands its values on.
     public enum OGActionType
     {
+        SEND
     }
 
     public interface IResult

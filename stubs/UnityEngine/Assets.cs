@@ -146,6 +146,12 @@ namespace UnityEngine
         {
         }
 
+        // Nothing is drawn here, so the screen reads as blank pixels.
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+            m_EncodedBytes = null;
+        }
+
         public byte[] EncodeToPNG()
         {
             return m_EncodedBytes == null ? new byte[0] : (byte[])m_EncodedBytes.Clone();

@@ -39,6 +39,7 @@ namespace net.fendenor.ginrummy
         const string specialOfferPurchaseUrl = "offer/purchase";
         const string dailyBonusUrl = "dailybonus/collect"; 
         const string ratePopupUrl = "static/mobile_popup/rate";
+        const string storeReviewUrl = "mobile/store_review";
         const string wheelOfFortuneGiftUrl = "game_event/wheel_of_fortune_end";
         const string videoAdUrl = "ad/get";
         const string googleDeviceIdsUrl = "mobile/get_device_information_by_google_id";
@@ -61,6 +62,7 @@ namespace net.fendenor.ginrummy
         public DailyBonusData dailyBonusData;
         public uint lastConsumedTotalDailyBonus;
         public LoginState loginStatus;
+        public LoginInprogressType loginInprogress;
         public DateTime loginDataReceiveDate;
         public DateTime loginStartTime;
         public bool facebookLoginStartedAutomatically;
@@ -234,6 +236,14 @@ namespace net.fendenor.ginrummy
             get
             {
                 return HttpHost + ratePopupUrl;
+            }
+        }
+
+        public string StoreReviewUrl
+        {
+            get
+            {
+                return HttpHost + storeReviewUrl;
             }
         }
 

@@ -132,7 +132,7 @@ namespace net.fendenor.ginrummy
 			}
 			else
 			{
-				var state = userModel.user.IsGuest ? InboxDataNotification.State.SIGN_IN : InboxDataNotification.State.EMPTY;
+				var state = userModel.user.IsGuest ? InboxDataNotification.State.GUEST : InboxDataNotification.State.EMPTY_COLLECT;
 				notification.SetState(state);
 			}
 

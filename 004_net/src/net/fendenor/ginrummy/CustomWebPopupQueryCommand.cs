@@ -1,6 +1,7 @@
 using strange.extensions.command.impl;
 using net.fendenor.gaminglib.http;
 using net.fendenor.gaminglib.image;
+using ErrorCallback = net.fendenor.gaminglib.http.ErrorCallback;
 using UnityEngine;
 using net.fendenor.ginrummy.campaign;
 using net.fendenor.ginrummy.signals;

@@ -20,6 +20,11 @@ namespace net.fendenor.ginrummy
 		public bool isInTable;
 		public bool isInTournament;
 		public string pictureURL;
+		/// <summary>
+		/// The friend type the server sends; a set one keeps the friend out of the Facebook query
+		/// for friends who cannot be sent coins.
+		/// </summary>
+		public bool fType;
 
 		public bool IsInvitable { get; private set; }
 

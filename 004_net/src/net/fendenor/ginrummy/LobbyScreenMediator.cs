@@ -924,7 +924,7 @@ namespace net.fendenor.ginrummy
             {
                 if (userModel.friends.Count >= minimumFriendCount)
                 {
-                    view.ShowPushNotificationListView();
+                    view.ShowPushNotificationListView(true);
                 }
             }
             else
@@ -935,7 +935,7 @@ namespace net.fendenor.ginrummy
                     if (userModel.IsFriendsReceived && userModel.friends.Count >=
                         minimumFriendCount && view != null && view.gameObject.activeInHierarchy)
                     {
-                        view.ShowPushNotificationListView();
+                        view.ShowPushNotificationListView(true);
                     }
                 });
             }

@@ -498,7 +498,7 @@ namespace net.fendenor.ginrummy {
 
 			featuresAnalytics.SendFeaturePrivateTableEvent("click");
 
-			if (carousel.playWithFriends.State == LobbyPlayWithFriends.MachineState.LOCKED) {
+			if (carousel.playWithFriends.State == LobbyPlayWithFriends.LockState.LOCKED) {
 				ShowLockedPrivateTableNotification();
 			} else {
 				DivideCarouselItems(carousel.playWithFriends);

@@ -152,7 +152,7 @@ namespace net.fendenor.ginrummy
         {
             FeatureUnlock buttonUnlock = button.featureUnlock;
 
-			FeaturesAnalytics.SetFeatureUnlockData(Wellezo.GinRummyPlus.Analytics.FeatureType.private_table, buttonUnlock.gems);
+			FeaturesAnalytics.SetFeatureUnlockData(Wellezo.GinRummyPlus.Analytics.FeatureType.private_table, buttonUnlock.gems, true, "create_table");
 			FeaturesAnalytics.SendFeaturePrivateTableOfferEvent("offer_click", buttonUnlock.durationInDays, buttonUnlock.gems);
 
             // Short of gems: the shortfall is recorded (cost 50 with 30 held gives 20), and

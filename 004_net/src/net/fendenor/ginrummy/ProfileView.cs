@@ -99,7 +99,7 @@ namespace net.fendenor.ginrummy
             }
         }
 
-        public void UpdateProfile(long amountChange, bool isCoinAmountChanged)
+        public void UpdateProfile(long amountChange = 0, bool isCoinAmountChanged = true)
         {
             SetProfileOpenerUserId(userModel.UserId);
             UpdateProfilePicture();

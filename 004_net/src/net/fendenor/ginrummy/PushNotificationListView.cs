@@ -214,7 +214,7 @@ namespace net.fendenor.ginrummy
         {
             // Waits for the opening scale so the list does not fill while the panel is still
             // growing.
-            if (container.IsTweening())
+            if (DOTween.IsTweening(container))
             {
                 yield return new WaitForSeconds(scaleDuration);
             }
@@ -227,7 +227,7 @@ namespace net.fendenor.ginrummy
         
         private IEnumerator SaveAfterPanelClosed(string userIDs)
         {
-            if (container.IsTweening())
+            if (DOTween.IsTweening(container))
             {
                 yield return new WaitForSeconds(scaleDuration);
             }

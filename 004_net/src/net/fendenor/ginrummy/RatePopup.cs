@@ -102,11 +102,11 @@ namespace net.fendenor.ginrummy
         private void SendStoreReviewRequest()
         {
             string time = (CommonUtil.GetUnixTimestamp() / 1000d).ToString();
-            string hash = CalculateHash(userModel.userId, time);
+            string hash = CalculateHash(userModel.UserId, time);
 
             HttpRequest request = new HttpRequest.PeakBuilder(appModel.StoreReviewUrl, RequestMethod.POST)
                                                  .AddHeader("token", appModel.web_token)
-                                                 .AddFormField("uid", userModel.userId)
+                                                 .AddFormField("uid", userModel.UserId)
                                                  .AddFormField("time", time)
                                                  .AddFormField("hash", hash)
                                                  .EnableLog()
@@ -154,7 +154,7 @@ namespace net.fendenor.ginrummy
             
             notification.presentCallback = delegate
             {
-                soundManager.PlayBuyCoinsFinalizeSound();
+                audioManager.PlaySfx(GinAudioConstants.BUY_COINS_SUCCESS);
             };
            
             notificationManager.ShowNotification(notification);

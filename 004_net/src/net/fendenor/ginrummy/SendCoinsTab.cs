@@ -132,7 +132,7 @@ namespace net.fendenor.ginrummy
 			if (this.data.Count > 0) {
 				notification.SetState (InboxDataNotification.State.NONE);
 			} else {
-				InboxDataNotification.State inboxState = userModel.user.IsGuest ? InboxDataNotification.State.LOGIN_NEEDED : InboxDataNotification.State.NOT_ENOUGH_FRIENDS;	
+				InboxDataNotification.State inboxState = userModel.user.IsGuest ? InboxDataNotification.State.GUEST : InboxDataNotification.State.EMPTY_SEND;	
 				notification.SetState (inboxState);
 			}
 			// The footer is shown only to non-paying users.

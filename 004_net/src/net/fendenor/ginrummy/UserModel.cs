@@ -65,6 +65,7 @@ namespace net.fendenor.ginrummy
         public List<string> sentFriendshipInvitations = new List<string>();
         private StringBuilder excludedFriendsStringBuilder = new StringBuilder();
         public string firstUserFunnelId;
+        public bool isPermissionRequested; // Facebook write permission was asked for once already.
 
         private bool _hasWinStreakRecoverChance;
         /// <summary>
@@ -189,6 +190,7 @@ namespace net.fendenor.ginrummy
             didShowLosingStreakNotification = false;
             userAgreement = null;
             didShowPrivateTableCardInFrontOnCarousel = false;
+            isPermissionRequested = false;
             config = null;
             completedLevelEventId = 0;
             ResetCompletedLevel();

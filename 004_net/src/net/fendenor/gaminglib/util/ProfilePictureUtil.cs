@@ -177,7 +177,7 @@ namespace net.fendenor.gaminglib.util
         public void RequestInvitableFriendPicture(string url, RawImage image, PostProcess postProcess = null)
         {
             ImageRequest request = new ImageRequest.Builder(url)
-                .OnSuccess(bytes => SetInvitableFriendPicture(bytes, image))
+                .OnSuccess(texture => SetInvitableFriendPicture(texture.EncodeToPNG(), image))
                 .PostProcess(postProcess)
                 .Build();
             imageRepository.RequestImage(request);
@@ -220,7 +220,7 @@ namespace net.fendenor.gaminglib.util
         private void FetchProfilePicture(string profilePictureUrl, ProfilePictureRequest request, List<ProfilePictureRequest> otherSameRequests)
         {
             ImageRequest imageRequest = new ImageRequest.Builder(profilePictureUrl)
-                .OnSuccess(bytes => SetProfilePictureOfUser(bytes, request, otherSameRequests))
+                .OnSuccess(texture => SetProfilePictureOfUser(texture.EncodeToPNG(), request, otherSameRequests))
                 .PostProcess(request.postProcess)
                 .Build();
             imageRepository.RequestImage(imageRequest);

@@ -141,9 +141,9 @@ namespace net.fendenor.ginrummy.billing
 
             loadingWidgetController.HideLoadingWidget();
 
-            // Reuses NOT_BILLABLE so listeners of the failure signal handle a barred player like
+            // Reuses BillingNotAvailable so listeners of the failure signal handle a barred player like
             // an unbillable store.
-            purchaseFailedSignal.Dispatch(ErrorCode.NOT_BILLABLE);
+            purchaseFailedSignal.Dispatch(ErrorCode.BillingNotAvailable);
 
             InfoPopup infoPopup = popupManager.GetInfoPopup();
 
@@ -177,15 +177,15 @@ namespace net.fendenor.ginrummy.billing
             purchaseFailedSignal.Dispatch(errorCode);
             iapLogger.E(string.Format("BillingLibrary purchase product failed for {0} with error: {1} - {2}", transactioninfo, errorCode, errormessage));
 
-            // Only UNKNOWN and NOT_BILLABLE show a message; other codes fail silently apart from
+            // Only UnknownError and BillingNotAvailable show a message; other codes fail silently apart from
             // the signal and log.
             switch (errorCode)
             {
-                case ErrorCode.UNKNOWN:
+                case ErrorCode.UnknownError:
                     ShowUnknownErrorNotification();
                     break;
 
-                case ErrorCode.NOT_BILLABLE:
+                case ErrorCode.BillingNotAvailable:
                     ShowBillingNotAvailablePopup();
                     break;
                 

@@ -117,6 +117,37 @@ namespace net.fendenor.ginrummy.campaign
         public DateTime CreateTime { get; private set; }
         public bool HasNoSpecialProduct { get { return this.products == null || this.products.Count == 0; } }
 
+        /// <summary>
+        /// The store ids of the campaign's products, in the order of Products.
+        /// </summary>
+        public string[] ProductIds { get { return products.ConvertAll(product => product.Identifier).ToArray(); } }
+
+        /// <summary>
+        /// The store is asked only while some product has no store product attached yet.
+        /// </summary>
+        public bool IsQueryBillingProductsNeeded()
+        {
+            return products.Exists(product => product != null && product.BillingProduct == null);
+        }
+
+        /// <summary>
+        /// Attaches each store product to the campaign products with the same identifier; store
+        /// products that match none are dropped.
+        /// </summary>
+        public void SetBillingProducts(BillingUnityLibraries.BillingProduct[] billingProducts)
+        {
+            foreach (BillingUnityLibraries.BillingProduct billingProduct in billingProducts)
+            {
+                foreach (ProxyProduct product in products)
+                {
+                    if (product != null && product.Identifier == billingProduct.Identifier)
+                    {
+                        product.BillingProduct = billingProduct;
+                    }
+                }
+            }
+        }
+
         public static Type GetCampaignType(string campaignName)
         {
             if (string.IsNullOrEmpty(campaignName))

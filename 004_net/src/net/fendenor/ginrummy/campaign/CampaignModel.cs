@@ -307,7 +307,7 @@ namespace net.fendenor.ginrummy.campaign
         private void OnPurchaseFailed(BillingUnityLibraries.helpers.ErrorCode errorCode)
         {
             // Only a cancel by the user brings up close_buy_coins. Other errors trigger nothing.
-            if (errorCode == BillingUnityLibraries.helpers.ErrorCode.USER_CANCELED)
+            if (errorCode == BillingUnityLibraries.helpers.ErrorCode.UserCancelled)
             {
                 checkCampaignSignal.Dispatch(Campaign.Type.close_buy_coins);
             }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using net.fendenor.gaminglib.http;
+using ErrorCallback = net.fendenor.gaminglib.http.ErrorCallback;
 using net.fendenor.ginrummy.signals;
 using net.fendenor.gaminglib.logger;
 using net.fendenor.gaminglib.command;

@@ -52,7 +52,7 @@ namespace net.fendenor.ginrummy.commands {
 			long currencyAmount;
 
 			// Any type other than chips is checked against the gem balance.
-			if (pricePackage.type == Util.PricePackage.CurrencyType.CHIPS) {
+			if (pricePackage.type == Util.PricePackageType.PricePackageCoins) {
 				currencyAmount = UserModel.user.chips;
 			} else {
 				currencyAmount = UserModel.user.gems;

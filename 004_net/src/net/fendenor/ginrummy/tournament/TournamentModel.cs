@@ -296,23 +296,23 @@ namespace net.fendenor.ginrummy.tournament
         {
             // Any chips mean the start is counted in chips; otherwise gems, even when both are
             // zero.
-            get { return StartingCurrency == Currency.CHIP ? startingChips : startingGems; }
+            get { return StartingCurrency == Currency.Chip ? startingChips : startingGems; }
         }
 
         public Currency StartingCurrency
         {
-            get { return startingChips > 0 ? Currency.CHIP : Currency.GEM; }
+            get { return startingChips > 0 ? Currency.Chip : Currency.Gem; }
         }
 
         public long AmountToEarn
         {
-            get { return CurrencyToEarn == Currency.CHIP ? chipsToEarn : gemsToEarn; }
+            get { return CurrencyToEarn == Currency.Chip ? chipsToEarn : gemsToEarn; }
         }
 
         public Currency CurrencyToEarn
         {
             // Same rule as StartingCurrency: chips when positive, otherwise gems.
-            get { return chipsToEarn > 0 ? Currency.CHIP : Currency.GEM; }
+            get { return chipsToEarn > 0 ? Currency.Chip : Currency.Gem; }
         }
 
         public int PointsToWin

@@ -427,11 +427,11 @@ namespace net.fendenor.ginrummy.tournament
         /// <summary>
         /// The entry is affordable when the user's balance in the tournament's starting currency is
         /// at least StartingAmount. An equal balance counts as enough, and so does a StartingAmount
-        /// of zero. Any currency other than Coin or Gem returns false.
+        /// of zero. Any currency other than Chip or Gem returns false.
         /// </summary>
         public bool HasEnoughToStart()
         {
-            if (TournamentModel.StartingCurrency == Currency.Coin)
+            if (TournamentModel.StartingCurrency == Currency.Chip)
             {
                 return TournamentModel.StartingAmount <= UserModel.user.chips;
             }

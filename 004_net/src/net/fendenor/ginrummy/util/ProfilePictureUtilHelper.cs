@@ -1,5 +1,6 @@
 using net.fendenor.gaminglib.image;
 using net.fendenor.gaminglib.util;
+using ImageUtil = net.fendenor.gaminglib.image.ImageUtil;
 
 using UnityEngine;
 using UnityEngine.UI;
@@ -19,7 +20,7 @@ namespace net.fendenor.ginrummy.util
             PostProcess process = delegate (Texture2D texture)
                                   {
                                       Texture2D roundTexture = ImageUtil.RoundCrop(texture);
-                                      return roundTexture.EncodeToPNG();
+                                      return roundTexture;
                                   };
             
             profilePictureUtil.RequestProfilePicture(uid, image, size, process);
