@@ -119,13 +119,13 @@ namespace strange.extensions.signal.impl
         public void RemoveAllListeners() { listeners.Clear(); }
         public override Type[] GetTypes() { return new[] { typeof(T) }; }
 
-        public void Dispatch(T type1)
+        public void Dispatch(T arg1)
         {
             foreach (Action<T> listener in listeners.TakeForDispatch())
             {
-                listener(type1);
+                listener(arg1);
             }
-            DispatchToPlainListeners(new object[] { type1 });
+            DispatchToPlainListeners(new object[] { arg1 });
         }
     }
 
@@ -139,13 +139,13 @@ namespace strange.extensions.signal.impl
         public void RemoveAllListeners() { listeners.Clear(); }
         public override Type[] GetTypes() { return new[] { typeof(T), typeof(U) }; }
 
-        public void Dispatch(T type1, U type2)
+        public void Dispatch(T arg1, U arg2)
         {
             foreach (Action<T, U> listener in listeners.TakeForDispatch())
             {
-                listener(type1, type2);
+                listener(arg1, arg2);
             }
-            DispatchToPlainListeners(new object[] { type1, type2 });
+            DispatchToPlainListeners(new object[] { arg1, arg2 });
         }
     }
 
@@ -159,13 +159,13 @@ namespace strange.extensions.signal.impl
         public void RemoveAllListeners() { listeners.Clear(); }
         public override Type[] GetTypes() { return new[] { typeof(T), typeof(U), typeof(V) }; }
 
-        public void Dispatch(T type1, U type2, V type3)
+        public void Dispatch(T arg1, U arg2, V arg3)
         {
             foreach (Action<T, U, V> listener in listeners.TakeForDispatch())
             {
-                listener(type1, type2, type3);
+                listener(arg1, arg2, arg3);
             }
-            DispatchToPlainListeners(new object[] { type1, type2, type3 });
+            DispatchToPlainListeners(new object[] { arg1, arg2, arg3 });
         }
     }
 }

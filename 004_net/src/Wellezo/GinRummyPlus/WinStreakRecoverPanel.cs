@@ -6,6 +6,7 @@ using net.fendenor.gaminglib.logger;
 using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.billing;
 using net.fendenor.ginrummy.director;
+using net.fendenor.ginrummy.extensions;
 using net.fendenor.ginrummy.signals;
 using strange.extensions.mediation.impl;
 using TMPro;

@@ -61,15 +61,15 @@ namespace net.fendenor.ginrummy {
 			// The base animation is started but not awaited, so it runs alongside the button
 			// animations.
 			StartCoroutine(base.ActivateAnimation());
-			yield return StartCoroutine(this.OpeningAnimation(go: this.noButton.gameObject, duration: this.componentOpeningTime, delayTime: this.componentDelayTime, targetScale: 1.0f));
-			yield return StartCoroutine(this.OpeningAnimation(go: this.yesButton.gameObject, duration: this.componentOpeningTime, targetScale: 1.0f));
+			yield return StartCoroutine(this.OpeningAnimation(animObject: this.noButton.gameObject, duration: this.componentOpeningTime, delay: this.componentDelayTime, screenScaleRatio: 1.0f));
+			yield return StartCoroutine(this.OpeningAnimation(animObject: this.yesButton.gameObject, duration: this.componentOpeningTime, screenScaleRatio: 1.0f));
 			this.rewardedAdWatchButton.StartHeartbeat();
 			// Falls back to 10 percent when no video ad data or daily bonus data is present.
 			var bonusPercent = videoAdModel.data != null && videoAdModel.data.daily_bonus != null ? videoAdModel.data.daily_bonus.bonus_percent : 10;
 			// The cast comes before the multiply so it is done in long. Integer division
 			// truncates, e.g. 1999 at 10% gives 199.
 			this.bonusAmount = (long)this.AppModel.lastConsumedTotalDailyBonus * bonusPercent / 100;
-			this.rewardedAdWatchButton.SetAmount(amount: this.bonusAmount);
+			this.rewardedAdWatchButton.SetAmount(amount: this.bonusAmount, isGem: false);
 			// bonusAmount is set before this event so the "see" event carries the reward amount.
 			this.SendAdPerformanceEvent("see");
 
@@ -77,8 +77,8 @@ namespace net.fendenor.ginrummy {
 
 		protected override IEnumerator DeactivateAnimation() {
 			this.rewardedAdWatchButton.StopHeartbeat();
-			yield return StartCoroutine(this.ClosingAnimation(go: this.yesButton.gameObject, duration: this.componentClosingTime));
-			yield return StartCoroutine(this.ClosingAnimation(go: this.noButton.gameObject, duration: this.componentClosingTime));
+			yield return StartCoroutine(this.ClosingAnimation(animObject: this.yesButton.gameObject, duration: this.componentClosingTime));
+			yield return StartCoroutine(this.ClosingAnimation(animObject: this.noButton.gameObject, duration: this.componentClosingTime));
 			yield return StartCoroutine(base.DeactivateAnimation());
 		}
 
@@ -128,7 +128,7 @@ namespace net.fendenor.ginrummy {
 			
 			// The ad is requested from the "daily_bonus" unit, and the same adId ties all events
 			// of this attempt together.
-			if (this.RewardedAdManager.IsLoaded(adUnitId: "daily_bonus")) {
+			if (this.RewardedAdManager.IsLoaded(placement: "daily_bonus")) {
 				/* If an ad is available: */ 
 				this.SendAdMonetizationEvent("ad_loaded", adId);
 				
@@ -146,8 +146,8 @@ namespace net.fendenor.ginrummy {
 			} else {
 				this.SendAdMonetizationEvent("ad_not_loaded", adId);
 				/* If an ad is NOT available: */
-				this.NotificationManager.ShowNotification(text: "Sorry... There are no videos available at the moment.\nPlease check your inbox later...", duration: 5,
-											notificationId: Notification.NotificationId.NoRewardedAd);
+				this.NotificationManager.ShowNotification(message: "Sorry... There are no videos available at the moment.\nPlease check your inbox later...", timeout: 5,
+											id: Notification.NotificationId.NoRewardedAd);
 				this.AddVideoRewardOfferSignal.Dispatch();
 				Dismiss();
 			}

@@ -83,7 +83,7 @@ namespace net.fendenor.ginrummy {
 			long balance;
 			bool isGem;
 			string type;
-			if (this.pricePackage.type == Util.PricePackageType.PricePackageChips) {
+			if (this.pricePackage.type == Util.PricePackageType.PricePackageCoins) {
 				balance = this.UserModel.user.chips;
 				isGem = false;
 				type = "Chip";
@@ -103,20 +103,20 @@ namespace net.fendenor.ginrummy {
 				TournamentBuyLivesOnGoingCommand.OnGoingProcessToBuyHeartData = null;
 				this.timeoutSeconds = this.timeoutDefaultSeconds;
 			} else {
-				BuyCoinsView.PresentBuyCoinsView(analyticsSource: "TournamentPopupSingleChoice", presentGem: isGem);
+				BuyCoinsView.PresentBuyCoinsView(trigger: "TournamentPopupSingleChoice", didOpenForBuyGem: isGem);
 				TournamentBuyLivesOnGoingCommand.OnGoingProcessToBuyHeartData.buyThreeLives = this.livesAmount == 3;
 				TournamentBuyLivesOnGoingCommand.OnGoingProcessToBuyHeartData.remainingSeconds = this.remainingTime;
 				TournamentBuyLivesOnGoingCommand.OnGoingProcessToBuyHeartData.pricePackage = this.pricePackage;
-				this.UserModel.purchaseModel = new PurchaseModel(productMarketingPosition: "tournament_lobby", source: "retry", trigger: "not_enough");
+				this.UserModel.purchaseModel = new PurchaseModel(trigger: "tournament_lobby", purpose: "retry", reason: "not_enough");
 			}
-			this.TournamentAnalytics.SendLivesPurchaseButtonEvent(chipAmount: this.pricePackage.amount, type: type, itemAmount: this.livesAmount);
+			this.TournamentAnalytics.SendLivesPurchaseButtonEvent(price: this.pricePackage.amount, currency: type, count: this.livesAmount);
 			Dismiss();
 		}
 
 		public void NoButtonPressed() {
 			// Reads OnGoingProcessToBuyHeartData, so that data must still be set when No, back or
 			// timeout is used.
-			if (TournamentBuyLivesOnGoingCommand.OnGoingProcessToBuyHeartData.TournamentChanceToContinueResponse.canContinueByAds && this.RewardedAdManager.IsAdEnabled) {
+			if (TournamentBuyLivesOnGoingCommand.OnGoingProcessToBuyHeartData.TournamentChanceToContinueResponse.canContinueByAds && RewardedAdManager.IsAdEnabled) {
 				this.popupManager.GetRewardedAdTournamentPopup().Present();
 			} else {
 				TournamentBuyLivesOnGoingCommand.OnGoingProcessToBuyHeartData = null;
@@ -179,7 +179,7 @@ namespace net.fendenor.ginrummy {
 			if (pricePackage.type == Util.PricePackageType.PricePackageGems) {
 				// Sprite index 0 is used for gems and 1 for chips.
 				spriteTag = string.Format(format: spriteTag, arg0: 0);
-			} else if (pricePackage.type == Util.PricePackageType.PricePackageChips) {
+			} else if (pricePackage.type == Util.PricePackageType.PricePackageCoins) {
 				spriteTag = string.Format(format: spriteTag, arg0: 1);
 			}
 			this.purchaseAmountText.text = spriteTag + TextUtil.GetFormattedChipString(chips: pricePackage.amount);

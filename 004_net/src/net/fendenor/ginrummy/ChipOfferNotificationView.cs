@@ -220,7 +220,7 @@ namespace net.fendenor.ginrummy
                     gameObject.SetActive(true);
                     gameObject.transform.SetAsLastSibling();
                 })
-                .Add(ViewUtil.BaseCoroutine(slideCoroutine, 0.3f, endAction: endSlideAction))
+                .Add(ViewUtil.BaseCoroutine(slideCoroutine, 0.3f, callback: endSlideAction))
                 .Add(() =>
                 {
                     countdownCoroutine = Countdown(expireDuration);
@@ -255,7 +255,7 @@ namespace net.fendenor.ginrummy
             };
 
             CoroutineChain.StartChain(StartCoroutine)
-                .Add(ViewUtil.BaseCoroutine(scaleCoroutine, 0.3f, endAction: endScaleAction))
+                .Add(ViewUtil.BaseCoroutine(scaleCoroutine, 0.3f, callback: endScaleAction))
                 .Add(() =>
                 {
                     Destroy(gameObject);

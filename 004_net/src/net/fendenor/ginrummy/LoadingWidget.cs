@@ -56,7 +56,7 @@ namespace net.fendenor.ginrummy {
 			Object.Destroy(this);
 		}
 
-		public static void Add(GameObject parentObject, Vector2 size = default(Vector2), float timeout = 0f, GameObject[] disableObjects = null) {
+		public static void Add(GameObject parentObject, Vector2 size = default(Vector2), float timeout = 0f, params GameObject[] disableObjects) {
 			var component = parentObject.AddComponent<LoadingWidget>();
 			// Fields are set right after AddComponent, before Start runs, so CreateLoadingWidget
 			// sees them.

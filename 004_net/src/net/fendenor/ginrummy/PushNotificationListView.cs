@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using net.fendenor.gaminglib.logger;
 using net.fendenor.gaminglib.util;
+using net.fendenor.ginrummy.extensions;
 using Wellezo.GinRummyPlus.Analytics;
 using strange.extensions.mediation.impl;
 using TMPro;

@@ -6,7 +6,7 @@ namespace net.fendenor.ginrummy
 	public class StatefulConfirmPopup : ConfirmPopup
 	{
 		/// <summary>
-		/// Only the JackpotGemUse state is persisted; this key is shared by every instance whatever
+		/// Only the JackpotDontAskAgainState state is persisted; this key is shared by every instance whatever
 		/// its confirmState.
 		/// </summary>
 		private static string jackpotDontAskAgainStatePlayerPrefsKey = "jackpotDontAskAgainStatePlayerPrefsKey";
@@ -35,12 +35,12 @@ namespace net.fendenor.ginrummy
 		}
 
 		/// <summary>
-		/// Returns true only for JackpotGemUse after a Yes with the box checked; every other state
+		/// Returns true only for JackpotDontAskAgainState after a Yes with the box checked; every other state
 		/// always returns false.
 		/// </summary>
 		public static bool ConfirmStateAlreadyChecked(ConfirmState confirmState)
 		{
-			if (confirmState == ConfirmState.JackpotGemUse)
+			if (confirmState == ConfirmState.JackpotDontAskAgainState)
 			{
 				return PlayerPrefs.GetInt(jackpotDontAskAgainStatePlayerPrefsKey, 0) == 1;
 			}

@@ -155,7 +155,7 @@ namespace net.fendenor.ginrummy
             }
 
             yield return StartCoroutine(ClosingAnimation(gameObject, popupClosingTime,
-                                                         newScale: 0f, scaleRatio: screenSizeScaleRatio));
+                                                         screenScaleRatio: screenSizeScaleRatio));
 
             OnDismiss();
             popupManager.PopupDismissed(this);

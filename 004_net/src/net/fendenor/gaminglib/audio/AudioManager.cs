@@ -66,7 +66,7 @@ namespace net.fendenor.gaminglib.audio
         }
 
         //Playing sound
-        public void PlaySfx(string key, bool oneShot = true)
+        public void PlaySfx(string key, bool oneShot = true, bool loop = false)
         {
             AudioConfig config = GetAudioConfig(key);
             if (config == null)
@@ -79,11 +79,11 @@ namespace net.fendenor.gaminglib.audio
                 PeakLogger.W("No audio clip attached to config " + key);
                 return;
             }
-            PlaySfx(config.audioClip, oneShot);
+            PlaySfx(config.audioClip, oneShot, loop);
         }
 
         //Playing sound
-        public void PlaySfx(AudioClip audioClip, bool oneShot = true)
+        public void PlaySfx(AudioClip audioClip, bool oneShot = true, bool loop = false)
         {
             // The sources are added in the provider's Start, which runs a frame after
             // AddComponent, so calls made right after Initialize are dropped here.
@@ -91,7 +91,8 @@ namespace net.fendenor.gaminglib.audio
                 PeakLogger.W("Audio source(s) are missing.");
                 return;
             }
-            if (oneShot)
+            // A looping sound must be stoppable, so it always goes to the stoppable source.
+            if (oneShot && !loop)
             {
                 // Mute is checked before playing, so a sound skipped while muted does not start
                 // when sound is turned back on.
@@ -110,6 +111,7 @@ namespace net.fendenor.gaminglib.audio
                     audioSourceProvider.stoppableSfxAudioSource.Stop();
                 }
                 audioSourceProvider.stoppableSfxAudioSource.clip = audioClip;
+                audioSourceProvider.stoppableSfxAudioSource.loop = loop;
                 audioSourceProvider.stoppableSfxAudioSource.Play();
             }
         }
@@ -213,7 +215,7 @@ namespace net.fendenor.gaminglib.audio
             coroutineRunner.startCoroutine(volumeDecreasing);
         }
 
-        public void AdjustMusicVolume(float value, float duration)
+        public void AdjustMusicVolume(float value, float duration = 0f)
         {
            // Runs as a DOTween tween, separate from the coroutine fade, and is not cancelled by
            // PlayMusic or StopMusic.

@@ -10,10 +10,10 @@ namespace net.fendenor.gaminglib.audio
     void Initialize();
     /// <summary>
     /// With oneShot true the effect is played as a one-off; with false it can be stopped later
-    /// through StopSfx.
+    /// through StopSfx. With loop true it repeats until StopSfx, whatever oneShot says.
     /// </summary>
-    void PlaySfx(string key, bool oneShot = true);
-    void PlaySfx(AudioClip audioClip, bool oneShot = true);
+    void PlaySfx(string key, bool oneShot = true, bool loop = false);
+    void PlaySfx(AudioClip audioClip, bool oneShot = true, bool loop = false);
     /// <summary>
     /// Takes any number of keys through params; callers pass the set that one sound is picked from.
     /// </summary>
@@ -25,7 +25,7 @@ namespace net.fendenor.gaminglib.audio
     /// Fades the named music track out over duration seconds instead of cutting it off.
     /// </summary>
     void StopMusicByDecreasingVolume(string key, float duration);
-    void AdjustMusicVolume(float value, float duration);
+    void AdjustMusicVolume(float value, float duration = 0f);
     void Mute(bool mute);
   }
 }

@@ -7,9 +7,10 @@ namespace net.fendenor.gaminglib.util {
 
     /// <summary>
     /// Runs queued records in order. Waited records block the next one; parallel records are
-    /// started and passed at once.
+    /// started and passed at once. A coroutine that yields the chain itself runs it there and goes
+    /// on when the chain ends.
     /// </summary>
-    public class CoroutineChain {
+    public class CoroutineChain : IEnumerator {
 
         private struct Record {
             public IEnumerator coroutine;
@@ -29,7 +30,9 @@ namespace net.fendenor.gaminglib.util {
 
         public event Action onFinish;
 
-        private CoroutineChain(ChainDelegate chainDelegate) {
+        private IEnumerator repeater;
+
+        public CoroutineChain(ChainDelegate chainDelegate) {
             list = new LinkedList<Record>();
             this.chainDelegate = chainDelegate;
         }
@@ -87,6 +90,13 @@ namespace net.fendenor.gaminglib.util {
         }
 
         /// <summary>
+        /// Starts the chain like Start, and returns the coroutine so that a caller can wait for it.
+        /// </summary>
+        public Coroutine StartCoroutine() {
+            return chainDelegate(CoroutineRepeater());
+        }
+
+        /// <summary>
         /// Checked only between records. A record already running keeps going, and onFinish still
         /// fires.
         /// </summary>
@@ -113,11 +123,34 @@ namespace net.fendenor.gaminglib.util {
                     chainDelegate(enumerator.Current.coroutine);
                 }
             }
+            OnFinish();
+        }
+
+        /// <summary>
+        /// Fires the finish handlers; the chain calls it when its last record has started, and a
+        /// caller that stops the chain may call it to run them anyway.
+        /// </summary>
+        public void OnFinish() {
             if (onFinish != null) {
                 onFinish();
             }
             // Handlers fire once; a restarted chain needs them subscribed again.
             onFinish = null;
+        }
+
+        public object Current {
+            get { return repeater != null ? repeater.Current : null; }
+        }
+
+        public bool MoveNext() {
+            if (repeater == null) {
+                repeater = CoroutineRepeater();
+            }
+            return repeater.MoveNext();
+        }
+
+        public void Reset() {
+            repeater = null;
         }
 
         /// <summary>

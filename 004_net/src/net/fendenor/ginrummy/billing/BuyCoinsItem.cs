@@ -53,7 +53,7 @@ namespace net.fendenor.ginrummy.billing
             {
                 transform.localPosition = Vector3.Lerp(initialPosition, new Vector3(0, transform.localPosition.y, 0), t);
             });
-            yield return ViewUtil.BaseCoroutine(move, 0.5f, null, null, null);
+            yield return ViewUtil.BaseCoroutine<object>(move, 0.5f, null, null, null);
         }
 
         void RefreshProductInfo()

@@ -1,4 +1,5 @@
 using System;
+using DG.Tweening;
 using net.fendenor.gaminglib.util;
 using UnityEngine;
 
@@ -71,6 +72,19 @@ namespace net.fendenor.ginrummy.extensions
         public static bool HasComponent<T>(this GameObject gameObject) where T : Component
         {
             return gameObject.GetComponent<T>() != null;
+        }
+
+        /// <summary>
+        /// True while an active tween has this transform as its target or id.
+        /// </summary>
+        public static bool DOIsTweening(this RectTransform rectTransform)
+        {
+            return DOTween.IsTweening(rectTransform);
+        }
+
+        public static bool IsTweening(this Transform transform)
+        {
+            return DOTween.IsTweening(transform);
         }
 
         /// <summary>

@@ -873,7 +873,7 @@ namespace net.fendenor.ginrummy.test
 			yield return null;
 		}
 
-        protected IEnumerator AssertActive(string path, bool isActive, float timeout = 20)
+        protected IEnumerator AssertActive(string path, bool isActive = true, float timeout = 20)
         {
 			Log ("AssertActive {0} isActive {1} timeout {2}", path, isActive, timeout);
 

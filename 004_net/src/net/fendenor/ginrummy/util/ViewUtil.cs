@@ -147,7 +147,7 @@ namespace net.fendenor.ginrummy.util {
 			/// Euler angles are lerped component by component, so going from 350 to 10 degrees
 			/// turns the long way round through 180.
 			/// </summary>
-			public static IEnumerator RotateCoroutine(GameObject target, Vector3 finalRotation, float duration, bool local = false, AnimationCurve interpolation = null, Action callback = null) {
+			public static IEnumerator RotateCoroutine(GameObject target, Vector3 finalRotation, float duration, bool local = false, AnimationCurve interpolation = null, Action callback = null, bool loop = false) {
 				PeakCoroutine rotate;
 				if(local) {
 					Vector3 initialRotation = target.transform.localEulerAngles;
@@ -160,7 +160,11 @@ namespace net.fendenor.ginrummy.util {
 						target.transform.eulerAngles = Vector3.Lerp(initialRotation, finalRotation, t);
 					};
 				}
-				yield return BaseCoroutine(rotate, duration, interpolation, callback);
+				// With loop set, the turn starts over from the initial rotation each time it ends,
+				// until the coroutine is stopped.
+				do {
+					yield return BaseCoroutine(rotate, duration, interpolation, callback);
+				} while(loop && duration > 0);
 			}
 
 			public static IEnumerator PathCoroutine(GameObject target, net.fendenor.gaminglib.bezier.BezierSpline path, float duration, AnimationCurve interpolation = null) {
@@ -173,8 +177,8 @@ namespace net.fendenor.ginrummy.util {
 				yield return BaseCoroutine(follow, duration, interpolation, callback);
 			}
 
-			// type of coroutine, total duration of animation, callback after
-			public static IEnumerator BaseCoroutine(PeakCoroutine coroutine, float duration, AnimationCurve interpolation = null, Action callback = null) {
+			// type of coroutine, total duration of animation (0.3 s unless given), callback after
+			public static IEnumerator BaseCoroutine(this PeakCoroutine coroutine, float duration = 0.3f, AnimationCurve interpolation = null, Action callback = null) {
 				float elapsedTime = 0;
 				
 				// A zero or negative duration applies the end state at once and finishes in the

@@ -34,13 +34,13 @@ namespace net.fendenor.ginrummy.wheeloffortune
             // Listens for the target scene and for the curtain scene; both are unregistered in
             // OnDestroy.
             this.Register(nextScene);
-            this.Register(SceneMeta.Type.CURTAIN);
+            this.Register(SceneMeta.Type.TRANSITION);
         }
 
         void OnDestroy()
         {
             this.Unregister(nextScene);
-            this.Unregister(SceneMeta.Type.CURTAIN);
+            this.Unregister(SceneMeta.Type.TRANSITION);
         }
 
         void Open()
@@ -67,7 +67,7 @@ namespace net.fendenor.ginrummy.wheeloffortune
         public void SceneLoaded(SceneMeta.Type type, float sceneLoadDuration)
         {
             // Curtain loaded: close it so it covers the screen while the target loads.
-            if (type.IsCurtain())
+            if (type.IsTransition())
             {
                 Close();
             }
@@ -90,7 +90,7 @@ namespace net.fendenor.ginrummy.wheeloffortune
 
         public void SceneShown(SceneMeta.Type type)
         {
-            if (type.IsCurtain())
+            if (type.IsTransition())
             {
                 // Once the curtain is shown, switch to the real target; the camera waits 1.2 s
                 // after placement.
@@ -137,7 +137,7 @@ namespace net.fendenor.ginrummy.wheeloffortune
             IDictionary<string, object> param = new Dictionary<string, object>();
             param.Add(targetSceneKey, sceneType);
             param.Add(preOpenActionKey, preopenAction);
-            GinCamera.SetScene(SceneMeta.Type.CURTAIN, param, OpenSceneCameraTranslation);
+            GinCamera.SetScene(SceneMeta.Type.TRANSITION, param, OpenSceneCameraTranslation);
         }
 
         private static System.Collections.IEnumerator OpenSceneCameraTranslation(Camera tCamera, SceneMeta sceneMeta)

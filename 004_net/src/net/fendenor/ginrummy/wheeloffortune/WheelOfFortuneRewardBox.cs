@@ -107,7 +107,7 @@ namespace net.fendenor.ginrummy.wheeloffortune
                 .Add(ViewUtil.ScaleCoroutine(gameObject, currentScale, initialScale, 0.25f)).StartCoroutine();
         }
         
-        public IEnumerator PositionAnimation(Vector2 targetPosition, float targetAngle, float duration, bool shouldWait)
+        public IEnumerator PositionAnimation(Vector2 targetPosition, float targetAngle, float duration, bool shouldWait = true)
         {
             var currentDuration = 0f;
             var rectTransform = GetComponent<RectTransform>();
@@ -218,7 +218,7 @@ namespace net.fendenor.ginrummy.wheeloffortune
             }
         }
 
-        public IEnumerator MagnetAnimation(float variant, float duration)
+        public IEnumerator MagnetAnimation(float variant = 0f, float duration = 4f)
         {
             var currentDuration = 0f;        
             var rectTransform = GetComponent<RectTransform>();
@@ -290,7 +290,7 @@ namespace net.fendenor.ginrummy.wheeloffortune
             }
         }
         
-        public IEnumerator CountdownAnimation(WheelOfFortuneRewards wofRewards, float duration)
+        public IEnumerator CountdownAnimation(WheelOfFortuneRewards wofRewards, float duration = 4f)
         {
             var currentDuration = 0f;
             var frameSkip = 0;
@@ -316,7 +316,7 @@ namespace net.fendenor.ginrummy.wheeloffortune
             wofRewards.SetChipReward(0, chipAmount, false);
         }
         
-        public IEnumerator InfoBubbleAnimation(float duration)
+        public IEnumerator InfoBubbleAnimation(float duration = 0.5f)
         {
             var currentDuration = 0f;
             var rectTransform = infoBubble.GetComponent<RectTransform>();

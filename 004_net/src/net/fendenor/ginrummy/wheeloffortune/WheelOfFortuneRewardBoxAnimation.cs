@@ -174,11 +174,11 @@ namespace net.fendenor.ginrummy.wheeloffortune
 			WheelOfFortuneRewards component = base.gameObject.GetComponent<WheelOfFortuneRewards>();
 			GameObject gameObject = GenerateBox(chipRewardInitialPosition);
 			WheelOfFortuneRewardBox component2 = gameObject.GetComponent<WheelOfFortuneRewardBox>();
-			component2.SetChipReward(showEarnedLabel: false, chipReward);
+			component2.SetChipReward(isMultiplied: false, chipReward);
 			component.SetChipReward(chipReward, component2.chipAmount, false);
 			GameObject rightBox = GenerateBox(boostRewardInitialPosition);
 			WheelOfFortuneRewardBox component3 = rightBox.GetComponent<WheelOfFortuneRewardBox>();
-			component3.SetBoosterReward(showBounceParticle: true);
+			component3.SetBoosterReward(isWinned: true);
 			component.SetBoosterReward(boosterReward, component3.booster, false);
 			rightBox.GetComponent<RectTransform>().localScale = GinRummyConstants.VECTOR_ZERO;
 			RectTransform handParentTransform = handSwipeParent.GetComponent<RectTransform>();
@@ -214,8 +214,8 @@ namespace net.fendenor.ginrummy.wheeloffortune
 			// the second spin replaces it.
 			CoroutineChain coroutineChain = CoroutineChain.StartChain(StartCoroutine).Parallel(component2.PositionAnimation(middleLeftPosition, 5f, 0.7f)).Delay(0.3f)
 				.Add(component3.PositionAnimation(middleRightPosition, -5f, 0.7f))
-				.Parallel(component2.StartFloatAnimation(isLeft: true))
-				.Parallel(component3.StartFloatAnimation(isLeft: false))
+				.Parallel(component2.StartFloatAnimation(left: true))
+				.Parallel(component3.StartFloatAnimation(left: false))
 				.Delay(2f)
 				.Parallel(component3.StopFloatAnimation())
 				.Add(component3.ShakeAnimation(0.6f))
@@ -244,19 +244,19 @@ namespace net.fendenor.ginrummy.wheeloffortune
 			WheelOfFortuneRewards component = base.gameObject.GetComponent<WheelOfFortuneRewards>();
 			GameObject gameObject = GenerateBox(chipRewardInitialPosition);
 			WheelOfFortuneRewardBox component2 = gameObject.GetComponent<WheelOfFortuneRewardBox>();
-			component2.SetChipReward(showEarnedLabel: false, chipReward);
+			component2.SetChipReward(isMultiplied: false, chipReward);
 			component.SetChipReward(chipReward, component2.chipAmount, false);
 			RectTransform component3 = gameObject.GetComponent<RectTransform>();
 			GameObject gameObject2 = GenerateBox(boostRewardInitialPosition);
 			WheelOfFortuneRewardBox component4 = gameObject2.GetComponent<WheelOfFortuneRewardBox>();
-			component4.SetBoosterReward(showBounceParticle: true);
+			component4.SetBoosterReward(isWinned: true);
 			component.SetBoosterReward(boosterReward, component4.booster, false);
 			gameObject2.GetComponent<RectTransform>().localScale = GinRummyConstants.VECTOR_ZERO;
 			// This box starts hidden and is shown by the side merge, replacing the chip and
 			// booster boxes at middleRightPosition.
 			GameObject gameObject3 = GenerateBox(middleRightPosition);
 			WheelOfFortuneRewardBox component5 = gameObject3.GetComponent<WheelOfFortuneRewardBox>();
-			component5.SetChipReward(showEarnedLabel: true, earnedChips);
+			component5.SetChipReward(isMultiplied: true, earnedChips);
 			component.SetChipReward(earnedChips, component5.chipAmount, false);
 			gameObject3.SetActive(false);
 			RectTransform component6 = gameObject3.GetComponent<RectTransform>();
@@ -268,7 +268,7 @@ namespace net.fendenor.ginrummy.wheeloffortune
 			// The total shown is this spin's earned chips plus the first spin's chip reward. For
 			// example, 500 earned plus a 1000 first-spin reward shows 1500.
 			long chipAmount = earnedChips + firstSpinChipReward;
-			component7.SetChipReward(showEarnedLabel: true, chipAmount);
+			component7.SetChipReward(isMultiplied: true, chipAmount);
 			component.SetChipReward(chipAmount, component7.chipAmount, false);
 			gameObject4.SetActive(false);
 			CoroutineChain coroutineChain = CoroutineChain.StartChain(StartCoroutine).Add(component2.PositionAnimation(middleRightPosition, -5f, 0.7f, false)).Delay(0.1f)
@@ -288,13 +288,13 @@ namespace net.fendenor.ginrummy.wheeloffortune
 			WheelOfFortuneRewards component = base.gameObject.GetComponent<WheelOfFortuneRewards>();
 			GameObject gameObject = GenerateBox(chipRewardInitialPosition);
 			WheelOfFortuneRewardBox component2 = gameObject.GetComponent<WheelOfFortuneRewardBox>();
-			component2.SetChipReward(showEarnedLabel: false, chipReward);
+			component2.SetChipReward(isMultiplied: false, chipReward);
 			component.SetChipReward(chipReward, component2.chipAmount, false);
 			RectTransform component3 = gameObject.GetComponent<RectTransform>();
 			component3.localScale = GinRummyConstants.VECTOR_ZERO;
 			GameObject gameObject2 = GenerateBox(boostRewardInitialPosition);
 			WheelOfFortuneRewardBox component4 = gameObject2.GetComponent<WheelOfFortuneRewardBox>();
-			component4.SetBoosterReward(showBounceParticle: true);
+			component4.SetBoosterReward(isWinned: true);
 			component.SetBoosterReward(boosterReward, component4.booster, false);
 			RectTransform component5 = gameObject2.GetComponent<RectTransform>();
 			component5.localScale = GinRummyConstants.VECTOR_ZERO;
@@ -303,7 +303,7 @@ namespace net.fendenor.ginrummy.wheeloffortune
 			// Without a multiplier, the second-spin chips are added straight to the first-spin
 			// chips.
 			long chipAmount = chipReward + firstSpinChipReward;
-			component6.SetChipReward(showEarnedLabel: true, chipAmount);
+			component6.SetChipReward(isMultiplied: true, chipAmount);
 			component.SetChipReward(chipAmount, component6.chipAmount, false);
 			gameObject3.SetActive(false);
 			RectTransform component7 = gameObject3.GetComponent<RectTransform>();
@@ -333,16 +333,16 @@ namespace net.fendenor.ginrummy.wheeloffortune
 			WheelOfFortuneRewards component = base.gameObject.GetComponent<WheelOfFortuneRewards>();
 			GameObject gameObject = GenerateBox(chipRewardInitialPosition);
 			WheelOfFortuneRewardBox component2 = gameObject.GetComponent<WheelOfFortuneRewardBox>();
-			component2.SetChipReward(showEarnedLabel: false, chipReward);
+			component2.SetChipReward(isMultiplied: false, chipReward);
 			component.SetChipReward(chipReward, component2.chipAmount, false);
 			GameObject gameObject2 = GenerateBox(boostRewardInitialPosition);
 			WheelOfFortuneRewardBox component3 = gameObject2.GetComponent<WheelOfFortuneRewardBox>();
-			component3.SetBoosterReward(showBounceParticle: true);
+			component3.SetBoosterReward(isWinned: true);
 			component.SetBoosterReward(boosterReward, component3.booster, false);
 			gameObject2.GetComponent<RectTransform>().localScale = GinRummyConstants.VECTOR_ZERO;
 			GameObject gameObject3 = GenerateBox(middleCollidePosition);
 			WheelOfFortuneRewardBox component4 = gameObject3.GetComponent<WheelOfFortuneRewardBox>();
-			component4.SetChipReward(showEarnedLabel: true, earnedChips);
+			component4.SetChipReward(isMultiplied: true, earnedChips);
 			component.SetChipReward(earnedChips, component4.chipAmount, false);
 			gameObject3.SetActive(false);
 			Action temp = delegate
@@ -365,7 +365,7 @@ namespace net.fendenor.ginrummy.wheeloffortune
 			WheelOfFortuneRewards component = base.gameObject.GetComponent<WheelOfFortuneRewards>();
 			GameObject gameObject = GenerateBox(chipRewardInitialPosition);
 			WheelOfFortuneRewardBox component2 = gameObject.GetComponent<WheelOfFortuneRewardBox>();
-			component2.SetChipReward(showEarnedLabel: false, chipReward);
+			component2.SetChipReward(isMultiplied: false, chipReward);
 			component.SetChipReward(chipReward, component2.chipAmount, false);
 			GameObject gameObject2 = GenerateBox(boostRewardInitialPosition);
 			WheelOfFortuneRewardBox rightBoxScript = gameObject2.GetComponent<WheelOfFortuneRewardBox>();
@@ -505,8 +505,8 @@ namespace net.fendenor.ginrummy.wheeloffortune
 			Vector2 destination = new Vector2(middleCollidePosition.x - num, middleCollidePosition.y);
 			Vector2 destination2 = new Vector2(middleCollidePosition.x + num, middleCollidePosition.y);
 			float num2 = 0.4f;
-			CoroutineChain coroutineChain = CoroutineChain.StartChain(StartCoroutine).Parallel(leftBox.CollideAnimation(destination, 0.5f, isLeft: true))
-				.Parallel(rightBox.CollideAnimation(destination2, 0.5f, isLeft: false))
+			CoroutineChain coroutineChain = CoroutineChain.StartChain(StartCoroutine).Parallel(leftBox.CollideAnimation(destination, 0.5f, left: true))
+				.Parallel(rightBox.CollideAnimation(destination2, 0.5f, left: false))
 				.Delay(0.5f - num2)
 				.Parallel(FireworkAnimation())
 				.Parallel(CoinAnimation(7f, boosterParticle))
