@@ -65,6 +65,11 @@ namespace UnityEngine.Networking
             get { return m_Result == null ? 0 : m_Result.Code; }
         }
 
+        public bool isNetworkError
+        {
+            get { return m_Result != null && m_Result.NetworkError; }
+        }
+
         public string error
         {
             get { return m_Result == null ? null : m_Result.Error; }

@@ -10,7 +10,7 @@ namespace Wellezo.Core.ErrorHandling
     /// </summary>
     public static class Preconditions
     {
-        public static bool True(bool condition, string message, params object[] args)
+        public static bool True(bool condition, string message = null, params object[] args)
         {
             if (!condition)
             {

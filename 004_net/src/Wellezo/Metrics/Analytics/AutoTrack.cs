@@ -15,7 +15,7 @@ namespace Wellezo.Metrics.Analytics
 		{
 		}
 
-		internal static AutoTrack Create(AnalyticsService service) 
+		internal static AutoTrack Create(AnalyticsServiceBase service) 
 		{
 			return new AutoTrack();
 		}

@@ -285,7 +285,7 @@ namespace net.fendenor.ginrummy {
 
         private void SendAdPerformanceEvent(string state) {
             Taxonomy taxonomy = new Taxonomy("rewarded", "daily_bonus", "inbox", state, zTrackHelper.GetUserChipGemLevel());
-            zTrackManager.SendAdPerformanceEvent(taxonomy);
+            zTrackManager.SendAdPerformanceEvent(taxonomy, string.Empty);
         }
 
         private void SendOfferEvent(ExclusiveOfferData data, string state) {

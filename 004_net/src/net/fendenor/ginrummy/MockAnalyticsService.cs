@@ -21,5 +21,9 @@ namespace net.fendenor.ginrummy
 		{
 			return string.Empty;
 		}
+
+		public void SendEvent (string eventName, string level, string value, string step = null, string id = null, string type = null, string customData = null)
+		{
+		}
 	}
 }

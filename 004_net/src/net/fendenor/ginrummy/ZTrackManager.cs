@@ -83,7 +83,7 @@ namespace net.fendenor.ginrummy
             Track= new TrackPackage(ServicesCommon, ihb, Net, dispatcher, unityPrefs, Application.persistentDataPath);
 
             var trackService = new DravalinTrackServiceAdapter(ServicesCommon.Client, Track.Service);
-            var env = isProductionServer ? Environment.PROD : Environment.DEV;
+            var env = isProductionServer ? Environment.Production : Environment.Development;
             var settingsAnalytics = new AnalyticsSettings.Builder(wellezoAppId, BuildInfo.BuildNumber)
             {
                 Environment = env
@@ -224,7 +224,7 @@ namespace net.fendenor.ginrummy
             {
                 var taxonomy = new Taxonomy(DeviceInfo.OperatingSystem, DeviceInfo.Platform.ToString(),
                     DeviceInfo.DeviceModel ,pair.Key, BuildInfo.BuildNumber);
-                Track.BatchedService.LogAssociate("adjust_device_tracking", pair.Value, taxonomy, adid:com.adjust.sdk.Adjust.getAdid());
+                Track.BatchedService.LogAssociate("adjust_device_tracking", pair.Value, taxonomy, value4:com.adjust.sdk.Adjust.getAdid());
             }
         }
 

@@ -11,7 +11,7 @@ namespace Wellezo.Metrics.Analytics.Adapters
     {
         #region Event Concept 1: Count Event
 
-        public abstract void LogCount(string counter, int value, Taxonomy taxonomy, string attribute, Action onSuccess);
+        public abstract void LogCount(string counter, int value, Taxonomy taxonomy, string attribute, Action onSuccess = null);
 
         /// <summary>
         /// Same as the overload above, but the count is attributed from overrideFromTime instead of

@@ -1,5 +1,6 @@
 using System;
 using com.adjust.sdk;
+using net.fendenor.analytics;
 using net.fendenor.gaminglib.build;
 using net.fendenor.gaminglib.logger;
 using net.fendenor.gaminglib.util;
@@ -112,6 +113,24 @@ namespace net.fendenor.ginrummy.analytics
 			{
 				PlayerPrefs.SetInt(key, 1);
 			}
+		}
+
+		/// <summary>
+		/// Level and value that are missing or not whole numbers that fit an int go out empty.
+		/// </summary>
+		public void SendEvent(string eventName, string level, string value, string step = null, string id = null, string type = null, string customData = null)
+		{
+			AnalyticsFacade.Instance.SendEvent(eventName, ParseInt(level), ParseInt(value), step, id, type, customData);
+		}
+
+		private static int? ParseInt(string text)
+		{
+			int number;
+			if (int.TryParse(text, out number))
+			{
+				return number;
+			}
+			return null;
 		}
 
 		private void SendPostInstallEvent()

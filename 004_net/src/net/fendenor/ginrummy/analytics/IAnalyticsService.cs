@@ -11,5 +11,9 @@ namespace net.fendenor.ginrummy.analytics
     /// </summary>
     void TrackEvent(string key, string amount = null, string currency = null, string transactionId = null, bool onlyFirstTime = false);
     string GetDeepLinkUrl();
+    /// <summary>
+    /// Sends a named event to the analytics facade; level and value are whole numbers as text.
+    /// </summary>
+    void SendEvent(string eventName, string level, string value, string step = null, string id = null, string type = null, string customData = null);
   }
 }
