@@ -194,7 +194,7 @@ namespace net.fendenor.ginrummy
             developerPayload.productId = proxyProduct.Identifier;
             developerPayload.campaignName = Campaign.Type.not_enough_coins_for_next_bet.ToString();
             startPurchaseProductSignal.Dispatch(developerPayload);
-            LoadingWidget.Add(buyButton.gameObject, new Vector2(50, 50), 30f, buttonText.gameObject);
+            LoadingWidget.Add(buyButton.gameObject, new Vector2(50, 50), 30f, new GameObject[] { buttonText.gameObject });
             SendOfferEvent("click");
         }
 
@@ -220,7 +220,7 @@ namespace net.fendenor.ginrummy
                     gameObject.SetActive(true);
                     gameObject.transform.SetAsLastSibling();
                 })
-                .Add(ViewUtil.BaseCoroutine(slideCoroutine, 0.3f, endAction: endSlideAction))
+                .Add(ViewUtil.BaseCoroutine(slideCoroutine, 0.3f, callback: endSlideAction))
                 .Add(() =>
                 {
                     countdownCoroutine = Countdown(expireDuration);
@@ -255,7 +255,7 @@ namespace net.fendenor.ginrummy
             };
 
             CoroutineChain.StartChain(StartCoroutine)
-                .Add(ViewUtil.BaseCoroutine(scaleCoroutine, 0.3f, endAction: endScaleAction))
+                .Add(ViewUtil.BaseCoroutine(scaleCoroutine, 0.3f, callback: endScaleAction))
                 .Add(() =>
                 {
                     Destroy(gameObject);

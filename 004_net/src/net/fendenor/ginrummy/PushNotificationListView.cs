@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using net.fendenor.gaminglib.logger;
 using net.fendenor.gaminglib.util;
+using net.fendenor.ginrummy.extensions;
 using Wellezo.GinRummyPlus.Analytics;
 using strange.extensions.mediation.impl;
 using TMPro;
@@ -214,7 +215,7 @@ namespace net.fendenor.ginrummy
         {
             // Waits for the opening scale so the list does not fill while the panel is still
             // growing.
-            if (container.IsTweening())
+            if (DOTween.IsTweening(container))
             {
                 yield return new WaitForSeconds(scaleDuration);
             }
@@ -227,7 +228,7 @@ namespace net.fendenor.ginrummy
         
         private IEnumerator SaveAfterPanelClosed(string userIDs)
         {
-            if (container.IsTweening())
+            if (DOTween.IsTweening(container))
             {
                 yield return new WaitForSeconds(scaleDuration);
             }
