@@ -124,7 +124,7 @@ namespace net.fendenor.gaminglib.navigation
 					? DefaultCameraTranslation (originPosition, targetPosition, originRotation, targetRotation,
 						duration, lookAt, fov)
 					: translation.Invoke (originPosition, targetPosition, originRotation, targetRotation,
-						duration, lookAt);
+						duration, lookAt, fov);
 				yield return StartCoroutine (ct);
 			}
 			inProgressScreenTransition = null;

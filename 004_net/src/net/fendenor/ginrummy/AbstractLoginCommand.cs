@@ -42,7 +42,7 @@ namespace net.fendenor.ginrummy {
                 userModel.LoadUser(response.user);
                 userModel.friends = response.friends;
                 userModel.SortFriendList();
-                appModel.dailyBonus = response.dailyBonusPrint;
+                appModel.dailyBonusData = response.dailyBonusPrint;
                 lobbyModel.Rooms = response.rooms;
 
                 loginSuccessSignal.Dispatch(loginType, response);

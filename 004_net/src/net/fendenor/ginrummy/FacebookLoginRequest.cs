@@ -10,5 +10,6 @@ namespace net.fendenor.ginrummy
 	public class FacebookLoginRequest : LoginRequest
 	{
 		public string accessToken;
+		public string name;
 	}
 }

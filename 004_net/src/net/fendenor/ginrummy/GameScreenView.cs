@@ -290,7 +290,7 @@ namespace net.fendenor.ginrummy
 				hud.opponentPlayerView.UpdateOpponent(true);
 
                 if (gameModel.questEventResponse != null && gameModel.questEventResponse.isSuccess() ) {
-                    WheelPanelButton.SetQuestComplete(gameModel.questEventResponse.CompleteFreeSpinQuestCount, gameModel.questEventResponse.CompleteBoostSpinQuestCount);
+                    WheelPanelButton.SetQuestComplete(gameModel.questEventResponse.CompleteFreeSpinQuestCount, gameModel.questEventResponse.CompleteBoostSpinQuestCount, false);
                 }
 
 
@@ -300,7 +300,7 @@ namespace net.fendenor.ginrummy
                 // other case the profile is redrawn without animation.
                 if (mediator.retainedCoinAnimation == null || !sceneType.IsMeld())
                 {
-                    hud.profileView.UpdateProfile(0);
+                    hud.profileView.UpdateProfile(0, true);
                 }
                 else
                 {

@@ -24,6 +24,7 @@ namespace net.fendenor.ginrummy
 		public TournamentDetails tournament;
 		public UserAgreement legal;
 		public UserChest[] userChests;
+		public DailyBonusData dailyBonusPrint;
 
 		public bool HasFriends()
 		{

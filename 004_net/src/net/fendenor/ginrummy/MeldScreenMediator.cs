@@ -244,12 +244,12 @@ namespace net.fendenor.ginrummy
 			UserHandData opponentHand = roundFinishResponse.roundResult.hands[tableOpponentPosition];
 
 			UserMeldData playerMeldData = new UserMeldData(
-				meldGroups: GetMeldGroups(playerHand, GetPlayerCard),
+				validPiles: GetMeldGroups(playerHand, GetPlayerCard),
 				leftCards: GetLeftCards(playerHand, GetPlayerCard),
 				removedCards: GetRemovedCards(playerHand, GetPlayerCard));
 
 			UserMeldData opponentMeldData = new UserMeldData(
-				meldGroups: GetMeldGroups(opponentHand, GetOpponentCard),
+				validPiles: GetMeldGroups(opponentHand, GetOpponentCard),
 				leftCards: GetLeftCards(opponentHand, GetOpponentCard),
 				removedCards: GetRemovedCards(opponentHand, GetOpponentCard));
 
@@ -687,7 +687,7 @@ namespace net.fendenor.ginrummy
 					if (gameModel.endGameResponse.winner.Equals(gameModel.Player.uid.ToString()))
 					{
 						audioManager.PlaySfx("Jackpot won");
-						jackpotChain = view.jackpotAnimation.GetJackpotAnimationChain(safeChips);
+						jackpotChain = view.jackpotAnimation.GetJackpotAnimationChain(safeChips, true);
 					}
 					else
 					{

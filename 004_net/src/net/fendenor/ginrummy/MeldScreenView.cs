@@ -119,7 +119,7 @@ namespace net.fendenor.ginrummy {
 			if (type.IsMeld()) {
 				this.mediator.unloading = false;
 				FadeInUI();
-				this.mediator.gameModel.StateMachine.HandleEvent(event_type: util.statemachine.FsmEvent.APP_MELD_ANIM_START);
+				this.mediator.gameModel.StateMachine.HandleEvent(evt: util.statemachine.FsmEvent.APP_MELD_ANIM_START);
 			}
 		}
 

@@ -353,7 +353,7 @@ namespace net.fendenor.ginrummy
             animationObject.name = "ParentHandAnimation";
             // The position is set before parenting with worldPositionStays false, so it becomes
             // the local position under the canvas.
-            animationObject.transform.position = tutorialAnimation.position;
+            animationObject.transform.position = tutorialAnimation.offset;
             animObj.transform.SetParent(animationObject.gameObject.transform, false);
             animationObject.transform.SetParent(parentCanvas.gameObject.transform, false);
         }
@@ -413,7 +413,7 @@ namespace net.fendenor.ginrummy
             // The message sits at 43% of the canvas height above centre. For a 1080-high canvas
             // that is y = 464.4.
             var tutorialText = new TutorialText("TAP TO \"PLAY NOW\" TO START A GAME.", ViewUtil.GetCanvasSize() * new Vector2(0.0f, 0.43f));
-            var tutorialAnimation = new TutorialAnimation(AnimationType.Tap, new Vector2(40, -210));
+            var tutorialAnimation = new TutorialAnimation(AnimationType.Tap, null, new Vector2(40, -210));
             var tutorialComponents = new TutorialComponents(new GameObject[] { playNowButton, playText }, lobbyRoomCanvas, lobbyRoomCanvas);
             ShowTutorial(tutorialComponents, tutorialAnimation, tutorialText, TutorialType.PlayNow);
             lobbyModel.IsPlayNowTutorialActive = true;
@@ -435,7 +435,7 @@ namespace net.fendenor.ginrummy
             if (isFirstTurnTutorialDisplayed)
                 return;
             var tutorialText = new TutorialText("TAP TO \"PASS\" or \"FACE UP CARD\" TO COMPLETE YOUR FIRST TURN.", ViewUtil.GetCanvasSize() * new Vector2(0.0f, 0.43f));
-            var tutorialAnimation = new TutorialAnimation(AnimationType.None, new Vector2());
+            var tutorialAnimation = new TutorialAnimation(AnimationType.None, null, new Vector2());
             var tutorialComponents = new TutorialComponents(new GameObject[] {pile, passButton}, gameForegroundCanvas, gameBackgroundCanvas);
             ShowTutorial(tutorialComponents, tutorialAnimation, tutorialText, TutorialType.FirstTurn);
         }
@@ -447,7 +447,7 @@ namespace net.fendenor.ginrummy
             var isPileEnabled = pileScript.isEnabled;
             var cardPickMessage = isPileEnabled ? "TAP TO \"FACE UP CARD\" or \"FACE DOWN CARD\"" : "TAP TO \"FACE DOWN CARD\"";
             var tutorialText = new TutorialText(cardPickMessage, ViewUtil.GetCanvasSize() * new Vector2(0.0f, 0.43f));
-            var tutorialAnimation = new TutorialAnimation(AnimationType.SwipeDown, new Vector2());
+            var tutorialAnimation = new TutorialAnimation(AnimationType.SwipeDown, null, new Vector2());
             var gameObjects = isPileEnabled ? new[] {pile, deck} : new[] {deck};
             var tutorialComponents = new TutorialComponents(gameObjects, gameForegroundCanvas, gameBackgroundCanvas);
             ShowTutorial(tutorialComponents, tutorialAnimation, tutorialText, TutorialType.CardPick);
@@ -532,7 +532,7 @@ namespace net.fendenor.ginrummy
             if (!isCardPickedInCurrentTurn)
                 yield break;
             var tutorialText = new TutorialText("DRAG & DROP A CARD TO DISCARD.", ViewUtil.GetCanvasSize() * new Vector2(0.0f, 0.43f));
-            var tutorialAnimation = new TutorialAnimation(AnimationType.SwipeUp, new Vector2());
+            var tutorialAnimation = new TutorialAnimation(AnimationType.SwipeUp, null, new Vector2());
             var tutorialComponents = new TutorialComponents(new[] { pile, deck, pileScript.hand.gameObject }, gameForegroundCanvas, gameBackgroundCanvas);
             ShowTutorial(tutorialComponents, tutorialAnimation, tutorialText, TutorialType.CardThrow);
         }
@@ -572,7 +572,7 @@ namespace net.fendenor.ginrummy
             // cancels it through StopCardDragWait.
             yield return new WaitForSeconds(2.0f);
             var tutorialText = new TutorialText("TAP AND SWIPE RIGHT OR LEFT TO SORT YOUR CARDS.", ViewUtil.GetCanvasSize() * new Vector2(0.0f, 0.43f));
-            var tutorialAnimation = new TutorialAnimation(AnimationType.SwipeHorizontally, new Vector2());
+            var tutorialAnimation = new TutorialAnimation(AnimationType.SwipeHorizontally, null, new Vector2());
             var tutorialComponents = new TutorialComponents(new[] { runButtonObject, groupButtonObject }, gameForegroundCanvas, gameBackgroundCanvas);
             ShowTutorial(tutorialComponents, tutorialAnimation, tutorialText, TutorialType.CardDrag);
         }

@@ -361,7 +361,7 @@ namespace net.fendenor.ginrummy
             gameView.shuffle.SetActive(true);
             gameView.StartShuffle(true);
             
-            var obj = new TutorialComponents(new GameObject[] { gameView.hand.gameObject, gameView.deck.gameObject, gameView.pile.gameObject }, gameHud.overlayCanvas);
+            var obj = new TutorialComponents(new GameObject[] { gameView.hand.gameObject, gameView.deck.gameObject, gameView.pile.gameObject }, gameHud.overlayCanvas, null);
             foreach (var tObject in obj.frontObjects)
             {
                 SetTutorialObject(tObject, obj.frontObjectCanvas);

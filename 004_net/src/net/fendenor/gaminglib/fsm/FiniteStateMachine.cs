@@ -63,14 +63,14 @@ namespace net.fendenor.gaminglib.fsm
 		{
 			if (logger != null)
 			{
-				logger.I(string.Format("FSM : Rollback : {0} -> {1}", currentState, previousState), null, null);
+				logger.I(string.Format("FSM : Rollback : {0} -> {1}", currentState, previousState));
 			}
 
 			currentState = previousState;
 			NotifyOnStateChangeListener();
 		}
 
-		public void AddTransition(TState from, TEvent evt, TState to, Action action)
+		public void AddTransition(TState from, TEvent evt, TState to, Action action = null)
 		{
 			Transition<TState, TEvent> newTransition = NewTransition(@from, evt, to);
 			actions.Add(newTransition, action);
@@ -117,7 +117,7 @@ namespace net.fendenor.gaminglib.fsm
 			else if (logger != null)
 			{
 				// State was already updated, so both placeholders print the target state.
-				logger.I(string.Format("FSM : Action not found : {0} -> {1} : [{2}]", State, transition.to, evt), null, null);
+				logger.I(string.Format("FSM : Action not found : {0} -> {1} : [{2}]", State, transition.to, evt));
 			}
 
 			return State;
@@ -172,7 +172,7 @@ namespace net.fendenor.gaminglib.fsm
 			{
 				if (logger != null)
 				{
-					logger.E(string.Format("Transition not found for event {0} from state {1}", evt, this.State), null, null);
+					logger.E(string.Format("Transition not found for event {0} from state {1}", evt, this.State));
 				}
 			}
 
@@ -192,7 +192,7 @@ namespace net.fendenor.gaminglib.fsm
 			{
 				if (args == null)
 				{
-					logger.I(string.Format("FSM : {0} -> {1} : [{2}]", State, transition.to, evt), null, null);
+					logger.I(string.Format("FSM : {0} -> {1} : [{2}]", State, transition.to, evt));
 					return;
 				}
 
@@ -206,7 +206,7 @@ namespace net.fendenor.gaminglib.fsm
 						commaSeparatedArgs.Append(", ");
 					}
 				}
-				logger.I(string.Format("FSM : {0} -> {1} : [{2}] args({3})", State, transition.to, evt, commaSeparatedArgs.ToString()), null, null);
+				logger.I(string.Format("FSM : {0} -> {1} : [{2}] args({3})", State, transition.to, evt, commaSeparatedArgs.ToString()));
 			}
 		}
 

@@ -18,7 +18,7 @@ namespace net.fendenor.ginrummy.commands {
 		public IPopupManager PopupManager { get; set; }
 
 		public override void Execute() {
-			GameObject gameStartPopup = this.PopupManager.GetActiveGameStartPopup();
+			GameStartPopup gameStartPopup = this.PopupManager.GetActiveGameStartPopup();
 			if (gameStartPopup != null) {
 				opponentReadyToStartSignal.Dispatch(opponentReadyToStartResponse);
 			} else {	

@@ -329,10 +329,10 @@ namespace net.fendenor.ginrummy.game
 			}
 			view.HideKnockButton ();
 			view.HideGinButton ();
-			// Knock and Gin are offered only in the throw phase of the main hand, from turn 3 on,
+			// Knock and Gin are offered only in the throw phase, while no card is being dragged, from turn 3 on,
 			// because the first two turns are pass/pick turns.
 			if (state == FsmState.MY_TURN_THROW
-			    && gameModel.HandState == HandState.MAIN
+			    && gameModel.HandState == HandState.STABLE
 			    && gameModel.turnInfo != null
 			    && gameModel.turnInfo.turnId >= 3
 			   ) {
@@ -1164,11 +1164,11 @@ namespace net.fendenor.ginrummy.game
 				gameModel.GameState = FsmState.WAITING_ROUND_FINISH;
 			} else if (gameModel.turnInfo.currentPlayerId == userModel.user.uid) {
 				// Holding 11 cards means the pick is already done and only the throw is left, so
-				// this check has to come before the PASS_TIME check.
+				// this check has to come before the FIRST_CARD_TAKE check.
 				if (gameModel.userHand.Count == 11) {
 					gameModel.GameState = FsmState.MY_TURN_THROW;
 					HandlePlayerPickedCard ();
-				} else if (gameModel.turnInfo.TurnState == TurnInfo.State.PASS_TIME) {
+				} else if (gameModel.turnInfo.TurnState == TurnInfo.State.FIRST_CARD_TAKE) {
 					gameModel.GameState = FsmState.MY_TURN_PASS;
 					HandleMyTurnFirstCardTake ();
 				} else {

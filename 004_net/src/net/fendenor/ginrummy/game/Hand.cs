@@ -451,9 +451,9 @@ namespace net.fendenor.ginrummy.game
                 {
                     continue;
                 }
-                // Only cards whose highlight ranks below SKIP are listed and counted; a throwCard
-                // of -1 excludes nothing.
-                if (card.Highlight < CardModel.HighlightType.SKIP)
+                // Only deadwood, the cards whose highlight ranks below YELLOW (the first meld
+                // colour), is listed and counted; a throwCard of -1 excludes nothing.
+                if (card.Highlight < CardModel.HighlightType.YELLOW)
                 {
                     cardIdList.Add(card.RawIndex);
                     value += card.Value;

@@ -11,7 +11,7 @@ namespace net.fendenor.ginrummy.game {
 
         /// <summary>
         /// Melds come before unmatched cards; same-type melds order by first card rank, and mixed
-        /// SET/RUN order follows the preferred type given to the constructor.
+        /// GROUP/RUN order follows the preferred type given to the constructor.
         /// </summary>
         public int Compare(Set left, Set right) {
             if (left.type != Set.Type.NONE && right.type == Set.Type.NONE)
@@ -21,18 +21,18 @@ namespace net.fendenor.ginrummy.game {
             if (left.type == right.type && left.type != Set.Type.NONE)
                 return (int)left.cards[0].Rank - (int)right.cards[0].Rank;
 
-            if (type == Set.Type.SET) {
-                if (left.type == Set.Type.SET && right.type == Set.Type.RUN) {
+            if (type == Set.Type.GROUP) {
+                if (left.type == Set.Type.GROUP && right.type == Set.Type.RUN) {
                     return -1;
                 }
-                if (left.type == Set.Type.RUN && right.type == Set.Type.SET) {
+                if (left.type == Set.Type.RUN && right.type == Set.Type.GROUP) {
                     return 1;
                 }
             } else if (type == Set.Type.RUN) {
-                if (left.type == Set.Type.RUN && right.type == Set.Type.SET) {
+                if (left.type == Set.Type.RUN && right.type == Set.Type.GROUP) {
                     return -1;
                 }
-                if (left.type == Set.Type.SET && right.type == Set.Type.RUN) {
+                if (left.type == Set.Type.GROUP && right.type == Set.Type.RUN) {
                     return 1;
                 }
             }

@@ -109,7 +109,7 @@ namespace net.fendenor.ginrummy.meld
                     MeldGroup meld = opponent.validPiles[j];
                     // A set accepts any card of the same rank. Comparing against the first card is
                     // enough because all of a set's cards share one rank.
-                    if (meld.type == Set.Type.SET)
+                    if (meld.type == Set.Type.GROUP)
                     {
                         if (card.Rank == meld.groupCards[0].Rank)
                         {

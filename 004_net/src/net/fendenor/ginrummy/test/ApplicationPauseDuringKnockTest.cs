@@ -30,14 +30,14 @@ namespace net.fendenor.ginrummy.test
                 ClickButton("Rookies/UI Images/Play Now", 50),
                 WaitForGameScreen(30),
                 
-                AssertActive("PassButton", expectedActive: true, timeout: 30),
+                AssertActive("PassButton", isActive: true, timeout: 30),
 
                 //Knock Turn
                 PickFromPileAndThrow(9,15),
                 PickFromPileWithTimeout(10, 30),
                 ClickButton("GroupSortButton", 50),
                 ClickButton("Gin Button", 50),
-                AssertActive("PassButton", expectedActive: true, timeout: 60),
+                AssertActive("PassButton", isActive: true, timeout: 60),
                 
                 AssertTopPileCard(24, 30),
                 CheckDeckStackCount(31, 10),
