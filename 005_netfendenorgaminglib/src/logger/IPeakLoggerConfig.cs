@@ -1,8 +1,7 @@
 namespace net.fendenor.gaminglib.logger
 {
     public enum LogFileType{
-        IAP = 0,
-        BILLING_LOG,
+        Iap = 0,
     }
 
     /// <summary>
