@@ -15,7 +15,7 @@ namespace net.fendenor.ginrummy {
             loginResponseSignal.AddListener(OnLoginEstablished);
             var req = new GuestLoginRequest {
                 secret = appModel.hash,
-                uid = userModel.userId,
+                uid = userModel.UserId,
                 guestToken = "111111"
             };
 
