@@ -35,12 +35,12 @@ namespace net.fendenor.ginrummy
 		}
 
 		/// <summary>
-		/// Returns true only for JackpotGemUse after a Yes with the box checked; every other state
-		/// always returns false.
+		/// Returns true only for JackpotDontAskAgainState after a Yes with the box checked; every
+		/// other state always returns false.
 		/// </summary>
 		public static bool ConfirmStateAlreadyChecked(ConfirmState confirmState)
 		{
-			if (confirmState == ConfirmState.JackpotGemUse)
+			if (confirmState == ConfirmState.JackpotDontAskAgainState)
 			{
 				return PlayerPrefs.GetInt(jackpotDontAskAgainStatePlayerPrefsKey, 0) == 1;
 			}
