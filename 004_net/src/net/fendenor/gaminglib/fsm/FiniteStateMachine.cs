@@ -70,7 +70,7 @@ namespace net.fendenor.gaminglib.fsm
 			NotifyOnStateChangeListener();
 		}
 
-		public void AddTransition(TState from, TEvent evt, TState to, Action action)
+		public void AddTransition(TState from, TEvent evt, TState to, Action action = null)
 		{
 			Transition<TState, TEvent> newTransition = NewTransition(@from, evt, to);
 			actions.Add(newTransition, action);
