@@ -2,6 +2,7 @@ using net.fendenor.gaminglib.caching;
 using net.fendenor.gaminglib.logger;
 using net.fendenor.gaminglib.network;
 using net.fendenor.gaminglib.util;
+using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.signals;
 using UnityEngine;
 
@@ -21,9 +22,14 @@ namespace Assets.Standard_Assets.strange.extensions.context.impl
         {
             base.mapBindings();
 
-            injectionBinder.Bind<IPeakLogger>().To<PeakLogger>().ToSingleton().CrossContext();
-            injectionBinder.Bind<IPeakLogger>().To<PeakLogger>().ToSingleton().ToName(LogFileType.Iap).CrossContext();
+            // One logger, which StartAppCommand initializes, also under the name the billing code
+            // injects: a PeakLogger that is never initialized throws on its first line.
+            PeakLogger logger = new PeakLogger();
+            injectionBinder.Bind<IPeakLogger>().ToValue(logger).CrossContext();
+            injectionBinder.Bind<IPeakLogger>().ToValue(logger).ToName(LogFileType.Iap).CrossContext();
             injectionBinder.Bind<ICoroutineRunner>().ToValue(CoroutineRunner.Create()).CrossContext();
+            // Made here, on the main thread, before worker threads queue work on it.
+            MainThreadDispatcher.Instance();
             injectionBinder.Bind<SocketStateChangeSignal>().ToSingleton().CrossContext();
             injectionBinder.Bind<INetworkService>().To<NetworkService>().ToSingleton().CrossContext();
             injectionBinder.Bind<IDiskCache>().To<DiskCache>().ToSingleton().CrossContext();
