@@ -87,6 +87,13 @@ namespace net.fendenor.gaminglib.util {
         }
 
         /// <summary>
+        /// Starts the chain as Start does and returns its coroutine, for the caller to wait on.
+        /// </summary>
+        public Coroutine StartCoroutine() {
+            return chainDelegate(CoroutineRepeater());
+        }
+
+        /// <summary>
         /// Checked only between records. A record already running keeps going, and onFinish still
         /// fires.
         /// </summary>
