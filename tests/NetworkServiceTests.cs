@@ -33,7 +33,7 @@ namespace GinRummy.Tests
         }
 
         [Fact]
-        public void RequestReachesTheServerAndItsAnswerComesBackAsTheResponseSignal()
+        public async Task RequestReachesTheServerAndItsAnswerComesBackAsTheResponseSignal()
         {
             IInjectionBinder binder = ((GinRummyContext)Game.Start().context).injectionBinder;
             INetworkService network = binder.GetInstance<INetworkService>();
@@ -54,9 +54,10 @@ namespace GinRummy.Tests
             network.Send(new JoinRoomRequest(7));
             Game.Run(10, () => answer != null);
 
+            string request = await served;
+            Assert.Contains("\"command\":1001", request);
+            Assert.Contains("\"room\":7", request);
             Assert.NotNull(answer);
-            Assert.Contains("\"command\":1001", served.Result);
-            Assert.Contains("\"room\":7", served.Result);
             Assert.Equal(7, answer.roomId);
         }
 
