@@ -54,9 +54,9 @@ namespace GinRummy.Tests
             network.Send(new JoinRoomRequest(7));
             Game.Run(10, () => answer != null);
 
-            string request = await served;
-            Assert.Contains("\"command\":1001", request);
-            Assert.Contains("\"room\":7", request);
+            string sent = await served;
+            Assert.Contains("\"command\":1001", sent);
+            Assert.Contains("\"room\":7", sent);
             Assert.NotNull(answer);
             Assert.Equal(7, answer.roomId);
         }
