@@ -33,6 +33,7 @@ namespace Assets.Standard_Assets.strange.extensions.context.impl
             injectionBinder.Bind<SocketStateChangeSignal>().ToSingleton().CrossContext();
             injectionBinder.Bind<INetworkService>().To<NetworkService>().ToSingleton().CrossContext();
             injectionBinder.Bind<IDiskCache>().To<DiskCache>().ToSingleton().CrossContext();
+            injectionBinder.Bind<ProfilePictureUtil>().ToSingleton().CrossContext();
 
             injectionBinder.Bind<HideTutorialSignal>().ToSingleton().CrossContext();
             injectionBinder.Bind<DisplayPlayNowTutorialSignal>().ToSingleton().CrossContext();
