@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's UnityEngine.GameObject: a named node that holds components and
 // a transform, with the active state and the static Find calls. No scene file is read: objects
-// are made by code, by Instantiate and by Resources.Load.
+// are made by code, by Instantiate and by Resources.Load; an object that a scene would hold and
+// that the code looks up by its tag is a blank placeholder made at the first lookup.
 using System;
 using System.Collections.Generic;
 
@@ -14,6 +15,9 @@ namespace UnityEngine
         internal bool m_DontDestroyOnLoad;
         internal bool m_IsAsset;
         internal int m_SceneHandle;
+        // A scene object that the code looked up and no scene here holds (see FindGameObjectWithTag):
+        // it carries whatever component is asked of it, as the scene's object would.
+        internal bool m_IsScenePlaceholder;
         private string m_Tag = "Untagged";
 
         public GameObject() : this("New Game Object")
@@ -112,14 +116,7 @@ namespace UnityEngine
 
         public T GetComponent<T>()
         {
-            foreach (Component component in m_Components)
-            {
-                if (component is T && !component.m_Destroyed)
-                {
-                    return (T)(object)component;
-                }
-            }
-            return default(T);
+            return (T)(object)GetComponent(typeof(T));
         }
 
         public Component GetComponent(Type type)
@@ -131,7 +128,28 @@ namespace UnityEngine
                     return component;
                 }
             }
+            if (m_IsScenePlaceholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+            {
+                return AddComponent(type);
+            }
             return null;
+        }
+
+        // Scenes are not written here, so an object that a scene holds is made when the code first
+        // looks it up by its tag: a blank placeholder that carries the tag.
+        internal static GameObject ScenePlaceholder(string name, string tag, Transform parent)
+        {
+            GameObject go = new GameObject(name);
+            go.m_IsScenePlaceholder = true;
+            if (tag != null)
+            {
+                go.m_Tag = tag;
+            }
+            if ((object)parent != null)
+            {
+                go.m_Transform.SetParent(parent, false);
+            }
+            return go;
         }
 
         public T GetComponentInChildren<T>()
@@ -251,7 +269,7 @@ namespace UnityEngine
         public static GameObject FindGameObjectWithTag(string tag)
         {
             GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
+            return all.Length > 0 ? all[0] : ScenePlaceholder(tag, tag, null);
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)

@@ -167,7 +167,11 @@ namespace UnityEngine
                 }
                 if ((object)next == null)
                 {
-                    return null;
+                    if (!current.m_GameObject.m_IsScenePlaceholder)
+                    {
+                        return null;
+                    }
+                    next = GameObject.ScenePlaceholder(part, null, current).m_Transform;
                 }
                 current = next;
             }
