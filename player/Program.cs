@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using UnityEngine;
 
 namespace GinRummy.Player
 {
@@ -17,6 +18,14 @@ namespace GinRummy.Player
             double runSeconds = RunSeconds();
             Game.Start();
             Game.Run(runSeconds, () => false);
+            // The engine quits as the player closes: OnApplicationQuit, then the process ends,
+            // whatever threads the game still runs (its logger's writer is one).
+            if (!StandInPlayerLoop.QuitRequested)
+            {
+                Application.Quit();
+                StandInPlayerLoop.Step(0f);
+            }
+            Environment.Exit(0);
             return 0;
         }
 
