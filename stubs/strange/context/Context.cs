@@ -1,8 +1,9 @@
 // Stand-in for StrangeIoC's contexts. Context: made with its view, it starts at once
-// (addCoreComponents, then mapBindings). CrossContext: owns the injection binder, whose
-// CrossContext bindings are shared with the first context. MVCSContext: adds the command and
-// mediation binders and hands registered views to mediation. ContextView: the MonoBehaviour
-// holding a context; removing it removes the context.
+// (addCoreComponents, mapBindings, then postBindings). CrossContext: owns the injection binder,
+// whose CrossContext bindings are shared with the first context. MVCSContext: adds the command and
+// mediation binders, hands registered views to mediation and, in postBindings, registers its own
+// context view (so it is injected as the context starts, as StrangeIoC does). ContextView: the
+// MonoBehaviour holding a context; removing it removes the context.
 using strange.extensions.command.api;
 using strange.extensions.command.impl;
 using strange.extensions.context.api;
@@ -61,6 +62,7 @@ namespace strange.extensions.context.impl
         {
             addCoreComponents();
             mapBindings();
+            postBindings();
             return this;
         }
 
@@ -69,6 +71,10 @@ namespace strange.extensions.context.impl
         }
 
         protected virtual void mapBindings()
+        {
+        }
+
+        protected virtual void postBindings()
         {
         }
 
@@ -142,6 +148,15 @@ namespace strange.extensions.context.impl
             base.addCoreComponents();
             injectionBinder.Bind<ICommandBinder>().To<SignalCommandBinder>().ToSingleton();
             injectionBinder.Bind<IMediationBinder>().To<MediationBinder>().ToSingleton();
+        }
+
+        protected override void postBindings()
+        {
+            View view = contextView as View;
+            if (view != null)
+            {
+                view.RegisterWith(this);
+            }
         }
 
         public override void AddView(object view)

@@ -69,9 +69,14 @@ namespace strange.extensions.mediation.impl
             }
             if (context != null)
             {
-                registeredContext = context;
-                context.AddView(this);
+                RegisterWith(context);
             }
+        }
+
+        internal void RegisterWith(IContext context)
+        {
+            registeredContext = context;
+            context.AddView(this);
         }
     }
 }
