@@ -22,11 +22,10 @@ namespace Assets.Standard_Assets.strange.extensions.context.impl
         {
             base.mapBindings();
 
-            // One logger, which StartAppCommand initializes, also under the name the billing code
-            // injects: a PeakLogger that is never initialized throws on its first line.
-            PeakLogger logger = new PeakLogger();
-            injectionBinder.Bind<IPeakLogger>().ToValue(logger).CrossContext();
-            injectionBinder.Bind<IPeakLogger>().ToValue(logger).ToName(LogFileType.Iap).CrossContext();
+            // The game's logger, which StartAppCommand initializes, and the billing code's own,
+            // which BillingLibraryHelper initializes with its own file prefix.
+            injectionBinder.Bind<IPeakLogger>().ToValue(new PeakLogger()).CrossContext();
+            injectionBinder.Bind<IPeakLogger>().ToValue(new PeakLogger()).ToName(LogFileType.Iap).CrossContext();
             injectionBinder.Bind<ICoroutineRunner>().ToValue(CoroutineRunner.Create()).CrossContext();
             // Made here, on the main thread, before worker threads queue work on it.
             MainThreadDispatcher.Instance();
