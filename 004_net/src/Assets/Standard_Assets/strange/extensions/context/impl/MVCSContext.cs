@@ -3,7 +3,9 @@ using net.fendenor.gaminglib.logger;
 using net.fendenor.gaminglib.network;
 using net.fendenor.gaminglib.util;
 using net.fendenor.ginrummy;
+using net.fendenor.ginrummy.analytics;
 using net.fendenor.ginrummy.signals;
+using net.fendenor.ginrummy.util;
 using UnityEngine;
 
 namespace Assets.Standard_Assets.strange.extensions.context.impl
@@ -34,6 +36,8 @@ namespace Assets.Standard_Assets.strange.extensions.context.impl
             injectionBinder.Bind<INetworkService>().To<NetworkService>().ToSingleton().CrossContext();
             injectionBinder.Bind<IDiskCache>().To<DiskCache>().ToSingleton().CrossContext();
             injectionBinder.Bind<ProfilePictureUtil>().ToSingleton().CrossContext();
+            injectionBinder.Bind<IUserInfo>().To<GinRummyUserInfo>().ToSingleton().CrossContext();
+            injectionBinder.Bind<AppPerformanceFunnel>().ToSingleton().CrossContext();
 
             injectionBinder.Bind<HideTutorialSignal>().ToSingleton().CrossContext();
             injectionBinder.Bind<DisplayPlayNowTutorialSignal>().ToSingleton().CrossContext();
