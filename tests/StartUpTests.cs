@@ -1,7 +1,4 @@
 using System;
-using System.IO;
-using GinRummy.GameServer;
-using GinRummy.Player;
 using net.fendenor.gaminglib.encryption;
 using net.fendenor.gaminglib.network;
 using net.fendenor.ginrummy;
@@ -17,38 +14,19 @@ namespace GinRummy.Tests
     /// </summary>
     public class StartUpTests : IDisposable
     {
-        private readonly StandInServer server;
-        private readonly string dataDirectory;
-
-        public StartUpTests()
-        {
-            server = new StandInServer(new ServerSettings { HttpPort = 0, SocketPort = 0 });
-            // Every build is below the minimum, so the ad network answer asks for the update ad.
-            server.World.MinimumBuildNumber = int.MaxValue;
-            server.Start();
-            dataDirectory = Path.Combine(Path.GetTempPath(), "ginrummy-test-" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("GINRUMMY_WEB_ADDRESS", server.WebAddress);
-            Environment.SetEnvironmentVariable("GINRUMMY_DATA_DIR", dataDirectory);
-            StandInPlayerLoop.Reset();
-        }
+        // Every build is below the minimum, so the ad network answer asks for the update ad.
+        private readonly GameSession session = new GameSession(server => server.World.MinimumBuildNumber = int.MaxValue);
 
         public void Dispose()
         {
-            StandInPlayerLoop.Reset();
-            server.Stop();
-            Environment.SetEnvironmentVariable("GINRUMMY_WEB_ADDRESS", null);
-            Environment.SetEnvironmentVariable("GINRUMMY_DATA_DIR", null);
-            if (Directory.Exists(dataDirectory))
-            {
-                Directory.Delete(dataDirectory, true);
-            }
+            session.Dispose();
         }
 
         [Fact]
         public void StartUpConfiguresTheServicesAndTheFirstHttpAnswerReachesItsModel()
         {
-            GinRummyRoot root = Game.Start();
-            IInjectionBinder injector = ((GinRummyContext)root.context).injectionBinder;
+            GinRummyRoot root = session.Start().Root;
+            IInjectionBinder injector = session.Injector;
 
             INetworkService network = injector.GetInstance<INetworkService>();
             Assert.Same(network, injector.GetInstance<INetworkService>());
@@ -61,8 +39,7 @@ namespace GinRummy.Tests
             Assert.False(string.IsNullOrEmpty(injector.GetInstance<UserModel>().firstUserFunnelId));
 
             VideoAdModel ads = injector.GetInstance<VideoAdModel>();
-            Game.Run(15, () => ads.showForceUpdateAd);
-            Assert.True(ads.showForceUpdateAd);
+            Assert.True(session.RunUntil(() => ads.showForceUpdateAd));
             Assert.False(ads.showBannedUserAd);
         }
     }

@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using GinRummy.GameServer;
+using GinRummy.Player;
+using net.fendenor.ginrummy;
+using strange.extensions.injector.api;
+using UnityEngine;
+
+namespace GinRummy.Tests
+{
+    /// <summary>
+    /// One run of the game as the player starts it: the server stand-in in-process on free ports,
+    /// the settings pointed at it and at a fresh data folder, and GinRummyRoot booted on the engine
+    /// stand-in's player loop. Scenes are not written here, so a test puts into the scene the
+    /// views that a scene would hold (AddView), and the contexts join them to their mediators as
+    /// the program does.
+    /// </summary>
+    public sealed class GameSession : IDisposable
+    {
+        public readonly StandInServer Server;
+        public readonly string DataDirectory;
+        public GinRummyRoot Root { get; private set; }
+        public IInjectionBinder Injector { get; private set; }
+
+        public GameSession(Action<StandInServer> configure = null)
+        {
+            Server = new StandInServer(new ServerSettings { HttpPort = 0, SocketPort = 0 });
+            if (configure != null)
+            {
+                configure(Server);
+            }
+            Server.Start();
+            DataDirectory = Path.Combine(Path.GetTempPath(), "ginrummy-test-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("GINRUMMY_WEB_ADDRESS", Server.WebAddress);
+            Environment.SetEnvironmentVariable("GINRUMMY_DATA_DIR", DataDirectory);
+            StandInPlayerLoop.Reset();
+        }
+
+        /// <summary>Boots GinRummyRoot as the player does.</summary>
+        public GameSession Start()
+        {
+            Root = Game.Start();
+            Injector = ((GinRummyContext)Root.context).injectionBinder;
+            return this;
+        }
+
+        public T Get<T>()
+        {
+            return Injector.GetInstance<T>();
+        }
+
+        /// <summary>Runs frames in real time until the condition holds or the seconds pass; returns
+        /// the condition.</summary>
+        public bool RunUntil(Func<bool> condition, double seconds = 15)
+        {
+            Game.Run(seconds, condition);
+            return condition();
+        }
+
+        public void RunFor(double seconds)
+        {
+            Game.Run(seconds, () => false);
+        }
+
+        /// <summary>A view that a scene holds, under the scene's own context view when it has one.
+        /// </summary>
+        public T AddView<T>(Component parent = null) where T : Component
+        {
+            GameObject go = new GameObject(typeof(T).Name);
+            if (parent != null)
+            {
+                go.transform.SetParent(parent.transform, false);
+            }
+            return go.AddComponent<T>();
+        }
+
+        public void Dispose()
+        {
+            StandInPlayerLoop.Reset();
+            Server.Stop();
+            Environment.SetEnvironmentVariable("GINRUMMY_WEB_ADDRESS", null);
+            Environment.SetEnvironmentVariable("GINRUMMY_DATA_DIR", null);
+            if (Directory.Exists(DataDirectory))
+            {
+                Directory.Delete(DataDirectory, true);
+            }
+        }
+    }
+}
