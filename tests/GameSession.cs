@@ -3,6 +3,7 @@ using System.IO;
 using GinRummy.GameServer;
 using GinRummy.Player;
 using net.fendenor.ginrummy;
+using net.fendenor.ginrummy.signals;
 using strange.extensions.injector.api;
 using UnityEngine;
 
@@ -72,6 +73,29 @@ namespace GinRummy.Tests
                 go.transform.SetParent(parent.transform, false);
             }
             return go.AddComponent<T>();
+        }
+
+        /// <summary>Boots (if not yet booted) and logs in as a guest through the intro screen, as
+        /// the player's two taps on the guest button do; returns the login response.</summary>
+        public LoginResponse LoginAsGuest()
+        {
+            if (Root == null)
+            {
+                Start();
+            }
+            LoginResponse login = null;
+            Get<LoginSuccessSignal>().AddOnce((type, response) => login = response);
+            IntroContextView scene = AddView<IntroContextView>();
+            IntroScreenView intro = AddView<IntroScreenView>(scene);
+            RunFor(0.5);
+            intro.GuestButtonPressed();
+            RunFor(1);
+            intro.GuestButtonPressed();
+            if (!RunUntil(() => login != null))
+            {
+                throw new InvalidOperationException("guest login did not succeed");
+            }
+            return login;
         }
 
         public void Dispose()
