@@ -6,6 +6,7 @@ using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.signals;
 using strange.extensions.injector.api;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace GinRummy.Tests
 {
@@ -37,11 +38,22 @@ namespace GinRummy.Tests
             StandInPlayerLoop.Reset();
         }
 
-        /// <summary>Boots GinRummyRoot as the player does.</summary>
+        /// <summary>Boots GinRummyRoot as the player does, with what else the root scene holds: the
+        /// build's first scenes and the main camera that carries the scene director; returns once
+        /// the director has loaded the intro scene (build index 1), where the intro views go.
+        /// </summary>
         public GameSession Start()
         {
+            StandInPlayerLoop.BuildScenes.Clear();
+            StandInPlayerLoop.BuildScenes.AddRange(new[] { "RootScene", "IntroScene" });
             Root = Game.Start();
             Injector = ((GinRummyContext)Root.context).injectionBinder;
+            // The engine stand-in makes a blank main camera when start-up first asks for one.
+            GameObject camera = Camera.main.gameObject;
+            camera.AddComponent<UnityStandardAssets.ImageEffects.BlurOptimized>();
+            camera.AddComponent<GinCamera>();
+            camera.AddComponent<net.fendenor.ginrummy.director.PeakDirector>();
+            RunUntil(() => SceneManager.GetSceneByName("IntroScene").isLoaded, 5);
             return this;
         }
 
@@ -63,11 +75,18 @@ namespace GinRummy.Tests
             Game.Run(seconds, () => false);
         }
 
-        /// <summary>A view that a scene holds, under the scene's own context view when it has one.
+        /// <summary>A view that a scene holds, under the scene's own context view when it has one;
+        /// with no parent it goes into the scene loaded last, so it goes when that scene unloads.
         /// </summary>
         public T AddView<T>(Component parent = null) where T : Component
         {
+            Scene active = SceneManager.GetActiveScene();
+            if (parent == null)
+            {
+                SceneManager.SetActiveScene(SceneManager.GetSceneAt(SceneManager.sceneCount - 1));
+            }
             GameObject go = new GameObject(typeof(T).Name);
+            SceneManager.SetActiveScene(active);
             if (parent != null)
             {
                 go.transform.SetParent(parent.transform, false);
@@ -76,13 +95,16 @@ namespace GinRummy.Tests
         }
 
         /// <summary>Boots (if not yet booted) and logs in as a guest through the intro screen, as
-        /// the player's two taps on the guest button do; returns the login response.</summary>
+        /// the player's two taps on the guest button do; returns the login response. The player
+        /// declined the Google Play link before (this is an Android build), so the login goes on
+        /// to the post-login steps and the lobby instead of offering the link.</summary>
         public LoginResponse LoginAsGuest()
         {
             if (Root == null)
             {
                 Start();
             }
+            ((GooglePlayAccountHelper)Get<AndroidThirdPartyAccount>()).SaveCancelDate();
             LoginResponse login = null;
             Get<LoginSuccessSignal>().AddOnce((type, response) => login = response);
             IntroContextView scene = AddView<IntroContextView>();

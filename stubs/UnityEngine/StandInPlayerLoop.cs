@@ -91,11 +91,18 @@ namespace UnityEngine
         /// resources, the PlayerPrefs cache, the quit flag).</summary>
         public static void Reset()
         {
-            foreach (GameObject go in s_GameObjects.ToArray())
+            // An OnDestroy may make an object (e.g. asking for Camera.main): destroy until none is
+            // left, so no live object outlives the reset in a static cache.
+            for (bool destroyed = true; destroyed;)
             {
-                if (!go.m_Destroyed && (object)go.m_Transform.m_Parent == null)
+                destroyed = false;
+                foreach (GameObject go in s_GameObjects.ToArray())
                 {
-                    DestroyNow(go);
+                    if (!go.m_Destroyed && (object)go.m_Transform.m_Parent == null)
+                    {
+                        DestroyNow(go);
+                        destroyed = true;
+                    }
                 }
             }
             s_GameObjects.Clear();
