@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's JsonUtility, handing on to Newtonsoft.Json with the engine's
-// field rules: public fields and [SerializeField] private fields, nested [Serializable] types,
-// arrays and lists; no properties, no dictionaries; unknown names ignored; null strings and
-// arrays written as empty ones.
+// field rules: public fields and [SerializeField] private fields, nested [Serializable] types
+// (never null when read), arrays and lists; no properties, no dictionaries; unknown names
+// ignored; null strings and arrays written as empty ones.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -97,7 +97,25 @@ namespace UnityEngine
                 {
                     contract.DefaultCreator = () => EngineSerialization.NewInstance(objectType);
                 }
+                contract.OnDeserializedCallbacks.Add((target, context) => NewForNullClasses(target, 0));
                 return contract;
+            }
+
+            // The engine has no null for a field of a [Serializable] class: one that the JSON
+            // leaves out or gives as null reads as a new instance (to the engine's depth limit).
+            private static void NewForNullClasses(object target, int depth)
+            {
+                foreach (FieldInfo field in EngineSerialization.SerializedFields(target.GetType()))
+                {
+                    Type type = field.FieldType;
+                    if (depth < 10 && !type.IsValueType && !typeof(Object).IsAssignableFrom(type)
+                        && EngineSerialization.IsSerializableClass(type) && field.GetValue(target) == null)
+                    {
+                        object instance = EngineSerialization.NewInstance(type);
+                        field.SetValue(target, instance);
+                        NewForNullClasses(instance, depth + 1);
+                    }
+                }
             }
 
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
