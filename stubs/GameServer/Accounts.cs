@@ -62,6 +62,9 @@ namespace GinRummy.GameServer
         public bool ShowFlag;
 
         // Login
+        /// <summary>A ban (the client counts codes of 90 and more as bans); 0: none.</summary>
+        public int BanCode;
+        public int AcceptedTermsVersion;
         public string Hash;
         public string WebToken;
         public Session Session;

@@ -55,6 +55,10 @@ namespace GinRummy.GameServer
         /// <summary>Clients with a lower build number are told to update (0: none are).</summary>
         public int MinimumBuildNumber;
 
+        /// <summary>The version of the terms in force; a player who accepted an older one must
+        /// accept them at login (0: no terms to accept).</summary>
+        public int TermsVersion;
+
         /// <summary>The socket port that the login data lists (set when the socket server started).</summary>
         public int SocketPort;
 
@@ -407,9 +411,9 @@ namespace GinRummy.GameServer
         {
             Account account = Find(Str(request, "uid"));
             string secret = Str(request, "secret");
-            if (account == null || account.IsBot || string.IsNullOrEmpty(secret) || secret != account.Hash)
+            if (account == null || account.IsBot || string.IsNullOrEmpty(secret) || secret != account.Hash || account.BanCode > 0)
             {
-                JsonObject refused = Message(1000, "LOGIN", 1);
+                JsonObject refused = Message(1000, "LOGIN", account != null && account.BanCode > 0 ? account.BanCode : 1);
                 session.Send(refused);
                 return;
             }
@@ -437,10 +441,21 @@ namespace GinRummy.GameServer
             response["isInGame"] = account.Table != null;
             response["isInTournament"] = account.Tournament != null && account.Tournament.Started;
             response["tournament"] = TournamentDetails();
+            bool termsDue = account.AcceptedTermsVersion < TermsVersion;
             JsonObject legal = new JsonObject();
-            legal["tosUpdated"] = false;
-            legal["ppUpdated"] = false;
-            legal["type"] = "NONE";
+            legal["tosUpdated"] = termsDue;
+            legal["ppUpdated"] = termsDue;
+            legal["type"] = termsDue ? "MANDATORY" : "NONE";
+            if (termsDue)
+            {
+                JsonObject text = new JsonObject();
+                text["title"] = "TERMS";
+                text["message"] = "Our Terms of Service and Privacy Policy have changed.";
+                text["button"] = "ACCEPT";
+                text["ppButton"] = "Privacy Policy";
+                text["tosButton"] = "Terms of Service";
+                legal["text"] = text;
+            }
             response["legal"] = legal;
             response["userChests"] = ChestsJson(account);
             session.Send(response);

@@ -84,7 +84,13 @@ namespace GinRummy.GameServer
                 case 6304: GiftRemove(account); break;
                 case 6969: TimeBonus(account); break;
                 case 7685: Cheat(account, request); break;
-                case 9000: Send(account, Message(9000, "TOURNAMENT_USER_AGREEMENT", 0)); break;
+                case 9000:
+                    if (Bool(request, "updateTOS") && Bool(request, "updatePP"))
+                    {
+                        account.AcceptedTermsVersion = TermsVersion;
+                    }
+                    Send(account, Message(9000, "TOURNAMENT_USER_AGREEMENT", 0));
+                    break;
                 default:
                     Log("socket: no handler for command " + command);
                     Send(account, Message(command, "UNKNOWN_COMMAND", 1));
