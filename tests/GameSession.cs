@@ -52,6 +52,8 @@ namespace GinRummy.Tests
             GameObject camera = Camera.main.gameObject;
             camera.AddComponent<UnityStandardAssets.ImageEffects.BlurOptimized>();
             camera.AddComponent<GinCamera>();
+            camera.AddComponent<BackButtonManager>();
+            camera.AddComponent<CameraScript>();
             camera.AddComponent<net.fendenor.ginrummy.director.PeakDirector>();
             RunUntil(() => SceneManager.GetSceneByName("IntroScene").isLoaded, 5);
             return this;
