@@ -1,0 +1,248 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using Facebook.Unity;
+using GinRummy.GameServer;
+using net.fendenor.gaminglib.network;
+using net.fendenor.ginrummy;
+using net.fendenor.ginrummy.director;
+using net.fendenor.ginrummy.signals;
+using net.fendenor.ginrummy.util;
+using UnityEngine;
+using Wellezo.GinRummyPlus.Gifts;
+using Xunit;
+
+namespace GinRummy.Tests
+{
+    /// <summary>
+    /// Guest and Facebook login, the post-login start, guest account linking, the gates on login
+    /// (force update, ban, terms), reconnect, logout and the keep-alive ping, each through the
+    /// intro screen and the commands it starts, against the server stand-in.
+    /// </summary>
+    public class SessionTests : IDisposable
+    {
+        private readonly ConcurrentQueue<string> serverLog = new ConcurrentQueue<string>();
+        private readonly GameSession session;
+        private Error loginError;
+
+        public SessionTests()
+        {
+            session = new GameSession(server => server.World.Logger = serverLog.Enqueue);
+        }
+
+        public void Dispose()
+        {
+            FB.LogOut();
+            FB.StandInSetUser(null, null, null);
+            session.Dispose();
+        }
+
+        private Account ServerAccount(string uid)
+        {
+            lock (session.Server.World.Sync)
+            {
+                return session.Server.World.Find(uid);
+            }
+        }
+
+        private int Received(string fragment)
+        {
+            return serverLog.Count(line => line.Contains(fragment));
+        }
+
+        /// <summary>Boots (if not yet booted) and puts the intro screen into the intro scene, as
+        /// the scene holds it; login failures are kept in loginError.</summary>
+        private IntroScreenView Intro()
+        {
+            if (session.Root == null)
+            {
+                session.Start();
+            }
+            session.Get<LoginFailedSignal>().AddListener((type, error) => loginError = error);
+            IntroScreenView intro = session.AddView<IntroScreenView>(session.AddView<IntroContextView>());
+            session.RunFor(0.5);
+            return intro;
+        }
+
+        private void PressGuest(IntroScreenView intro)
+        {
+            intro.GuestButtonPressed();
+            session.RunFor(1);
+            intro.GuestButtonPressed();
+        }
+
+        [Fact]
+        public void GuestLoginFillsTheModelsAndReachesTheLobby()
+        {
+            LoginResponse login = session.LoginAsGuest();
+
+            UserModel user = session.Get<UserModel>();
+            Assert.Equal(LoginState.LOGGED_IN, session.Get<AppModel>().loginStatus);
+            Assert.True(user.user.IsGuest);
+            Assert.Equal(login.user.uid.ToString(), user.UserId);
+            Assert.Equal(4, session.Get<LobbyModel>().Rooms.Count);
+            Assert.True(ServerAccount(user.UserId).Online);
+            Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.LOBBY, 5));
+        }
+
+        [Fact]
+        public void PostLoginRunsEveryStepThroughToThePushData()
+        {
+            session.LoginAsGuest();
+            UserModel user = session.Get<UserModel>();
+            GiftManager gifts = session.Get<GiftManager>();
+
+            Assert.True(session.RunUntil(() => ServerAccount(user.UserId).PushPlayerId != null && gifts.GetGifts() != null && user.unreadMessages > 0, 10));
+            Assert.Equal(OneSignal.StandInPlayerId, ServerAccount(user.UserId).PushPlayerId);
+            Assert.Equal(World.GiftNames.Length, gifts.GetGifts().Length);
+            Assert.NotNull(session.Get<GameModel>().questEventResponse);
+            Assert.True(session.Get<LobbyModel>().didReceiveDailyBonusResponse);
+            Assert.Equal(600u, session.Get<AppModel>().dailyBonusData.data.total_bonus);
+            Assert.Equal(1, user.unreadMessages);
+        }
+
+        [Fact]
+        public void FacebookLoginSignsInTheSignInUserAndACancelledSignInFailsWithNothingSent()
+        {
+            IntroScreenView intro = Intro();
+            intro.FacebookButtonPressed();
+            Assert.True(session.RunUntil(() => loginError != null, 5));
+            Assert.Equal(702, loginError.errorCode);
+            Assert.Equal(0, Received("mobile/login"));
+
+            FB.StandInSetUser("4711", "Ada", "Lovelace");
+            LoginResponse login = null;
+            session.Get<LoginSuccessSignal>().AddListener((type, response) => login = response);
+            intro.FacebookButtonPressed();
+            Assert.True(session.RunUntil(() => login != null));
+
+            Assert.False(login.user.IsGuest);
+            Account account = ServerAccount(login.user.uid.ToString());
+            Assert.Equal("4711", account.FacebookId);
+            Assert.True(account.Online);
+            Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.LOBBY, 5));
+        }
+
+        [Fact]
+        public void AFreshGuestIsOfferedTheLinkAndWithNoPlatformAccountGoesOnUnlinked()
+        {
+            IntroScreenView intro = Intro();
+            PressGuest(intro);
+            Assert.True(session.RunUntil(() => UnityEngine.Object.FindObjectOfType<PlatformLoginConfirmPopup>() != null, 10));
+            session.RunFor(0.5);
+            Assert.Equal(0, Received("\"command\":6302"));
+            Assert.Equal(SceneMeta.Type.INTRO, GinCamera.GetTopScene());
+
+            // What the popup's connect button dispatches on an Android device.
+            session.Get<StartGuestAuthenticationSignal>().Dispatch();
+
+            UserModel user = session.Get<UserModel>();
+            Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.LOBBY && user.unreadMessages > 0, 10));
+            Assert.Equal(1, Received("\"command\":6302"));
+            Assert.Equal(0, Received("mobile/get_device_information_by_google_id"));
+            Assert.Null(session.Get<AndroidThirdPartyAccount>().AccountId);
+        }
+
+        [Fact]
+        public void AnOutdatedBuildIsToldToUpdateBeforeTheSocketIsReached()
+        {
+            session.Server.World.MinimumBuildNumber = int.MaxValue;
+            PressGuest(Intro());
+
+            Assert.True(session.RunUntil(() => loginError != null, 10));
+            Assert.Equal((int)Error.Type.FORCE_UPDATE, loginError.errorCode);
+            Assert.Equal(LoginState.NOT_LOGGED_IN, session.Get<AppModel>().loginStatus);
+            Assert.Equal(0, Received("socket <-"));
+        }
+
+        [Fact]
+        public void MandatoryTermsHoldThePostLoginUntilAccepted()
+        {
+            session.Server.World.TermsVersion = 2;
+            LoginResponse login = null;
+            session.Start();
+            session.Get<LoginSuccessSignal>().AddListener((type, response) => login = response);
+            ((GooglePlayAccountHelper)session.Get<AndroidThirdPartyAccount>()).SaveCancelDate();
+            PressGuest(Intro());
+
+            UserAgreementPopup popup = null;
+            Assert.True(session.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<UserAgreementPopup>()) != null, 10));
+            session.RunFor(0.5);
+            Assert.Null(login);
+            Assert.Equal(0, Received("\"command\":6302"));
+
+            popup.AcceptButtonPressed();
+            Assert.True(session.RunUntil(() => login != null));
+            Assert.Equal(2, ServerAccount(login.user.uid.ToString()).AcceptedTermsVersion);
+            Assert.True(session.RunUntil(() => Received("\"command\":6302") == 1, 5));
+        }
+
+        [Fact]
+        public void LostConnectionLogsInAgainAndABannedPlayerIsRefused()
+        {
+            session.LoginAsGuest();
+            UserModel user = session.Get<UserModel>();
+            Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.LOBBY, 5));
+            session.Get<LoginFailedSignal>().AddListener((type, error) => loginError = error);
+            UserBan ban = null;
+            session.Get<LoginFailedBecauseOfBanSignal>().AddListener(b => ban = b);
+            AppModel app = session.Get<AppModel>();
+
+            ServerAccount(user.UserId).Session.Close();
+            Assert.True(session.RunUntil(() => Received("\"command\":1000") == 2 && app.loginStatus == LoginState.LOGGED_IN, 10));
+            Assert.True(ServerAccount(user.UserId).Online);
+            Assert.Equal(1, Received("\"command\":6302"));
+
+            ServerAccount(user.UserId).BanCode = 93;
+            ServerAccount(user.UserId).Session.Close();
+            Assert.True(session.RunUntil(() => loginError != null, 10));
+            Assert.Equal((int)Error.Type.USER_BAN, loginError.errorCode);
+            Assert.Equal(93, ban.banCode);
+            Assert.Equal(LoginState.NOT_LOGGED_IN, app.loginStatus);
+        }
+
+        [Fact]
+        public void LogoutFromSettingsResetsTheModelsAndDisconnects()
+        {
+            FB.StandInSetUser("4712", "Alan", "Turing");
+            IntroScreenView intro = Intro();
+            LoginResponse login = null;
+            session.Get<LoginSuccessSignal>().AddListener((type, response) => login = response);
+            intro.FacebookButtonPressed();
+            Assert.True(session.RunUntil(() => login != null && GinCamera.GetTopScene() == SceneMeta.Type.LOBBY));
+
+            SettingsView settings = session.AddView<SettingsView>(session.AddView<SettingsContextView>());
+            // The scene's settings object carries its canvas and back-key handler.
+            settings.gameObject.AddComponent<Canvas>();
+            settings.gameObject.AddComponent<BackButtonHandler>();
+            session.RunFor(0.2);
+            Assert.True(settings.fbLogoutButton.gameObject.activeSelf);
+            settings.FacebookLogoutButtonPressed();
+            session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.INTRO, 5);
+
+            Assert.Null(session.Get<UserModel>().user);
+            Assert.Equal(LoginState.NOT_LOGGED_IN, session.Get<AppModel>().loginStatus);
+            Assert.Equal(SocketState.Closed, session.Get<INetworkService>().connectionState);
+            Assert.False(FB.IsLoggedIn);
+            Assert.Equal(SceneMeta.Type.INTRO, GinCamera.GetTopScene());
+            Assert.True(session.RunUntil(() => !ServerAccount(login.user.uid.ToString()).Online, 5));
+        }
+
+        [Fact]
+        public void PingIsAnsweredAndASilentServerCountsAsLost()
+        {
+            session.LoginAsGuest();
+            INetworkService network = session.Get<INetworkService>();
+
+            TCPSocket.lastPingReceiveTime = DateTime.Now.AddSeconds(-100);
+            network.Send(new PingRequest());
+            Assert.True(session.RunUntil(() => TCPSocket.lastPingReceiveTime > DateTime.Now.AddSeconds(-5), 5));
+
+            SocketState lost = SocketState.Connected;
+            session.Get<SocketDisconnectedSignal>().AddListener(state => lost = state);
+            TCPSocket.lastPingReceiveTime = DateTime.Now.AddSeconds(-201);
+            Assert.True(session.RunUntil(() => lost == SocketState.CONNECTION_CLOSED, 5));
+            Assert.True(session.RunUntil(() => Received("\"command\":1000") == 2 && network.connectionState == SocketState.Connected, 10));
+        }
+    }
+}
