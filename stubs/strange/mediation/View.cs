@@ -51,6 +51,12 @@ namespace strange.extensions.mediation.impl
             IContext context = null;
             for (Transform t = transform; t != null; t = t.parent)
             {
+                // A blank placeholder of the engine stand-in holds no context view (asking it
+                // for one would make a blank one).
+                if (t.gameObject.m_IsScenePlaceholder)
+                {
+                    continue;
+                }
                 ContextView contextView = t.GetComponent<ContextView>();
                 if (contextView != null)
                 {
