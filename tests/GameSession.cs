@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using GinRummy.GameServer;
 using GinRummy.Player;
 using net.fendenor.ginrummy;
@@ -125,6 +126,14 @@ namespace GinRummy.Tests
         public void Dispose()
         {
             StandInPlayerLoop.Reset();
+            // The next session is a new run of the app: the statics that a process starts with
+            // afresh (the library singletons' proxies went with the reset's objects).
+            SetStatic(typeof(BillingUnityLibraries.BillingFacade), "_instance", null);
+            SetStatic(typeof(net.fendenor.analytics.AnalyticsFacade), "instance", null);
+            SetStatic(typeof(IntroScreenMediator), "isFirstStart", false);
+            net.fendenor.gaminglib.build.DeviceIdManager.FromCache = false;
+            Facebook.Unity.FB.LogOut();
+            Facebook.Unity.FB.StandInSetUser(null, null, null);
             Server.Stop();
             Environment.SetEnvironmentVariable("GINRUMMY_WEB_ADDRESS", null);
             Environment.SetEnvironmentVariable("GINRUMMY_DATA_DIR", null);
@@ -132,6 +141,11 @@ namespace GinRummy.Tests
             {
                 Directory.Delete(DataDirectory, true);
             }
+        }
+
+        private static void SetStatic(Type type, string field, object value)
+        {
+            type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
         }
     }
 }

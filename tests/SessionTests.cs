@@ -32,8 +32,6 @@ namespace GinRummy.Tests
 
         public void Dispose()
         {
-            FB.LogOut();
-            FB.StandInSetUser(null, null, null);
             session.Dispose();
         }
 
