@@ -200,6 +200,31 @@ namespace GinRummy.Tests
         }
 
         [Fact]
+        public void ALoginElsewhereAsksBeforeLoggingInHereAgain()
+        {
+            session.LoginAsGuest();
+            UserModel user = session.Get<UserModel>();
+            Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.LOBBY, 5));
+            Account account = ServerAccount(user.UserId);
+
+            // Another device logs in to the same account.
+            using (System.Net.Sockets.TcpClient other = new System.Net.Sockets.TcpClient("127.0.0.1", session.Server.SocketPort))
+            {
+                FrameCipher cipher = new FrameCipher(ServerSettings.ClientEncryptionKey);
+                cipher.WriteFrame(other.GetStream(), "{\"command\":1000,\"uid\":\"" + user.UserId + "\",\"secret\":\"" + account.Hash + "\"}");
+                Assert.Contains("\"error_code\":0", cipher.ReadFrame(other.GetStream()));
+
+                InfoPopup popup = null;
+                Assert.True(session.RunUntil(() => (popup = UnityEngine.Object.FindObjectsOfType<InfoPopup>().FirstOrDefault(p => p.headerText.text == "LOG OUT")) != null, 5));
+                session.RunFor(0.5);
+                Assert.Equal(2, Received("\"command\":1000"));
+
+                popup.DefaultButtonPressed();
+                Assert.True(session.RunUntil(() => Received("\"command\":1000") == 3 && session.Get<AppModel>().loginStatus == LoginState.LOGGED_IN, 10));
+            }
+        }
+
+        [Fact]
         public void LogoutFromSettingsResetsTheModelsAndDisconnects()
         {
             FB.StandInSetUser("4712", "Alan", "Turing");
