@@ -1,0 +1,403 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text.Json.Nodes;
+using System.Threading;
+using GinRummy.GameServer;
+using net.fendenor.ginrummy;
+using net.fendenor.ginrummy.signals;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace GinRummy.Tests
+{
+    /// <summary>
+    /// A second player on the one server: an account in the server stand-in's state, logged in
+    /// over its own socket in the client's framing, that sends requests and keeps what it receives.
+    /// </summary>
+    public sealed class OtherPlayer : IDisposable
+    {
+        public readonly Account Account;
+        private readonly GameSession session;
+        private readonly Session connection;
+        private readonly ConcurrentQueue<JsonObject> received = new ConcurrentQueue<JsonObject>();
+
+        public OtherPlayer(GameSession session, string name)
+        {
+            this.session = session;
+            World world = session.Server.World;
+            lock (world.Sync)
+            {
+                Account = world.CreateAccount("device-" + name, "fb-" + name);
+                Account.Name = name;
+                Account.Hash = World.NewSecret();
+            }
+            connection = new Session(new TcpClient("127.0.0.1", session.Server.SocketPort), new FrameCipher(ServerSettings.ClientEncryptionKey));
+            new Thread(() =>
+            {
+                string frame;
+                while ((frame = Receive()) != null)
+                {
+                    received.Enqueue(JsonNode.Parse(frame).AsObject());
+                }
+            }) { IsBackground = true }.Start();
+            JsonObject login = new JsonObject();
+            login["uid"] = Account.Uid;
+            login["secret"] = Account.Hash;
+            Send(1000, login);
+            Await(1000);
+        }
+
+        public long Uid { get { return Account.Uid; } }
+
+        /// <summary>Guest login, then the player's "no" to the account-linking popup that it
+        /// presents (it would hold back every later popup).</summary>
+        public static LoginResponse LogIn(GameSession session)
+        {
+            LoginResponse login = session.LoginAsGuest();
+            IPopupManager popups = session.Get<IPopupManager>();
+            PlatformLoginConfirmPopup linking = null;
+            if (session.RunUntil(() => (linking = popups.GetActivePopup<PlatformLoginConfirmPopup>()) != null, 3))
+            {
+                linking.OnCancelPressed();
+                session.RunUntil(() => popups.ActivePopupCount == 0, 3);
+            }
+            return login;
+        }
+
+        private string Receive()
+        {
+            try
+            {
+                return connection.Receive();
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        public void Send(int command, JsonObject request)
+        {
+            request["command"] = command;
+            connection.Send(request);
+        }
+
+        /// <summary>Runs the game's frames until a message with this command arrives (10 s at
+        /// most); returns it. Messages before it are dropped.</summary>
+        public JsonObject Await(int command)
+        {
+            JsonObject found = null;
+            session.RunUntil(() =>
+            {
+                JsonObject message;
+                while (found == null && received.TryDequeue(out message))
+                {
+                    if ((int)message["command"] == command)
+                    {
+                        found = message;
+                    }
+                }
+                return found != null;
+            }, 10);
+            if (found == null)
+            {
+                throw new TimeoutException("no message " + command);
+            }
+            return found;
+        }
+
+        public void Dispose()
+        {
+            connection.Close();
+        }
+    }
+
+    /// <summary>J20 friends, J21 challenges and friend tables, J22 profiles, crown and flag.</summary>
+    public class FriendsTests : IDisposable
+    {
+        // No bot takes the free seat of a table that a test opens.
+        private readonly GameSession session = new GameSession(server => server.World.BotJoinSeconds = 600);
+
+        public void Dispose()
+        {
+            session.Dispose();
+        }
+
+        private Account Me()
+        {
+            lock (session.Server.World.Sync)
+            {
+                return session.Server.World.Accounts.Values.First(a => a.IsGuest);
+            }
+        }
+
+        private void MakeFriends(Account a, Account b)
+        {
+            lock (session.Server.World.Sync)
+            {
+                a.Friends.Add(b.Uid);
+                b.Friends.Add(a.Uid);
+            }
+        }
+
+        /// <summary>The player's tap on an avatar; returns the profile popup that it presents.
+        /// </summary>
+        private UserProfilePopup OpenProfile(long uid)
+        {
+            UserProfileOpener opener = session.AddView<UserProfileOpener>();
+            opener.userId = uid.ToString();
+            session.RunFor(0.05);
+            opener.OnPointerClick(null);
+            IPopupManager popups = session.Get<IPopupManager>();
+            UserProfilePopup popup = null;
+            Assert.True(session.RunUntil(() => (popup = popups.GetActivePopup<UserProfilePopup>()) != null && popup.user.uid == uid, 5));
+            return popup;
+        }
+
+        private void Close(UserProfilePopup popup)
+        {
+            popup.CancelButtonPressed();
+            IPopupManager popups = session.Get<IPopupManager>();
+            Assert.True(session.RunUntil(() => popups.GetActivePopup<UserProfilePopup>() == null, 5));
+        }
+
+        [Fact]
+        public void ProfileTapShowsThePlayersPopupAndItsAddButtonMakesAFriendOnceTheyAccept()
+        {
+            LoginResponse login = OtherPlayer.LogIn(session);
+            using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
+            {
+                UserProfilePopup popup = OpenProfile(ann.Uid);
+                Assert.Equal("Ann", popup.nameText.text);
+                Assert.True(popup.addButton.gameObject.activeSelf);
+                popup.AddButtonPressed();
+                JsonObject incoming = ann.Await(ProtocolNumbers.IncomingFriendship);
+                Assert.Equal(login.user.uid, (long)incoming["user"]["uid"]);
+
+                JsonObject reply = new JsonObject();
+                reply["userId"] = login.user.uid.ToString();
+                reply["result"] = 1;
+                ann.Send(3008, reply);
+                UserModel users = session.Get<UserModel>();
+                Assert.True(session.RunUntil(() => users.GetFriendWithUserId(ann.Uid) != null, 5));
+                Assert.Contains(ann.Uid, Me().Friends);
+            }
+        }
+
+        [Fact]
+        public void FriendsTabListsTheFriendsFollowsTheirStatusAndTheProfileRemovesOne()
+        {
+            OtherPlayer.LogIn(session);
+            using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
+            {
+                MakeFriends(Me(), ann.Account);
+                LobbyScreenView lobby = ShowLobby();
+                lobby.FriendsButtonPressed();
+                UserModel users = session.Get<UserModel>();
+                Assert.True(session.RunUntil(() => users.IsFriendsReceived, 5));
+                Friend friend = users.GetFriendWithUserId(ann.Uid);
+                Assert.True(friend.online);
+                ann.Dispose();
+                Assert.True(session.RunUntil(() => !friend.online, 5));
+
+                UserProfilePopup popup = OpenProfile(ann.Uid);
+                Assert.True(popup.removeButton.gameObject.activeSelf);
+                Assert.False(popup.addButton.gameObject.activeSelf);
+                popup.RemoveButtonPressed();
+                Assert.True(session.RunUntil(() => users.GetFriendWithUserId(ann.Uid) == null, 5));
+                Assert.Empty(Me().Friends);
+                Assert.Empty(ann.Account.Friends);
+            }
+        }
+
+        [Fact]
+        public void IncomingFriendshipIsOfferedWhenAllowedAndDeclinedAtOnceWhenTurnedOff()
+        {
+            OtherPlayer.LogIn(session);
+            using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
+            using (OtherPlayer bob = new OtherPlayer(session, "Bob"))
+            {
+                IncomingFriendshipResponse offered = null;
+                session.Get<IncomingFriendshipSignal>().AddListener(r => offered = r);
+                JsonObject request = new JsonObject();
+                request["userId"] = Me().Uid.ToString();
+                ann.Send(3006, request);
+                Assert.True(session.RunUntil(() => offered != null, 5));
+                Assert.Equal(ann.Uid, offered.user.uid);
+                Assert.Contains(ann.Uid, Me().FriendRequestsReceived);
+
+                session.Get<SettingsModel>().FriendRequestOn = false;
+                offered = null;
+                request = new JsonObject();
+                request["userId"] = Me().Uid.ToString();
+                bob.Send(3006, request);
+                JsonObject answer = bob.Await(ProtocolNumbers.SentFriendship);
+                Assert.Equal(0, (int)answer["result"]);
+                Assert.Null(offered);
+                Assert.DoesNotContain(bob.Uid, Me().Friends);
+            }
+        }
+
+        [Fact]
+        public void ProfilePopupShowsTheGinKnockRatioOnlyPastTenRoundWins()
+        {
+            OtherPlayer.LogIn(session);
+            using (OtherPlayer ginner = new OtherPlayer(session, "Ginner"))
+            using (OtherPlayer knocker = new OtherPlayer(session, "Knocker"))
+            using (OtherPlayer rookie = new OtherPlayer(session, "Rookie"))
+            {
+                lock (session.Server.World.Sync)
+                {
+                    ginner.Account.RoundWin = 40;
+                    ginner.Account.GinCount = 30;
+                    knocker.Account.RoundWin = 40;
+                    knocker.Account.GinCount = 10;
+                    rookie.Account.RoundWin = 10;
+                    rookie.Account.GinCount = 10;
+                }
+                UserProfilePopup popup = OpenProfile(ginner.Uid);
+                Assert.Equal("%75 ginner", popup.ginKnockRatioText.text);
+                Assert.Equal(0.75f, popup.ginRatio, 3);
+                Close(popup);
+
+                popup = OpenProfile(knocker.Uid);
+                Assert.Equal("%75 knocker", popup.ginKnockRatioText.text);
+                Assert.Equal(0.25f, popup.ginRatio, 3);
+                Close(popup);
+
+                popup = OpenProfile(rookie.Uid);
+                Assert.False(popup.ginKnockRatioText.gameObject.activeSelf);
+            }
+        }
+
+        [Fact]
+        public void OwnProfileCrownAndFlagTogglesReachTheServer()
+        {
+            LoginResponse login = OtherPlayer.LogIn(session);
+            lock (session.Server.World.Sync)
+            {
+                Me().Level = 10;
+            }
+            UserProfilePopup popup = OpenProfile(login.user.uid);
+            Assert.False(popup.addButton.gameObject.activeSelf);
+            popup.OnCrownTogglePressed(true);
+            popup.OnFlagTogglePressed(true);
+            UserModel users = session.Get<UserModel>();
+            Assert.True(users.user.IsCrownEnabled);
+            Assert.True(session.RunUntil(() => Me().ShowCrown && Me().ShowFlag, 5));
+            popup.OnCrownTogglePressed(false);
+            Assert.True(session.RunUntil(() => !Me().ShowCrown, 5));
+        }
+
+        [Fact]
+        public void AnInvitationIsQueuedAndJoiningTheFriendsTableSeatsThePlayer()
+        {
+            LoginResponse login = OtherPlayer.LogIn(session);
+            using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
+            {
+                OpenTable(ann, 100);
+                JsonObject invite = new JsonObject();
+                invite["userId"] = login.user.uid.ToString();
+                ann.Send(2005, invite);
+                LobbyModel lobbyModel = session.Get<LobbyModel>();
+                Assert.True(session.RunUntil(() => lobbyModel.ChallengeRequests.Count == 1, 5));
+                Assert.Equal(ann.Uid, lobbyModel.ChallengeRequests.Peek().invitingUser.uid);
+
+                LobbyScreenView lobby = ShowLobby();
+                GameModel game = session.Get<GameModel>();
+                JoinFriend(ann.Uid);
+                Assert.True(session.RunUntil(() => game.TableInfo != null && game.TableInfo.tableId == ann.Account.Table.TableId, 5));
+                Assert.Same(ann.Account.Table, Me().Table);
+            }
+        }
+
+        [Fact]
+        public void InvitationsAreFilteredBySettingsChipsAndFriendship()
+        {
+            LoginResponse login = OtherPlayer.LogIn(session);
+            using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
+            using (OtherPlayer rich = new OtherPlayer(session, "Rich"))
+            {
+                LobbyModel lobbyModel = session.Get<LobbyModel>();
+                JsonObject invite = new JsonObject();
+                invite["userId"] = login.user.uid.ToString();
+                lock (session.Server.World.Sync)
+                {
+                    rich.Account.Chips = 10000000;
+                }
+                OpenTable(rich, 100000);
+                rich.Send(2005, invite.DeepClone().AsObject());
+                OpenTable(ann, 100);
+                session.Get<SettingsModel>().ChallengeOn = false;
+                ann.Send(2005, invite.DeepClone().AsObject());
+                session.RunFor(1);
+                Assert.Empty(lobbyModel.ChallengeRequests);
+
+                // A friend's invitation passes with challenges turned off.
+                session.Get<UserModel>().friendsData.uids.Add(ann.Uid);
+                ann.Send(2005, invite.DeepClone().AsObject());
+                Assert.True(session.RunUntil(() => lobbyModel.ChallengeRequests.Count == 1, 5));
+            }
+        }
+
+        [Fact]
+        public void JoiningAFriendWhoIsAtNoTableTellsThePlayerTheyMissedIt()
+        {
+            OtherPlayer.LogIn(session);
+            using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
+            {
+                LobbyScreenView lobby = ShowLobby();
+                JoinFriendTableResponse error = null;
+                session.Get<JoinFriendTableErrorSignal>().AddListener(r => error = r);
+                JoinFriend(ann.Uid);
+                Assert.True(session.RunUntil(() => error != null, 5));
+                Assert.False(error.InsufficientChipsError);
+                Assert.True(lobby.challengeMissedNotificationView.gameObject.activeSelf);
+                Assert.Null(Me().Table);
+            }
+        }
+
+        /// <summary>The game scene with the lobby shown, as the scene manager activates it.
+        /// </summary>
+        private LobbyScreenView ShowLobby()
+        {
+            // The root scene's camera carries the back button manager.
+            GinCamera.MainCamera.gameObject.AddComponent<BackButtonManager>();
+            GameContextView scene = session.AddView<GameContextView>();
+            LobbyScreenView lobby = session.AddView<LobbyScreenView>(scene);
+            session.RunFor(0.2);
+            lobby.Activate();
+            // The scene keeps the play-with-friends balloon hidden; as a blank placeholder it is
+            // shown, and with no offers loaded it opens an error popup that would hold back others.
+            session.Get<IPopupManager>().CloseAllPopups();
+            return lobby;
+        }
+
+        /// <summary>The join button of a friend's cell in the friends tab.</summary>
+        private void JoinFriend(long uid)
+        {
+            FriendsTab tab = session.AddView<FriendsTab>();
+            session.RunFor(0.05);
+            tab.OnFriendCellButtonClicked(uid, BottomTabButtonActionType.Join);
+        }
+
+        /// <summary>The other player opens a public table of this bet in its room and sits at it.
+        /// </summary>
+        private static void OpenTable(OtherPlayer player, long bet)
+        {
+            JsonObject room = new JsonObject();
+            room["room"] = bet >= 100000 ? 3 : 0;
+            player.Send(1001, room);
+            player.Await(1001);
+            JsonObject table = new JsonObject();
+            table["bet"] = bet;
+            table["gameType"] = 0;
+            table["isPrivate"] = false;
+            table["isOnlyGin"] = false;
+            player.Send(2000, table);
+            player.Await(2001);
+        }
+    }
+}
