@@ -339,7 +339,7 @@ namespace GinRummy.GameServer
                     JsonObject unsendable = Success(true);
                     unsendable["data"] = World.Array(account.ChipsSentToday.Select(u => u.ToString()));
                     return unsendable;
-                case "fb_request/send": return SendChips(account, call.Param("uids"));
+                case "fb_request/send": return SendChips(account, call.Param("uids"), call.Param("request_id"));
                 case "inbox/collect": return Collect(account, call.Param("ids"));
                 case "feedback": return Feedback(call);
                 case "event": return Event(account, call.Param("data"));
@@ -763,7 +763,7 @@ namespace GinRummy.GameServer
             return json;
         }
 
-        private JsonObject SendChips(Account account, string uids)
+        private JsonObject SendChips(Account account, string uids, string requestId)
         {
             foreach (long uid in Ids(uids))
             {
@@ -772,7 +772,14 @@ namespace GinRummy.GameServer
                 {
                     continue;
                 }
-                world.AddInboxItem(friend, 2, account.Uid, 500, "{\"uid\":" + account.Uid + "}");
+                JsonObject sender = new JsonObject();
+                sender["uid"] = account.Uid.ToString();
+                sender["name"] = account.Name;
+                sender["level"] = account.Level.ToString();
+                JsonObject extra = new JsonObject();
+                extra["sender"] = sender;
+                extra["facebook_request_id"] = requestId ?? "";
+                world.AddInboxItem(friend, 1, account.Uid, 500, extra.ToJsonString());
             }
             return Success(true);
         }

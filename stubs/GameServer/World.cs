@@ -214,7 +214,7 @@ namespace GinRummy.GameServer
             account.NewGifts.Add(1);
             account.NewGifts.Add(2);
             account.Chests[0] = NewChest("FREE", false);
-            AddInboxItem(account, 1, 0, 1000, "{\"ad_type\":\"welcome\",\"level\":1}");
+            AddInboxItem(account, 2, 0, 1000, "{\"level\":1,\"watchedAds\":false}");
             Accounts[account.Uid] = account;
             return account;
         }

@@ -502,10 +502,12 @@ namespace GinRummy.GameServer
             pushed["fromUid"] = account.Uid;
             pushed["toUid"] = toUid;
             pushed["threadId"] = thread.Id;
-            pushed["receivedDate"] = new DateTimeOffset(message.Date).ToUnixTimeMilliseconds();
+            pushed["receivedDate"] = new DateTimeOffset(message.Date).ToUnixTimeSeconds();
             pushed["fromName"] = account.Name;
             pushed["lockedUntil"] = 0;
             Send(target, pushed);
+            // The sender's client adds its own message to the thread from the same push.
+            Send(account, pushed);
         }
 
         private void MessageThreads(Account account)
@@ -519,7 +521,7 @@ namespace GinRummy.GameServer
                     json["toUid"] = t.A == account.Uid ? t.B : t.A;
                     json["threadId"] = t.Id;
                     json["unreadCount"] = t.Messages.Count(m => m.To == account.Uid && !m.Read);
-                    json["latestMessageDate"] = t.Messages.Count == 0 ? 0 : new DateTimeOffset(t.Messages.Last().Date).ToUnixTimeMilliseconds();
+                    json["latestMessageDate"] = t.Messages.Count == 0 ? 0 : new DateTimeOffset(t.Messages.Last().Date).ToUnixTimeSeconds();
                     json["lockedUntil"] = 0;
                     return json;
                 }));
@@ -539,7 +541,7 @@ namespace GinRummy.GameServer
                 json["fromUid"] = m.From;
                 json["isRead"] = m.Read;
                 json["text"] = m.Text;
-                json["messageDate"] = new DateTimeOffset(m.Date).ToUnixTimeMilliseconds();
+                json["messageDate"] = new DateTimeOffset(m.Date).ToUnixTimeSeconds();
                 return json;
             }));
             Send(account, response);
