@@ -1,11 +1,13 @@
 using System;
 using System.IO;
+using System.Reflection;
 using GinRummy.GameServer;
 using GinRummy.Player;
 using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.signals;
 using strange.extensions.injector.api;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace GinRummy.Tests
 {
@@ -37,11 +39,24 @@ namespace GinRummy.Tests
             StandInPlayerLoop.Reset();
         }
 
-        /// <summary>Boots GinRummyRoot as the player does.</summary>
+        /// <summary>Boots GinRummyRoot as the player does, with what else the root scene holds: the
+        /// build's first scenes and the main camera that carries the scene director; returns once
+        /// the director has loaded the intro scene (build index 1), where the intro views go.
+        /// </summary>
         public GameSession Start()
         {
+            StandInPlayerLoop.BuildScenes.Clear();
+            StandInPlayerLoop.BuildScenes.AddRange(new[] { "RootScene", "IntroScene" });
             Root = Game.Start();
             Injector = ((GinRummyContext)Root.context).injectionBinder;
+            // The engine stand-in makes a blank main camera when start-up first asks for one.
+            GameObject camera = Camera.main.gameObject;
+            camera.AddComponent<UnityStandardAssets.ImageEffects.BlurOptimized>();
+            camera.AddComponent<GinCamera>();
+            camera.AddComponent<BackButtonManager>();
+            camera.AddComponent<CameraScript>();
+            camera.AddComponent<net.fendenor.ginrummy.director.PeakDirector>();
+            RunUntil(() => SceneManager.GetSceneByName("IntroScene").isLoaded, 5);
             return this;
         }
 
@@ -63,11 +78,18 @@ namespace GinRummy.Tests
             Game.Run(seconds, () => false);
         }
 
-        /// <summary>A view that a scene holds, under the scene's own context view when it has one.
+        /// <summary>A view that a scene holds, under the scene's own context view when it has one;
+        /// with no parent it goes into the scene loaded last, so it goes when that scene unloads.
         /// </summary>
         public T AddView<T>(Component parent = null) where T : Component
         {
+            Scene active = SceneManager.GetActiveScene();
+            if (parent == null)
+            {
+                SceneManager.SetActiveScene(SceneManager.GetSceneAt(SceneManager.sceneCount - 1));
+            }
             GameObject go = new GameObject(typeof(T).Name);
+            SceneManager.SetActiveScene(active);
             if (parent != null)
             {
                 go.transform.SetParent(parent.transform, false);
@@ -76,13 +98,16 @@ namespace GinRummy.Tests
         }
 
         /// <summary>Boots (if not yet booted) and logs in as a guest through the intro screen, as
-        /// the player's two taps on the guest button do; returns the login response.</summary>
+        /// the player's two taps on the guest button do; returns the login response. The player
+        /// declined the Google Play link before (this is an Android build), so the login goes on
+        /// to the post-login steps and the lobby instead of offering the link.</summary>
         public LoginResponse LoginAsGuest()
         {
             if (Root == null)
             {
                 Start();
             }
+            ((GooglePlayAccountHelper)Get<AndroidThirdPartyAccount>()).SaveCancelDate();
             LoginResponse login = null;
             Get<LoginSuccessSignal>().AddOnce((type, response) => login = response);
             IntroContextView scene = AddView<IntroContextView>();
@@ -101,6 +126,14 @@ namespace GinRummy.Tests
         public void Dispose()
         {
             StandInPlayerLoop.Reset();
+            // The next session is a new run of the app: the statics that a process starts with
+            // afresh (the library singletons' proxies went with the reset's objects).
+            SetStatic(typeof(BillingUnityLibraries.BillingFacade), "_instance", null);
+            SetStatic(typeof(net.fendenor.analytics.AnalyticsFacade), "instance", null);
+            SetStatic(typeof(IntroScreenMediator), "isFirstStart", false);
+            net.fendenor.gaminglib.build.DeviceIdManager.FromCache = false;
+            Facebook.Unity.FB.LogOut();
+            Facebook.Unity.FB.StandInSetUser(null, null, null);
             Server.Stop();
             Environment.SetEnvironmentVariable("GINRUMMY_WEB_ADDRESS", null);
             Environment.SetEnvironmentVariable("GINRUMMY_DATA_DIR", null);
@@ -108,6 +141,11 @@ namespace GinRummy.Tests
             {
                 Directory.Delete(DataDirectory, true);
             }
+        }
+
+        private static void SetStatic(Type type, string field, object value)
+        {
+            type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
         }
     }
 }
