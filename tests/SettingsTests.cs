@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using GinRummy.GameServer;
+using net.fendenor.ginrummy;
+using net.fendenor.ginrummy.signals;
+using UnityEngine;
+using Xunit;
+
+namespace GinRummy.Tests
+{
+    /// <summary>
+    /// Settings, push and deep links (jobs 37 to 39), each started as the player or the server
+    /// starts it, after a guest login.
+    /// </summary>
+    public class SettingsTests : IDisposable
+    {
+        private readonly GameSession session = new GameSession(server => { server.World.BotJoinSeconds = 0.1; server.World.GameStartSeconds = 0.1; });
+
+        public void Dispose()
+        {
+            session.Dispose();
+        }
+
+        /// <summary>Logs in as a guest through the intro screen, as a player's two taps do.</summary>
+        internal static Account LoginAsGuest(GameSession session)
+        {
+            if (session.Root == null)
+            {
+                session.Start();
+            }
+            bool loggedIn = false;
+            session.Get<LoginSuccessSignal>().AddListener((type, response) => loggedIn = true);
+            IntroContextView scene = session.AddView<IntroContextView>();
+            IntroScreenView intro = session.AddView<IntroScreenView>(scene);
+            session.RunFor(0.5);
+            intro.GuestButtonPressed();
+            session.RunFor(1);
+            intro.GuestButtonPressed();
+            Assert.True(session.RunUntil(() => loggedIn));
+            lock (session.Server.World.Sync)
+            {
+                return session.Server.World.Find(session.Get<UserModel>().user.uid);
+            }
+        }
+
+        [Fact]
+        public void SettingsSwitchesSaveTheChoiceAndTheNotificationSwitchTellsPushAndServer()
+        {
+            Account account = LoginAsGuest(session);
+            SettingsModel settings = session.Get<SettingsModel>();
+            SettingsContextView scene = session.AddView<SettingsContextView>();
+            GameObject screen = new GameObject("SettingsView");
+            screen.transform.SetParent(scene.transform, false);
+            screen.AddComponent<Canvas>();
+            screen.AddComponent<BackButtonHandler>();
+            SettingsView view = screen.AddComponent<SettingsView>();
+            session.RunFor(0.2);
+            Assert.True(settings.NotificationOn);
+
+            view.soundSwitch.OnPointerClick();
+            view.notificationSwitch.OnPointerClick();
+            Assert.True(session.RunUntil(() => { lock (session.Server.World.Sync) { return !account.PushNotifications; } }));
+
+            Assert.False(settings.SoundOn);
+            Assert.False(settings.NotificationOn);
+            Assert.Equal(0, PlayerPrefs.GetInt("SoundSettingsKey", 1));
+            Assert.Equal(1, PlayerPrefs.GetInt("PushNotificationSettingKey"));
+            Dictionary<string, object> tags = null;
+            OneSignal.GetTags(t => tags = t);
+            Assert.Equal("0", tags["Notification"]);
+        }
+
+        [Fact]
+        public void AfterLoginThePushIdsAndAnEarlierOptOutReachTheServerOnce()
+        {
+            session.Start();
+            // The player switched notifications off in an earlier version and refused the Google
+            // Play link before, so the post-login start runs straight after the login.
+            session.Get<SettingsModel>().NotificationOn = false;
+            session.Get<GooglePlayAccountHelper>().SaveCancelDate();
+            Account account = LoginAsGuest(session);
+            Assert.True(session.RunUntil(() => { lock (session.Server.World.Sync) { return account.PushPlayerId != null && !account.PushNotifications; } }));
+            Assert.Equal(OneSignal.StandInPlayerId, account.PushPlayerId);
+            Assert.Equal(OneSignal.StandInPushToken, account.DeviceToken);
+            Assert.Equal(1, PlayerPrefs.GetInt(SavePushDataCommand.pushNotificationSettingKey));
+        }
+
+        [Fact]
+        public void APausedPlayerIsToldOfTheNewRoundByALocalNotification()
+        {
+            LoginAsGuest(session);
+            List<KeyValuePair<string, string>> shown = UnityNativePlugins.Notification.NotificationFacade.GetInstance().StandInShown;
+            shown.Clear();
+            session.Get<LobbyPlayNowRequestSignal>().Dispatch(0);
+            StandInPlayerLoop.Pause(true);
+            Assert.True(session.RunUntil(() => shown.Count > 0));
+            Assert.Equal("Hurry Up! New round has begun...", shown[0].Value);
+        }
+    }
+}
