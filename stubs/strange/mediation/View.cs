@@ -51,7 +51,8 @@ namespace strange.extensions.mediation.impl
             IContext context = null;
             for (Transform t = transform; t != null; t = t.parent)
             {
-                ContextView contextView = t.GetComponent<ContextView>();
+                // A scene placeholder is blank: asking it would add a context view that has no context.
+                ContextView contextView = t.gameObject.m_IsScenePlaceholder ? null : t.GetComponent<ContextView>();
                 if (contextView != null)
                 {
                     // Its context is not made yet: try again in Start.
