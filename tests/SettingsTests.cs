@@ -96,5 +96,6 @@ namespace GinRummy.Tests
             Assert.True(session.RunUntil(() => shown.Count > 0));
             Assert.Equal("Hurry Up! New round has begun...", shown[0].Value);
         }
+
     }
 }

@@ -818,6 +818,7 @@ namespace GinRummy.GameServer
         private JsonObject Feedback(HttpCall call)
         {
             world.Log("feedback from " + call.Param("uid") + ": " + call.Param("message"));
+            world.Feedback.Add(new Dictionary<string, string>(call.Form));
             JsonObject json = new JsonObject();
             json["status"] = 200;
             json["message"] = Guid.NewGuid().ToString();

@@ -66,6 +66,9 @@ namespace GinRummy.GameServer
         /// <summary>Store transactions that a test approved; verification fails for all others.</summary>
         public readonly HashSet<string> ApprovedPurchases = new HashSet<string>();
 
+        /// <summary>The feedback posts received, each its form fields.</summary>
+        public readonly List<Dictionary<string, string>> Feedback = new List<Dictionary<string, string>>();
+
         private readonly HashSet<Timer> timers = new HashSet<Timer>();
         private volatile bool stopped;
         private long nextGuestUid = -1001;

@@ -59,7 +59,13 @@ namespace GinRummy.GameServer
                         Send(account, Message(4004, "PLAY", 1));
                     }
                     break;
-                case 4011: Log("feedback sent by " + account.Uid + ": " + Str(request, "uuid")); break;
+                case 4011:
+                    // The player's feedback arrived: the server asks for the logs of the same
+                    // feedback group (4010 echoes the uuid), which the client uploads on its own.
+                    JsonObject logRequest = Message(4010, "FEEDBACK", 0);
+                    logRequest["uuid"] = Str(request, "uuid");
+                    Send(account, logRequest);
+                    break;
                 case 6000: TournamentJoin(account); break;
                 case 6002: TournamentStart(account); break;
                 case 6003: TournamentEnd(account, 6003, "TOURNAMENT_CANCEL", true); break;

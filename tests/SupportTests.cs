@@ -1,0 +1,50 @@
+using System;
+using System.Collections.Generic;
+using GinRummy.GameServer;
+using net.fendenor.ginrummy;
+using UnityEngine;
+using Xunit;
+
+namespace GinRummy.Tests
+{
+    /// <summary>
+    /// Feedback and the server's log request, rating the app and the cheat panel (jobs 42, 43
+    /// and 45), after a guest login.
+    /// </summary>
+    public class SupportTests : IDisposable
+    {
+        private readonly GameSession session = new GameSession();
+
+        public void Dispose()
+        {
+            session.Dispose();
+        }
+
+        [Fact]
+        public void FeedbackIsPostedAndTheServersLogRequestUploadsTheLogsUnderTheSameGroup()
+        {
+            SettingsTests.LoginAsGuest(session);
+            FeedbackView view = session.AddView<FeedbackView>();
+            session.RunFor(0.1);
+            // The help screen hands its screenshot to the form.
+            Texture2D screenshot = new Texture2D(4, 4);
+            view.SetScreenshot(ref screenshot);
+            view.messageInputField.text = "my cards froze";
+            Assert.True(view.sendButton.interactable);
+            view.SendButtonPressed();
+
+            World world = session.Server.World;
+            Assert.True(session.RunUntil(() => { lock (world.Sync) { return world.Feedback.Count == 2; } }));
+            Dictionary<string, string> player = world.Feedback[0];
+            Dictionary<string, string> logs = world.Feedback[1];
+            Assert.Equal("my cards froze", player["message"]);
+            Assert.Equal("0", player["auto_report"]);
+            Assert.Contains("--- IAP LOGS ---", player["log"]);
+            Assert.True(player.ContainsKey("screenshot"));
+            Assert.Equal("1", logs["auto_report"]);
+            Assert.Equal(player["group_id"], logs["group_id"]);
+            Assert.Equal(player["uid"], logs["uid"]);
+            Assert.NotEmpty(logs["log"]);
+        }
+    }
+}
