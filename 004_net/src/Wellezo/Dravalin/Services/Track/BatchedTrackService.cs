@@ -12,8 +12,8 @@ namespace Wellezo.Dravalin.Services.Track
 {
     /// <summary>
     /// Queues every track call and posts the queue to the tracking service in batches of
-    /// MaxBatchSize, every FlushIntervalSeconds while online and signed in, or at once through
-    /// SendImmediately. A call is accepted (its task succeeds) as soon as it is queued. The queue
+    /// MaxBatchSize, every FlushIntervalSeconds while online and signed in, as soon as the sign-in
+    /// sets a session, or at once through SendImmediately. A call is accepted (its task succeeds) as soon as it is queued. The queue
     /// is kept in a file, so calls left unsent are loaded again on the next start. A call is
     /// dropped when the queue is full, after MaxRetries failed sends, or after Dispose.
     /// </summary>
@@ -51,6 +51,7 @@ namespace Wellezo.Dravalin.Services.Track
             storageFile = Path.Combine(storagePath, StorageFileName);
             Load();
             heartBeat.HeartBeat += OnHeartBeat;
+            client.Ready += OnSessionSet;
         }
 
         public override void SendImmediately()
@@ -66,6 +67,7 @@ namespace Wellezo.Dravalin.Services.Track
             }
             disposed = true;
             heartBeat.HeartBeat -= OnHeartBeat;
+            client.Ready -= OnSessionSet;
             Save();
         }
 
@@ -99,6 +101,11 @@ namespace Wellezo.Dravalin.Services.Track
         private static string NewKey()
         {
             return Guid.NewGuid().ToString("N");
+        }
+
+        private void OnSessionSet(object sender, EventArgs e)
+        {
+            Send();
         }
 
         private void OnHeartBeat()
