@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using GinRummy.GameServer;
 using net.fendenor.ginrummy;
+using net.fendenor.ginrummy.signals;
 using UnityEngine;
 using Xunit;
 
@@ -45,6 +47,26 @@ namespace GinRummy.Tests
             Assert.Equal(player["group_id"], logs["group_id"]);
             Assert.Equal(player["uid"], logs["uid"]);
             Assert.NotEmpty(logs["log"]);
+        }
+
+        [Fact]
+        public void TheCheatPanelStaysShutInThisProductionBuildWhileTheCheatRequestReachesTheServer()
+        {
+            Account account = SettingsTests.LoginAsGuest(session);
+            CheatPanel panel = session.AddView<CheatPanel>();
+            panel.RefreshChestsPressed();
+            panel.SwitchServerType();
+            Assert.Equal(AppModel.ServerType.PRODUCTION, session.Get<AppModel>().Server);
+            Assert.False(PlayerPrefs.HasKey("ServerTypeKey"));
+
+            // What the panel of a test build sends: the server fills the empty chest slots.
+            session.Get<CheatRequestSignal>().Dispatch(new CheatRequest { addChests = true });
+            ChestModel chests = session.Get<ChestModel>();
+            Assert.True(session.RunUntil(() => chests.UserChests != null && chests.UserChests.Length == 3));
+            lock (session.Server.World.Sync)
+            {
+                Assert.All(account.Chests, chest => Assert.False(chest.Active));
+            }
         }
     }
 }

@@ -96,6 +96,7 @@ namespace GinRummy.GameServer
         public string DeviceToken;
         public string PushPlayerId;
         public Tournament Tournament;
+        public List<JsonObject> Tracked = new List<JsonObject>();
 
         public bool IsGuest { get { return Uid < 0; } }
         public bool Online { get { return IsBot || Session != null; } }

@@ -23,6 +23,7 @@ namespace GinRummy.GameServer
         public Dictionary<string, string> Form = new Dictionary<string, string>();
         public string Host;
         public string Token;
+        public string Body;
         public Account Account;
 
         public string Param(string name)
@@ -178,6 +179,12 @@ namespace GinRummy.GameServer
             call.Query = request.QueryString;
             call.Host = request.Url.Host;
             call.Token = request.Headers["token"];
+            string bearer = request.Headers["Authorization"];
+            if (call.Token == null && bearer != null && bearer.StartsWith("Bearer ", StringComparison.Ordinal))
+            {
+                // The tracking service's calls carry the wellezo token, which is the web token.
+                call.Token = bearer.Substring(7);
+            }
             if (request.HasEntityBody)
             {
                 byte[] data;
@@ -187,6 +194,11 @@ namespace GinRummy.GameServer
                     data = buffer.ToArray();
                 }
                 string type = request.ContentType ?? "";
+                call.Body = Encoding.UTF8.GetString(data);
+                if (type.StartsWith("application/json", StringComparison.OrdinalIgnoreCase))
+                {
+                    return call;
+                }
                 if (type.StartsWith("multipart/form-data", StringComparison.OrdinalIgnoreCase))
                 {
                     ReadMultipart(Encoding.UTF8.GetString(data), type, call.Form);
@@ -343,6 +355,7 @@ namespace GinRummy.GameServer
                 case "inbox/collect": return Collect(account, call.Param("ids"));
                 case "feedback": return Feedback(call);
                 case "event": return Event(account, call.Param("data"));
+                case "track/batch": return Track(account, call.Body);
                 case "push_notification/friends/get": return PushFriends(account);
                 case "push_notification/friends/save":
                     account.PushFriends = new HashSet<long>(Ids(call.Param("uids")));
@@ -837,6 +850,23 @@ namespace GinRummy.GameServer
             json["status"] = 1;
             json["chips"] = 0;
             json["type"] = "notification_click_event";
+            return json;
+        }
+
+        /// <summary>The tracking service's batch: a JSON array of {"type", "data"} calls.</summary>
+        private JsonObject Track(Account account, string body)
+        {
+            JsonArray calls = JsonNode.Parse(body ?? "[]") as JsonArray;
+            if (calls == null)
+            {
+                return Failure("a batch is a JSON array");
+            }
+            foreach (JsonNode call in calls)
+            {
+                account.Tracked.Add((JsonObject)call.DeepClone());
+            }
+            JsonObject json = Success(true);
+            json["accepted"] = calls.Count;
             return json;
         }
 
