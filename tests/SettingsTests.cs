@@ -21,22 +21,10 @@ namespace GinRummy.Tests
             session.Dispose();
         }
 
-        /// <summary>Logs in as a guest through the intro screen, as a player's two taps do.</summary>
+        /// <summary>Logs in as a guest; returns the server stand-in's account of the player.</summary>
         internal static Account LoginAsGuest(GameSession session)
         {
-            if (session.Root == null)
-            {
-                session.Start();
-            }
-            bool loggedIn = false;
-            session.Get<LoginSuccessSignal>().AddListener((type, response) => loggedIn = true);
-            IntroContextView scene = session.AddView<IntroContextView>();
-            IntroScreenView intro = session.AddView<IntroScreenView>(scene);
-            session.RunFor(0.5);
-            intro.GuestButtonPressed();
-            session.RunFor(1);
-            intro.GuestButtonPressed();
-            Assert.True(session.RunUntil(() => loggedIn));
+            session.LoginAsGuest();
             lock (session.Server.World.Sync)
             {
                 return session.Server.World.Find(session.Get<UserModel>().user.uid);
@@ -74,10 +62,8 @@ namespace GinRummy.Tests
         public void AfterLoginThePushIdsAndAnEarlierOptOutReachTheServerOnce()
         {
             session.Start();
-            // The player switched notifications off in an earlier version and refused the Google
-            // Play link before, so the post-login start runs straight after the login.
+            // The player switched notifications off in an earlier version.
             session.Get<SettingsModel>().NotificationOn = false;
-            session.Get<GooglePlayAccountHelper>().SaveCancelDate();
             Account account = LoginAsGuest(session);
             Assert.True(session.RunUntil(() => { lock (session.Server.World.Sync) { return account.PushPlayerId != null && !account.PushNotifications; } }));
             Assert.Equal(OneSignal.StandInPlayerId, account.PushPlayerId);
