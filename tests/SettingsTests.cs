@@ -83,5 +83,34 @@ namespace GinRummy.Tests
             Assert.Equal("Hurry Up! New round has begun...", shown[0].Value);
         }
 
+
+        [Fact]
+        public void AnOpenedPushNotificationsLinkPaysOnceWhenTheLobbyProcessesIt()
+        {
+            session.Start();
+            List<KeyValuePair<int, long>> shown = new List<KeyValuePair<int, long>>();
+            session.Get<ShowCampaignNotificationSignal>().AddListener((status, chips) => shown.Add(new KeyValuePair<int, long>(status, chips)));
+            // The player opened a notification while the app was closed.
+            OneSignal.StandInOpenNotification(new Dictionary<string, object> { { "data", "campaign-token" } }, false);
+            Account account = LoginAsGuest(session);
+            long chipsBefore;
+            lock (session.Server.World.Sync)
+            {
+                chipsBefore = account.Chips;
+            }
+
+            // What the lobby does each time it loads.
+            session.Get<ProcessDeepLinkDataSignal>().Dispatch();
+            Assert.True(session.RunUntil(() => shown.Count == 1));
+            session.Get<ProcessDeepLinkDataSignal>().Dispatch();
+            Assert.True(session.RunUntil(() => shown.Count == 2));
+
+            Assert.Equal(new KeyValuePair<int, long>((int)CampaignNotificationView.ResultType.SUCCESS, HttpBackend.EventLinkChips), shown[0]);
+            Assert.Equal(new KeyValuePair<int, long>((int)CampaignNotificationView.ResultType.SAME_LINK, 0), shown[1]);
+            lock (session.Server.World.Sync)
+            {
+                Assert.Equal(chipsBefore + HttpBackend.EventLinkChips, account.Chips);
+            }
+        }
     }
 }

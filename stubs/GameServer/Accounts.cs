@@ -97,6 +97,7 @@ namespace GinRummy.GameServer
         public string PushPlayerId;
         public Tournament Tournament;
         public List<JsonObject> Tracked = new List<JsonObject>();
+        public HashSet<string> UsedEventLinks = new HashSet<string>();
 
         public bool IsGuest { get { return Uid < 0; } }
         public bool Online { get { return IsBot || Session != null; } }

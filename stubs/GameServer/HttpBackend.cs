@@ -42,6 +42,9 @@ namespace GinRummy.GameServer
         /// <summary>The secret the client hashes a guest's login with.</summary>
         public const string GuestLoginSecret = "GUEST_LOGIN_SECRET_PLACEHOLDER";
 
+        /// <summary>The chips that a campaign or notification link gives.</summary>
+        public const int EventLinkChips = 1000;
+
         private readonly World world;
         private HttpListener listener;
         private Thread thread;
@@ -847,8 +850,14 @@ namespace GinRummy.GameServer
                 json["error"] = "no data";
                 return json;
             }
-            json["status"] = 1;
-            json["chips"] = 0;
+            // A link pays once for each player; the same link again answers SAME_LINK (4).
+            bool first = account.UsedEventLinks.Add(data);
+            json["status"] = first ? 1 : 4;
+            json["chips"] = first ? EventLinkChips : 0;
+            if (first)
+            {
+                account.Chips += EventLinkChips;
+            }
             json["type"] = "notification_click_event";
             return json;
         }
