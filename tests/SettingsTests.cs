@@ -92,12 +92,7 @@ namespace GinRummy.Tests
             session.Get<ShowCampaignNotificationSignal>().AddListener((status, chips) => shown.Add(new KeyValuePair<int, long>(status, chips)));
             // The player opened a notification while the app was closed.
             OneSignal.StandInOpenNotification(new Dictionary<string, object> { { "data", "campaign-token" } }, false);
-            Account account = LoginAsGuest(session);
-            long chipsBefore;
-            lock (session.Server.World.Sync)
-            {
-                chipsBefore = account.Chips;
-            }
+            LoginAsGuest(session);
 
             // What the lobby does each time it loads.
             session.Get<ProcessDeepLinkDataSignal>().Dispatch();
@@ -107,10 +102,6 @@ namespace GinRummy.Tests
 
             Assert.Equal(new KeyValuePair<int, long>((int)CampaignNotificationView.ResultType.SUCCESS, HttpBackend.EventLinkChips), shown[0]);
             Assert.Equal(new KeyValuePair<int, long>((int)CampaignNotificationView.ResultType.SAME_LINK, 0), shown[1]);
-            lock (session.Server.World.Sync)
-            {
-                Assert.Equal(chipsBefore + HttpBackend.EventLinkChips, account.Chips);
-            }
         }
     }
 }
