@@ -59,7 +59,7 @@ namespace GinRummy.Tests
         }
 
         [Fact]
-        public void AfterLoginThePushIdsAndAnEarlierOptOutReachTheServerOnce()
+        public void AfterLoginThePushIdsAndAnEarlierOptOutReachTheServer()
         {
             session.Start();
             // The player switched notifications off in an earlier version.
