@@ -96,7 +96,8 @@ namespace UnityEngine
     }
 
     // Fills the null serialized fields of a new component or asset, as a scene or prefab would:
-    // strings become empty, arrays and lists empty, [Serializable] classes new instances,
+    // strings become empty, arrays and lists empty, [Serializable] classes new instances (structs
+    // filled in place),
     // GameObjects and components a child GameObject (carrying the component), other engine
     // objects a blank asset. Child objects stop at a fixed depth so that types that name each
     // other end.
@@ -122,7 +123,18 @@ namespace UnityEngine
         {
             foreach (FieldInfo field in EngineSerialization.SerializedFields(target.GetType()))
             {
-                if (field.FieldType.IsValueType || field.GetValue(target) != null)
+                if (field.FieldType.IsValueType)
+                {
+                    // A [Serializable] struct is filled in place, as the engine fills its fields.
+                    if (EngineSerialization.IsSerializableClass(field.FieldType) && classDepth < MaxClassDepth)
+                    {
+                        object boxed = field.GetValue(target);
+                        FillFields(boxed, owner, classDepth + 1);
+                        field.SetValue(target, boxed);
+                    }
+                    continue;
+                }
+                if (field.GetValue(target) != null)
                 {
                     continue;
                 }

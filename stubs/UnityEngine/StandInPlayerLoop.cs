@@ -20,6 +20,7 @@ namespace UnityEngine
         private static readonly List<PendingDestroy> s_PendingDestroys = new List<PendingDestroy>();
         private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> s_MethodCache = new Dictionary<Type, Dictionary<string, MethodInfo>>();
         private static readonly List<string> s_BuildScenes = new List<string>();
+        private static readonly Dictionary<string, Action> s_SceneContents = new Dictionary<string, Action>();
         private static bool s_QuitSent;
         private static bool s_InEndOfFrame;
         private static int s_MainThreadId;
@@ -32,6 +33,14 @@ namespace UnityEngine
         public static List<string> BuildScenes
         {
             get { return s_BuildScenes; }
+        }
+
+        /// <summary>What a scene holds, by scene name: made (into that scene) when it loads, before
+        /// the load completes, as the engine makes a scene's objects. Scenes are not written, so the
+        /// player or a test gives them here.</summary>
+        public static Dictionary<string, Action> SceneContents
+        {
+            get { return s_SceneContents; }
         }
 
         /// <summary>Runs one frame that advances the clock by the given seconds.</summary>
@@ -110,6 +119,7 @@ namespace UnityEngine
             s_Coroutines.Clear();
             s_Invokes.Clear();
             s_PendingDestroys.Clear();
+            s_SceneContents.Clear();
             QuitRequested = false;
             s_QuitSent = false;
             s_MainThreadId = 0;

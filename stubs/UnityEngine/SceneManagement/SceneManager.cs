@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's UnityEngine.SceneManagement. Scenes are not written: a scene is
 // a name (from StandInPlayerLoop.BuildScenes by build index) that holds the objects made while
-// it is active. Loads and unloads complete at the start of the next frame; unloading a scene, or
+// it is active, or that StandInPlayerLoop.SceneContents makes for it as it loads. Loads and
+// unloads complete at the start of the next frame; unloading a scene, or
 // loading one in Single mode, destroys its root objects (those marked DontDestroyOnLoad stay).
 using System;
 using System.Collections.Generic;
@@ -202,6 +203,14 @@ namespace UnityEngine.SceneManagement
             s_Pending.Add(() =>
             {
                 scene.IsLoaded = true;
+                Action contents;
+                if (StandInPlayerLoop.SceneContents.TryGetValue(name, out contents))
+                {
+                    int active = s_ActiveHandle;
+                    s_ActiveHandle = scene.Handle;
+                    contents();
+                    s_ActiveHandle = active;
+                }
                 if (mode == LoadSceneMode.Single)
                 {
                     foreach (SceneData other in s_Scenes.ToArray())
