@@ -84,10 +84,11 @@ namespace GinRummy.GameServer
 
         public World()
         {
-            Rooms.Add(new Room { Id = 0, Name = "Rookie", MinBet = 100, MaxBet = 1000, MinEntry = 500 });
-            Rooms.Add(new Room { Id = 1, Name = "Classic", MinBet = 1000, MaxBet = 10000, MinEntry = 5000 });
-            Rooms.Add(new Room { Id = 2, Name = "Pro", MinBet = 10000, MaxBet = 100000, MinEntry = 50000 });
-            Rooms.Add(new Room { Id = 3, Name = "Vegas", MinBet = 100000, MaxBet = 1000000, MinEntry = 500000 });
+            // The lobby finds a room by its type's name (lower case) and by its id counted from 1.
+            Rooms.Add(new Room { Id = 1, Name = "beginners", MinBet = 100, MaxBet = 1000, MinEntry = 500 });
+            Rooms.Add(new Room { Id = 2, Name = "rookies", MinBet = 1000, MaxBet = 10000, MinEntry = 5000 });
+            Rooms.Add(new Room { Id = 3, Name = "sharks", MinBet = 10000, MaxBet = 100000, MinEntry = 50000 });
+            Rooms.Add(new Room { Id = 4, Name = "stars", MinBet = 100000, MaxBet = 1000000, MinEntry = 500000 });
         }
 
         public void Log(string line)
