@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using GinRummy.GameServer;
+using net.fendenor.ginrummy;
+using net.fendenor.ginrummy.director;
+using net.fendenor.ginrummy.game;
+using net.fendenor.ginrummy.signals;
+using UnityEngine;
+using Xunit;
+
+namespace GinRummy.Tests
+{
+    /// <summary>
+    /// The game scene as the engine would load it: the scene's context view, the lobby, game and
+    /// meld screens and the manager that hands them the scene events. Scenes are not written, so
+    /// the objects are made here as the scene loads; the references that the scene's objects share
+    /// (one game screen, one hand, one deck, ...) name one object each.
+    /// </summary>
+    public static class GameScene
+    {
+        public const string Name = "GameScene";
+
+        private static readonly Type[] Shared =
+        {
+            typeof(LobbyScreenView), typeof(GameScreenView), typeof(MeldScreenView), typeof(TutorialView),
+            typeof(GameScreenHUD), typeof(Hand), typeof(Deck), typeof(Pile), typeof(DeadwoodPanel),
+            typeof(HowToPlayManager), typeof(ChatPanelView)
+        };
+
+        /// <summary>Makes the scene's objects whenever the game scene loads.</summary>
+        public static void Hold()
+        {
+            StandInPlayerLoop.SceneContents[Name] = Build;
+        }
+
+        public static T Find<T>() where T : Component
+        {
+            return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault();
+        }
+
+        private static void Build()
+        {
+            GameObject root = new GameObject(Name);
+            root.SetActive(false);
+            root.AddComponent<GameContextView>();
+            LobbyScreenView lobby = Child<LobbyScreenView>(root);
+            LobbyScreenView.Carousel carousel = lobby.carousel;
+            carousel.rooms = new[] { RoomType.BEGINNERS, RoomType.ROOKIES, RoomType.SHARKS, RoomType.STARS }.Select(type =>
+            {
+                LobbyRoom room = Child<LobbyRoom>(lobby.gameObject);
+                room.type = type;
+                return room;
+            }).ToArray();
+            lobby.carousel = carousel;
+            foreach (GameObject tutorial in new[] { lobby.playNowTutorialText, lobby.playNowTutorialHand,
+                lobby.wheelOfFortuneTutorialText, lobby.wheelOfFortuneTutorialHand, lobby.tournamentTutorialText, lobby.tournamentTutorialHand })
+            {
+                tutorial.SetActive(false);
+            }
+            Child<GameScreenView>(root);
+            Child<MeldScreenView>(root);
+            Child<GameSceneManager>(root);
+            Child<RootComponents>(root);
+            Unify(root);
+            root.SetActive(true);
+        }
+
+        private static T Child<T>(GameObject parent) where T : Component
+        {
+            GameObject go = new GameObject(typeof(T).Name);
+            go.transform.SetParent(parent.transform, false);
+            return go.AddComponent<T>();
+        }
+
+        // Each shared type keeps its shallowest object; every reference to another one of that
+        // type names it instead, and the others go.
+        private static void Unify(GameObject root)
+        {
+            MonoBehaviour[] all = root.GetComponentsInChildren<MonoBehaviour>(true);
+            HashSet<GameObject> extra = new HashSet<GameObject>();
+            foreach (Type type in Shared)
+            {
+                MonoBehaviour kept = all.Where(c => c.GetType() == type).OrderBy(Depth).First();
+                foreach (MonoBehaviour owner in all)
+                {
+                    foreach (FieldInfo field in SerializedFields(owner.GetType()).Where(f => f.FieldType == type))
+                    {
+                        MonoBehaviour value = field.GetValue(owner) as MonoBehaviour;
+                        if (value != null && value != kept)
+                        {
+                            field.SetValue(owner, kept);
+                            extra.Add(value.gameObject);
+                        }
+                    }
+                }
+            }
+            foreach (GameObject go in extra)
+            {
+                UnityEngine.Object.DestroyImmediate(go);
+            }
+        }
+
+        private static int Depth(Component component)
+        {
+            int depth = 0;
+            for (Transform t = component.transform; t != null; t = t.parent)
+            {
+                depth++;
+            }
+            return depth;
+        }
+
+        private static IEnumerable<FieldInfo> SerializedFields(Type type)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                foreach (FieldInfo field in t.GetFields(flags))
+                {
+                    if (field.IsPublic || field.IsDefined(typeof(SerializeField), false))
+                    {
+                        yield return field;
+                    }
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// The table's jobs as the player runs them, from the lobby to the end of the game, against
+    /// the server stand-in's table and its opponent.
+    /// </summary>
+    public class TableTests : IDisposable
+    {
+        private readonly GameSession session = new GameSession(server =>
+        {
+            server.World.BotJoinSeconds = 0.2;
+            server.World.GameStartSeconds = 0.2;
+            server.World.BotThinkSeconds = 0.2;
+            server.World.NextRoundSeconds = 0.5;
+        });
+
+        public void Dispose()
+        {
+            session.Dispose();
+        }
+
+        /// <summary>Logs in as a guest with the game scene held, and waits for the lobby.</summary>
+        private LobbyScreenView EnterLobby()
+        {
+            GameScene.Hold();
+            session.Start();
+            Camera.main.gameObject.AddComponent<BackButtonManager>();
+            session.LoginAsGuest();
+            Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.LOBBY, 5));
+            return GameScene.Find<LobbyScreenView>();
+        }
+
+        [Fact]
+        public void PlayNowFromTheLobbySeatsThePlayerAtATable()
+        {
+            LobbyScreenView lobby = EnterLobby();
+            LobbyRoom room = lobby.carousel.rooms[1];
+            GameModel game = session.Get<GameModel>();
+            bool joined = false;
+            session.Get<JoinTableSignal>().AddListener(() => joined = true);
+
+            lobby.PlayNow(room);
+
+            Assert.True(session.RunUntil(() => joined));
+            GinRummy.GameServer.GameTable table = session.Server.World.Tables.Single();
+            Assert.Equal(2, table.RoomId);
+            Assert.Equal(2, session.Get<LobbyModel>().RoomId);
+            Assert.Equal(table.TableId, game.TableInfo.tableId);
+            Assert.Equal(table.Bet, game.TableInfo.bet);
+        }
+    }
+}
