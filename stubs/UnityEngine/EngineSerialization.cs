@@ -285,6 +285,7 @@ namespace UnityEngine
             clone.m_ActiveSelf = parent == null ? false : source.m_ActiveSelf;
             clone.tag = source.tag;
             clone.layer = source.layer;
+            clone.m_IsScenePlaceholder = source.m_IsScenePlaceholder;
             map[source] = clone;
             Transform from = source.m_Transform;
             Transform to = clone.m_Transform;

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's Resources. A path loads, in this order: a data file under the
 // output's Resources/ folder (shipped from 004_net/Resources/) as a TextAsset; for a prefab, a
 // blank GameObject of that name carrying the program's MonoBehaviour whose class has the same
-// name as the path's last segment, if there is one; else a blank placeholder of the asked type
+// name as the path's last segment, if there is one (else one that gains the components asked of
+// it, as a scene placeholder does); else a blank placeholder of the asked type
 // (missing art). Loaded objects are kept, as the engine keeps them, until Reset.
 using System;
 using System.Collections.Generic;
@@ -73,6 +74,12 @@ namespace UnityEngine
                 if (behaviour != null)
                 {
                     prefab.AddComponent(behaviour);
+                }
+                else
+                {
+                    // Named otherwise than its component: the components that the code asks
+                    // it (or its copies) for come as they do on a scene's placeholders.
+                    prefab.m_IsScenePlaceholder = true;
                 }
                 return prefab;
             }
