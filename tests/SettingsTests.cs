@@ -77,7 +77,7 @@ namespace GinRummy.Tests
             LoginAsGuest(session);
             List<KeyValuePair<string, string>> shown = UnityNativePlugins.Notification.NotificationFacade.GetInstance().StandInShown;
             shown.Clear();
-            session.Get<LobbyPlayNowRequestSignal>().Dispatch(0);
+            session.Get<LobbyPlayNowRequestSignal>().Dispatch(1);
             StandInPlayerLoop.Pause(true);
             Assert.True(session.RunUntil(() => shown.Count > 0));
             Assert.Equal("Hurry Up! New round has begun...", shown[0].Value);
@@ -87,20 +87,21 @@ namespace GinRummy.Tests
         [Fact]
         public void AnOpenedPushNotificationsLinkPaysOnceWhenTheLobbyProcessesIt()
         {
+            GameScene.Hold();
             session.Start();
+            Camera.main.gameObject.AddComponent<BackButtonManager>();
             List<KeyValuePair<int, long>> shown = new List<KeyValuePair<int, long>>();
             session.Get<ShowCampaignNotificationSignal>().AddListener((status, chips) => shown.Add(new KeyValuePair<int, long>(status, chips)));
             // The player opened a notification while the app was closed.
             OneSignal.StandInOpenNotification(new Dictionary<string, object> { { "data", "campaign-token" } }, false);
             LoginAsGuest(session);
-
-            // What the lobby does each time it loads.
-            session.Get<ProcessDeepLinkDataSignal>().Dispatch();
             Assert.True(session.RunUntil(() => shown.Count == 1));
+            Assert.Equal(new KeyValuePair<int, long>((int)CampaignNotificationView.ResultType.SUCCESS, HttpBackend.EventLinkChips), shown[0]);
+            Assert.True(session.RunUntil(() => GameScene.Find<CampaignNotificationView>() != null, 2));
+
+            // What the lobby does the next time it loads.
             session.Get<ProcessDeepLinkDataSignal>().Dispatch();
             Assert.True(session.RunUntil(() => shown.Count == 2));
-
-            Assert.Equal(new KeyValuePair<int, long>((int)CampaignNotificationView.ResultType.SUCCESS, HttpBackend.EventLinkChips), shown[0]);
             Assert.Equal(new KeyValuePair<int, long>((int)CampaignNotificationView.ResultType.SAME_LINK, 0), shown[1]);
         }
     }
