@@ -51,8 +51,13 @@ namespace strange.extensions.mediation.impl
             IContext context = null;
             for (Transform t = transform; t != null; t = t.parent)
             {
-                // A scene placeholder is blank: asking it would add a context view that has no context.
-                ContextView contextView = t.gameObject.m_IsScenePlaceholder ? null : t.GetComponent<ContextView>();
+                // A blank placeholder of the engine stand-in holds no context view (asking it
+                // for one would make a blank one).
+                if (t.gameObject.m_IsScenePlaceholder)
+                {
+                    continue;
+                }
+                ContextView contextView = t.GetComponent<ContextView>();
                 if (contextView != null)
                 {
                     // Its context is not made yet: try again in Start.
