@@ -18,6 +18,7 @@ namespace UnityEngine
         // A scene object that the code looked up and no scene here holds (see FindGameObjectWithTag):
         // it carries whatever component is asked of it, as the scene's object would.
         internal bool m_IsScenePlaceholder;
+        internal bool m_IsBlankPlaceholder;
         private string m_Tag = "Untagged";
 
         public GameObject() : this("New Game Object")
@@ -129,6 +130,12 @@ namespace UnityEngine
                 }
             }
             if (m_IsScenePlaceholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+            {
+                return AddComponent(type);
+            }
+            // A blank object that a serialized field names carries the engine's parts (image,
+            // renderer, canvas group, ...) that the code asks of it; the program's scripts it lacks.
+            if (m_IsBlankPlaceholder && type.Assembly == typeof(GameObject).Assembly && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
             {
                 return AddComponent(type);
             }
