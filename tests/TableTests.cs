@@ -176,5 +176,51 @@ namespace GinRummy.Tests
             Assert.Equal(table.TableId, game.TableInfo.tableId);
             Assert.Equal(table.Bet, game.TableInfo.bet);
         }
+
+        [Fact]
+        public void CreateTableFromTheLobbyOpensAPublicTable()
+        {
+            LobbyScreenView lobby = EnterLobby();
+            bool joined = false;
+            session.Get<JoinTableSignal>().AddListener(() => joined = true);
+
+            lobby.CreateTable(lobby.carousel.rooms[0]);
+            lobby.createTableUI.OnCreateButtonPressed();
+
+            Assert.True(session.RunUntil(() => joined));
+            GinRummy.GameServer.GameTable table = session.Server.World.Tables.Single();
+            Assert.False(table.IsPrivate);
+            Assert.Equal(1000, table.Bet);
+            Assert.Equal(2, table.GameType);
+            GameModel game = session.Get<GameModel>();
+            Assert.Equal(table.TableId, game.TableInfo.tableId);
+            Assert.False(game.TableInfo.isPrivate);
+        }
+
+        [Fact]
+        public void OpponentJoinsAndTheStartButtonStartsTheGame()
+        {
+            session.Server.World.GameStartSeconds = 60;
+            LobbyScreenView lobby = EnterLobby();
+            GameModel game = session.Get<GameModel>();
+            IPopupManager popups = session.Get<IPopupManager>();
+            bool started = false;
+            session.Get<StartGameSignal>().AddListener(response => started = true);
+
+            lobby.CreateTable(lobby.carousel.rooms[0]);
+            lobby.createTableUI.OnCreateButtonPressed();
+
+            Assert.True(session.RunUntil(() => game.Opponent != null && popups.GetActiveGameStartPopup() != null
+                && popups.GetActiveGameStartPopup().Kind == GameStartPopup.PopupKind.Start));
+            GinRummy.GameServer.GameTable table = session.Server.World.Tables.Single();
+            Assert.Equal(table.Seats[1].Uid, game.Opponent.uid);
+            Assert.Equal(GinRummy.GameServer.GameTable.StateStarting, table.State);
+
+            popups.GetActiveGameStartPopup().GreenButtonPressed();
+
+            Assert.True(session.RunUntil(() => started));
+            Assert.Equal(GinRummy.GameServer.GameTable.StateStarted, table.State);
+            Assert.Equal(10, game.userHand.Count);
+        }
     }
 }
