@@ -99,6 +99,8 @@ namespace GinRummy.GameServer
         public string DeviceToken;
         public string PushPlayerId;
         public Tournament Tournament;
+        public List<JsonObject> Tracked = new List<JsonObject>();
+        public HashSet<string> UsedEventLinks = new HashSet<string>();
 
         public bool IsGuest { get { return Uid < 0; } }
         public bool Online { get { return IsBot || Session != null; } }

@@ -23,6 +23,7 @@ namespace GinRummy.GameServer
         public Dictionary<string, string> Form = new Dictionary<string, string>();
         public string Host;
         public string Token;
+        public string Body;
         public Account Account;
 
         public string Param(string name)
@@ -40,6 +41,9 @@ namespace GinRummy.GameServer
     {
         /// <summary>The secret the client hashes a guest's login with.</summary>
         public const string GuestLoginSecret = "GUEST_LOGIN_SECRET_PLACEHOLDER";
+
+        /// <summary>The chips that a campaign or notification link gives.</summary>
+        public const int EventLinkChips = 1000;
 
         private readonly World world;
         private HttpListener listener;
@@ -178,6 +182,12 @@ namespace GinRummy.GameServer
             call.Query = request.QueryString;
             call.Host = request.Url.Host;
             call.Token = request.Headers["token"];
+            string bearer = request.Headers["Authorization"];
+            if (call.Token == null && bearer != null && bearer.StartsWith("Bearer ", StringComparison.Ordinal))
+            {
+                // The tracking service's calls carry the wellezo token, which is the web token.
+                call.Token = bearer.Substring(7);
+            }
             if (request.HasEntityBody)
             {
                 byte[] data;
@@ -187,6 +197,11 @@ namespace GinRummy.GameServer
                     data = buffer.ToArray();
                 }
                 string type = request.ContentType ?? "";
+                call.Body = Encoding.UTF8.GetString(data);
+                if (type.StartsWith("application/json", StringComparison.OrdinalIgnoreCase))
+                {
+                    return call;
+                }
                 if (type.StartsWith("multipart/form-data", StringComparison.OrdinalIgnoreCase))
                 {
                     ReadMultipart(Encoding.UTF8.GetString(data), type, call.Form);
@@ -343,6 +358,7 @@ namespace GinRummy.GameServer
                 case "inbox/collect": return Collect(account, call.Param("ids"));
                 case "feedback": return Feedback(call);
                 case "event": return Event(account, call.Param("data"));
+                case "track/batch": return Track(account, call.Body);
                 case "push_notification/friends/get": return PushFriends(account);
                 case "push_notification/friends/save":
                     account.PushFriends = new HashSet<long>(Ids(call.Param("uids")));
@@ -825,6 +841,7 @@ namespace GinRummy.GameServer
         private JsonObject Feedback(HttpCall call)
         {
             world.Log("feedback from " + call.Param("uid") + ": " + call.Param("message"));
+            world.Feedback.Add(new Dictionary<string, string>(call.Form));
             JsonObject json = new JsonObject();
             json["status"] = 200;
             json["message"] = Guid.NewGuid().ToString();
@@ -840,9 +857,32 @@ namespace GinRummy.GameServer
                 json["error"] = "no data";
                 return json;
             }
-            json["status"] = 1;
-            json["chips"] = 0;
+            // A link pays once for each player; the same link again answers SAME_LINK (4).
+            bool first = account.UsedEventLinks.Add(data);
+            json["status"] = first ? 1 : 4;
+            json["chips"] = first ? EventLinkChips : 0;
+            if (first)
+            {
+                account.Chips += EventLinkChips;
+            }
             json["type"] = "notification_click_event";
+            return json;
+        }
+
+        /// <summary>The tracking service's batch: a JSON array of {"type", "data"} calls.</summary>
+        private JsonObject Track(Account account, string body)
+        {
+            JsonArray calls = JsonNode.Parse(body ?? "[]") as JsonArray;
+            if (calls == null)
+            {
+                return Failure("a batch is a JSON array");
+            }
+            foreach (JsonNode call in calls)
+            {
+                account.Tracked.Add((JsonObject)call.DeepClone());
+            }
+            JsonObject json = Success(true);
+            json["accepted"] = calls.Count;
             return json;
         }
 
