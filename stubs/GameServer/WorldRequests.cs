@@ -712,6 +712,10 @@ namespace GinRummy.GameServer
                 response["activatedChest"] = ChestJson(chest, index);
             }
             Send(account, response);
+            if (error == 0)
+            {
+                SendChestUpdate(account);
+            }
         }
 
         private void ChestOpen(Account account, int index, bool watchedAds)
@@ -756,6 +760,7 @@ namespace GinRummy.GameServer
             response["remainingTime"] = 0;
             response["totalTime"] = chest.TotalSeconds;
             Send(account, response);
+            SendChestUpdate(account);
             SendUserInfo(account, "CHEST");
         }
 

@@ -1,0 +1,73 @@
+using System;
+using System.Linq;
+using GinRummy.GameServer;
+using net.fendenor.gaminglib.util;
+using net.fendenor.ginrummy;
+using net.fendenor.ginrummy.director;
+using net.fendenor.ginrummy.signals;
+using UnityEngine;
+using Xunit;
+
+namespace GinRummy.Tests
+{
+    /// <summary>Chests, the wheel of fortune with its quests, and the win streak.</summary>
+    public class EventTests : IDisposable
+    {
+        private readonly GameSession session = new GameSession();
+
+        public void Dispose()
+        {
+            session.Dispose();
+        }
+
+        private Account ServerAccount()
+        {
+            lock (session.Server.World.Sync)
+            {
+                return session.Server.World.Find(session.Get<UserModel>().UserId);
+            }
+        }
+
+        /// <summary>The popup on screen: the one of its kind that is active.</summary>
+        public static T OpenPopup<T>() where T : Component
+        {
+            return UnityEngine.Object.FindObjectsOfType<T>().Single(p => p.gameObject.activeInHierarchy);
+        }
+
+        [Fact]
+        public void ChestPopupStartsTheFreeChestAndThenOpensItForChips()
+        {
+            EconomyTests.LoginInLobby(session);
+            GameContextView scene = session.AddView<GameContextView>();
+            ChestPanelView panel = session.AddView<ChestPanelView>(scene);
+            session.RunFor(0.5);
+            ChestPanelMediator mediator = panel.GetComponent<ChestPanelMediator>();
+            ChestModel chests = session.Get<ChestModel>();
+
+            bool info = false;
+            session.Get<ChestInfoSignal>().AddListener(() => info = true);
+            panel.OnInfoPressed();
+            Assert.True(session.RunUntil(() => info, 5));
+            Assert.Equal(4, chests.chestInfos.Length);
+
+            ChestActivateResponse activated = null;
+            session.Get<ChestActivateSignal>().AddListener(r => activated = r);
+            ChestOpenResponse opened = null;
+            session.Get<ChestOpenSignal>().AddListener(r => opened = r);
+            long chips = session.Get<UserModel>().user.chips;
+
+            // The free chest has not started: the popup's button starts it, and with no wait it
+            // is ready at once; the button then opens it.
+            mediator.ShowChestPopup(chests.GetChestByOrder(0));
+            OpenPopup<ChestPopup>().OnButtonPressed();
+            Assert.True(session.RunUntil(() => activated != null && chests.GetChestByOrder(0).isActive, 5));
+            Assert.Equal(ChestState.Ready, chests.GetChestState(chests.GetChestByOrder(0)));
+            Assert.True(session.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ChestPopup>().All(p => !p.gameObject.activeInHierarchy), 5));
+            mediator.ShowChestPopup(chests.GetChestByOrder(0));
+            OpenPopup<ChestPopup>().OnButtonPressed();
+            Assert.True(session.RunUntil(() => opened != null, 5));
+            Assert.Equal("FREE", opened.chestType);
+            Assert.True(session.RunUntil(() => session.Get<UserModel>().user.chips == chips + opened.chipsReward, 5));
+        }
+    }
+}
