@@ -142,6 +142,9 @@ namespace GinRummy.GameServer
             GameTable table = new GameTable(this, -1, 0, 3, false, false, true);
             table.PointsToWin = TournamentPointsToWin;
             Tables.Add(table);
+            // The tournament's join answer names the opponent found (the client's matchmaker
+            // shows it), so the opponent sits down first.
+            table.Seat(CreateBot());
             table.Seat(account);
         }
 
