@@ -5,6 +5,11 @@ using net.fendenor.ginrummy.signals;
 using net.fendenor.gaminglib.util;
 using net.fendenor.ginrummy.director;
 using UnityEngine;
+using System.Collections.Generic;
+using System.Reflection;
+using BillingUnityLibraries;
+using net.fendenor.ginrummy.billing;
+using net.fendenor.ginrummy.billing.templates;
 using Xunit;
 
 namespace GinRummy.Tests
@@ -39,12 +44,79 @@ namespace GinRummy.Tests
             Assert.True(session.RunUntil(() => session.Get<LobbyModel>().didReceiveDailyBonusResponse, 10));
         }
 
-        [Fact]
-        public void Scratch()
+        /// <summary>
+        /// Opens the store screen as its scene holds it (the view with its classic template and one
+        /// coin item) once the store's products are in, and waits until the store has handed back
+        /// the purchases left from before, so that only the test's purchase is verified after.
+        /// </summary>
+        private ClassicItem OpenStoreWithOneCoinItem()
         {
-            session.Server.World.Logger = Console.WriteLine;
+            // The billing library keeps its facade for the process's life; each session is a new
+            // start of the program.
+            typeof(BillingFacade).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             LoginInLobby(session);
-            session.RunFor(8);
+            bool oldPurchasesRetried = false;
+            session.Get<StartVerifyPurchasedProductSignal>().AddListener(r => oldPurchasesRetried |= r.retry);
+            Assert.True(session.RunUntil(() => oldPurchasesRetried && session.Get<ProductModel>().SortedDefaultCoinProducts.Length > 0, 15));
+
+            BuyCoinsContextView scene = session.AddView<BuyCoinsContextView>();
+            GameObject screen = new GameObject("BuyCoinsView");
+            screen.SetActive(false);
+            screen.transform.SetParent(scene.transform, false);
+            BuyCoinsView view = screen.AddComponent<BuyCoinsView>();
+            Classic template = session.AddView<Classic>(view);
+            ClassicItem item = session.AddView<ClassicItem>(template);
+            typeof(Classic).GetField("coinItems", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(template, new List<ClassicItem> { item });
+            typeof(BuyCoinsView).GetField("buyCoinsTemplateGameObjects", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(view, new[] { template.gameObject });
+            screen.SetActive(true);
+            session.RunFor(0.2);
+            return item;
+        }
+
+        /// <summary>Runs until the store has consumed the purchase, which it does once the payment
+        /// service has answered.</summary>
+        private void RunUntilConsumed()
+        {
+            bool consumed = false;
+            BillingFacade.Instance.OnLog += (message, inProgress) => consumed |= message.Contains("ConsumePurchase");
+            Assert.True(session.RunUntil(() => consumed, 10));
+        }
+
+        [Fact]
+        public void StorePurchaseApprovedByThePaymentServiceAddsTheCoins()
+        {
+            ClassicItem item = OpenStoreWithOneCoinItem();
+            ProxyProduct product = item.Product;
+            Assert.Equal(session.Get<ProductModel>().SortedDefaultCoinProducts[0], product);
+            // The payment service approves this purchase's store receipt.
+            session.Get<StartVerifyPurchasedProductSignal>().AddListener(r => session.Server.ApprovePurchase(r.receipt));
+            UserModel user = session.Get<UserModel>();
+            long chips = user.user.chips;
+
+            Classic.view.BuyButtonPressedFromItem(item);
+            Assert.True(session.RunUntil(() => user.paymentInfo.is_paid, 10));
+            Assert.True(session.RunUntil(() => user.user.chips == chips + product.AmountInLong, 5));
+        }
+
+        [Fact]
+        public void UnpaidStorePurchaseAddsNoCoins()
+        {
+            ClassicItem item = OpenStoreWithOneCoinItem();
+            bool verified = false;
+            session.Get<PurchaseVerifiedSignal>().AddListener(() => verified = true);
+            UserModel user = session.Get<UserModel>();
+            long chips = user.user.chips;
+
+            Classic.view.BuyButtonPressedFromItem(item);
+            RunUntilConsumed();
+            session.RunFor(0.5);
+            Assert.False(verified);
+            Assert.False(user.paymentInfo.is_paid);
+            Assert.Equal(chips, user.user.chips);
+            lock (session.Server.World.Sync)
+            {
+                Assert.Equal(chips, session.Server.World.Find(user.UserId).Chips);
+            }
         }
     }
 }
