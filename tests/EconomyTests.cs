@@ -1,19 +1,18 @@
 using System;
-using GinRummy.GameServer;
-using net.fendenor.ginrummy;
-using net.fendenor.ginrummy.signals;
-using net.fendenor.gaminglib.util;
-using net.fendenor.ginrummy.director;
-using UnityEngine;
 using System.Collections.Generic;
 using System.Reflection;
 using BillingUnityLibraries;
+using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.billing;
 using net.fendenor.ginrummy.billing.templates;
+using net.fendenor.ginrummy.signals;
+using UnityEngine;
 using Xunit;
 
 namespace GinRummy.Tests
 {
+    /// <summary>The store: purchases through the billing library's store and the payment service.
+    /// </summary>
     public class EconomyTests : IDisposable
     {
         private readonly GameSession session = new GameSession();
@@ -25,7 +24,7 @@ namespace GinRummy.Tests
 
         /// <summary>Logs in as a guest and waits for the post-login steps up to the daily bonus.
         /// </summary>
-        public static void LoginInLobby(GameSession session)
+        internal static void LoginInLobby(GameSession session)
         {
             session.LoginAsGuest();
             Assert.True(session.RunUntil(() => session.Get<LobbyModel>().didReceiveDailyBonusResponse, 10));

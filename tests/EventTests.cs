@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using GinRummy.GameServer;
-using net.fendenor.gaminglib.util;
 using net.fendenor.ginrummy;
-using net.fendenor.ginrummy.director;
 using net.fendenor.ginrummy.signals;
 using UnityEngine;
 using Xunit;
@@ -29,7 +27,7 @@ namespace GinRummy.Tests
         }
 
         /// <summary>The popup on screen: the one of its kind that is active.</summary>
-        public static T OpenPopup<T>() where T : Component
+        internal static T OpenPopup<T>() where T : Component
         {
             return UnityEngine.Object.FindObjectsOfType<T>().Single(p => p.gameObject.activeInHierarchy);
         }
@@ -68,6 +66,41 @@ namespace GinRummy.Tests
             Assert.True(session.RunUntil(() => opened != null, 5));
             Assert.Equal("FREE", opened.chestType);
             Assert.True(session.RunUntil(() => session.Get<UserModel>().user.chips == chips + opened.chipsReward, 5));
+        }
+
+        [Fact]
+        public void ChestStartedWithATimerCannotBeOpenedEarlyWithTooFewGems()
+        {
+            EconomyTests.LoginInLobby(session);
+            GameContextView scene = session.AddView<GameContextView>();
+            ChestPanelMediator mediator = session.AddView<ChestPanelView>(scene).GetComponent<ChestPanelMediator>();
+            ChestModel chests = session.Get<ChestModel>();
+            lock (session.Server.World.Sync)
+            {
+                // A won bronze chest comes in the server's chest update; the player has one gem.
+                ServerAccount().Chests[1] = session.Server.World.NewChest("BRONZE", false);
+                ServerAccount().Gems = 1;
+                session.Server.World.SendChestUpdate(ServerAccount());
+            }
+            Assert.True(session.RunUntil(() => chests.GetChestByOrder(1) != null, 5));
+            int error = -1;
+            session.Get<ChestErrorSignal>().AddListener(code => error = code);
+            long chips = session.Get<UserModel>().user.chips;
+
+            mediator.ShowChestPopup(chests.GetChestByOrder(1));
+            OpenPopup<ChestPopup>().OnButtonPressed();
+            Assert.True(session.RunUntil(() => chests.GetChestByOrder(1).isActive, 5));
+            Assert.Equal(ChestState.Countdown, chests.GetChestState(chests.GetChestByOrder(1)));
+            Assert.Equal(1, chests.GetActiveChestIndex());
+
+            // Opening before the timer ends costs more gems than the player has.
+            Assert.True(session.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ChestPopup>().All(p => !p.gameObject.activeInHierarchy), 5));
+            mediator.ShowChestPopup(chests.GetChestByOrder(1));
+            OpenPopup<ChestPopup>().OnButtonPressed();
+            Assert.True(session.RunUntil(() => error != -1, 5));
+            Assert.Equal(3, error);
+            Assert.Equal(ChestState.Countdown, chests.GetChestState(chests.GetChestByOrder(1)));
+            Assert.Equal(chips, session.Get<UserModel>().user.chips);
         }
     }
 }

@@ -1,9 +1,7 @@
 using System;
-using System.Linq;
 using GinRummy.GameServer;
 using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.director;
-using net.fendenor.ginrummy.signals;
 using net.fendenor.ginrummy.tournament;
 using UnityEngine;
 using Xunit;
@@ -33,7 +31,7 @@ namespace GinRummy.Tests
         /// begun, the scene's AnimatedSceneTransition is there to carry it on. Scenes are empty
         /// here, so the views a test puts in outlive the scene that was active when they came.
         /// </summary>
-        public static void HoldTransitionScene(GameSession session, SceneMeta.Type target)
+        internal static void HoldTransitionScene(GameSession session, SceneMeta.Type target)
         {
             Assert.True(session.RunUntil(() => GinCamera.GetParameter<SceneMeta.Type>("TargetSceneKey") == target, 5));
             UnityEngine.Object.DontDestroyOnLoad(session.AddView<AnimatedSceneTransition>().gameObject);
@@ -51,7 +49,7 @@ namespace GinRummy.Tests
         }
 
         /// <summary>Runs until the director has shown the scene.</summary>
-        public static void RunUntilShown(GameSession session, SceneMeta.Type type)
+        internal static void RunUntilShown(GameSession session, SceneMeta.Type type)
         {
             ShownListener listener = new ShownListener();
             GinCamera.Director.RegisterListener(type, listener);

@@ -549,7 +549,7 @@ namespace GinRummy.GameServer
             int gems = days == 7 ? 10 : 30;
             if (account.Features.Contains(name))
             {
-                json["error"] = "already_taken";
+                json["error"] = "ALREADY_TAKEN";
                 return json;
             }
             if (account.Gems < gems)
