@@ -8,7 +8,7 @@ using Xunit;
 
 namespace GinRummy.Tests
 {
-    /// <summary>Chests, the wheel of fortune with its quests, and the win streak.</summary>
+    /// <summary>Chests: started, opened, and the early open that costs gems.</summary>
     public class EventTests : IDisposable
     {
         private readonly GameSession session = new GameSession();
