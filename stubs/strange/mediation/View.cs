@@ -51,7 +51,10 @@ namespace strange.extensions.mediation.impl
             IContext context = null;
             for (Transform t = transform; t != null; t = t.parent)
             {
-                ContextView contextView = t.GetComponent<ContextView>();
+                // Looked up among what the object carries (a blank scene object would grow one
+                // if asked with GetComponent).
+                ContextView[] carried = t.GetComponents<ContextView>();
+                ContextView contextView = carried.Length > 0 ? carried[0] : null;
                 if (contextView != null)
                 {
                     // Its context is not made yet: try again in Start.
