@@ -101,6 +101,8 @@ namespace TMPro
     {
     }
 
+    // The 3D text draws through a mesh renderer on its object, as the library requires.
+    [RequireComponent(typeof(MeshRenderer))]
     public class TextMeshPro : TMP_Text
     {
     }
