@@ -2,7 +2,8 @@
 // output's Resources/ folder (shipped from 004_net/Resources/) as a TextAsset; for a prefab, a
 // blank GameObject of that name carrying the program's MonoBehaviour whose class has the same
 // name as the path's last segment, if there is one; else a blank placeholder of the asked type
-// (missing art). Loaded objects are kept, as the engine keeps them, until Reset.
+// (missing art). Loaded objects are kept, as the engine keeps them, until Reset. LoadAll of sprites
+// reads the sheet's sprite names from a data file at its path.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -142,9 +143,27 @@ namespace UnityEngine
             }
         }
 
+        // A sprite sheet's art is not here: a data file at its path that names its sprites, one a
+        // line, gives blank sprites of those names.
         public static T[] LoadAll<T>(string path) where T : Object
         {
-            return new T[0];
+            string file = typeof(T) == typeof(Sprite) ? FindDataFile(path) : null;
+            if (file == null)
+            {
+                return new T[0];
+            }
+            List<T> sprites = new List<T>();
+            foreach (string line in File.ReadAllLines(file))
+            {
+                string name = line.Trim();
+                if (name.Length > 0)
+                {
+                    Object sprite = Placeholders.BlankAsset(typeof(Sprite), name);
+                    sprite.name = name;
+                    sprites.Add((T)sprite);
+                }
+            }
+            return sprites.ToArray();
         }
 
         public static T[] FindObjectsOfTypeAll<T>() where T : Object
