@@ -362,7 +362,8 @@ namespace GinRummy.GameServer
             turn["firstDrawCards"] = firstTake ? World.Array(new[] { discard[0] }) : new JsonArray();
             turn["currentPlayerId"] = Seats[current].Uid;
             turn["remainingSeconds"] = world.TurnSeconds;
-            turn["turnState"] = firstTake ? "FIRST_CARD_TAKE" : "PLAY_TIME";
+            // The client offers the upcard on turn 1 by this state and on turn 2 by the turn id.
+            turn["turnState"] = firstTake && turnId == 1 ? "FIRST_CARD_TAKE" : "PLAY_TIME";
             return turn;
         }
 
@@ -555,6 +556,11 @@ namespace GinRummy.GameServer
             hands[position].Add(drawn);
             hands[position].Remove(cardId);
             discard.Insert(0, cardId);
+            // Turns 1 and 2 are the upcard turns; taking the upcard on turn 1 ends them.
+            if (firstTake && turnId == 1)
+            {
+                turnId++;
+            }
             firstTake = false;
 
             JsonObject played = World.Message(4004, "PLAY", 0);
