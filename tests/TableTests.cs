@@ -6,6 +6,7 @@ using GinRummy.GameServer;
 using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.director;
 using net.fendenor.ginrummy.game;
+using net.fendenor.ginrummy.util.statemachine;
 using net.fendenor.ginrummy.signals;
 using UnityEngine;
 using Xunit;
@@ -59,11 +60,34 @@ namespace GinRummy.Tests
             {
                 tutorial.SetActive(false);
             }
-            Child<GameScreenView>(root);
+            GameScreenView game = Child<GameScreenView>(root);
             Child<MeldScreenView>(root);
             Child<GameSceneManager>(root);
             Child<RootComponents>(root);
             Unify(root);
+            // The card prefab that the deck makes its cards from.
+            GameObject card = new GameObject("Card");
+            card.SetActive(false);
+            card.transform.SetParent(root.transform, false);
+            card.AddComponent<BoxCollider>();
+            card.AddComponent<net.fendenor.gaminglib.card.PeakCard>();
+            card.AddComponent<Card>();
+            game.deck.cardGameObject = card;
+            // The hand tells a draw from the deck by its holder's name.
+            game.deck.gameObject.name = "Deck";
+            game.pile.gameObject.name = "Pile";
+            game.deck.gameObject.AddComponent<BoxCollider>();
+            game.pile.gameObject.AddComponent<BoxCollider>();
+            game.gameObject.AddComponent<Canvas>();
+            game.hand.listeners.Add(game.gameObject);
+            // The hand fans out on an arc round a centre below it, and tilts inside its own parent.
+            game.hand.fanCenter.transform.localPosition = new Vector3(0, -20, 0);
+            game.hand.transform.SetParent(game.handParent.transform, false);
+            game.hud.opponentPlayerView.gameObject.AddComponent<UserProfileOpener>();
+            foreach (WinStreakMeter meter in root.GetComponentsInChildren<WinStreakMeter>(true))
+            {
+                Set(meter, "digits", Enumerable.Range(0, 10).Select(i => Sprite.Create(null, new Rect(), Vector2.zero)).ToArray());
+            }
             root.SetActive(true);
         }
 
@@ -100,6 +124,11 @@ namespace GinRummy.Tests
             {
                 UnityEngine.Object.DestroyImmediate(go);
             }
+        }
+
+        private static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
         }
 
         private static int Depth(Component component)
@@ -153,6 +182,9 @@ namespace GinRummy.Tests
             GameScene.Hold();
             session.Start();
             Camera.main.gameObject.AddComponent<BackButtonManager>();
+            // The pointer as the program's own integration tests give it (MockUserInput).
+            session.Injector.Unbind<IUserInput>();
+            session.Injector.Bind<IUserInput>().To<MockUserInput>().ToSingleton().CrossContext();
             session.LoginAsGuest();
             Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.LOBBY, 5));
             return GameScene.Find<LobbyScreenView>();
@@ -221,6 +253,77 @@ namespace GinRummy.Tests
             Assert.True(session.RunUntil(() => started));
             Assert.Equal(GinRummy.GameServer.GameTable.StateStarted, table.State);
             Assert.Equal(10, game.userHand.Count);
+        }
+
+        private GameScreenView Table
+        {
+            get { return GameScene.Find<GameScreenView>(); }
+        }
+
+        private FsmState State
+        {
+            get { return session.Get<GameModel>().GameState; }
+        }
+
+        /// <summary>Opens a public table from the lobby and waits for the player's first turn.</summary>
+        private void SitAndWaitForMyTurn()
+        {
+            LobbyScreenView lobby = EnterLobby();
+            lobby.CreateTable(lobby.carousel.rooms[0]);
+            lobby.createTableUI.OnCreateButtonPressed();
+            Assert.True(session.RunUntil(() => State == FsmState.MY_TURN_PASS || State == FsmState.MY_TURN_PICK, 20));
+        }
+
+        /// <summary>A tap on a card and its release where the pointer then is, a frame later.</summary>
+        private void Tap(Card card, Vector3 pointer)
+        {
+            MockUserInput input = (MockUserInput)session.Get<IUserInput>();
+            input.MockPosition = pointer;
+            card.OnPointerDown(null);
+            session.RunFor(0.6);
+            card.OnPointerUp(null);
+        }
+
+        /// <summary>Draws the deck's top card into the hand.</summary>
+        private Card DrawFromDeck()
+        {
+            Card top = Table.deck.GetComponentsInChildren<Card>().Last();
+            Tap(top, Vector3.zero);
+            return top;
+        }
+
+        /// <summary>Drags a hand card onto the pile.</summary>
+        private void Throw(Card card)
+        {
+            Assert.True(session.RunUntil(card.isClickable, 5));
+            Tap(card, Camera.main.WorldToScreenPoint(Table.pile.transform.position));
+        }
+
+        [Fact]
+        public void APlayerTurnDrawsFromTheDeckAndDiscardsToThePile()
+        {
+            SitAndWaitForMyTurn();
+            List<PlayResponse> plays = new List<PlayResponse>();
+            session.Get<PlayerPlaySignal>().AddListener(plays.Add);
+            if (State == FsmState.MY_TURN_PASS)
+            {
+                Table.PassButtonPressed();
+                Assert.True(session.RunUntil(() => State == FsmState.MY_TURN_PICK, 20));
+            }
+            Assert.Equal(10, Table.hand.CardCount);
+
+            Card drawn = DrawFromDeck();
+            Assert.Equal(FsmState.MY_TURN_THROW, State);
+            Assert.Equal(11, Table.hand.CardCount);
+            Assert.Contains(drawn, Table.hand.cards);
+            Card thrown = Table.hand.GetHighestDeadwood(session.Get<GameModel>().unthrowable);
+            Throw(thrown);
+
+            Assert.True(session.RunUntil(() => plays.Count == 1));
+            Assert.True(plays[0].isSuccess());
+            Assert.Equal(thrown.RawIndex, plays[0].throwCard);
+            Assert.Equal(1, plays[0].from);
+            Assert.Equal(10, Table.hand.CardCount);
         }
     }
 }
