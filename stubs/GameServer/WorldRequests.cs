@@ -583,7 +583,8 @@ namespace GinRummy.GameServer
                 JsonObject json = new JsonObject();
                 json["id"] = i + 1;
                 json["description"] = name;
-                json["group"] = i / 2;
+                // Group 0 is the panel's tab of all gifts.
+                json["group"] = 1 + i / 2;
                 return json;
             }));
             Send(account, response);
@@ -636,6 +637,17 @@ namespace GinRummy.GameServer
             account.GiftValidTill = DateTime.MinValue;
             account.GiftSender = 0;
             account.GiftSenderName = null;
+            if (account.Table != null)
+            {
+                // Gift 0 at a seat: the table's players take the gift off it.
+                JsonObject removed = Message(6301, "GIFT_RECEIVED", 0);
+                removed["giftId"] = 0;
+                removed["senderUid"] = account.Uid;
+                removed["targetUid"] = account.Uid;
+                removed["isReadyMessage"] = false;
+                removed["senderName"] = account.Name;
+                account.Table.Broadcast(removed);
+            }
             SendUserInfo(account, "GIFT_DELETED");
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for StrangeIoC's View: a MonoBehaviour that registers with the context of the nearest
 // ContextView up its hierarchy (else with the first context) in Awake, or in Start if that
-// context did not exist yet; it is then injected and gets its mediators. OnDestroy removes it.
+// context did not exist yet; it is then injected and gets its mediators, and so do the views
+// below it that have not registered yet. OnDestroy removes it.
 using System.Collections.Generic;
 using strange.extensions.context.api;
 using strange.extensions.context.impl;
@@ -82,6 +83,23 @@ namespace strange.extensions.mediation.impl
         internal void RegisterWith(IContext context)
         {
             registeredContext = context;
+            // As StrangeIoC does, the views below it that have not registered yet are injected
+            // (and mediated) with it, before their own Awake if they are not awake yet.
+            foreach (View child in GetComponentsInChildren<View>(true))
+            {
+                if (child != this && child.registeredContext == null)
+                {
+                    try
+                    {
+                        child.RegisterWith(context);
+                    }
+                    catch (System.Exception e)
+                    {
+                        // Logged as the engine logs a failed Awake; the other views go on.
+                        Debug.LogException(e);
+                    }
+                }
+            }
             context.AddView(this);
         }
     }

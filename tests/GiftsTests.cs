@@ -1,0 +1,180 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using GinRummy.GameServer;
+using net.fendenor.ginrummy;
+using net.fendenor.ginrummy.signals;
+using UnityEngine;
+using UnityEngine.UI;
+using Wellezo.GinRummyPlus.Gifts;
+using Xunit;
+
+namespace GinRummy.Tests
+{
+    /// <summary>J25 table gifts.</summary>
+    public class GiftsTests : IDisposable
+    {
+        // No bot takes the free seat of a table that a test opens.
+        private readonly GameSession session = new GameSession(server => server.World.BotJoinSeconds = 600);
+
+        public void Dispose()
+        {
+            session.Dispose();
+        }
+
+        private Account Me()
+        {
+            lock (session.Server.World.Sync)
+            {
+                return session.Server.World.Accounts.Values.First(a => a.IsGuest);
+            }
+        }
+
+        /// <summary>The other player opens a public table and the player joins it from the
+        /// friends tab; returns the game scene's context view.</summary>
+        private GameContextView SitWith(OtherPlayer other)
+        {
+            JsonObject room = new JsonObject();
+            room["room"] = 1;
+            other.Send(1001, room);
+            other.Await(1001);
+            JsonObject table = new JsonObject();
+            table["bet"] = 100;
+            table["gameType"] = 0;
+            table["isPrivate"] = false;
+            table["isOnlyGin"] = false;
+            other.Send(2000, table);
+            other.Await(2001);
+
+            // The lobby of the game scene, as the scene manager activates it, takes the join.
+            GinCamera.MainCamera.gameObject.AddComponent<BackButtonManager>();
+            GameContextView scene = session.AddView<GameContextView>();
+            LobbyScreenView lobby = session.AddView<LobbyScreenView>(scene);
+            session.RunFor(0.2);
+            lobby.Activate();
+            session.Get<IPopupManager>().CloseAllPopups();
+            FriendsTab tab = session.AddView<FriendsTab>(scene);
+            session.RunFor(0.05);
+            tab.OnFriendCellButtonClicked(other.Uid, BottomTabButtonActionType.Join);
+            GameModel game = session.Get<GameModel>();
+            Assert.True(session.RunUntil(() => game.Opponent != null && game.Opponent.uid == other.Uid, 5));
+            return scene;
+        }
+
+        /// <summary>The table's gift panel as the game scene holds it: a tab for all gifts and one
+        /// for each group with its new-gift badge; it wakes with the scene.</summary>
+        private GiftView AddGiftPanel(GameContextView scene)
+        {
+            GameObject go = new GameObject("GiftView");
+            go.SetActive(false);
+            go.transform.SetParent(scene.transform, false);
+            GiftView panel = go.AddComponent<GiftView>();
+            Set(panel, "tabs", Enumerable.Range(0, 4).Select(i => new GameObject("Tab").AddComponent<Image>()).ToArray());
+            Set(panel, "newGiftBadges", Enumerable.Range(0, 3).Select(i => new GameObject("Badge")).ToArray());
+            go.SetActive(true);
+            session.RunFor(0.1);
+            return panel;
+        }
+
+        private static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+        }
+
+        /// <summary>The gift that a seat of the table shows (0: none).</summary>
+        private static int SeatGift(GiftView panel, string seat)
+        {
+            object player = panel.GetType().GetField(seat, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+            return (int)player.GetType().GetField("currentGiftId", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(player);
+        }
+
+        /// <summary>A cell of the panel's list, as it shows them: most held first.</summary>
+        private static GiftCell Cell(GiftView panel, int index)
+        {
+            return panel.GetComponentsInChildren<GiftCell>().Where(c => c.name.EndsWith("(Clone)")).ElementAt(index);
+        }
+
+        [Fact]
+        public void AGiftPickedFromThePanelReachesTheOpponentsSeatAndOneReceivedShowsAtThePlayers()
+        {
+            OtherPlayer.LogIn(session);
+            using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
+            {
+                GameContextView scene = SitWith(ann);
+                GiftView panel = AddGiftPanel(scene);
+                Assert.Equal(3, session.Get<GiftManager>().GetGift(1).quantity);
+
+                panel.Show((int)GiftView.GiftTarget.Opponent);
+                Assert.True(panel.IsOpen);
+                Cell(panel, 0).OnPressed();
+                JsonObject received = ann.Await(6301);
+                Assert.Equal(1, (int)received["giftId"]);
+                Assert.Equal(ann.Uid, (long)received["targetUid"]);
+                Assert.False(panel.IsOpen);
+                Assert.True(session.RunUntil(() => SeatGift(panel, "opponentGift") == 1, 5));
+                lock (session.Server.World.Sync)
+                {
+                    Assert.Equal(2, Me().Gifts[1]);
+                    Assert.Equal(1, ann.Account.GiftId);
+                }
+
+                JsonObject gift = new JsonObject();
+                gift["targetUid"] = Me().Uid;
+                gift["giftId"] = 2;
+                ann.Send(6300, gift);
+                UserModel users = session.Get<UserModel>();
+                Assert.True(session.RunUntil(() => SeatGift(panel, "playerGift") == 2 && users.user.giftId == 2, 5));
+                Assert.Equal(ann.Uid, users.user.giftSender);
+            }
+        }
+
+        [Fact]
+        public void TheOwnSeatsGiftIsRemovedOnRequestAndGiftsThePlayerDoesNotHoldAreNotSent()
+        {
+            OtherPlayer.LogIn(session);
+            using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
+            {
+                GameContextView scene = SitWith(ann);
+                GiftView panel = AddGiftPanel(scene);
+                UserModel users = session.Get<UserModel>();
+                JsonObject gift = new JsonObject();
+                gift["targetUid"] = Me().Uid;
+                gift["giftId"] = 2;
+                ann.Send(6300, gift);
+                ann.Await(6301);
+                Assert.True(session.RunUntil(() => users.user.giftId == 2, 5));
+
+                // With a gift on the player's seat, the panel for the player offers its removal.
+                panel.Show((int)GiftView.GiftTarget.Self);
+                Assert.False(panel.IsOpen);
+                GiftRemovePopup remove = session.Get<IPopupManager>().GetActivePopup<GiftRemovePopup>();
+                remove.YesButtonPressed();
+                Assert.Equal(0, (int)ann.Await(6301)["giftId"]);
+                Assert.True(session.RunUntil(() => users.user.giftId == 0 && SeatGift(panel, "playerGift") == 0, 5));
+
+                // A gift the player holds none of shows a tip and stays in the open panel.
+                panel.Show((int)GiftView.GiftTarget.Opponent);
+                GiftCell cake = Cell(panel, 2);
+                Assert.Equal(0, session.Get<GiftManager>().GetGift(3).quantity);
+                cake.OnPressed();
+                Assert.True(panel.IsOpen);
+
+                // The server refuses a gift that the player no longer holds there.
+                int error = 0;
+                session.Get<GiftErrorSignal>().AddListener(code => error = code);
+                lock (session.Server.World.Sync)
+                {
+                    Me().Gifts[1] = 0;
+                }
+                Cell(panel, 0).OnPressed();
+                Assert.True(session.RunUntil(() => error != 0, 5));
+                lock (session.Server.World.Sync)
+                {
+                    Assert.Equal(0, ann.Account.GiftId);
+                    Assert.False(Me().Gifts.ContainsKey(3));
+                }
+            }
+        }
+    }
+}
