@@ -36,6 +36,27 @@ namespace GinRummy.Tests
             StandInPlayerLoop.SceneContents[Name] = Build;
         }
 
+        /// <summary>Boots with the game scene held (and the pointer the program's own integration
+        /// tests use), logs in as a guest and waits for the lobby.</summary>
+        public static LobbyScreenView EnterLobby(GameSession session)
+        {
+            Hold();
+            session.Start();
+            Camera.main.gameObject.AddComponent<BackButtonManager>();
+            session.Injector.Unbind<IUserInput>();
+            session.Injector.Bind<IUserInput>().To<MockUserInput>().ToSingleton().CrossContext();
+            session.LoginAsGuest();
+            Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.LOBBY, 5));
+            return Find<LobbyScreenView>();
+        }
+
+        /// <summary>Opens a public table from the lobby's first room.</summary>
+        public static void CreateTable(LobbyScreenView lobby)
+        {
+            lobby.CreateTable(lobby.carousel.rooms[0]);
+            lobby.createTableUI.OnCreateButtonPressed();
+        }
+
         public static T Find<T>() where T : Component
         {
             return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault();
@@ -88,6 +109,9 @@ namespace GinRummy.Tests
             {
                 Set(meter, "digits", Enumerable.Range(0, 10).Select(i => Sprite.Create(null, new Rect(), Vector2.zero)).ToArray());
             }
+            // The chat panel's emoticon art: a sprite each plain one, a prefab each animated one.
+            Set(game.chatPanelView, "normalEmotes", Enumerable.Range(0, 64).Select(i => Sprite.Create(null, new Rect(), Vector2.zero)).ToArray());
+            Set(game.chatPanelView, "animatedEmotes", Enumerable.Repeat(Resources.Load<GameObject>("AnimatedEmoticonScript"), 10).ToArray());
             root.SetActive(true);
         }
 
@@ -176,18 +200,9 @@ namespace GinRummy.Tests
             session.Dispose();
         }
 
-        /// <summary>Logs in as a guest with the game scene held, and waits for the lobby.</summary>
         private LobbyScreenView EnterLobby()
         {
-            GameScene.Hold();
-            session.Start();
-            Camera.main.gameObject.AddComponent<BackButtonManager>();
-            // The pointer as the program's own integration tests give it (MockUserInput).
-            session.Injector.Unbind<IUserInput>();
-            session.Injector.Bind<IUserInput>().To<MockUserInput>().ToSingleton().CrossContext();
-            session.LoginAsGuest();
-            Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.LOBBY, 5));
-            return GameScene.Find<LobbyScreenView>();
+            return GameScene.EnterLobby(session);
         }
 
         [Fact]
@@ -216,8 +231,7 @@ namespace GinRummy.Tests
             bool joined = false;
             session.Get<JoinTableSignal>().AddListener(() => joined = true);
 
-            lobby.CreateTable(lobby.carousel.rooms[0]);
-            lobby.createTableUI.OnCreateButtonPressed();
+            GameScene.CreateTable(lobby);
 
             Assert.True(session.RunUntil(() => joined));
             GinRummy.GameServer.GameTable table = session.Server.World.Tables.Single();
@@ -239,8 +253,7 @@ namespace GinRummy.Tests
             bool started = false;
             session.Get<StartGameSignal>().AddListener(response => started = true);
 
-            lobby.CreateTable(lobby.carousel.rooms[0]);
-            lobby.createTableUI.OnCreateButtonPressed();
+            GameScene.CreateTable(lobby);
 
             Assert.True(session.RunUntil(() => game.Opponent != null && popups.GetActiveGameStartPopup() != null
                 && popups.GetActiveGameStartPopup().Kind == GameStartPopup.PopupKind.Start));
@@ -269,8 +282,7 @@ namespace GinRummy.Tests
         private void SitAndWaitForMyTurn()
         {
             LobbyScreenView lobby = EnterLobby();
-            lobby.CreateTable(lobby.carousel.rooms[0]);
-            lobby.createTableUI.OnCreateButtonPressed();
+            GameScene.CreateTable(lobby);
             Assert.True(session.RunUntil(() => State == FsmState.MY_TURN_PASS || State == FsmState.MY_TURN_PICK, 20));
         }
 
