@@ -62,6 +62,9 @@ namespace GinRummy.GameServer
         public bool ShowFlag;
 
         // Login
+        /// <summary>A ban (the client counts codes of 90 and more as bans); 0: none.</summary>
+        public int BanCode;
+        public int AcceptedTermsVersion;
         public string Hash;
         public string WebToken;
         public Session Session;
@@ -96,6 +99,8 @@ namespace GinRummy.GameServer
         public string DeviceToken;
         public string PushPlayerId;
         public Tournament Tournament;
+        public List<JsonObject> Tracked = new List<JsonObject>();
+        public HashSet<string> UsedEventLinks = new HashSet<string>();
 
         public bool IsGuest { get { return Uid < 0; } }
         public bool Online { get { return IsBot || Session != null; } }

@@ -59,7 +59,13 @@ namespace GinRummy.GameServer
                         Send(account, Message(4004, "PLAY", 1));
                     }
                     break;
-                case 4011: Log("feedback sent by " + account.Uid + ": " + Str(request, "uuid")); break;
+                case 4011:
+                    // The player's feedback arrived: the server asks for the logs of the same
+                    // feedback group (4010 echoes the uuid), which the client uploads on its own.
+                    JsonObject logRequest = Message(4010, "FEEDBACK", 0);
+                    logRequest["uuid"] = Str(request, "uuid");
+                    Send(account, logRequest);
+                    break;
                 case 6000: TournamentJoin(account); break;
                 case 6002: TournamentStart(account); break;
                 case 6003: TournamentEnd(account, 6003, "TOURNAMENT_CANCEL", true); break;
@@ -84,7 +90,13 @@ namespace GinRummy.GameServer
                 case 6304: GiftRemove(account); break;
                 case 6969: TimeBonus(account); break;
                 case 7685: Cheat(account, request); break;
-                case 9000: Send(account, Message(9000, "TOURNAMENT_USER_AGREEMENT", 0)); break;
+                case 9000:
+                    if (Bool(request, "updateTOS") && Bool(request, "updatePP"))
+                    {
+                        account.AcceptedTermsVersion = TermsVersion;
+                    }
+                    Send(account, Message(9000, "TOURNAMENT_USER_AGREEMENT", 0));
+                    break;
                 default:
                     Log("socket: no handler for command " + command);
                     Send(account, Message(command, "UNKNOWN_COMMAND", 1));
@@ -502,10 +514,12 @@ namespace GinRummy.GameServer
             pushed["fromUid"] = account.Uid;
             pushed["toUid"] = toUid;
             pushed["threadId"] = thread.Id;
-            pushed["receivedDate"] = new DateTimeOffset(message.Date).ToUnixTimeMilliseconds();
+            pushed["receivedDate"] = new DateTimeOffset(message.Date).ToUnixTimeSeconds();
             pushed["fromName"] = account.Name;
             pushed["lockedUntil"] = 0;
             Send(target, pushed);
+            // The sender's client adds its own message to the thread from the same push.
+            Send(account, pushed);
         }
 
         private void MessageThreads(Account account)
@@ -519,7 +533,7 @@ namespace GinRummy.GameServer
                     json["toUid"] = t.A == account.Uid ? t.B : t.A;
                     json["threadId"] = t.Id;
                     json["unreadCount"] = t.Messages.Count(m => m.To == account.Uid && !m.Read);
-                    json["latestMessageDate"] = t.Messages.Count == 0 ? 0 : new DateTimeOffset(t.Messages.Last().Date).ToUnixTimeMilliseconds();
+                    json["latestMessageDate"] = t.Messages.Count == 0 ? 0 : new DateTimeOffset(t.Messages.Last().Date).ToUnixTimeSeconds();
                     json["lockedUntil"] = 0;
                     return json;
                 }));
@@ -539,7 +553,7 @@ namespace GinRummy.GameServer
                 json["fromUid"] = m.From;
                 json["isRead"] = m.Read;
                 json["text"] = m.Text;
-                json["messageDate"] = new DateTimeOffset(m.Date).ToUnixTimeMilliseconds();
+                json["messageDate"] = new DateTimeOffset(m.Date).ToUnixTimeSeconds();
                 return json;
             }));
             Send(account, response);
@@ -712,6 +726,10 @@ namespace GinRummy.GameServer
                 response["activatedChest"] = ChestJson(chest, index);
             }
             Send(account, response);
+            if (error == 0)
+            {
+                SendChestUpdate(account);
+            }
         }
 
         private void ChestOpen(Account account, int index, bool watchedAds)
@@ -756,6 +774,7 @@ namespace GinRummy.GameServer
             response["remainingTime"] = 0;
             response["totalTime"] = chest.TotalSeconds;
             Send(account, response);
+            SendChestUpdate(account);
             SendUserInfo(account, "CHEST");
         }
 

@@ -96,8 +96,8 @@ namespace UnityEngine
     }
 
     // Fills the null serialized fields of a new component or asset, as a scene or prefab would:
-    // strings become empty, arrays and lists empty, [Serializable] classes new instances (structs
-    // filled in place),
+    // strings become empty, arrays and lists empty, [Serializable] classes new instances (the fields
+    // of [Serializable] structs filled in place),
     // GameObjects and components a child GameObject (carrying the component), other engine
     // objects a blank asset. Child objects stop at a fixed depth so that types that name each
     // other end.
@@ -125,8 +125,8 @@ namespace UnityEngine
             {
                 if (field.FieldType.IsValueType)
                 {
-                    // A [Serializable] struct is filled in place, as the engine fills its fields.
-                    if (EngineSerialization.IsSerializableClass(field.FieldType) && classDepth < MaxClassDepth)
+                    // A [Serializable] struct is serialized in place: its own fields are filled.
+                    if (!field.FieldType.IsEnum && EngineSerialization.IsSerializableClass(field.FieldType) && classDepth < MaxClassDepth)
                     {
                         object boxed = field.GetValue(target);
                         FillFields(boxed, owner, classDepth + 1);
@@ -192,7 +192,6 @@ namespace UnityEngine
                     child.m_Transform.SetParent(owner.m_Transform, false);
                     if (type == typeof(GameObject))
                     {
-                        child.m_IsBlankPlaceholder = true;
                         return child;
                     }
                     return child.AddComponent(type);
@@ -286,7 +285,6 @@ namespace UnityEngine
             clone.m_ActiveSelf = parent == null ? false : source.m_ActiveSelf;
             clone.tag = source.tag;
             clone.layer = source.layer;
-            clone.m_IsBlankPlaceholder = source.m_IsBlankPlaceholder;
             map[source] = clone;
             Transform from = source.m_Transform;
             Transform to = clone.m_Transform;

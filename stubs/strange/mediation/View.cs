@@ -51,10 +51,13 @@ namespace strange.extensions.mediation.impl
             IContext context = null;
             for (Transform t = transform; t != null; t = t.parent)
             {
-                // Looked up among what the object carries (a blank scene object would grow one
-                // if asked with GetComponent).
-                ContextView[] carried = t.GetComponents<ContextView>();
-                ContextView contextView = carried.Length > 0 ? carried[0] : null;
+                // A blank placeholder of the engine stand-in holds no context view (asking it
+                // for one would make a blank one).
+                if (t.gameObject.m_IsScenePlaceholder)
+                {
+                    continue;
+                }
+                ContextView contextView = t.GetComponent<ContextView>();
                 if (contextView != null)
                 {
                     // Its context is not made yet: try again in Start.
