@@ -192,6 +192,7 @@ namespace UnityEngine
                     child.m_Transform.SetParent(owner.m_Transform, false);
                     if (type == typeof(GameObject))
                     {
+                        child.m_IsBlankPlaceholder = true;
                         return child;
                     }
                     return child.AddComponent(type);
@@ -285,6 +286,8 @@ namespace UnityEngine
             clone.m_ActiveSelf = parent == null ? false : source.m_ActiveSelf;
             clone.tag = source.tag;
             clone.layer = source.layer;
+            clone.m_IsScenePlaceholder = source.m_IsScenePlaceholder;
+            clone.m_IsBlankPlaceholder = source.m_IsBlankPlaceholder;
             map[source] = clone;
             Transform from = source.m_Transform;
             Transform to = clone.m_Transform;

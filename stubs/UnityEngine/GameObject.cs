@@ -135,11 +135,17 @@ namespace UnityEngine
             }
             // A blank object that a serialized field names carries the engine's parts (image,
             // renderer, canvas group, ...) that the code asks of it; the program's scripts it lacks.
-            if (m_IsBlankPlaceholder && type.Assembly == typeof(GameObject).Assembly && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+            if (m_IsBlankPlaceholder && IsEnginePart(type) && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
             {
                 return AddComponent(type);
             }
             return null;
+        }
+
+        private static bool IsEnginePart(Type type)
+        {
+            string space = type.Namespace ?? string.Empty;
+            return type.Assembly == typeof(GameObject).Assembly && (space.StartsWith("UnityEngine") || space == "TMPro");
         }
 
         // Scenes are not written here, so an object that a scene holds is made when the code first
