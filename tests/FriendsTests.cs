@@ -388,7 +388,7 @@ namespace GinRummy.Tests
         private static void OpenTable(OtherPlayer player, long bet)
         {
             JsonObject room = new JsonObject();
-            room["room"] = bet >= 100000 ? 3 : 0;
+            room["room"] = bet >= 100000 ? 4 : 1;
             player.Send(1001, room);
             player.Await(1001);
             JsonObject table = new JsonObject();
