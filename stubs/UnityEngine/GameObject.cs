@@ -181,19 +181,6 @@ namespace UnityEngine
             return GetComponentsInChildren<T>(false);
         }
 
-        public T[] GetComponents<T>()
-        {
-            List<T> result = new List<T>();
-            foreach (Component component in m_Components)
-            {
-                if (component is T && !component.m_Destroyed)
-                {
-                    result.Add((T)(object)component);
-                }
-            }
-            return result.ToArray();
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             List<T> result = new List<T>();
