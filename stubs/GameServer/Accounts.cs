@@ -60,6 +60,10 @@ namespace GinRummy.GameServer
         public bool NewInstall = true;
         public bool ShowCrown;
         public bool ShowFlag;
+        /// <summary>Games won in a row, and the streak that the last loss ended while it may be
+        /// bought back (0: none).</summary>
+        public int WinStreak;
+        public int LostStreak;
 
         // Login
         /// <summary>A ban (the client counts codes of 90 and more as bans); 0: none.</summary>
@@ -154,8 +158,8 @@ namespace GinRummy.GameServer
             accessories["showFlag"] = ShowFlag;
             accessories["lucky_vegas_count"] = 0;
             user["accessories"] = accessories;
-            user["isOnFire"] = false;
-            user["winLoseCount"] = 0;
+            user["isOnFire"] = WinStreak >= 3;
+            user["winLoseCount"] = WinStreak;
             user["giftId"] = GiftValidTill > DateTime.UtcNow ? GiftId : 0;
             user["giftValidTill"] = GiftValidTill > DateTime.UtcNow ? (long)(GiftValidTill - DateTime.UtcNow).TotalSeconds : 0;
             user["giftSenderName"] = GiftSenderName ?? "";

@@ -116,6 +116,10 @@ namespace GinRummy.GameServer
             foreach (Account other in Humans().Where(h => h != account))
             {
                 World.Send(other, joined);
+                // The new opponent may change whether the game counts for the streak.
+                JsonObject streak = World.Message(6052, "WIN_STREAK_DATA_UPDATE", 0);
+                streak["winLoseInfo"] = WinStreakJson(other);
+                World.Send(other, streak);
                 if (account.IsBot && IsPrivate)
                 {
                     World.Send(other, World.Message(2027, "OPPONENT_IS_READY_TO_START", 0));
@@ -331,16 +335,22 @@ namespace GinRummy.GameServer
             }
             message["timeBonusRemainingTime"] = 0;
             message["timeBonusStage"] = 0;
-            message["winLoseInfo"] = WinStreakJson();
+            message["winLoseInfo"] = WinStreakJson(Seats[position]);
             return message;
         }
 
-        private JsonObject WinStreakJson()
+        /// <summary>Whether this game counts for the player's win streak, and why not: 5 a
+        /// tournament, 3 a friend as the opponent, 6 (counts, but no chest) no free chest slot.
+        /// </summary>
+        private JsonObject WinStreakJson(Account player)
         {
+            Account opponent = Seats.FirstOrDefault(s => s != null && s != player);
             JsonObject info = new JsonObject();
             info["minLevel"] = 1;
             info["minBet"] = 0;
-            info["reasonCode"] = IsTournament ? 5 : 0;
+            info["reasonCode"] = IsTournament ? 5
+                : opponent != null && player.Friends.Contains(opponent.Uid) ? 3
+                : player.Chests.All(c => c != null) ? 6 : 0;
             info["chipsAvgOnWin"] = Bet;
             info["chestOnWin"] = "BRONZE";
             return info;
@@ -396,6 +406,11 @@ namespace GinRummy.GameServer
         private void StartGame()
         {
             State = StateStarted;
+            foreach (Account player in Seats)
+            {
+                // A lost streak not bought back by the next game is gone.
+                player.LostStreak = 0;
+            }
             gameId = world.NextGameId();
             scores = new int[2];
             roundResults = new JsonArray();
@@ -434,7 +449,7 @@ namespace GinRummy.GameServer
                 start["safeChips"] = (int)(Bet / 10);
                 start["userHand"] = World.Array(hands[i]);
                 start["desktop"] = DesktopJson();
-                start["winLoseInfo"] = WinStreakJson();
+                start["winLoseInfo"] = WinStreakJson(Seats[i]);
                 World.Send(Seats[i], start);
             }
             int e = epoch;
@@ -839,6 +854,11 @@ namespace GinRummy.GameServer
             won.WinCount++;
             won.GameCount++;
             lost.GameCount++;
+            if (!IsTournament)
+            {
+                won.WinStreak++;
+                world.BreakWinStreak(lost);
+            }
             Chest chest = won.IsBot ? null : world.AwardChest(won, IsTournament, gameId);
             foreach (Account player in new[] { won, lost })
             {

@@ -76,6 +76,7 @@ namespace GinRummy.GameServer
                 case 6032: TournamentClaimGift(account, Int(request, "step")); break;
                 case 6033: TournamentPlayNowCancel(account); break;
                 case 6034: TournamentFriends(account); break;
+                case 6051: RecoverWinStreak(account); break;
                 case 6100: ChestOpen(account, Int(request, "chestIndex"), Bool(request, "watchedAds")); break;
                 case 6102: ChestActivate(account, Int(request, "chestIndex")); break;
                 case 6104: ChestInfo(account); break;
@@ -809,6 +810,45 @@ namespace GinRummy.GameServer
                 }
             }
             return null;
+        }
+
+        #endregion
+
+        #region Win streak
+
+        /// <summary>The gems that bring back a lost streak of this many wins.</summary>
+        public static int GemsToRecover(int wins)
+        {
+            return 5 * wins;
+        }
+
+        /// <summary>The player lost a game: a streak of two wins or more is offered back for gems
+        /// until the next game starts.</summary>
+        public void BreakWinStreak(Account account)
+        {
+            if (account.WinStreak >= 2 && !account.IsBot)
+            {
+                account.LostStreak = account.WinStreak;
+                JsonObject offer = Message(6050, "WIN_STREAK_SHOW_RECOVER", 0);
+                offer["winsCount"] = account.LostStreak;
+                offer["gemsToContinue"] = GemsToRecover(account.LostStreak);
+                Send(account, offer);
+            }
+            account.WinStreak = 0;
+        }
+
+        private void RecoverWinStreak(Account account)
+        {
+            int error = account.LostStreak == 0 ? 1 : account.Gems < GemsToRecover(account.LostStreak) ? 2 : 0;
+            Send(account, Message(6051, "WIN_STREAK_RECOVER", error));
+            if (error != 0)
+            {
+                return;
+            }
+            account.Gems -= GemsToRecover(account.LostStreak);
+            account.WinStreak = account.LostStreak;
+            account.LostStreak = 0;
+            SendUserInfo(account, "WIN_LOSE_RESET");
         }
 
         #endregion

@@ -1,0 +1,155 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using GinRummy.GameServer;
+using net.fendenor.ginrummy;
+using net.fendenor.ginrummy.director;
+using net.fendenor.ginrummy.signals;
+using UnityEngine;
+using Wellezo.GinRummyPlus;
+using Xunit;
+
+namespace GinRummy.Tests
+{
+    /// <summary>J32 wheel of fortune and quest events, J34 win streak.</summary>
+    public class RewardsTests : IDisposable
+    {
+        private readonly GameSession session = new GameSession(server =>
+        {
+            server.World.BotJoinSeconds = 0.2;
+            server.World.GameStartSeconds = 0.2;
+        });
+
+        public void Dispose()
+        {
+            session.Dispose();
+        }
+
+        private Account Me()
+        {
+            lock (session.Server.World.Sync)
+            {
+                return session.Server.World.Accounts.Values.First(a => a.IsGuest);
+            }
+        }
+
+        /// <summary>The recover popup's prefab holds the streak's digit art.</summary>
+        private static void HoldRecoverPopupArt()
+        {
+            WinStreakRecoverButton button = Resources.Load<GameObject>("WinStreakRecoverPopup").GetComponentInChildren<WinStreakRecoverButton>(true);
+            typeof(WinStreakRecoverButton).GetField("digits", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(button, Enumerable.Range(0, 10).Select(i => Sprite.Create(null, new Rect(), Vector2.zero)).ToArray());
+        }
+
+        [Fact]
+        public void LeavingAGameBreaksTheStreakWhichTheLobbyOffersBackForGems()
+        {
+            LobbyScreenView lobby = GameScene.EnterLobby(session);
+            HoldRecoverPopupArt();
+            IPopupManager popups = session.Get<IPopupManager>();
+            // The player closes the first visit's welcome and daily bonus popups.
+            Assert.True(session.RunUntil(() => session.Get<LobbyModel>().didCheckLobbyViews, 10));
+            popups.CloseAllPopups();
+            Assert.True(session.RunUntil(() => popups.ActivePopupCount == 0, 5));
+            // The player's last three games were won.
+            lock (session.Server.World.Sync)
+            {
+                Me().WinStreak = 3;
+                session.Server.World.SendUserInfo(Me(), "GAME_END");
+            }
+            bool started = false;
+            session.Get<StartGameSignal>().AddListener(r => started = true);
+            lobby.PlayNow(lobby.carousel.rooms[0]);
+            Assert.True(session.RunUntil(() => started, 10));
+
+            // The menu's leave button: the player is warned that the streak breaks, and goes.
+            UserModel users = session.Get<UserModel>();
+            session.Get<LeaveTableRequestSignal>().Dispatch();
+            StatefulConfirmPopup warning = popups.GetActivePopup<StatefulConfirmPopup>();
+            Assert.Contains("WINNING STREAK", warning.infoText.text);
+            warning.YesButtonPressed();
+            Assert.True(session.RunUntil(() => users.HasWinStreakRecoverChance, 5));
+            Assert.Equal(0, Me().WinStreak);
+            long gems = Me().Gems;
+
+            // Back in the lobby, the offer comes up; its button buys the streak back.
+            WinStreakRecoverPopup offer = null;
+            Assert.True(session.RunUntil(() => (offer = popups.GetActivePopup<WinStreakRecoverPopup>()) != null, 10));
+            Assert.Equal(SceneMeta.Type.LOBBY, GinCamera.GetTopScene());
+            offer.OnRecoverButtonPressed();
+            Assert.True(session.RunUntil(() => users.user.winLoseCount == 3, 5));
+            Assert.Equal(gems - World.GemsToRecover(3), Me().Gems);
+            Assert.Equal(3, Me().WinStreak);
+            Assert.True(session.RunUntil(() => popups.GetActivePopup<WinStreakRecoverPopup>() == null, 5));
+        }
+
+        [Fact]
+        public void ARecoverWithTooFewGemsOpensTheStoreAndALapsedOfferIsRefused()
+        {
+            LobbyScreenView lobby = GameScene.EnterLobby(session);
+            HoldRecoverPopupArt();
+            IPopupManager popups = session.Get<IPopupManager>();
+            Assert.True(session.RunUntil(() => session.Get<LobbyModel>().didCheckLobbyViews, 10));
+            popups.CloseAllPopups();
+            Assert.True(session.RunUntil(() => popups.ActivePopupCount == 0, 5));
+            UserModel users = session.Get<UserModel>();
+            lock (session.Server.World.Sync)
+            {
+                Me().Gems = 5;
+                Me().WinStreak = 4;
+                session.Server.World.BreakWinStreak(Me());
+            }
+            Assert.True(session.RunUntil(() => users.HasWinStreakRecoverChance, 5));
+            Assert.True(lobby.GetComponent<LobbyScreenMediator>().CheckWinStreakRecoverPopup());
+            WinStreakRecoverPopup offer = null;
+            Assert.True(session.RunUntil(() => (offer = popups.GetActivePopup<WinStreakRecoverPopup>()) != null, 5));
+
+            // 20 gems are asked, 5 held: the store opens for gems and the offer stays.
+            offer.OnRecoverButtonPressed();
+            Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.BUY_COINS, 5));
+            Assert.Same(offer, popups.GetActivePopup<WinStreakRecoverPopup>());
+            Assert.Equal(4, Me().LostStreak);
+            Assert.Equal(5, Me().Gems);
+
+            // Once the offer has lapsed on the server, the retry is refused and the popup goes.
+            lock (session.Server.World.Sync)
+            {
+                Me().Gems = 100;
+                Me().LostStreak = 0;
+            }
+            offer.OnRecoverButtonPressed();
+            Assert.True(session.RunUntil(() => popups.GetActivePopup<WinStreakRecoverPopup>() == null, 5));
+            Assert.Equal(0, users.user.winLoseCount);
+            Assert.Equal(100, Me().Gems);
+        }
+
+        [Fact]
+        public void AFriendTakingTheOpponentsSeatTakesTheGameOutOfTheStreak()
+        {
+            LobbyScreenView lobby = GameScene.EnterLobby(session);
+            session.Server.World.GameStartSeconds = 60;
+            GameModel game = session.Get<GameModel>();
+            lobby.PlayNow(lobby.carousel.rooms[0]);
+            Assert.True(session.RunUntil(() => game.Opponent != null, 10));
+            Assert.True(game.IsGameEligibleForWinStreak);
+
+            using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
+            {
+                lock (session.Server.World.Sync)
+                {
+                    Me().Friends.Add(ann.Uid);
+                    ann.Account.Friends.Add(Me().Uid);
+                }
+                bool updated = false;
+                session.Get<WinStreakDataUpdateSignal>().AddListener(() => updated = true);
+                JsonObject join = new JsonObject();
+                join["userId"] = Me().Uid.ToString();
+                ann.Send(2012, join);
+                Assert.True(session.RunUntil(() => updated && game.Opponent.uid == ann.Uid, 5));
+                Assert.Equal(WinStreakData.WinStreakWarning.Friend, game.WinStreakData.reasonCode);
+                Assert.False(game.IsGameEligibleForWinStreak);
+            }
+        }
+    }
+}
