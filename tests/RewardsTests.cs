@@ -8,6 +8,9 @@ using net.fendenor.ginrummy.director;
 using net.fendenor.ginrummy.signals;
 using UnityEngine;
 using Wellezo.GinRummyPlus;
+using net.fendenor.ginrummy.util;
+using net.fendenor.ginrummy.wheeloffortune;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace GinRummy.Tests
@@ -150,6 +153,133 @@ namespace GinRummy.Tests
                 Assert.Equal(WinStreakData.WinStreakWarning.Friend, game.WinStreakData.reasonCode);
                 Assert.False(game.IsGameEligibleForWinStreak);
             }
+        }
+
+        /// <summary>The wheel scene as it loads: its context view and the wheel with the parts
+        /// that its object carries and its rows of quests.</summary>
+        private static void HoldWheelScene()
+        {
+            StandInPlayerLoop.SceneContents["WheelOfFortuneScene"] = () =>
+            {
+                GameObject root = new GameObject("WheelOfFortuneScene");
+                root.SetActive(false);
+                root.AddComponent<WheelOfFortuneContextView>();
+                GameObject wheel = new GameObject("WheelOfFortune");
+                wheel.transform.SetParent(root.transform, false);
+                wheel.AddComponent<Animator>();
+                wheel.AddComponent<CanvasGroup>();
+                wheel.AddComponent<WheelOfFortuneRotation>();
+                wheel.AddComponent<WheelOfFortuneRewards>();
+                WheelOfFortuneQuests quests = wheel.AddComponent<WheelOfFortuneQuests>();
+                wheel.AddComponent<WheelOfFortuneIcons>();
+                // Three rows of quests on each side of the wheel.
+                foreach (string side in new[] { "leftQuests", "rightQuests" })
+                {
+                    typeof(WheelOfFortuneQuests).GetField(side, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(quests,
+                        Enumerable.Range(0, 3).Select(i => new GameObject(side).AddComponent<WheelOfFortuneQuest>()).ToArray());
+                }
+                wheel.AddComponent<WheelOfFortuneLights>();
+                wheel.AddComponent<WheelOfFortuneRewardBoxAnimation>();
+                wheel.AddComponent<WheelOfFortune>();
+                root.SetActive(true);
+            };
+        }
+
+        /// <summary>The player's swipe on the wheel, against the clock from its top.</summary>
+        private static void Swipe(WheelOfFortuneRotation wheel)
+        {
+            Vector2 centre = new Vector2(ViewUtil.ScreenWidth * 0.5f, ViewUtil.ScreenHeight * 0.5f);
+            Vector2 from = centre + new Vector2(0, 200);
+            Vector2 to = centre + new Vector2(200, 0);
+            wheel.OnBeginDrag(new PointerEventData(null) { position = from });
+            wheel.OnDrag(new PointerEventData(null) { position = to, delta = to - from });
+            wheel.OnEndDrag(new PointerEventData(null) { position = to });
+        }
+
+        /// <summary>Logs in; the player then reaches level 7 with the day's quests done, so the
+        /// quests are asked again and a spin is owed; the lobby's wheel button opens the wheel
+        /// through the curtain, its rules show first and are closed.</summary>
+        private WheelOfFortune OpenWheelWithTheQuestsDone()
+        {
+            HoldWheelScene();
+            LobbyScreenView lobby = GameScene.EnterLobby(session);
+            GameModel game = session.Get<GameModel>();
+            Assert.True(session.RunUntil(() => game.questEventResponse != null, 5));
+            Assert.False(game.questEventResponse.CanSpin);
+            lock (session.Server.World.Sync)
+            {
+                Account me = Me();
+                me.GameCount = 5;
+                me.WinCount = 3;
+                me.GinCount = 1;
+                while (me.Level < 7)
+                {
+                    me.AddExperience((int)me.ExpForNextLevel());
+                }
+                session.Server.World.SendUserInfo(me, "LEVEL_CHANGE");
+            }
+            Assert.True(session.RunUntil(() => game.questEventResponse.CanSpin, 5));
+
+            lobby.WheelButtonPressed();
+            TournamentTests.HoldTransitionScene(session, SceneMeta.Type.WHEEL_OF_FORTUNE);
+            TournamentTests.RunUntilShown(session, SceneMeta.Type.WHEEL_OF_FORTUNE);
+            WheelOfFortune wheel = UnityEngine.Object.FindObjectOfType<WheelOfFortune>();
+            session.RunFor(1);
+            wheel.RulesCloseButtonPressed(0);
+            session.RunFor(0.2);
+            return wheel;
+        }
+
+        [Fact]
+        public void QuestsDoneAtLevelSevenEarnASpinWhosePrivateTablesComeWithTheWheelsEnd()
+        {
+            // The day's wheel offers private tables as its only booster.
+            session.Server.World.WheelBoosters = new[] { "PT" };
+            WheelOfFortune wheel = OpenWheelWithTheQuestsDone();
+            // The end of the wheel's opening animation lets the player swipe it.
+            wheel.OpenAnimationFinished();
+            UserModel users = session.Get<UserModel>();
+            long chips = users.user.chips;
+            QuestEventSpinResponse spin = null;
+            session.Get<QuestEventSpinSignal>().AddListener(r => spin = r);
+            Swipe(wheel.GetComponent<WheelOfFortuneRotation>());
+
+            Assert.True(session.RunUntil(() => spin != null, 5));
+            Assert.True(spin.isSuccess());
+            Assert.Equal("PT", spin.boosterResult);
+            Assert.True(session.Get<GameModel>().questEventResponse.WOFEvent.isSpinMade);
+            Assert.True(session.RunUntil(() => users.user.chips == chips + spin.earnedChips, 5));
+            // The wheel's end: the gift call takes the private tables that the booster won.
+            Assert.True(session.RunUntil(() => Me().Features.Contains("private_table"), 10));
+            Assert.True(Me().SpinMade);
+        }
+
+        [Fact]
+        public void TheWheelTakesNoSwipeBeforeItOpensAndASpinMadeElsewhereIsRefused()
+        {
+            WheelOfFortune wheel = OpenWheelWithTheQuestsDone();
+            lock (session.Server.World.Sync)
+            {
+                // The day's spin was made on another device.
+                Me().SpinMade = true;
+            }
+            int spins = 0;
+            session.Get<QuestEventSpinRequestSignal>().AddListener(() => spins++);
+            Swipe(wheel.GetComponent<WheelOfFortuneRotation>());
+            Assert.Equal(0, spins);
+
+            wheel.OpenAnimationFinished();
+            QuestEventSpinResponse spin = null;
+            session.Get<QuestEventSpinSignal>().AddListener(r => spin = r);
+            long chips = session.Get<UserModel>().user.chips;
+            Swipe(wheel.GetComponent<WheelOfFortuneRotation>());
+            Assert.True(session.RunUntil(() => spin != null, 5));
+            Assert.Equal(1, spins);
+            Assert.Equal(3, spin.error_code);
+            Assert.True(session.Get<GameModel>().questEventResponse.WOFEvent.isSpinMade);
+            InfoPopup error = session.Get<IPopupManager>().GetActivePopup<InfoPopup>();
+            Assert.Equal("ERROR!", error.headerText.text);
+            Assert.Equal(chips, session.Get<UserModel>().user.chips);
         }
     }
 }

@@ -99,6 +99,8 @@ namespace GinRummy.GameServer
         public int DailyBonusSequence;
         public int AdWatchCount;
         public bool SpinMade;
+        /// <summary>The feature that the wheel's spin won, handed over at the wheel's end call.</summary>
+        public string WheelGift;
         public bool PushNotifications = true;
         public string DeviceToken;
         public string PushPlayerId;

@@ -313,8 +313,14 @@ namespace GinRummy.GameServer
                 case "feature/trigger":
                 case "feature/get_user_features":
                 case "game_event/feature_purchase":
-                case "game_event/level_up":
                 case "game_event/wheel_of_fortune_end":
+                    if (account.WheelGift != null)
+                    {
+                        account.Features.Add(account.WheelGift);
+                        account.WheelGift = null;
+                    }
+                    goto case "game_event/purchase";
+                case "game_event/level_up":
                 case "game_event/purchase":
                     JsonObject wrapper = new JsonObject();
                     wrapper["features"] = Features(account);

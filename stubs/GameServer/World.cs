@@ -52,6 +52,9 @@ namespace GinRummy.GameServer
         public int TurnSeconds = 30;
         public double TimeBonusIntervalSeconds = 3600;
 
+        /// <summary>The boosters that the day's wheel offers (a test may narrow them).</summary>
+        public string[] WheelBoosters = { "X2", "X3", "PT" };
+
         /// <summary>Clients with a lower build number are told to update (0: none are).</summary>
         public int MinimumBuildNumber;
 

@@ -860,59 +860,83 @@ namespace GinRummy.GameServer
         private JsonObject QuestJson(int order, int missionId, string text, long value, long target)
         {
             JsonObject quest = new JsonObject();
-            quest["bonusType"] = order < 2 ? "FREE" : "BOOSTER";
+            quest["bonusType"] = order < 3 ? "CHIP" : "BOOSTER";
             quest["id"] = order + 1;
             quest["isCompleted"] = value >= target;
             quest["missionData"] = "{}";
             quest["missionId"] = missionId;
             quest["missionText"] = text;
-            quest["questOrder"] = order;
+            quest["questOrder"] = order + 1;
             quest["rivals"] = new JsonArray();
             quest["value"] = Math.Min(value, target);
             quest["valueToReach"] = target;
             return quest;
         }
 
+        /// <summary>The day's quests: the first three earn the spin, the other three its booster.
+        /// </summary>
+        private JsonObject[] Quests(Account account)
+        {
+            return new[]
+            {
+                QuestJson(0, 604, "Play 1 game", account.GameCount, 1),
+                QuestJson(1, 605, "Win 1 game", account.WinCount, 1),
+                QuestJson(2, 606, "Make a gin", account.GinCount, 1),
+                QuestJson(3, 607, "Play 3 games", account.GameCount, 3),
+                QuestJson(4, 608, "Win 3 games", account.WinCount, 3),
+                QuestJson(5, 609, "Play 5 games", account.GameCount, 5)
+            };
+        }
+
+        private bool QuestsCompleted(Account account)
+        {
+            return Quests(account).All(q => (bool)q["isCompleted"]);
+        }
+
         private void QuestEvent(Account account)
         {
-            JsonArray quests = new JsonArray();
-            quests.Add(QuestJson(0, 604, "Play 1 game", account.GameCount, 1));
-            quests.Add(QuestJson(1, 605, "Win 1 game", account.WinCount, 1));
-            quests.Add(QuestJson(2, 606, "Make a gin", account.GinCount, 1));
             JsonObject wheel = new JsonObject();
             wheel["eventId"] = DateTime.UtcNow.DayOfYear;
-            wheel["boosterValues"] = Array(new[] { "x2", "x3" });
+            wheel["boosterValues"] = Array(WheelBoosters);
             wheel["remainingTime"] = SecondsToMidnight();
-            wheel["isCompleted"] = account.GameCount >= 1 && account.WinCount >= 1;
+            wheel["isCompleted"] = QuestsCompleted(account);
             wheel["isSpinMade"] = account.SpinMade;
             wheel["fk"] = false;
-            wheel["quests"] = quests;
+            wheel["quests"] = Objects(Quests(account));
             wheel["spinnerValues"] = Array(SpinnerValues);
             JsonObject response = Message(3001, "QUEST_EVENT", 0);
             response["WOFEvent"] = wheel;
             Send(account, response);
         }
 
+        /// <summary>The day's one spin, once every quest is done (before the day ends, when the
+        /// event would expire): 3 the spin was made, 1 not earned. A multiplier booster (Xn)
+        /// multiplies the chips; PT is private tables, given at the wheel's end call.</summary>
         private void QuestSpin(Account account)
         {
-            bool canSpin = !account.SpinMade && account.GameCount >= 1 && account.WinCount >= 1;
-            JsonObject response = Message(3003, "QUEST_EVENT_SPIN", canSpin ? 0 : 1);
-            if (canSpin)
+            int error = account.SpinMade ? 3 : QuestsCompleted(account) ? 0 : 1;
+            JsonObject response = Message(3003, "QUEST_EVENT_SPIN", error);
+            if (error == 0)
             {
                 long chips = SpinnerValues[Random.Next(SpinnerValues.Length)];
-                bool booster = account.GinCount >= 1;
-                long earned = booster ? chips * 2 : chips;
+                string booster = WheelBoosters[Random.Next(WheelBoosters.Length)];
+                int multiplier;
+                long earned = booster.StartsWith("X") && int.TryParse(booster.Substring(1), out multiplier) ? chips * multiplier : chips;
+                if (booster == "PT")
+                {
+                    account.WheelGift = "private_table";
+                }
                 account.SpinMade = true;
                 account.Chips += earned;
                 account.AddExperience(25);
-                response["boosterResult"] = booster ? "x2" : "";
+                response["boosterResult"] = booster;
                 response["chipResult"] = chips;
                 response["earnedChips"] = earned;
                 response["earnedExperience"] = 25;
-                response["isBoosterActive"] = booster;
+                response["isBoosterActive"] = true;
             }
             Send(account, response);
-            if (canSpin)
+            if (error == 0)
             {
                 SendUserInfo(account, "WHEEL_OF_FORTUNE");
             }
@@ -921,11 +945,11 @@ namespace GinRummy.GameServer
         private void QuestInfo(Account account)
         {
             JsonObject response = Message(3004, "QUEST_INFO", 0);
-            response["missionDetails"] = Objects(new[] { 604, 605, 606 }.Select(id =>
+            response["missionDetails"] = Objects(Quests(account).Select(quest =>
             {
                 JsonObject json = new JsonObject();
-                json["missionId"] = id;
-                json["text"] = id == 604 ? "Play a game in any room." : id == 605 ? "Win a game in any room." : "Finish a round with gin.";
+                json["missionId"] = (int)quest["missionId"];
+                json["text"] = (string)quest["missionText"] + " in any room.";
                 return json;
             }));
             Send(account, response);
