@@ -12,7 +12,8 @@ using Xunit;
 
 namespace GinRummy.Tests
 {
-    /// <summary>J25 table gifts.</summary>
+    /// <summary>J25 table gifts, J23 the inbox's coins (collect, send free coins), J40 Facebook
+    /// app requests.</summary>
     public class GiftsTests : IDisposable
     {
         // No bot takes the free seat of a table that a test opens.
@@ -173,6 +174,120 @@ namespace GinRummy.Tests
                 {
                     Assert.Equal(0, ann.Account.GiftId);
                     Assert.False(Me().Gifts.ContainsKey(3));
+                }
+            }
+        }
+
+        /// <summary>The inbox scene as it loads: its context view, the inbox with its tab controller
+        /// and coins tab, whose list makes coin rows; references between them name the scene's
+        /// one object each.</summary>
+        private CollectCoinsTab OpenInbox()
+        {
+            InboxContextView scene = session.AddView<InboxContextView>();
+            GameObject root = new GameObject("Inbox");
+            root.SetActive(false);
+            root.transform.SetParent(scene.transform, false);
+            GameObject inbox = new GameObject("InboxView");
+            inbox.transform.SetParent(root.transform, false);
+            GameObject tabObject = new GameObject("CollectCoinsTab");
+            tabObject.transform.SetParent(inbox.transform, false);
+            CollectCoinsTab tab = tabObject.AddComponent<CollectCoinsTab>();
+            GameObject row = new GameObject("CollectCoinsItem");
+            row.SetActive(false);
+            row.transform.SetParent(tab.transform, false);
+            SetField(tab, "prefab", row.AddComponent<CollectCoinsItem>());
+            inbox.AddComponent<TabController>();
+            InboxView view = inbox.AddComponent<InboxView>();
+            UnityEngine.Object.DestroyImmediate(((Component)GetField(view, "collectCoinsTabView")).gameObject);
+            SetField(view, "collectCoinsTabView", tab);
+            SetField(tab, "type", TabView.TabType.COLLECT_COINS);
+            SetField(GetField(view, "messageTabView"), "type", TabView.TabType.MESSAGE);
+            // The tab's empty-list notice names the scene's one inbox view (a blank copy of it,
+            // three levels down, would hold a coins tab with no list).
+            object notice = GetField(tab, "notification");
+            UnityEngine.Object.DestroyImmediate(((Component)GetField(notice, "inbox")).gameObject);
+            SetField(notice, "inbox", view);
+            root.SetActive(true);
+            return tab;
+        }
+
+        private static FieldInfo Field(object target, string field)
+        {
+            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (info != null)
+                {
+                    return info;
+                }
+            }
+            throw new MissingFieldException(field);
+        }
+
+        private static object GetField(object target, string field)
+        {
+            return Field(target, field).GetValue(target);
+        }
+
+        private static void SetField(object target, string field, object value)
+        {
+            Field(target, field).SetValue(target, value);
+        }
+
+        [Fact]
+        public void TheInboxListsTheLevelUpRewardAndItsCollectButtonPaysIt()
+        {
+            EconomyTests.LoginInLobby(session);
+            long chips = Me().Chips;
+            CollectCoinsTab tab = OpenInbox();
+            session.RunFor(0.5);
+            // The player turns to the coins tab.
+            tab.transform.parent.GetComponent<TabController>().SelectTab(tab);
+            CollectCoinsItem row = null;
+            Assert.True(session.RunUntil(() => (row = tab.GetComponentsInChildren<CollectCoinsItem>().FirstOrDefault()) != null, 5));
+
+            row.OnButtonPressed();
+            Assert.True(session.RunUntil(() => Me().Inbox.Count == 0, 5));
+            Assert.Equal(chips + 1000, Me().Chips);
+            UserModel users = session.Get<UserModel>();
+            Assert.True(session.RunUntil(() => users.user.chips == chips + 1000, 5));
+        }
+
+        [Fact]
+        public void FreeCoinsGoToAFriendAsTheSignedInPlayersAppRequestAndOnlyOnceADay()
+        {
+            // The player signs in through Facebook.
+            Facebook.Unity.FB.StandInSetUser("4711", "Ada", "Lovelace");
+            session.Start();
+            LoginResponse login = null;
+            session.Get<LoginSuccessSignal>().AddListener((type, response) => login = response);
+            IntroScreenView intro = session.AddView<IntroScreenView>(session.AddView<IntroContextView>());
+            session.RunFor(0.5);
+            intro.FacebookButtonPressed();
+            Assert.True(session.RunUntil(() => login != null));
+
+            using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
+            {
+                // The send button of Ann's cell in the friends tab.
+                FriendsTab tab = session.AddView<FriendsTab>(session.AddView<GameContextView>());
+                session.RunFor(0.1);
+                UserModel users = session.Get<UserModel>();
+                tab.OnFriendCellButtonClicked(ann.Uid, BottomTabButtonActionType.SendChips);
+                Assert.True(session.RunUntil(() => users.unsendableFriends.Contains(ann.Uid.ToString()), 5));
+                InboxItem gift;
+                lock (session.Server.World.Sync)
+                {
+                    gift = ann.Account.Inbox.Single(i => i.Type == 1);
+                }
+                Assert.Equal(login.user.uid, gift.FromUid);
+                Assert.Contains("stand-in-request-", gift.ExtraParams);
+
+                // A second send the same day is not credited again.
+                tab.OnFriendCellButtonClicked(ann.Uid, BottomTabButtonActionType.SendChips);
+                session.RunFor(1);
+                lock (session.Server.World.Sync)
+                {
+                    Assert.Single(ann.Account.Inbox, i => i.Type == 1);
                 }
             }
         }

@@ -2,7 +2,8 @@
 // interfaces, HttpMethod, OGActionType). No sign-in service is reached: there is no logged-in
 // user and a login is reported as cancelled, unless a test's own call to StandInSetUser names the
 // user that the next login signs in. Graph calls answer from that user alone; shares and app
-// requests are reported as cancelled.
+// requests go out as the signed-in user (an app request gets a new request id and goes to the
+// friends named, or to none when the player would pick them), and are cancelled with no user.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -207,19 +208,36 @@ namespace Facebook.Unity
             }
         }
 
+        private static int nextRequestId = 1;
+
         public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
         {
+            Result result = Result.MakeCancelled();
+            if (IsLoggedIn)
+            {
+                Dictionary<string, object> values = new Dictionary<string, object>();
+                values["id"] = AccessToken.CurrentAccessToken.UserId + "_" + nextRequestId++;
+                result = Result.MakeData(values);
+            }
             if (callback != null)
             {
-                callback(Result.MakeCancelled());
+                callback(result);
             }
         }
 
         public static void AppRequest(string message, OGActionType actionType, string objectId, IEnumerable<string> to, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
         {
+            Result result = Result.MakeCancelled();
+            if (IsLoggedIn)
+            {
+                Dictionary<string, object> values = new Dictionary<string, object>();
+                values["request"] = "stand-in-request-" + nextRequestId++;
+                values["to"] = new List<string>(to ?? new string[0]);
+                result = Result.MakeData(values);
+            }
             if (callback != null)
             {
-                callback(Result.MakeCancelled());
+                callback(result);
             }
         }
 
@@ -235,12 +253,12 @@ namespace Facebook.Unity
 
             public string RequestID
             {
-                get { return null; }
+                get { return ResultDictionary.ContainsKey("request") ? (string)ResultDictionary["request"] : null; }
             }
 
             public IEnumerable<string> To
             {
-                get { return new string[0]; }
+                get { return ResultDictionary.ContainsKey("to") ? (IEnumerable<string>)ResultDictionary["to"] : new string[0]; }
             }
 
             public static Result MakeCancelled()
