@@ -91,7 +91,10 @@ namespace GinRummy.GameServer
         public string GiftSenderName;
         public HashSet<string> Features = new HashSet<string>();
         public DateTime LastDailyBonus = DateTime.MinValue;
+        /// <summary>When the time bonus stage began (the account's start or the last claim); the
+        /// stand-in counts the wait on the clock, where the client counts only time in games.</summary>
         public DateTime LastTimeBonus = DateTime.UtcNow;
+        public int TimeBonusStage;
         public int DailyBonusSequence;
         public int AdWatchCount;
         public bool SpinMade;

@@ -329,8 +329,8 @@ namespace GinRummy.GameServer
             {
                 message["game"] = OngoingGameJson(Seats[position]);
             }
-            message["timeBonusRemainingTime"] = 0;
-            message["timeBonusStage"] = 0;
+            message["timeBonusRemainingTime"] = World.TimeBonusRemaining(Seats[position]);
+            message["timeBonusStage"] = World.TimeBonusStageSeconds[World.TimeBonusStage(Seats[position])] * 1000;
             message["winLoseInfo"] = WinStreakJson();
             return message;
         }

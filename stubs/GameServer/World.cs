@@ -50,7 +50,6 @@ namespace GinRummy.GameServer
         public double BotThinkSeconds = 1.5;
         public double NextRoundSeconds = 8;
         public int TurnSeconds = 30;
-        public double TimeBonusIntervalSeconds = 3600;
 
         /// <summary>Clients with a lower build number are told to update (0: none are).</summary>
         public int MinimumBuildNumber;
@@ -440,7 +439,7 @@ namespace GinRummy.GameServer
             friendsData["onlineCount"] = FriendsOf(account).Count(f => f.Online);
             friendsData["uids"] = Array(account.Friends);
             response["friendsData"] = friendsData;
-            response["timeBonusInterval"] = (uint)TimeBonusIntervalSeconds;
+            response["timeBonusInterval"] = TimeBonusStageSeconds[TimeBonusStage(account)] * 1000;
             response["timeForNextEvent"] = SecondsToMidnight();
             response["isInGame"] = account.Table != null;
             response["isInTournament"] = account.Tournament != null && account.Tournament.Started;

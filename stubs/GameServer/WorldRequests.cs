@@ -300,14 +300,36 @@ namespace GinRummy.GameServer
             account.Table.Broadcast(message);
         }
 
+        /// <summary>
+        /// The client's time bonus ladder (TimeBonusManager): each stage's wait in seconds and the
+        /// chips it pays. A claim after the stage's wait pays it and moves to the next stage; the
+        /// last stage is kept, and a new day starts the ladder again.
+        /// </summary>
+        public static readonly uint[] TimeBonusStageSeconds = { 300, 600, 1200, 2700, 5400, 7200, 10800 };
+        public static readonly uint[] TimeBonusStageChips = { 100, 250, 500, 1000, 2500, 5000, 10000 };
+
+        public static int TimeBonusStage(Account account)
+        {
+            return account.LastTimeBonus.Date < DateTime.UtcNow.Date ? 0 : account.TimeBonusStage;
+        }
+
+        /// <summary>Milliseconds until the stage is due (0 once it is).</summary>
+        public static uint TimeBonusRemaining(Account account)
+        {
+            double waited = (DateTime.UtcNow - account.LastTimeBonus).TotalSeconds;
+            return (uint)(Math.Max(0, TimeBonusStageSeconds[TimeBonusStage(account)] - waited) * 1000);
+        }
+
         private void TimeBonus(Account account)
         {
             JsonObject response = Message(6969, "TIME_BONUS", 0);
             uint added = 0;
-            if (account.LastTimeBonus.AddSeconds(TimeBonusIntervalSeconds) <= DateTime.UtcNow)
+            int stage = TimeBonusStage(account);
+            if (TimeBonusRemaining(account) == 0)
             {
-                added = (uint)(200 + 50 * account.Level);
+                added = TimeBonusStageChips[stage];
                 account.Chips += added;
+                account.TimeBonusStage = Math.Min(stage + 1, TimeBonusStageChips.Length - 1);
                 account.LastTimeBonus = DateTime.UtcNow;
             }
             response["result"] = added > 0 ? 1 : 0;

@@ -1,0 +1,139 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using GinRummy.GameServer;
+using net.fendenor.ginrummy;
+using net.fendenor.ginrummy.director;
+using net.fendenor.ginrummy.signals;
+using UnityEngine;
+using TMPro;
+using UnityEngine.UI;
+using Xunit;
+
+namespace GinRummy.Tests
+{
+    /// <summary>Offers and bonuses: campaigns, locked features, the daily and time bonuses and
+    /// rewarded videos.</summary>
+    public class OffersTests : IDisposable
+    {
+        private readonly GameSession session = new GameSession();
+
+        public void Dispose()
+        {
+            MoPubAndroid.StandInFill(false, false);
+            session.Dispose();
+        }
+
+        private Account ServerAccount()
+        {
+            lock (session.Server.World.Sync)
+            {
+                return session.Server.World.Find(session.Get<UserModel>().UserId);
+            }
+        }
+
+        /// <summary>Logs in as a guest with the game scene held, and waits for the lobby.</summary>
+        private LobbyScreenView EnterLobby()
+        {
+            GameScene.Hold();
+            session.Start();
+            Camera.main.gameObject.AddComponent<BackButtonManager>();
+            session.LoginAsGuest();
+            Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.LOBBY, 5));
+            // The game screen's profile view lies below the depth that the engine stand-in fills
+            // with blank placeholders; its coin animation gets the balance texts the scene gives.
+            foreach (CoinAnimationText text in UnityEngine.Object.FindObjectsOfType<CoinAnimationText>())
+            {
+                foreach (string field in new[] { "coinTarget", "gemTarget" })
+                {
+                    FieldInfo target = typeof(CoinAnimationText).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance);
+                    if (target.GetValue(text) == null)
+                    {
+                        target.SetValue(text, session.AddView<TextMeshProUGUI>(text.transform.parent));
+                    }
+                }
+            }
+            return GameScene.Find<LobbyScreenView>();
+        }
+
+        /// <summary>Closes the popups shown before the one of type T (the welcome, and the error
+        /// that the scene's private-table balloon shows when it wakes before the locked features
+        /// came in), as the player's taps on their buttons do, and returns T once it is shown.
+        /// </summary>
+        private T PopupOnTop<T>() where T : Popup
+        {
+            IPopupManager popups = session.Get<IPopupManager>();
+            T wanted = default(T);
+            Assert.True(session.RunUntil(() =>
+            {
+                wanted = popups.GetActivePopup<T>();
+                if (wanted == null)
+                {
+                    foreach (Popup other in UnityEngine.Object.FindObjectsOfType<Popup>().Where(p => !(p is T) && popups.GetActivePopup<Popup>() == p))
+                    {
+                        other.Dismiss();
+                    }
+                }
+                return wanted != null;
+            }, 10));
+            return wanted;
+        }
+
+        [Fact]
+        public void DailyBonusPopupShowsAndCollectsTheServersBonus()
+        {
+            EnterLobby();
+            DailyBonusPopup popup = PopupOnTop<DailyBonusPopup>();
+            // A new player's first day at level 1 with no friends: 500 for the day, 100 for the
+            // level, credited when the lobby fetched it.
+            Assert.Equal(600u, session.Get<AppModel>().lastConsumedTotalDailyBonus);
+            Assert.Equal(50600, ServerAccount().Chips);
+            Assert.Equal(50600, session.Get<UserModel>().user.chips);
+            long shown = 0;
+            session.Get<UpdateProfileViewSignal>().AddListener((amount, coins) => shown += coins ? amount : 0);
+
+            popup.CollectButtonPressed();
+
+            Assert.True(session.RunUntil(() => session.Get<IPopupManager>().GetActivePopup<DailyBonusPopup>() == null, 5));
+            Assert.Equal(600, shown);
+            Assert.Equal(50600, ServerAccount().Chips);
+        }
+
+        [Fact]
+        public void TimeBonusDueAtTheTableIsCollectedFromTheGameScreen()
+        {
+            session.Server.World.BotJoinSeconds = 600;
+            LobbyScreenView lobby = EnterLobby();
+            lock (session.Server.World.Sync)
+            {
+                // The first stage's wait has passed on the server's clock.
+                ServerAccount().LastTimeBonus = DateTime.UtcNow.AddSeconds(-World.TimeBonusStageSeconds[0]);
+            }
+            ITimeBonusManager timeBonus = session.Get<ITimeBonusManager>();
+            Assert.False(timeBonus.CanClaimBonus);
+            bool joined = false;
+            session.Get<JoinTableSignal>().AddListener(() => joined = true);
+            lobby.PlayNow(lobby.carousel.rooms[0]);
+            Assert.True(session.RunUntil(() => joined));
+            Assert.True(timeBonus.CanClaimBonus);
+            TimeBonusResponse collected = null;
+            session.Get<TimeBonusSignal>().AddListener(r => collected = r);
+            long chips = ServerAccount().Chips;
+
+            // The button that the view finds among its children in the scene.
+            TimeBonusView view = GameScene.Find<GameScreenHUD>().timeBonusView;
+            typeof(TimeBonusView).GetField("collectButton", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(view, session.AddView<Button>(view));
+            GameScene.Find<GameScreenView>().TimeBonusButtonPressed();
+
+            Assert.True(session.RunUntil(() => collected != null, 5));
+            Assert.Equal(100u, collected.addedChips);
+            Assert.Equal(chips + 100, ServerAccount().Chips);
+            Assert.True(session.RunUntil(() => session.Get<UserModel>().user.chips == chips + 100, 5));
+            // Both sides are at the second stage: 250 chips after ten minutes.
+            Assert.Equal(1, ServerAccount().TimeBonusStage);
+            Assert.Equal(250u, timeBonus.CurrentBonusValue);
+            Assert.Equal(600u, timeBonus.CurrentBonusTime);
+            Assert.False(timeBonus.CanClaimBonus);
+        }
+    }
+}
