@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using GinRummy.GameServer;
 using net.fendenor.ginrummy;
+using net.fendenor.ginrummy.campaign;
 using net.fendenor.ginrummy.director;
 using net.fendenor.ginrummy.signals;
 using UnityEngine;
@@ -79,16 +80,24 @@ namespace GinRummy.Tests
             return wanted;
         }
 
-        [Fact]
-        public void DailyBonusPopupShowsAndCollectsTheServersBonus()
+        /// <summary>The daily bonus popup on top of the lobby, once the bonus that the lobby fetched
+        /// has reached the player's chips.</summary>
+        private DailyBonusPopup DailyBonusPopupInLobby()
         {
             EnterLobby();
             DailyBonusPopup popup = PopupOnTop<DailyBonusPopup>();
+            Assert.True(session.RunUntil(() => session.Get<UserModel>().user.chips == ServerAccount().Chips, 5));
+            return popup;
+        }
+
+        [Fact]
+        public void DailyBonusPopupShowsAndCollectsTheServersBonus()
+        {
+            DailyBonusPopup popup = DailyBonusPopupInLobby();
             // A new player's first day at level 1 with no friends: 500 for the day, 100 for the
             // level, credited when the lobby fetched it.
             Assert.Equal(600u, session.Get<AppModel>().lastConsumedTotalDailyBonus);
             Assert.Equal(50600, ServerAccount().Chips);
-            Assert.Equal(50600, session.Get<UserModel>().user.chips);
             long shown = 0;
             session.Get<UpdateProfileViewSignal>().AddListener((amount, coins) => shown += coins ? amount : 0);
 
@@ -96,6 +105,48 @@ namespace GinRummy.Tests
 
             Assert.True(session.RunUntil(() => session.Get<IPopupManager>().GetActivePopup<DailyBonusPopup>() == null, 5));
             Assert.Equal(600, shown);
+            Assert.Equal(50600, ServerAccount().Chips);
+        }
+
+        [Fact]
+        public void DailyBonusVideoAddsTheServersShareOfTheBonus()
+        {
+            MoPubAndroid.StandInFill(true, true);
+            DailyBonusPopup popup = DailyBonusPopupInLobby();
+            string completed = null;
+            session.Get<RewardedAdCompletedSignal>().AddListener(placement => completed = placement);
+            long shown = 0;
+            session.Get<UpdateProfileViewSignal>().AddListener((amount, coins) => shown += coins ? amount : 0);
+
+            popup.CollectAndShareButtonPressed();
+
+            Assert.True(session.RunUntil(() => session.Get<IPopupManager>().GetActivePopup<DailyBonusPopup>() == null, 5));
+            Assert.Equal("daily_bonus", completed);
+            Assert.Equal(1200, shown);
+            // The ad network tells the game's server that the video was watched; the server adds
+            // the bonus again (100 percent) and tells the client.
+            string claimed = null;
+            session.Get<RewardedAdChipsClaimed>().AddListener(place => claimed = place);
+            Assert.True(session.Server.RewardVideo(MoPubAndroid.StandInRewardedCustomData.Single()));
+            Assert.True(session.RunUntil(() => claimed != null, 5));
+            Assert.Equal("REWARDED_AD", claimed);
+            Assert.Equal(51200, ServerAccount().Chips);
+            Assert.Equal(51200, session.Get<UserModel>().user.chips);
+        }
+
+        [Fact]
+        public void DailyBonusVideoWithNoAdCollectsTheBonusAndKeepsAVideoOffer()
+        {
+            DailyBonusPopup popup = DailyBonusPopupInLobby();
+            long shown = 0;
+            session.Get<UpdateProfileViewSignal>().AddListener((amount, coins) => shown += coins ? amount : 0);
+
+            popup.CollectAndShareButtonPressed();
+
+            Assert.True(session.RunUntil(() => session.Get<IPopupManager>().GetActivePopup<DailyBonusPopup>() == null, 5));
+            Assert.Equal(600, shown);
+            Assert.Contains(session.Get<ExclusiveOfferManager>().offers, o => o.campaignType == Campaign.Type.rewarded_ad_video);
+            Assert.Empty(MoPubAndroid.StandInRewardedCustomData);
             Assert.Equal(50600, ServerAccount().Chips);
         }
 

@@ -96,6 +96,8 @@ namespace GinRummy.GameServer
         public DateTime LastTimeBonus = DateTime.UtcNow;
         public int TimeBonusStage;
         public int DailyBonusSequence;
+        /// <summary>The chips of the last daily bonus.</summary>
+        public long DailyBonusTotal;
         public int AdWatchCount;
         public bool SpinMade;
         public bool PushNotifications = true;

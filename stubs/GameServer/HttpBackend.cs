@@ -591,7 +591,7 @@ namespace GinRummy.GameServer
             JsonObject dailyBonus = new JsonObject();
             dailyBonus["show"] = true;
             dailyBonus["should_insist_ad"] = false;
-            dailyBonus["bonus_percent"] = 100;
+            dailyBonus["bonus_percent"] = World.DailyBonusAdPercent;
             data["daily_bonus"] = dailyBonus;
             JsonObject login = new JsonObject();
             login["show"] = false;
@@ -615,11 +615,11 @@ namespace GinRummy.GameServer
             afterWin["max_bet"] = 0;
             data["lobby_after_win"] = afterWin;
             JsonObject lostChips = new JsonObject();
-            lostChips["show"] = account.Chips < 1000;
-            lostChips["max_watch_limit"] = 3;
+            lostChips["show"] = account.Chips < World.LostChipsAdThreshold;
+            lostChips["max_watch_limit"] = World.LostChipsAdLimit;
             lostChips["watch_count"] = account.AdWatchCount;
-            lostChips["threshold"] = 1000;
-            lostChips["bonus"] = 1000;
+            lostChips["threshold"] = World.LostChipsAdThreshold;
+            lostChips["bonus"] = World.LostChipsAdBonus;
             data["lobby_after_lost_chips"] = lostChips;
             JsonObject levelUp = new JsonObject();
             levelUp["show"] = false;
@@ -645,6 +645,7 @@ namespace GinRummy.GameServer
             uint friendBonus = (uint)(100 * account.Friends.Count);
             uint total = levelBonus + sequenceBonus + friendBonus;
             account.Chips += total;
+            account.DailyBonusTotal = total;
             JsonObject data = new JsonObject();
             data["level_bonus"] = levelBonus;
             data["sequence"] = account.DailyBonusSequence;

@@ -53,6 +53,18 @@ namespace GinRummy.GameServer
             }
         }
 
+        /// <summary>
+        /// The ad network's reward callback for a video watched to the end, with the custom data
+        /// that the client gave the video. Only a test's own call does this.
+        /// </summary>
+        public bool RewardVideo(string customData)
+        {
+            lock (World.Sync)
+            {
+                return World.RewardVideo(customData);
+            }
+        }
+
         public void Dispose()
         {
             Stop();

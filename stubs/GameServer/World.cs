@@ -354,6 +354,48 @@ namespace GinRummy.GameServer
             Send(account, message);
         }
 
+        /// <summary>The daily bonus video adds this percent of the day's bonus.</summary>
+        public const int DailyBonusAdPercent = 100;
+
+        /// <summary>The video offered to a player below LostChipsAdThreshold chips pays
+        /// LostChipsAdBonus, up to LostChipsAdLimit times.</summary>
+        public const int LostChipsAdThreshold = 1000;
+        public const int LostChipsAdBonus = 1000;
+        public const int LostChipsAdLimit = 3;
+
+        /// <summary>
+        /// The ad network's reward callback for a video watched to the end: the custom data the
+        /// client gave the video (Base64 of its JSON: the web token and the reward's type) names
+        /// the player and what the video pays. Returns whether it paid.
+        /// </summary>
+        public bool RewardVideo(string customData)
+        {
+            JsonObject data = JsonNode.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(customData))) as JsonObject;
+            Account account = FindByToken(Str(data, "token"));
+            if (account == null)
+            {
+                return false;
+            }
+            string type = Str(data, "type");
+            long chips = 0;
+            if (type == "daily_bonus")
+            {
+                chips = account.DailyBonusTotal * DailyBonusAdPercent / 100;
+            }
+            else if (type == "lobby_after_lost_chips" && account.Chips < LostChipsAdThreshold && account.AdWatchCount < LostChipsAdLimit)
+            {
+                account.AdWatchCount++;
+                chips = LostChipsAdBonus;
+            }
+            if (chips == 0)
+            {
+                return false;
+            }
+            account.Chips += chips;
+            SendUserInfo(account, type == "lobby_after_lost_chips" ? "REWARDED_AD_LOBBY_AFTER_LOST_CHIPS" : "REWARDED_AD");
+            return true;
+        }
+
         #endregion
 
         #region Connection

@@ -1,7 +1,9 @@
 // Stand-in for the MoPub ads SDK for Unity (MoPubManager's events, MoPubAndroid, MoPubBase): no
 // ad network is reached. Initializing reports the SDK initialized; a rewarded video request
 // fails with no fill, unless a test's own call to StandInFill makes ads available. A shown ad
-// then plays at once: the reward event (if the test asked for one) and the closed event follow.
+// then plays at once: the reward event (if the test asked for one) and the closed event follow;
+// the custom data of a rewarded video is kept for the test, which plays the network's reward
+// callback to the game's server.
 using System;
 using System.Collections.Generic;
 
@@ -96,11 +98,17 @@ public class MoPubAndroid : MoPubBase
 
     public static bool IsSdkInitialized { get; private set; }
 
-    // For tests only: whether ad requests are filled, and whether a shown ad grants its reward.
+    // For tests only: the custom data of each video shown with its reward.
+    public static readonly List<string> StandInRewardedCustomData = new List<string>();
+
+    // For tests only: whether ad requests are filled, and whether a shown ad grants its reward;
+    // a call starts afresh (no ad loaded, no custom data kept).
     public static void StandInFill(bool fillRequests, bool grantReward)
     {
         fill = fillRequests;
         rewardOnShow = grantReward;
+        loaded.Clear();
+        StandInRewardedCustomData.Clear();
     }
 
     public static void InitializeSdk(SdkConfiguration sdkConfiguration)
@@ -141,6 +149,7 @@ public class MoPubAndroid : MoPubBase
         }
         if (rewardOnShow)
         {
+            StandInRewardedCustomData.Add(customData);
             MoPubManager.RewardedVideoReceivedReward(adUnitId, "reward", 1f);
         }
         MoPubManager.RewardedVideoClosed(adUnitId);
