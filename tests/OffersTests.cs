@@ -17,12 +17,19 @@ namespace GinRummy.Tests
     /// rewarded videos.</summary>
     public class OffersTests : IDisposable
     {
-        private readonly GameSession session = new GameSession();
+        private readonly GameSession session;
+
+        public OffersTests()
+        {
+            // The ad SDK's listeners are static: the runs of other tests left theirs.
+            MoPubAndroid.StandInReset();
+            session = new GameSession();
+        }
 
         public void Dispose()
         {
-            MoPubAndroid.StandInFill(false, false);
             session.Dispose();
+            MoPubAndroid.StandInReset();
         }
 
         private Account ServerAccount()
@@ -148,6 +155,75 @@ namespace GinRummy.Tests
             Assert.Contains(session.Get<ExclusiveOfferManager>().offers, o => o.campaignType == Campaign.Type.rewarded_ad_video);
             Assert.Empty(MoPubAndroid.StandInRewardedCustomData);
             Assert.Equal(50600, ServerAccount().Chips);
+        }
+
+        /// <summary>A returning player on this device who has lost his chips down to this many and
+        /// has had today's daily bonus.</summary>
+        private void ReturningPlayerWithChips(long chips)
+        {
+            lock (session.Server.World.Sync)
+            {
+                Account account = session.Server.World.CreateAccount(Wellezo.Core.Platform.DeviceInfo.AndroidId, null);
+                account.Chips = chips;
+                account.LastDailyBonus = DateTime.UtcNow;
+            }
+        }
+
+        /// <summary>The store closed without a purchase and no offer to show instead: the lobby
+        /// offers a video for a free game to a player short of chips.</summary>
+        private RewardedAdPopup StoreClosedWithoutPurchase()
+        {
+            EnterLobby();
+            Assert.True(session.RunUntil(() => session.Get<net.fendenor.ginrummy.campaign.CampaignModel>().specialOffers != null, 10));
+            session.Get<CheckCampaignSignal>().Dispatch(Campaign.Type.close_buy_coins);
+            return PopupOnTop<RewardedAdPopup>();
+        }
+
+        [Fact]
+        public void LostChipsVideoPaysTheBonusAndStartsAGame()
+        {
+            MoPubAndroid.StandInFill(true, true);
+            ReturningPlayerWithChips(500);
+            RewardedAdPopup popup = StoreClosedWithoutPurchase();
+            string completed = null;
+            session.Get<RewardedAdCompletedSignal>().AddListener(placement => completed = placement);
+            int playNowRoom = 0;
+            session.Get<LobbyPlayNowRequestSignal>().AddListener(room => playNowRoom = room);
+
+            popup.WatchButtonPressed();
+
+            Assert.True(session.RunUntil(() => completed != null, 5));
+            Assert.Equal("insufficient_chips", completed);
+            // The ad network tells the game's server; the server pays the bonus, and the lobby,
+            // told of it, takes the player to a game in the first room.
+            Assert.True(session.Server.RewardVideo(MoPubAndroid.StandInRewardedCustomData.Single()));
+            Assert.True(session.RunUntil(() => playNowRoom != 0, 5));
+            Assert.Equal(1500, ServerAccount().Chips);
+            Assert.Equal(1500, session.Get<UserModel>().user.chips);
+            Assert.Equal(GameScene.Find<LobbyScreenView>().carousel.rooms[0].Model.roomId, playNowRoom);
+        }
+
+        [Fact]
+        public void LostChipsVideoClosedBeforeItsEndPaysNothing()
+        {
+            MoPubAndroid.StandInFill(true, false);
+            ReturningPlayerWithChips(500);
+            RewardedAdPopup popup = StoreClosedWithoutPurchase();
+            string closed = null;
+            bool completed = false;
+            session.Get<RewardedAdClosedSignal>().AddListener(placement => closed = placement);
+            session.Get<RewardedAdCompletedSignal>().AddListener(placement => completed = true);
+
+            popup.WatchButtonPressed();
+
+            Assert.True(session.RunUntil(() => closed != null, 5));
+            Assert.Equal("insufficient_chips", closed);
+            Assert.False(completed);
+            Assert.Empty(MoPubAndroid.StandInRewardedCustomData);
+            session.RunFor(0.5);
+            Assert.Equal(500, ServerAccount().Chips);
+            Assert.Equal(500, session.Get<UserModel>().user.chips);
+            Assert.Equal(1, session.Get<VideoAdModel>().data.lobby_after_lost_chips.watch_count);
         }
 
         [Fact]

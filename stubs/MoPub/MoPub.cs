@@ -41,6 +41,18 @@ public class MoPubManager
 
     public static event Action<string> OnRewardedVideoClosedEvent;
 
+    // For tests only: a new run of the app has no listeners from the run before.
+    internal static void StandInReset()
+    {
+        OnSdkInitializedEvent = null;
+        OnRewardedVideoLoadedEvent = null;
+        OnRewardedVideoFailedEvent = null;
+        OnRewardedVideoExpiredEvent = null;
+        OnRewardedVideoFailedToPlayEvent = null;
+        OnRewardedVideoReceivedRewardEvent = null;
+        OnRewardedVideoClosedEvent = null;
+    }
+
     internal static void SdkInitialized(string adUnitId)
     {
         if (OnSdkInitializedEvent != null)
@@ -109,6 +121,14 @@ public class MoPubAndroid : MoPubBase
         rewardOnShow = grantReward;
         loaded.Clear();
         StandInRewardedCustomData.Clear();
+    }
+
+    // For tests only: the ad SDK as a new run of the app finds it (not initialized, no fill).
+    public static void StandInReset()
+    {
+        IsSdkInitialized = false;
+        StandInFill(false, false);
+        MoPubManager.StandInReset();
     }
 
     public static void InitializeSdk(SdkConfiguration sdkConfiguration)

@@ -45,12 +45,11 @@ namespace net.fendenor.ginrummy
         }
 
         /// <summary>
-        /// This checks whether REWARDED_AD contains place, not the reverse. So the longer
-        /// REWARDED_AD_NO_CHIPS place does not match, while any substring of REWARDED_AD does.
+        /// Every rewarded ad place holds REWARDED_AD, REWARDED_AD_NO_CHIPS too.
         /// </summary>
         public bool IsRewardedAd
         {
-            get { return REWARDED_AD.Contains(place); }
+            get { return place.Contains(REWARDED_AD); }
         }
 
         public bool IsGiftReceived
