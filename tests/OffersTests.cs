@@ -226,6 +226,63 @@ namespace GinRummy.Tests
             Assert.Equal(1, session.Get<VideoAdModel>().data.lobby_after_lost_chips.watch_count);
         }
 
+        /// <summary>The auto sort unlock slider of the game screen with a button for each of the
+        /// server's offers (the scene holds the buttons; the view binds them to the offers).
+        /// </summary>
+        private UnlockFeatureButton[] AutoSortUnlockButtons(AutoSortUnlockView view)
+        {
+            Assert.True(session.RunUntil(() => session.Get<UserModel>().lockedFeatures != null, 10));
+            UnlockFeatureButton[] buttons = { session.AddView<UnlockFeatureButton>(view), session.AddView<UnlockFeatureButton>(view) };
+            typeof(AutoSortUnlockView).GetField("buttons", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(view, buttons);
+            view.gameObject.SetActive(false);
+            view.gameObject.SetActive(true);
+            return buttons;
+        }
+
+        [Fact]
+        public void AutoSortUnlockedWithGems()
+        {
+            EnterLobby();
+            AutoSortUnlockView view = GameScene.Find<AutoSortUnlockView>();
+            UnlockFeatureButton[] buttons = AutoSortUnlockButtons(view);
+            Assert.Equal("FOR 7 DAYS", buttons[0].buttonText.text);
+            Assert.Equal("10", buttons[0].gemAmountText.text);
+            bool unlocked = false;
+            session.Get<AutoSortUnlockedSignal>().AddListener(() => unlocked = true);
+            UserModel user = session.Get<UserModel>();
+            Assert.False(user.features.auto_card_sort.ActiveNow);
+
+            view.UnlockButtonPressed(buttons[0]);
+
+            Assert.True(session.RunUntil(() => unlocked, 5));
+            Assert.True(user.features.auto_card_sort.ActiveNow);
+            Assert.Equal(10, ServerAccount().Gems);
+            Assert.Contains("auto_card_sort", ServerAccount().Features);
+        }
+
+        [Fact]
+        public void AutoSortUnlockWithTooFewGemsOpensTheGemShopAndBuysNothing()
+        {
+            EnterLobby();
+            AutoSortUnlockView view = GameScene.Find<AutoSortUnlockView>();
+            UnlockFeatureButton[] buttons = AutoSortUnlockButtons(view);
+            Assert.Equal("30", buttons[1].gemAmountText.text);
+            FeatureUnlock pending = null;
+            session.Get<FeatureUnlockProcessStartedSignal>().AddListener(unlock => pending = unlock);
+            bool bought = false;
+            session.Get<LockedFeaturesPurchasedSignal>().AddListener(() => bought = true);
+            session.Get<LockedFeaturesPurchaseFailedSignal>().AddListener(() => bought = true);
+
+            view.UnlockButtonPressed(buttons[1]);
+
+            Assert.Same(buttons[1].featureUnlock, pending);
+            session.RunFor(1);
+            Assert.False(bought);
+            Assert.False(session.Get<UserModel>().features.auto_card_sort.ActiveNow);
+            Assert.Equal(20, ServerAccount().Gems);
+            Assert.DoesNotContain("auto_card_sort", ServerAccount().Features);
+        }
+
         [Fact]
         public void TimeBonusDueAtTheTableIsCollectedFromTheGameScreen()
         {
