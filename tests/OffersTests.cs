@@ -44,7 +44,10 @@ namespace GinRummy.Tests
         private LobbyScreenView EnterLobby()
         {
             GameScene.Hold();
-            session.Start();
+            if (session.Root == null)
+            {
+                session.Start();
+            }
             Camera.main.gameObject.AddComponent<BackButtonManager>();
             session.LoginAsGuest();
             Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.LOBBY, 5));
@@ -64,27 +67,137 @@ namespace GinRummy.Tests
             return GameScene.Find<LobbyScreenView>();
         }
 
-        /// <summary>Closes the popups shown before the one of type T (the welcome, and the error
-        /// that the scene's private-table balloon shows when it wakes before the locked features
-        /// came in), as the player's taps on their buttons do, and returns T once it is shown.
-        /// </summary>
-        private T PopupOnTop<T>() where T : Popup
+        /// <summary>Closes the popups shown before the one that carries T (the welcome, and the
+        /// error that the scene's private-table balloon shows when it wakes before the locked
+        /// features came in), as the player's taps on their buttons do, and returns T once its
+        /// popup is shown.</summary>
+        private T PopupOnTop<T>() where T : Component
         {
             IPopupManager popups = session.Get<IPopupManager>();
-            T wanted = default(T);
+            T wanted = null;
             Assert.True(session.RunUntil(() =>
             {
                 wanted = popups.GetActivePopup<T>();
-                if (wanted == null)
+                Popup other = popups.GetActivePopup<Popup>();
+                if (wanted == null && other != null && !(other is T))
                 {
-                    foreach (Popup other in UnityEngine.Object.FindObjectsOfType<Popup>().Where(p => !(p is T) && popups.GetActivePopup<Popup>() == p))
-                    {
-                        other.Dismiss();
-                    }
+                    other.Dismiss();
                 }
                 return wanted != null;
             }, 10));
             return wanted;
+        }
+
+        /// <summary>The server runs a birthday offer: 25,000 chips for 0.99.</summary>
+        private void BirthdayOffer()
+        {
+            lock (session.Server.World.Sync)
+            {
+                session.Server.World.Offers["birthday"] = new GinRummy.GameServer.SpecialOffer
+                {
+                    Name = "birthday", PopupUrl = session.Server.WebAddress + "/static/offer/birthday",
+                    Header = "HAPPY BIRTHDAY", Chips = 25000
+                };
+            }
+        }
+
+        /// <summary>The page in the offer's popup follows one of its links.</summary>
+        private static void FollowLink(UniWebView page, string query)
+        {
+            page.url = page.url.Split('#')[0] + query;
+            page.Load();
+        }
+
+        /// <summary>The offer's popup on top of the lobby.</summary>
+        private UniWebView OfferPopupInLobby()
+        {
+            EnterLobby();
+            UniWebView page = PopupOnTop<UniWebView>();
+            Assert.StartsWith(session.Server.WebAddress + "/static/offer/birthday#", page.url);
+            Assert.True(page.StandInVisible);
+            return page;
+        }
+
+        [Fact]
+        public void BirthdayOfferShownInTheLobbyIsBought()
+        {
+            BirthdayOffer();
+            bool oldPurchasesRetried = false;
+            session.Start();
+            session.Get<StartVerifyPurchasedProductSignal>().AddListener(r => oldPurchasesRetried |= r.retry);
+            UniWebView page = OfferPopupInLobby();
+            // The store has handed back the purchases left from before (not approved); the
+            // payment service approves the offer's purchase.
+            Assert.True(session.RunUntil(() => oldPurchasesRetried, 10));
+            session.RunFor(0.5);
+            session.Get<StartVerifyPurchasedProductSignal>().AddListener(r =>
+            {
+                if (r.payload.productId == "offer_birthday")
+                {
+                    session.Server.ApprovePurchase(r.receipt);
+                }
+            });
+            long chips = ServerAccount().Chips;
+
+            FollowLink(page, "?buyItem=offer_birthday");
+
+            Assert.True(session.RunUntil(() => ServerAccount().Chips == chips + 25000, 10));
+            Assert.True(session.RunUntil(() => session.Get<UserModel>().user.chips == chips + 25000, 5));
+            Assert.Equal(1, ServerAccount().OfferUses["birthday"]);
+            Assert.Empty(ServerAccount().ActiveOffers);
+            Assert.Null(session.Get<CampaignModel>().GetCampaignByType(Campaign.Type.birthday));
+            Assert.DoesNotContain(session.Get<ExclusiveOfferManager>().offers, o => o.campaignType == Campaign.Type.birthday);
+        }
+
+        [Fact]
+        public void BirthdayOfferClosedIsKeptAmongTheExclusiveOffers()
+        {
+            BirthdayOffer();
+            UniWebView page = OfferPopupInLobby();
+            Campaign.Type dismissed = Campaign.Type.none;
+            session.Get<CampaignPopupDismissedSignal>().AddListener(type => dismissed = type);
+            bool purchase = false;
+            session.Get<StartPurchaseProductSignal>().AddListener(payload => purchase = true);
+
+            FollowLink(page, "?closePopup");
+
+            Assert.Equal(Campaign.Type.birthday, dismissed);
+            Assert.True(session.RunUntil(() => !page.StandInVisible, 5));
+            Assert.False(purchase);
+            ExclusiveOfferData kept = session.Get<ExclusiveOfferManager>().offers.Single(o => o.campaignType == Campaign.Type.birthday);
+            Assert.Equal("HAPPY BIRTHDAY", kept.header);
+            Assert.Equal("offer_birthday", kept.proxyProduct.Identifier);
+            Assert.False(ServerAccount().OfferUses.ContainsKey("birthday"));
+            Assert.True(ServerAccount().ActiveOffers.ContainsKey("birthday"));
+        }
+
+        [Fact]
+        public void OfferRefusedByTheServerIsNotAskedForAgain()
+        {
+            int triggers = 0;
+            session.Server.World.Logger = line => triggers += line.Contains("offer/event_complete") ? 1 : 0;
+            lock (session.Server.World.Sync)
+            {
+                // An offer for players short of chips, which the client triggers at login for all.
+                session.Server.World.Offers["first_time_purchase"] = new GinRummy.GameServer.SpecialOffer
+                {
+                    Name = "first_time_purchase", PopupUrl = session.Server.WebAddress + "/static/offer/first", Chips = 5000, Threshold = 1000
+                };
+            }
+            int failed = 0;
+            EnterLobby();
+            session.Get<CampaignCheckFailedSignal>().AddListener(type => failed++);
+            CampaignModel campaigns = session.Get<CampaignModel>();
+            Assert.True(session.RunUntil(() => campaigns.specialOffers != null && !campaigns.specialOffers.GetSpecialOffer(Campaign.Type.first_time_purchase).IsValid, 10));
+            Assert.Equal(1, triggers);
+
+            // Back in the lobby, the check runs again and fails without asking the server.
+            session.Get<CheckCampaignSignal>().Dispatch(Campaign.Type.first_time_purchase);
+            session.RunFor(0.5);
+            Assert.True(failed >= 1);
+            Assert.Equal(1, triggers);
+            Assert.False(campaigns.IsThereAnyCampaign);
+            Assert.Empty(ServerAccount().ActiveOffers);
         }
 
         /// <summary>The daily bonus popup on top of the lobby, once the bonus that the lobby fetched
@@ -174,7 +287,7 @@ namespace GinRummy.Tests
         private RewardedAdPopup StoreClosedWithoutPurchase()
         {
             EnterLobby();
-            Assert.True(session.RunUntil(() => session.Get<net.fendenor.ginrummy.campaign.CampaignModel>().specialOffers != null, 10));
+            Assert.True(session.RunUntil(() => session.Get<CampaignModel>().specialOffers != null, 10));
             session.Get<CheckCampaignSignal>().Dispatch(Campaign.Type.close_buy_coins);
             return PopupOnTop<RewardedAdPopup>();
         }

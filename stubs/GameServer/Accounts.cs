@@ -35,6 +35,26 @@ namespace GinRummy.GameServer
         public bool Seen;
     }
 
+    /// <summary>A special offer that the server runs: its popup page, texts and rules, and the
+    /// chips pack that it sells for a while once triggered.</summary>
+    public class SpecialOffer
+    {
+        public string Name;
+        public string PopupUrl;
+        public string Header = "";
+        public string Description = "";
+        public string Button = "BUY";
+        public int SessionLimit = 1;
+        public int UseLimit = 1;
+        /// <summary>Triggered only for a player with fewer chips (0: any).</summary>
+        public long Threshold;
+        public long Chips;
+        public float Price = 0.99f;
+        public int CountdownSeconds = 3600;
+
+        public string StoreId { get { return "offer_" + Name; } }
+    }
+
     public class Account
     {
         public long Uid;
@@ -106,6 +126,9 @@ namespace GinRummy.GameServer
         public Tournament Tournament;
         public List<JsonObject> Tracked = new List<JsonObject>();
         public HashSet<string> UsedEventLinks = new HashSet<string>();
+        /// <summary>Triggered offers by name, with when they end, and the offers bought.</summary>
+        public Dictionary<string, DateTime> ActiveOffers = new Dictionary<string, DateTime>();
+        public Dictionary<string, int> OfferUses = new Dictionary<string, int>();
 
         public bool IsGuest { get { return Uid < 0; } }
         public bool Online { get { return IsBot || Session != null; } }

@@ -347,9 +347,9 @@ namespace GinRummy.GameServer
                     JsonObject saved = new JsonObject();
                     saved["success"] = "true";
                     return saved;
-                case "offer/get": return SpecialOffers();
-                case "offer/event_complete": return Failure("no offer");
-                case "offer/purchase": return Success(true);
+                case "offer/get": return SpecialOffers(account);
+                case "offer/event_complete": return TriggerOffer(account, call.Param("offer_name"), call.Param("params"));
+                case "offer/purchase": return OfferPurchased(account, call.Param("offer_name"));
                 case "mobile/sent_chips_friends":
                     JsonObject unsendable = Success(true);
                     unsendable["data"] = World.Array(account.ChipsSentToday.Select(u => u.ToString()));
@@ -731,7 +731,7 @@ namespace GinRummy.GameServer
             }
             Account account = call.Account ?? world.Find(call.Param("uid"));
             string payload = call.Param("payload") ?? "";
-            JsonObject product = CoinProducts().Concat(GemProducts())
+            JsonObject product = CoinProducts().Concat(GemProducts()).Concat(OfferProducts())
                 .FirstOrDefault(p => payload.Contains((string)p["store_id"]));
             if (account != null && product != null)
             {
@@ -750,15 +750,96 @@ namespace GinRummy.GameServer
             return json;
         }
 
-        private static JsonObject SpecialOffers()
+        private IEnumerable<JsonObject> OfferProducts()
         {
+            return world.Offers.Values.Select((o, i) => Product(201 + i, o.StoreId, o.Price, o.Chips + " Chips", o.Chips));
+        }
+
+        private static int Uses(Account account, SpecialOffer offer)
+        {
+            int uses;
+            return account.OfferUses.TryGetValue(offer.Name, out uses) ? uses : 0;
+        }
+
+        private JsonObject ActiveOffer(Account account, SpecialOffer offer)
+        {
+            JsonObject product = new JsonObject();
+            product["data"] = OfferProducts().First(p => (string)p["store_id"] == offer.StoreId);
+            product["type"] = "coins";
+            JsonObject active = new JsonObject();
+            active["countdown"] = Math.Max(0, (int)(account.ActiveOffers[offer.Name] - DateTime.UtcNow).TotalSeconds);
+            active["use_count"] = Uses(account, offer);
+            active["product"] = product;
+            return active;
+        }
+
+        /// <summary>The offers the player may still buy, those triggered for him and still
+        /// running, and every product they sell.</summary>
+        private JsonObject SpecialOffers(Account account)
+        {
+            JsonObject info = new JsonObject();
+            JsonObject active = new JsonObject();
+            foreach (SpecialOffer offer in world.Offers.Values.Where(o => Uses(account, o) < o.UseLimit))
+            {
+                JsonObject message = new JsonObject();
+                message["header"] = offer.Header;
+                message["description"] = offer.Description;
+                message["button"] = offer.Button;
+                JsonObject rules = new JsonObject();
+                rules["session_limit"] = offer.SessionLimit;
+                rules["use_limit"] = offer.UseLimit;
+                rules["threshold"] = offer.Threshold;
+                JsonObject json = new JsonObject();
+                json["icon_url"] = "";
+                json["popup_url"] = offer.PopupUrl;
+                json["popup_name"] = offer.Name;
+                json["message"] = message;
+                json["rules"] = rules;
+                info[offer.Name] = json;
+                if (account.ActiveOffers.ContainsKey(offer.Name) && account.ActiveOffers[offer.Name] > DateTime.UtcNow)
+                {
+                    active[offer.Name] = ActiveOffer(account, offer);
+                }
+            }
             JsonObject data = new JsonObject();
-            data["active_offers"] = new JsonObject();
-            data["offers_info"] = new JsonObject();
-            data["all_products"] = World.Objects(CoinProducts().Concat(GemProducts()));
-            JsonObject json = new JsonObject();
-            json["data"] = data;
+            data["active_offers"] = active;
+            data["offers_info"] = info;
+            data["all_products"] = World.Objects(CoinProducts().Concat(GemProducts()).Concat(OfferProducts()));
+            JsonObject response = new JsonObject();
+            response["data"] = data;
+            return response;
+        }
+
+        /// <summary>The client asks to start an offer: it runs for its countdown when the player
+        /// may still buy it and has fewer chips than its threshold.</summary>
+        private JsonObject TriggerOffer(Account account, string name, string parameters)
+        {
+            SpecialOffer offer;
+            JsonObject given = JsonNode.Parse(string.IsNullOrEmpty(parameters) ? "{}" : parameters) as JsonObject;
+            long chips = given != null && given["current_chips"] != null ? (long)given["current_chips"] : account.Chips;
+            if (name == null || !world.Offers.TryGetValue(name, out offer) || Uses(account, offer) >= offer.UseLimit
+                || (offer.Threshold > 0 && chips >= offer.Threshold))
+            {
+                return Success(false);
+            }
+            account.ActiveOffers[name] = DateTime.UtcNow.AddSeconds(offer.CountdownSeconds);
+            JsonObject json = Success(true);
+            json["data"] = ActiveOffer(account, offer);
             return json;
+        }
+
+        /// <summary>The client tells that the player bought the offer: it is used once and ends.
+        /// The chips come with the verified payment.</summary>
+        private JsonObject OfferPurchased(Account account, string name)
+        {
+            SpecialOffer offer;
+            if (name == null || !world.Offers.TryGetValue(name, out offer))
+            {
+                return Failure("unknown offer");
+            }
+            account.OfferUses[name] = Uses(account, offer) + 1;
+            account.ActiveOffers.Remove(name);
+            return Success(true);
         }
 
         #endregion

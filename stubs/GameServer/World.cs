@@ -69,6 +69,10 @@ namespace GinRummy.GameServer
         /// <summary>Store transactions that a test approved; verification fails for all others.</summary>
         public readonly HashSet<string> ApprovedPurchases = new HashSet<string>();
 
+        /// <summary>The special offers that the server runs, by name (none unless a test adds one).
+        /// </summary>
+        public readonly Dictionary<string, SpecialOffer> Offers = new Dictionary<string, SpecialOffer>();
+
         /// <summary>The feedback posts received, each its form fields.</summary>
         public readonly List<Dictionary<string, string>> Feedback = new List<Dictionary<string, string>>();
 
