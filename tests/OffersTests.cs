@@ -397,6 +397,35 @@ namespace GinRummy.Tests
         }
 
         [Fact]
+        public void AutoSortTrialStartsFromTheLockedSwitch()
+        {
+            EnterLobby();
+            DeadwoodPanel panel = GameScene.Find<DeadwoodPanel>();
+            // The countdown that the scene's timer text carries.
+            TextMeshProUGUI timer = (TextMeshProUGUI)typeof(DeadwoodPanel).GetField("timerText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
+            typeof(DeadwoodPanel).GetField("countdown", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(panel, timer.gameObject.AddComponent<Countdown>());
+            UserModel user = session.Get<UserModel>();
+            Assert.True(session.RunUntil(() => user.features != null && user.features.auto_card_sort.trigger, 5));
+            bool unlocked = false;
+            session.Get<AutoSortUnlockedSignal>().AddListener(() => unlocked = true);
+            // The table's tutorial offers the trial (after a lost game, as HowToPlayManager
+            // decides); the player taps the locked switch.
+            session.Get<DisplayAutoSortTutorialSignal>().Dispatch("TRY NOW!");
+            SwitchSlider locked = (SwitchSlider)typeof(DeadwoodPanel).GetField("autoSortSwitch", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
+
+            locked.OnPointerClick();
+
+            Assert.True(session.RunUntil(() => unlocked, 5));
+            AutoSortFeature autoSort = user.features.auto_card_sort;
+            Assert.True(autoSort.ActiveNow);
+            Assert.True(autoSort.is_trial);
+            Assert.False(autoSort.IsLifetime);
+            Assert.False(autoSort.trigger);
+            Assert.Equal(2, ServerAccount().AutoSortTrials);
+            Assert.DoesNotContain("auto_card_sort", ServerAccount().Features);
+        }
+
+        [Fact]
         public void TimeBonusDueAtTheTableIsCollectedFromTheGameScreen()
         {
             session.Server.World.BotJoinSeconds = 600;

@@ -110,6 +110,9 @@ namespace GinRummy.GameServer
         public long GiftSender;
         public string GiftSenderName;
         public HashSet<string> Features = new HashSet<string>();
+        /// <summary>Auto sort trials left to the player, and when the running one ends.</summary>
+        public int AutoSortTrials = 3;
+        public DateTime AutoSortTrialEnds;
         public DateTime LastDailyBonus = DateTime.MinValue;
         /// <summary>When the time bonus stage began (the account's start or the last claim); the
         /// stand-in counts the wait on the clock, where the client counts only time in games.</summary>

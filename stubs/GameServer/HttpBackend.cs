@@ -311,6 +311,8 @@ namespace GinRummy.GameServer
                 case "feature/get_list": return LockedFeatures(account);
                 case "feature/buy": return BuyFeature(account, call.Param("id"));
                 case "feature/trigger":
+                    StartTrial(account, call.Param("events"));
+                    goto case "feature/get_user_features";
                 case "feature/get_user_features":
                 case "game_event/feature_purchase":
                 case "game_event/level_up":
@@ -515,10 +517,14 @@ namespace GinRummy.GameServer
             doubleBonus["remaining_time"] = 0;
             features["double_daily_bonus"] = doubleBonus;
             features["chat"] = Feature(account.Features.Contains("chat") || account.Level >= 3);
-            JsonObject autoSort = Feature(account.Features.Contains("auto_card_sort"));
-            autoSort["is_trial"] = false;
-            autoSort["trigger"] = false;
-            autoSort["trial_count"] = 3;
+            bool bought = account.Features.Contains("auto_card_sort");
+            bool onTrial = !bought && account.AutoSortTrialEnds > DateTime.UtcNow;
+            JsonObject autoSort = Feature(bought || onTrial);
+            autoSort["countdown"] = onTrial ? (long)Math.Ceiling((account.AutoSortTrialEnds - DateTime.UtcNow).TotalSeconds) : 0;
+            autoSort["is_trial"] = onTrial;
+            // The client may offer a trial while the player has neither the feature nor a trial.
+            autoSort["trigger"] = !bought && !onTrial && account.AutoSortTrials > 0;
+            autoSort["trial_count"] = account.AutoSortTrials;
             features["auto_card_sort"] = autoSort;
             JsonObject sort = new JsonObject();
             sort["type"] = 0;
@@ -527,6 +533,21 @@ namespace GinRummy.GameServer
             message["active"] = true;
             features["private_message"] = message;
             return features;
+        }
+
+        /// <summary>How long an auto sort trial lasts.</summary>
+        public const int AutoSortTrialSeconds = 3600;
+
+        /// <summary>A trial that the client asks for (auto sort's): it starts when the player has
+        /// neither the feature nor a running trial, and has trials left.</summary>
+        private static void StartTrial(Account account, string name)
+        {
+            if (name == "auto_card_sort_trial" && !account.Features.Contains("auto_card_sort")
+                && account.AutoSortTrialEnds <= DateTime.UtcNow && account.AutoSortTrials > 0)
+            {
+                account.AutoSortTrials--;
+                account.AutoSortTrialEnds = DateTime.UtcNow.AddSeconds(AutoSortTrialSeconds);
+            }
         }
 
         private static readonly string[] LockedFeatureNames = { "private_table", "chat", "auto_card_sort", "private_message" };
