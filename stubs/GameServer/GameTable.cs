@@ -333,9 +333,15 @@ namespace GinRummy.GameServer
             {
                 message["game"] = OngoingGameJson(Seats[position]);
             }
+<<<<<<< HEAD
             message["timeBonusRemainingTime"] = 0;
             message["timeBonusStage"] = 0;
             message["winLoseInfo"] = WinStreakJson(Seats[position]);
+=======
+            message["timeBonusRemainingTime"] = World.TimeBonusRemaining(Seats[position]);
+            message["timeBonusStage"] = World.TimeBonusStageSeconds[World.TimeBonusStage(Seats[position])] * 1000;
+            message["winLoseInfo"] = WinStreakJson();
+>>>>>>> t6
             return message;
         }
 

@@ -311,6 +311,8 @@ namespace GinRummy.GameServer
                 case "feature/get_list": return LockedFeatures(account);
                 case "feature/buy": return BuyFeature(account, call.Param("id"));
                 case "feature/trigger":
+                    StartTrial(account, call.Param("events"));
+                    goto case "feature/get_user_features";
                 case "feature/get_user_features":
                 case "game_event/feature_purchase":
                 case "game_event/wheel_of_fortune_end":
@@ -353,9 +355,9 @@ namespace GinRummy.GameServer
                     JsonObject saved = new JsonObject();
                     saved["success"] = "true";
                     return saved;
-                case "offer/get": return SpecialOffers();
-                case "offer/event_complete": return Failure("no offer");
-                case "offer/purchase": return Success(true);
+                case "offer/get": return SpecialOffers(account);
+                case "offer/event_complete": return TriggerOffer(account, call.Param("offer_name"), call.Param("params"));
+                case "offer/purchase": return OfferPurchased(account, call.Param("offer_name"));
                 case "mobile/sent_chips_friends":
                     JsonObject unsendable = Success(true);
                     unsendable["data"] = World.Array(account.ChipsSentToday.Select(u => u.ToString()));
@@ -521,10 +523,14 @@ namespace GinRummy.GameServer
             doubleBonus["remaining_time"] = 0;
             features["double_daily_bonus"] = doubleBonus;
             features["chat"] = Feature(account.Features.Contains("chat") || account.Level >= 3);
-            JsonObject autoSort = Feature(account.Features.Contains("auto_card_sort"));
-            autoSort["is_trial"] = false;
-            autoSort["trigger"] = false;
-            autoSort["trial_count"] = 3;
+            bool bought = account.Features.Contains("auto_card_sort");
+            bool onTrial = !bought && account.AutoSortTrialEnds > DateTime.UtcNow;
+            JsonObject autoSort = Feature(bought || onTrial);
+            autoSort["countdown"] = onTrial ? (long)Math.Ceiling((account.AutoSortTrialEnds - DateTime.UtcNow).TotalSeconds) : 0;
+            autoSort["is_trial"] = onTrial;
+            // The client may offer a trial while the player has neither the feature nor a trial.
+            autoSort["trigger"] = !bought && !onTrial && account.AutoSortTrials > 0;
+            autoSort["trial_count"] = account.AutoSortTrials;
             features["auto_card_sort"] = autoSort;
             JsonObject sort = new JsonObject();
             sort["type"] = 0;
@@ -533,6 +539,21 @@ namespace GinRummy.GameServer
             message["active"] = true;
             features["private_message"] = message;
             return features;
+        }
+
+        /// <summary>How long an auto sort trial lasts.</summary>
+        public const int AutoSortTrialSeconds = 3600;
+
+        /// <summary>A trial that the client asks for (auto sort's): it starts when the player has
+        /// neither the feature nor a running trial, and has trials left.</summary>
+        private static void StartTrial(Account account, string name)
+        {
+            if (name == "auto_card_sort_trial" && !account.Features.Contains("auto_card_sort")
+                && account.AutoSortTrialEnds <= DateTime.UtcNow && account.AutoSortTrials > 0)
+            {
+                account.AutoSortTrials--;
+                account.AutoSortTrialEnds = DateTime.UtcNow.AddSeconds(AutoSortTrialSeconds);
+            }
         }
 
         private static readonly string[] LockedFeatureNames = { "private_table", "chat", "auto_card_sort", "private_message" };
@@ -597,7 +618,7 @@ namespace GinRummy.GameServer
             JsonObject dailyBonus = new JsonObject();
             dailyBonus["show"] = true;
             dailyBonus["should_insist_ad"] = false;
-            dailyBonus["bonus_percent"] = 100;
+            dailyBonus["bonus_percent"] = World.DailyBonusAdPercent;
             data["daily_bonus"] = dailyBonus;
             JsonObject login = new JsonObject();
             login["show"] = false;
@@ -621,11 +642,11 @@ namespace GinRummy.GameServer
             afterWin["max_bet"] = 0;
             data["lobby_after_win"] = afterWin;
             JsonObject lostChips = new JsonObject();
-            lostChips["show"] = account.Chips < 1000;
-            lostChips["max_watch_limit"] = 3;
+            lostChips["show"] = account.Chips < World.LostChipsAdThreshold;
+            lostChips["max_watch_limit"] = World.LostChipsAdLimit;
             lostChips["watch_count"] = account.AdWatchCount;
-            lostChips["threshold"] = 1000;
-            lostChips["bonus"] = 1000;
+            lostChips["threshold"] = World.LostChipsAdThreshold;
+            lostChips["bonus"] = World.LostChipsAdBonus;
             data["lobby_after_lost_chips"] = lostChips;
             JsonObject levelUp = new JsonObject();
             levelUp["show"] = false;
@@ -651,6 +672,7 @@ namespace GinRummy.GameServer
             uint friendBonus = (uint)(100 * account.Friends.Count);
             uint total = levelBonus + sequenceBonus + friendBonus;
             account.Chips += total;
+            account.DailyBonusTotal = total;
             JsonObject data = new JsonObject();
             data["level_bonus"] = levelBonus;
             data["sequence"] = account.DailyBonusSequence;
@@ -736,7 +758,7 @@ namespace GinRummy.GameServer
             }
             Account account = call.Account ?? world.Find(call.Param("uid"));
             string payload = call.Param("payload") ?? "";
-            JsonObject product = CoinProducts().Concat(GemProducts())
+            JsonObject product = CoinProducts().Concat(GemProducts()).Concat(OfferProducts())
                 .FirstOrDefault(p => payload.Contains((string)p["store_id"]));
             if (account != null && product != null)
             {
@@ -755,15 +777,96 @@ namespace GinRummy.GameServer
             return json;
         }
 
-        private static JsonObject SpecialOffers()
+        private IEnumerable<JsonObject> OfferProducts()
         {
+            return world.Offers.Values.Select((o, i) => Product(201 + i, o.StoreId, o.Price, o.Chips + " Chips", o.Chips));
+        }
+
+        private static int Uses(Account account, SpecialOffer offer)
+        {
+            int uses;
+            return account.OfferUses.TryGetValue(offer.Name, out uses) ? uses : 0;
+        }
+
+        private JsonObject ActiveOffer(Account account, SpecialOffer offer)
+        {
+            JsonObject product = new JsonObject();
+            product["data"] = OfferProducts().First(p => (string)p["store_id"] == offer.StoreId);
+            product["type"] = "coins";
+            JsonObject active = new JsonObject();
+            active["countdown"] = Math.Max(0, (int)(account.ActiveOffers[offer.Name] - DateTime.UtcNow).TotalSeconds);
+            active["use_count"] = Uses(account, offer);
+            active["product"] = product;
+            return active;
+        }
+
+        /// <summary>The offers the player may still buy, those triggered for him and still
+        /// running, and every product they sell.</summary>
+        private JsonObject SpecialOffers(Account account)
+        {
+            JsonObject info = new JsonObject();
+            JsonObject active = new JsonObject();
+            foreach (SpecialOffer offer in world.Offers.Values.Where(o => Uses(account, o) < o.UseLimit))
+            {
+                JsonObject message = new JsonObject();
+                message["header"] = offer.Header;
+                message["description"] = offer.Description;
+                message["button"] = offer.Button;
+                JsonObject rules = new JsonObject();
+                rules["session_limit"] = offer.SessionLimit;
+                rules["use_limit"] = offer.UseLimit;
+                rules["threshold"] = offer.Threshold;
+                JsonObject json = new JsonObject();
+                json["icon_url"] = "";
+                json["popup_url"] = offer.PopupUrl;
+                json["popup_name"] = offer.Name;
+                json["message"] = message;
+                json["rules"] = rules;
+                info[offer.Name] = json;
+                if (account.ActiveOffers.ContainsKey(offer.Name) && account.ActiveOffers[offer.Name] > DateTime.UtcNow)
+                {
+                    active[offer.Name] = ActiveOffer(account, offer);
+                }
+            }
             JsonObject data = new JsonObject();
-            data["active_offers"] = new JsonObject();
-            data["offers_info"] = new JsonObject();
-            data["all_products"] = World.Objects(CoinProducts().Concat(GemProducts()));
-            JsonObject json = new JsonObject();
-            json["data"] = data;
+            data["active_offers"] = active;
+            data["offers_info"] = info;
+            data["all_products"] = World.Objects(CoinProducts().Concat(GemProducts()).Concat(OfferProducts()));
+            JsonObject response = new JsonObject();
+            response["data"] = data;
+            return response;
+        }
+
+        /// <summary>The client asks to start an offer: it runs for its countdown when the player
+        /// may still buy it and has fewer chips than its threshold.</summary>
+        private JsonObject TriggerOffer(Account account, string name, string parameters)
+        {
+            SpecialOffer offer;
+            JsonObject given = JsonNode.Parse(string.IsNullOrEmpty(parameters) ? "{}" : parameters) as JsonObject;
+            long chips = given != null && given["current_chips"] != null ? (long)given["current_chips"] : account.Chips;
+            if (name == null || !world.Offers.TryGetValue(name, out offer) || Uses(account, offer) >= offer.UseLimit
+                || (offer.Threshold > 0 && chips >= offer.Threshold))
+            {
+                return Success(false);
+            }
+            account.ActiveOffers[name] = DateTime.UtcNow.AddSeconds(offer.CountdownSeconds);
+            JsonObject json = Success(true);
+            json["data"] = ActiveOffer(account, offer);
             return json;
+        }
+
+        /// <summary>The client tells that the player bought the offer: it is used once and ends.
+        /// The chips come with the verified payment.</summary>
+        private JsonObject OfferPurchased(Account account, string name)
+        {
+            SpecialOffer offer;
+            if (name == null || !world.Offers.TryGetValue(name, out offer))
+            {
+                return Failure("unknown offer");
+            }
+            account.OfferUses[name] = Uses(account, offer) + 1;
+            account.ActiveOffers.Remove(name);
+            return Success(true);
         }
 
         #endregion

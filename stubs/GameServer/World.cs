@@ -50,7 +50,6 @@ namespace GinRummy.GameServer
         public double BotThinkSeconds = 1.5;
         public double NextRoundSeconds = 8;
         public int TurnSeconds = 30;
-        public double TimeBonusIntervalSeconds = 3600;
 
         /// <summary>The boosters that the day's wheel offers (a test may narrow them).</summary>
         public string[] WheelBoosters = { "X2", "X3", "PT" };
@@ -72,6 +71,10 @@ namespace GinRummy.GameServer
 
         /// <summary>Store transactions that a test approved; verification fails for all others.</summary>
         public readonly HashSet<string> ApprovedPurchases = new HashSet<string>();
+
+        /// <summary>The special offers that the server runs, by name (none unless a test adds one).
+        /// </summary>
+        public readonly Dictionary<string, SpecialOffer> Offers = new Dictionary<string, SpecialOffer>();
 
         /// <summary>The feedback posts received, each its form fields.</summary>
         public readonly List<Dictionary<string, string>> Feedback = new List<Dictionary<string, string>>();
@@ -358,6 +361,48 @@ namespace GinRummy.GameServer
             Send(account, message);
         }
 
+        /// <summary>The daily bonus video adds this percent of the day's bonus.</summary>
+        public const int DailyBonusAdPercent = 100;
+
+        /// <summary>The video offered to a player below LostChipsAdThreshold chips pays
+        /// LostChipsAdBonus, up to LostChipsAdLimit times.</summary>
+        public const int LostChipsAdThreshold = 1000;
+        public const int LostChipsAdBonus = 1000;
+        public const int LostChipsAdLimit = 3;
+
+        /// <summary>
+        /// The ad network's reward callback for a video watched to the end: the custom data the
+        /// client gave the video (Base64 of its JSON: the web token and the reward's type) names
+        /// the player and what the video pays. Returns whether it paid.
+        /// </summary>
+        public bool RewardVideo(string customData)
+        {
+            JsonObject data = JsonNode.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(customData))) as JsonObject;
+            Account account = FindByToken(Str(data, "token"));
+            if (account == null)
+            {
+                return false;
+            }
+            string type = Str(data, "type");
+            long chips = 0;
+            if (type == "daily_bonus")
+            {
+                chips = account.DailyBonusTotal * DailyBonusAdPercent / 100;
+            }
+            else if (type == "lobby_after_lost_chips" && account.Chips < LostChipsAdThreshold && account.AdWatchCount < LostChipsAdLimit)
+            {
+                account.AdWatchCount++;
+                chips = LostChipsAdBonus;
+            }
+            if (chips == 0)
+            {
+                return false;
+            }
+            account.Chips += chips;
+            SendUserInfo(account, type == "lobby_after_lost_chips" ? "REWARDED_AD_LOBBY_AFTER_LOST_CHIPS" : "REWARDED_AD");
+            return true;
+        }
+
         #endregion
 
         #region Connection
@@ -443,7 +488,7 @@ namespace GinRummy.GameServer
             friendsData["onlineCount"] = FriendsOf(account).Count(f => f.Online);
             friendsData["uids"] = Array(account.Friends);
             response["friendsData"] = friendsData;
-            response["timeBonusInterval"] = (uint)TimeBonusIntervalSeconds;
+            response["timeBonusInterval"] = TimeBonusStageSeconds[TimeBonusStage(account)] * 1000;
             response["timeForNextEvent"] = SecondsToMidnight();
             response["isInGame"] = account.Table != null;
             response["isInTournament"] = account.Tournament != null && account.Tournament.Started;
