@@ -333,15 +333,9 @@ namespace GinRummy.GameServer
             {
                 message["game"] = OngoingGameJson(Seats[position]);
             }
-<<<<<<< HEAD
-            message["timeBonusRemainingTime"] = 0;
-            message["timeBonusStage"] = 0;
-            message["winLoseInfo"] = WinStreakJson(Seats[position]);
-=======
             message["timeBonusRemainingTime"] = World.TimeBonusRemaining(Seats[position]);
             message["timeBonusStage"] = World.TimeBonusStageSeconds[World.TimeBonusStage(Seats[position])] * 1000;
-            message["winLoseInfo"] = WinStreakJson();
->>>>>>> t6
+            message["winLoseInfo"] = WinStreakJson(Seats[position]);
             return message;
         }
 
