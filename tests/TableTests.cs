@@ -27,7 +27,7 @@ namespace GinRummy.Tests
         {
             typeof(LobbyScreenView), typeof(GameScreenView), typeof(MeldScreenView), typeof(TutorialView),
             typeof(GameScreenHUD), typeof(Hand), typeof(Deck), typeof(Pile), typeof(DeadwoodPanel),
-            typeof(HowToPlayManager), typeof(ChatPanelView)
+            typeof(HowToPlayManager), typeof(ChatPanelView), typeof(MeldRightPanel)
         };
 
         /// <summary>Makes the scene's objects whenever the game scene loads.</summary>
@@ -57,6 +57,24 @@ namespace GinRummy.Tests
             lobby.createTableUI.OnCreateButtonPressed();
         }
 
+        /// <summary>A tap on a card and its release where the pointer then is, a frame later.</summary>
+        public static void Tap(GameSession session, Card card, Vector3 pointer)
+        {
+            MockUserInput input = (MockUserInput)session.Get<IUserInput>();
+            input.MockPosition = pointer;
+            card.OnPointerDown(null);
+            session.RunFor(0.6);
+            card.OnPointerUp(null);
+        }
+
+        /// <summary>Draws the deck's top card into the hand.</summary>
+        public static Card DrawFromDeck(GameSession session)
+        {
+            Card top = Find<GameScreenView>().deck.GetComponentsInChildren<Card>().Last();
+            Tap(session, top, Vector3.zero);
+            return top;
+        }
+
         public static T Find<T>() where T : Component
         {
             return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault();
@@ -82,7 +100,7 @@ namespace GinRummy.Tests
                 tutorial.SetActive(false);
             }
             GameScreenView game = Child<GameScreenView>(root);
-            Child<MeldScreenView>(root);
+            MeldScreenView meld = Child<MeldScreenView>(root);
             Child<GameSceneManager>(root);
             Child<RootComponents>(root);
             Unify(root);
@@ -94,6 +112,16 @@ namespace GinRummy.Tests
             card.AddComponent<net.fendenor.gaminglib.card.PeakCard>();
             card.AddComponent<Card>();
             game.deck.cardGameObject = card;
+            // The meld view's copies of the hand, on their own canvas.
+            game.CardContainer.gameObject.AddComponent<Canvas>();
+            game.CardContainer.premadeCards = Enumerable.Range(0, 10).Select(i =>
+                UnityEngine.Object.Instantiate(card, game.CardContainer.container).GetComponent<Card>()).ToArray();
+            meld.opponentCards.cards = Enumerable.Range(0, 10).Select(i =>
+                UnityEngine.Object.Instantiate(card, meld.opponentCards.transform).GetComponent<Card>()).ToArray();
+            Array.ForEach(meld.opponentCards.cards, c => c.gameObject.SetActive(true));
+            // The faded copy that a laid-off card leaves where it was.
+            meld.doppelgangerPrefab.AddComponent<net.fendenor.gaminglib.card.PeakCard>();
+            meld.doppelgangerPrefab.AddComponent<Doppelganger>();
             // The hand tells a draw from the deck by its holder's name.
             game.deck.gameObject.name = "Deck";
             game.pile.gameObject.name = "Pile";
@@ -105,6 +133,10 @@ namespace GinRummy.Tests
             game.hand.fanCenter.transform.localPosition = new Vector3(0, -20, 0);
             game.hand.transform.SetParent(game.handParent.transform, false);
             game.hud.opponentPlayerView.gameObject.AddComponent<UserProfileOpener>();
+            // The knock button's label.
+            Child<TMPro.TextMeshProUGUI>(game.hud.knockButton.gameObject);
+            // The score popup's line prefab.
+            game.hud.scorePopup.scoreLinePrefab.AddComponent<ScoreLine>();
             foreach (WinStreakMeter meter in root.GetComponentsInChildren<WinStreakMeter>(true))
             {
                 Set(meter, "digits", Enumerable.Range(0, 10).Select(i => Sprite.Create(null, new Rect(), Vector2.zero)).ToArray());
@@ -112,7 +144,37 @@ namespace GinRummy.Tests
             // The chat panel's emoticon art: a sprite each plain one, a prefab each animated one.
             Set(game.chatPanelView, "normalEmotes", Enumerable.Range(0, 64).Select(i => Sprite.Create(null, new Rect(), Vector2.zero)).ToArray());
             Set(game.chatPanelView, "animatedEmotes", Enumerable.Repeat(Resources.Load<GameObject>("AnimatedEmoticonScript"), 10).ToArray());
+            // The shuffle, hidden until a shuffle shows it, and its clip, which ends in the
+            // shuffle's end event.
+            game.Shuffle.SetActive(false);
+            game.Shuffle.AddComponent<Shuffle>();
+            game.Shuffle.AddComponent<ShuffleClip>();
+            // The inbox badge's count; the meld panel's group labels, and the labels' images
+            // in the order of their names.
+            Set(game.hud.menuPopup.menuButtonCount, "countText", Child<TMPro.TextMeshProUGUI>(game.hud.menuPopup.menuButtonCount.gameObject));
+            meld.meldPanel.meldTexts = Enumerable.Range(0, 3).Select(i => Child<FeedbackText>(meld.meldPanel.gameObject)).ToList();
+            foreach (FeedbackText text in root.GetComponentsInChildren<FeedbackText>(true))
+            {
+                text.gameObject.AddComponent<UnityEngine.UI.Image>();
+                Set(text, "sprites", Enumerable.Range(0, 21).Select(i => Sprite.Create(null, new Rect(), Vector2.zero)).ToArray());
+            }
             root.SetActive(true);
+        }
+
+        /// <summary>The shuffle animation clip (an asset, not in this tree): it plays as its object
+        /// shows and fires the shuffle's end event as it ends.</summary>
+        private class ShuffleClip : MonoBehaviour
+        {
+            private void OnEnable()
+            {
+                StartCoroutine(Play());
+            }
+
+            private System.Collections.IEnumerator Play()
+            {
+                yield return new WaitForSeconds(1);
+                GetComponent<Shuffle>().ShuffleDidEnd();
+            }
         }
 
         private static T Child<T>(GameObject parent) where T : Component
@@ -286,29 +348,11 @@ namespace GinRummy.Tests
             Assert.True(session.RunUntil(() => State == FsmState.MY_TURN_PASS || State == FsmState.MY_TURN_PICK, 20));
         }
 
-        /// <summary>A tap on a card and its release where the pointer then is, a frame later.</summary>
-        private void Tap(Card card, Vector3 pointer)
-        {
-            MockUserInput input = (MockUserInput)session.Get<IUserInput>();
-            input.MockPosition = pointer;
-            card.OnPointerDown(null);
-            session.RunFor(0.6);
-            card.OnPointerUp(null);
-        }
-
-        /// <summary>Draws the deck's top card into the hand.</summary>
-        private Card DrawFromDeck()
-        {
-            Card top = Table.deck.GetComponentsInChildren<Card>().Last();
-            Tap(top, Vector3.zero);
-            return top;
-        }
-
         /// <summary>Drags a hand card onto the pile.</summary>
         private void Throw(Card card)
         {
             Assert.True(session.RunUntil(card.isClickable, 5));
-            Tap(card, Camera.main.WorldToScreenPoint(Table.pile.transform.position));
+            GameScene.Tap(session, card, Camera.main.WorldToScreenPoint(Table.pile.transform.position));
         }
 
         [Fact]
@@ -324,7 +368,7 @@ namespace GinRummy.Tests
             }
             Assert.Equal(10, Table.hand.CardCount);
 
-            Card drawn = DrawFromDeck();
+            Card drawn = GameScene.DrawFromDeck(session);
             Assert.Equal(FsmState.MY_TURN_THROW, State);
             Assert.Equal(11, Table.hand.CardCount);
             Assert.Contains(drawn, Table.hand.cards);

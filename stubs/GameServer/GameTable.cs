@@ -410,7 +410,7 @@ namespace GinRummy.GameServer
             roundId++;
             epoch++;
             dealer = 1 - dealer;
-            List<int> deck = GinRules.ShuffledDeck(world.Random);
+            List<int> deck = world.NextDeck != null ? world.NextDeck() : GinRules.ShuffledDeck(world.Random);
             hands[0] = deck.GetRange(0, GinRules.HandSize);
             hands[1] = deck.GetRange(GinRules.HandSize, GinRules.HandSize);
             discard = new List<int> { deck[2 * GinRules.HandSize] };

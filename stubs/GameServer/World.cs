@@ -52,6 +52,10 @@ namespace GinRummy.GameServer
         public int TurnSeconds = 30;
         public double TimeBonusIntervalSeconds = 3600;
 
+        /// <summary>The deck of each next deal in the order it is dealt: seat 0's ten cards, seat 1's ten,
+        /// the upcard, then the stock from its top (null: shuffled); a test may stack it.</summary>
+        public Func<List<int>> NextDeck;
+
         /// <summary>Clients with a lower build number are told to update (0: none are).</summary>
         public int MinimumBuildNumber;
 

@@ -988,7 +988,7 @@ namespace net.fendenor.ginrummy
 
 		public void ShowKnockButton(int knockValue)
 		{
-			hud.knockButton.GetComponentInChildren<TextMeshProUGUI>().SetText("KNOCK\nFOR\n{0}", knockValue);
+			hud.knockButton.GetComponentInChildren<TextMeshProUGUI>(true).SetText("KNOCK\nFOR\n{0}", knockValue);
 			hud.knockButton.Show();
 		}
 

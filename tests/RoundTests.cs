@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using net.fendenor.ginrummy;
+using net.fendenor.ginrummy.director;
+using net.fendenor.ginrummy.game;
+using net.fendenor.ginrummy.signals;
+using net.fendenor.ginrummy.util.statemachine;
+using UnityEngine;
+using Xunit;
+
+namespace GinRummy.Tests
+{
+    /// <summary>
+    /// The end of a round and of a game as the player sees them, from a deal that the test stacks
+    /// on the server stand-in: the player creates the table, so sits at seat 0; the opponent, dealt
+    /// first in the first round, is offered the upcard first.
+    /// </summary>
+    public class RoundTests : IDisposable
+    {
+        private readonly GameSession session = new GameSession(server =>
+        {
+            server.World.BotJoinSeconds = 0.2;
+            server.World.GameStartSeconds = 0.2;
+            server.World.BotThinkSeconds = 0.2;
+            server.World.NextRoundSeconds = 30;
+        });
+
+        public void Dispose()
+        {
+            session.Dispose();
+        }
+
+        private GameScreenView Table
+        {
+            get { return GameScene.Find<GameScreenView>(); }
+        }
+
+        private MeldScreenView Meld
+        {
+            get { return GameScene.Find<MeldScreenView>(); }
+        }
+
+        private GameModel Game
+        {
+            get { return session.Get<GameModel>(); }
+        }
+
+        private FsmState State
+        {
+            get { return Game.GameState; }
+        }
+
+        /// <summary>A card as the client and server number it.</summary>
+        private static int C(int suit, int rank)
+        {
+            return suit * 13 + rank;
+        }
+
+        /// <summary>Deals every round from this deck: the player's ten cards, the opponent's ten,
+        /// the upcard, then the stock from its top, the cards not named after.</summary>
+        private void Stack(int[] player, int[] opponent, int upcard, params int[] stock)
+        {
+            List<int> deck = player.Concat(opponent).Concat(new[] { upcard }).Concat(stock).ToList();
+            deck.AddRange(Enumerable.Range(1, 52).Except(deck));
+            session.Server.World.NextDeck = () => new List<int>(deck);
+        }
+
+        /// <summary>Opens a public table from the lobby, where a game goes to the given points, and
+        /// passes the upcard that the opponent passed.</summary>
+        private void SitAndPass(int pointsToWin)
+        {
+            LobbyScreenView lobby = GameScene.EnterLobby(session);
+            GameScene.CreateTable(lobby);
+            Assert.True(session.RunUntil(() => State == FsmState.MY_TURN_PASS, 20));
+            session.Server.World.Tables.Single().PointsToWin = pointsToWin;
+            Table.PassButtonPressed();
+        }
+
+        /// <summary>Draws from the deck and knocks with the button the draw shows.</summary>
+        private void DrawAndKnock()
+        {
+            Assert.True(session.RunUntil(() => State == FsmState.MY_TURN_PICK, 20));
+            GameScene.DrawFromDeck(session);
+            Assert.True(session.RunUntil(() => Table.hud.knockButton.gameObject.activeSelf, 5));
+            Table.Knock();
+        }
+
+        /// <summary>Waits until the meld scene has laid out the round's cards and scores.</summary>
+        private void WaitForTheMeldScene()
+        {
+            Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.PUBLIC_MELD && State == FsmState.MELD_ANIM_END, 30));
+        }
+
+        private static int[] CardsIn(Component area)
+        {
+            return area.GetComponentsInChildren<Card>().Select(c => c.RawIndex).OrderBy(c => c).ToArray();
+        }
+
+        private string[] ScoreLines()
+        {
+            return Table.hud.scorePopup.scrollContent.GetComponentsInChildren<ScoreLine>(true)
+                .Select(line => line.playerScoreText.text + "-" + line.opponentPlayerScoreText.text).ToArray();
+        }
+
+        [Fact]
+        public void AKnockEndsTheRoundWithTheScoresOfTheMeldedHands()
+        {
+            session.Server.World.NextRoundSeconds = 18;
+            // The player melds A-2-3 of spades, three fours and 7-8-9 of clubs, and knocks with the
+            // two of hearts drawn, throwing the king of diamonds; the opponent, who holds no meld
+            // and nothing to lay off, draws the jack of clubs and keeps 88 points of deadwood.
+            Stack(new[] { C(0, 1), C(0, 2), C(0, 3), C(1, 4), C(2, 4), C(3, 4), C(2, 7), C(2, 8), C(2, 9), C(1, 13) },
+                new[] { C(0, 8), C(1, 10), C(3, 12), C(0, 11), C(1, 6), C(3, 8), C(0, 13), C(1, 12), C(3, 6), C(3, 10) },
+                C(2, 13), C(2, 11), C(3, 2));
+            SitAndPass(500);
+            RoundFinishResponse finish = null;
+            session.Get<RoundFinishSignal>().AddListener(response => finish = response);
+
+            DrawAndKnock();
+
+            WaitForTheMeldScene();
+            Assert.True(finish.IsRoundResultTypeKnock);
+            Assert.Equal(Game.Player.uid, finish.roundResult.meltUser);
+            Assert.Equal(new[] { C(3, 2) }, finish.roundResult.hands[0].leftCards);
+            Assert.Equal(88, finish.roundResult.hands[1].sum);
+            Assert.Equal(new[] { C(3, 2) }, CardsIn(Meld.meldPanel.playerDeadwood));
+            Assert.Equal(9, CardsIn(Meld.meldPanel.playerMeld).Length);
+            Assert.Equal(finish.roundResult.hands[1].leftCards.OrderBy(c => c), CardsIn(Meld.meldPanel.opponentDeadwood));
+            Assert.Equal("86", Meld.rightPanel.playerScore.text);
+            Assert.Equal("0", Meld.rightPanel.opponentScore.text);
+            Assert.Equal(new[] { "86-0" }, ScoreLines());
+
+            // The next round deals at the table again, the scores kept.
+            Assert.True(session.RunUntil(() => State == FsmState.MY_TURN_PASS, 30));
+            Assert.Equal(SceneMeta.Type.PUBLIC_GAME, GinCamera.GetTopScene());
+            Assert.Equal(2, Game.roundId);
+            Assert.Equal(10, Table.hand.CardCount);
+            Assert.Equal(86u, Game.Player.score);
+        }
+
+        [Fact]
+        public void AnUndercutCreditsTheOpponentWithTheBonusAndShowsItsLayoffs()
+        {
+            // The player knocks with the nine of hearts; the opponent lays the four of spades and
+            // the six of clubs off onto the player's melds and keeps the ace and two of hearts, 3
+            // points against 9: the undercut gives it 25 + 9 - 3.
+            Stack(new[] { C(0, 1), C(0, 2), C(0, 3), C(1, 4), C(2, 4), C(3, 4), C(2, 7), C(2, 8), C(2, 9), C(1, 13) },
+                new[] { C(0, 5), C(1, 5), C(3, 5), C(1, 9), C(1, 10), C(1, 11), C(0, 4), C(2, 6), C(3, 1), C(3, 2) },
+                C(2, 13), C(3, 13), C(3, 9));
+            SitAndPass(500);
+            RoundFinishResponse finish = null;
+            session.Get<RoundFinishSignal>().AddListener(response => finish = response);
+
+            DrawAndKnock();
+
+            WaitForTheMeldScene();
+            Assert.True(finish.IsRoundResultTypeUndercut);
+            Assert.Equal(new[] { C(0, 4), C(2, 6) }, CardsIn(Meld.meldPanel.layoff));
+            Assert.Equal(new[] { C(3, 1), C(3, 2) }, CardsIn(Meld.meldPanel.opponentDeadwood));
+            Assert.Equal(new[] { C(3, 9) }, CardsIn(Meld.meldPanel.playerDeadwood));
+            Assert.Equal("0", Meld.rightPanel.playerScore.text);
+            Assert.Equal("31", Meld.rightPanel.opponentScore.text);
+            Assert.Equal(new[] { "0-31" }, ScoreLines());
+        }
+    }
+}
