@@ -67,12 +67,12 @@ namespace GinRummy.Tests
         }
 
         /// <summary>Opens a public table from the lobby, where a game goes to the given points, and
-        /// passes the upcard that the opponent passed.</summary>
+        /// once the hand is dealt passes the upcard that the opponent passed.</summary>
         private void SitAndPass(int pointsToWin)
         {
             LobbyScreenView lobby = GameScene.EnterLobby(session);
             GameScene.CreateTable(lobby);
-            Assert.True(session.RunUntil(() => State == FsmState.MY_TURN_PASS, 20));
+            Assert.True(session.RunUntil(() => State == FsmState.MY_TURN_PASS && !Table.deck.IsDealing, 20));
             session.Server.World.Tables.Single().PointsToWin = pointsToWin;
             Table.PassButtonPressed();
         }
@@ -163,5 +163,41 @@ namespace GinRummy.Tests
             Assert.Equal("31", Meld.rightPanel.opponentScore.text);
             Assert.Equal(new[] { "0-31" }, ScoreLines());
         }
+
+        [Fact]
+        public void AGinThatWinsTheGameEndsItAndTheLeaveButtonSettlesAndGoesToTheLobby()
+        {
+            // The opponent draws the three of hearts for gin (three fives, 9-10-J of diamonds,
+            // A-4 of hearts) while the player holds 69 points and the queen of diamonds, which a
+            // knock would have let the player lay off; 25 + 69 ends a game of 10 points.
+            Stack(new[] { C(1, 12), C(0, 1), C(1, 2), C(2, 3), C(3, 8), C(0, 11), C(0, 13), C(2, 8), C(2, 10), C(1, 7) },
+                new[] { C(0, 5), C(1, 5), C(3, 5), C(1, 9), C(1, 10), C(1, 11), C(3, 1), C(3, 2), C(3, 4), C(2, 6) },
+                C(2, 13), C(3, 3));
+            SitAndPass(0);
+            GinRummy.GameServer.Account me = session.Server.World.Accounts[Game.Player.uid];
+            GinRummy.GameServer.Account opponent = session.Server.World.Accounts[Game.Opponent.uid];
+            long[] chips = { me.Chips, opponent.Chips };
+            long bet = Game.TableInfo.bet;
+            GameEndPopup popup = null;
+
+            Assert.True(session.RunUntil(() => (popup = GameScene.Find<GameEndPopup>()) != null, 40));
+            Assert.Equal("YOU LOST", popup.headerText.text);
+            Assert.Equal("94", Meld.rightPanel.opponentScore.text);
+            Assert.Equal("0", Meld.rightPanel.playerScore.text);
+            Assert.True(Meld.meldPanel.layoffNotification.activeSelf);
+            popup.GreyButtonPressed();
+            // The table's jackpot goes with a leave: the player confirms it.
+            ConfirmPopup confirm = null;
+            Assert.True(session.RunUntil(() => (confirm = GameScene.Find<StatefulConfirmPopup>()) != null, 5));
+            confirm.YesButtonPressed();
+
+            Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.LOBBY, 10));
+            Assert.Empty(session.Server.World.Tables);
+            Assert.Null(me.Table);
+            Assert.Equal(chips[0] - bet, me.Chips);
+            Assert.Equal(chips[1] + bet, opponent.Chips);
+            Assert.True(session.RunUntil(() => session.Get<UserModel>().user.chips == me.Chips, 5));
+        }
+
     }
 }

@@ -34,6 +34,8 @@ namespace GinRummy.Tests
         public static void Hold()
         {
             StandInPlayerLoop.SceneContents[Name] = Build;
+            // The leave confirmation is a popup, not a scene object.
+            StandInPlayerLoop.RuntimeTags.Add("LeaveTableConfirmPopup");
         }
 
         /// <summary>Boots with the game scene held (and the pointer the program's own integration

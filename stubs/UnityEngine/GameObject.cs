@@ -282,7 +282,11 @@ namespace UnityEngine
         public static GameObject FindGameObjectWithTag(string tag)
         {
             GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : ScenePlaceholder(tag, tag, null);
+            if (all.Length > 0 || StandInPlayerLoop.RuntimeTags.Contains(tag))
+            {
+                return all.Length > 0 ? all[0] : null;
+            }
+            return ScenePlaceholder(tag, tag, null);
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)

@@ -21,6 +21,7 @@ namespace UnityEngine
         private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> s_MethodCache = new Dictionary<Type, Dictionary<string, MethodInfo>>();
         private static readonly List<string> s_BuildScenes = new List<string>();
         private static readonly Dictionary<string, Action> s_SceneContents = new Dictionary<string, Action>();
+        private static readonly HashSet<string> s_RuntimeTags = new HashSet<string>();
         private static bool s_QuitSent;
         private static bool s_InEndOfFrame;
         private static int s_MainThreadId;
@@ -41,6 +42,15 @@ namespace UnityEngine
         public static Dictionary<string, Action> SceneContents
         {
             get { return s_SceneContents; }
+        }
+
+        /// <summary>Tags that only objects made at run time carry (a popup, an effect), not a
+        /// scene's objects: a lookup by one of them finds those objects or none, as the engine's
+        /// does (for any other tag, the scene object that it names is made blank at the first
+        /// lookup). The player or a test gives them here, with the scenes.</summary>
+        public static HashSet<string> RuntimeTags
+        {
+            get { return s_RuntimeTags; }
         }
 
         /// <summary>Runs one frame that advances the clock by the given seconds.</summary>
@@ -120,6 +130,7 @@ namespace UnityEngine
             s_Invokes.Clear();
             s_PendingDestroys.Clear();
             s_SceneContents.Clear();
+            s_RuntimeTags.Clear();
             QuitRequested = false;
             s_QuitSent = false;
             s_MainThreadId = 0;
