@@ -14,7 +14,8 @@ namespace GinRummy.Tests
     /// <summary>
     /// The end of a round and of a game as the player sees them, from a deal that the test stacks
     /// on the server stand-in: the player creates the table, so sits at seat 0; the opponent, dealt
-    /// first in the first round, is offered the upcard first.
+    /// first in the first round, is offered the upcard first. Then the table's other ways in: the
+    /// private table and the tutorial's offline table.
     /// </summary>
     public class RoundTests : IDisposable
     {
@@ -199,5 +200,40 @@ namespace GinRummy.Tests
             Assert.True(session.RunUntil(() => session.Get<UserModel>().user.chips == me.Chips, 5));
         }
 
+        [Fact]
+        public void APrivateTableIsLockedForANewGuest()
+        {
+            LobbyScreenView lobby = GameScene.EnterLobby(session);
+            NotificationView notifications = session.Get<INotificationManager>().notificationView;
+
+            lobby.CreatePrivateTable();
+
+            Assert.True(session.RunUntil(() => notifications.currentNotification != null
+                && notifications.currentNotification.message.StartsWith("KEEP PLAYING TO UNLOCK", StringComparison.Ordinal), 5));
+            session.RunFor(1);
+            Assert.Empty(session.Server.World.Tables);
+            Assert.Equal(SceneMeta.Type.LOBBY, GinCamera.GetTopScene());
+        }
+
+        [Fact]
+        public void TheTutorialSeatsThePlayerAtAnOfflineTableAndDealsTheScriptedHand()
+        {
+            LobbyScreenView lobby = GameScene.EnterLobby(session);
+
+            lobby.TutorialButtonPressed();
+
+            Assert.True(session.RunUntil(() => Game.isTutorialActive && GinCamera.GetTopScene() == SceneMeta.Type.PUBLIC_GAME, 10));
+            Assert.Equal(-999, Game.Opponent.uid);
+            Assert.Equal(2500, Game.TableInfo.bet);
+            TutorialNotificationView sam = null;
+            Assert.True(session.RunUntil(() => (sam = Table.tutorialView.tutorialNotificationView) != null && sam.isOpen && sam.greenButtonText.text == "HELLO", 10));
+            sam.GreenButtonPressed();
+            Assert.True(session.RunUntil(() => sam.isOpen && sam.greenButtonText.text == "GO ON", 10));
+            sam.GreenButtonPressed();
+
+            Assert.True(session.RunUntil(() => Table.hand.CardCount == 10 && !Table.deck.IsDealing, 20));
+            Assert.Equal(new[] { 2, 3, 13, 18, 19, 21, 35, 38, 46, 51 }, Table.hand.cards.Where(c => c != null).Select(c => c.RawIndex).OrderBy(c => c));
+            Assert.Empty(session.Server.World.Tables);
+        }
     }
 }
