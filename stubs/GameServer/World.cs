@@ -54,6 +54,10 @@ namespace GinRummy.GameServer
         /// <summary>The boosters that the day's wheel offers (a test may narrow them).</summary>
         public string[] WheelBoosters = { "X2", "X3", "PT" };
 
+        /// <summary>The deck of each next deal in the order it is dealt: seat 0's ten cards, seat 1's ten,
+        /// the upcard, then the stock from its top (null: shuffled); a test may stack it.</summary>
+        public Func<List<int>> NextDeck;
+
         /// <summary>Clients with a lower build number are told to update (0: none are).</summary>
         public int MinimumBuildNumber;
 
