@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.signals;
@@ -10,13 +9,11 @@ namespace GinRummy.Tests
     /// In-game chat: the table's chat panel sends an emoticon, the server stand-in hands it to the
     /// table, and its echo reaches the chat signals.
     /// </summary>
-    public class ChatTests : IDisposable
+    public class ChatTests : GameTest
     {
-        private readonly GameSession session = new GameSession(server => server.World.GameStartSeconds = 60);
-
-        public void Dispose()
+        public ChatTests()
         {
-            session.Dispose();
+            session.Server.World.GameStartSeconds = 60;
         }
 
         [Fact]

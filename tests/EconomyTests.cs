@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Reflection;
 using BillingUnityLibraries;
@@ -13,15 +12,8 @@ namespace GinRummy.Tests
 {
     /// <summary>The store: purchases through the billing library's store and the payment service.
     /// </summary>
-    public class EconomyTests : IDisposable
+    public class EconomyTests : GameTest
     {
-        private readonly GameSession session = new GameSession();
-
-        public void Dispose()
-        {
-            session.Dispose();
-        }
-
         /// <summary>Logs in as a guest and waits for the post-login steps up to the daily bonus.
         /// </summary>
         internal static void LoginInLobby(GameSession session)
@@ -37,9 +29,6 @@ namespace GinRummy.Tests
         /// </summary>
         private ClassicItem OpenStoreWithOneCoinItem()
         {
-            // The billing library keeps its facade for the process's life; each session is a new
-            // start of the program.
-            typeof(BillingFacade).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             LoginInLobby(session);
             bool oldPurchasesRetried = false;
             session.Get<StartVerifyPurchasedProductSignal>().AddListener(r => oldPurchasesRetried |= r.retry);
@@ -99,10 +88,7 @@ namespace GinRummy.Tests
             Assert.False(verified);
             Assert.False(user.paymentInfo.is_paid);
             Assert.Equal(chips, user.user.chips);
-            lock (session.Server.World.Sync)
-            {
-                Assert.Equal(chips, session.Server.World.Find(user.UserId).Chips);
-            }
+            Assert.Equal(chips, session.ServerAccount().Chips);
         }
     }
 }

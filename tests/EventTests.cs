@@ -1,6 +1,4 @@
-using System;
 using System.Linq;
-using GinRummy.GameServer;
 using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.signals;
 using UnityEngine;
@@ -9,23 +7,8 @@ using Xunit;
 namespace GinRummy.Tests
 {
     /// <summary>Chests: started, opened, and the early open that costs gems.</summary>
-    public class EventTests : IDisposable
+    public class EventTests : GameTest
     {
-        private readonly GameSession session = new GameSession();
-
-        public void Dispose()
-        {
-            session.Dispose();
-        }
-
-        private Account ServerAccount()
-        {
-            lock (session.Server.World.Sync)
-            {
-                return session.Server.World.Find(session.Get<UserModel>().UserId);
-            }
-        }
-
         /// <summary>The popup on screen: the one of its kind that is active.</summary>
         internal static T OpenPopup<T>() where T : Component
         {
@@ -78,9 +61,9 @@ namespace GinRummy.Tests
             lock (session.Server.World.Sync)
             {
                 // A won bronze chest comes in the server's chest update; the player has one gem.
-                ServerAccount().Chests[1] = session.Server.World.NewChest("BRONZE", false);
-                ServerAccount().Gems = 1;
-                session.Server.World.SendChestUpdate(ServerAccount());
+                session.ServerAccount().Chests[1] = session.Server.World.NewChest("BRONZE", false);
+                session.ServerAccount().Gems = 1;
+                session.Server.World.SendChestUpdate(session.ServerAccount());
             }
             Assert.True(session.RunUntil(() => chests.GetChestByOrder(1) != null, 5));
             int error = -1;

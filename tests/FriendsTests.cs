@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Concurrent;
-using System.Linq;
 using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using System.Threading;
 using GinRummy.GameServer;
 using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.signals;
-using UnityEngine.EventSystems;
 using Xunit;
 
 namespace GinRummy.Tests
@@ -84,6 +82,33 @@ namespace GinRummy.Tests
             connection.Send(request);
         }
 
+        /// <summary>This player and the signed-in one become friends on the server.</summary>
+        public void BecomeFriends()
+        {
+            lock (session.Server.World.Sync)
+            {
+                Account me = session.ServerAccount();
+                me.Friends.Add(Uid);
+                Account.Friends.Add(me.Uid);
+            }
+        }
+
+        /// <summary>Opens a public table of this bet in its room and sits at it.</summary>
+        public void OpenTable(long bet)
+        {
+            JsonObject room = new JsonObject();
+            room["room"] = bet >= 100000 ? 4 : 1;
+            Send(1001, room);
+            Await(1001);
+            JsonObject table = new JsonObject();
+            table["bet"] = bet;
+            table["gameType"] = 0;
+            table["isPrivate"] = false;
+            table["isOnlyGin"] = false;
+            Send(2000, table);
+            Await(2001);
+        }
+
         /// <summary>Runs the game's frames until a message with this command arrives (10 s at
         /// most); returns it. Messages before it are dropped.</summary>
         public JsonObject Await(int command)
@@ -115,31 +140,12 @@ namespace GinRummy.Tests
     }
 
     /// <summary>J20 friends, J21 challenges and friend tables, J22 profiles, crown and flag.</summary>
-    public class FriendsTests : IDisposable
+    public class FriendsTests : GameTest
     {
-        // No bot takes the free seat of a table that a test opens.
-        private readonly GameSession session = new GameSession(server => server.World.BotJoinSeconds = 600);
-
-        public void Dispose()
+        public FriendsTests()
         {
-            session.Dispose();
-        }
-
-        private Account Me()
-        {
-            lock (session.Server.World.Sync)
-            {
-                return session.Server.World.Accounts.Values.First(a => a.IsGuest);
-            }
-        }
-
-        private void MakeFriends(Account a, Account b)
-        {
-            lock (session.Server.World.Sync)
-            {
-                a.Friends.Add(b.Uid);
-                b.Friends.Add(a.Uid);
-            }
+            // No bot takes the free seat of a table that a test opens.
+            session.Server.World.BotJoinSeconds = 600;
         }
 
         /// <summary>The player's tap on an avatar; returns the profile popup that it presents.
@@ -182,7 +188,7 @@ namespace GinRummy.Tests
                 ann.Send(3008, reply);
                 UserModel users = session.Get<UserModel>();
                 Assert.True(session.RunUntil(() => users.GetFriendWithUserId(ann.Uid) != null, 5));
-                Assert.Contains(ann.Uid, Me().Friends);
+                Assert.Contains(ann.Uid, session.ServerAccount().Friends);
             }
         }
 
@@ -192,8 +198,8 @@ namespace GinRummy.Tests
             OtherPlayer.LogIn(session);
             using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
             {
-                MakeFriends(Me(), ann.Account);
-                LobbyScreenView lobby = ShowLobby();
+                ann.BecomeFriends();
+                LobbyScreenView lobby = ShowLobby(session);
                 lobby.FriendsButtonPressed();
                 UserModel users = session.Get<UserModel>();
                 Assert.True(session.RunUntil(() => users.IsFriendsReceived, 5));
@@ -207,7 +213,7 @@ namespace GinRummy.Tests
                 Assert.False(popup.addButton.gameObject.activeSelf);
                 popup.RemoveButtonPressed();
                 Assert.True(session.RunUntil(() => users.GetFriendWithUserId(ann.Uid) == null, 5));
-                Assert.Empty(Me().Friends);
+                Assert.Empty(session.ServerAccount().Friends);
                 Assert.Empty(ann.Account.Friends);
             }
         }
@@ -219,24 +225,25 @@ namespace GinRummy.Tests
             using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
             using (OtherPlayer bob = new OtherPlayer(session, "Bob"))
             {
+                Account me = session.ServerAccount();
                 IncomingFriendshipResponse offered = null;
                 session.Get<IncomingFriendshipSignal>().AddListener(r => offered = r);
                 JsonObject request = new JsonObject();
-                request["userId"] = Me().Uid.ToString();
+                request["userId"] = me.Uid.ToString();
                 ann.Send(3006, request);
                 Assert.True(session.RunUntil(() => offered != null, 5));
                 Assert.Equal(ann.Uid, offered.user.uid);
-                Assert.Contains(ann.Uid, Me().FriendRequestsReceived);
+                Assert.Contains(ann.Uid, me.FriendRequestsReceived);
 
                 session.Get<SettingsModel>().FriendRequestOn = false;
                 offered = null;
                 request = new JsonObject();
-                request["userId"] = Me().Uid.ToString();
+                request["userId"] = me.Uid.ToString();
                 bob.Send(3006, request);
                 JsonObject answer = bob.Await(ProtocolNumbers.SentFriendship);
                 Assert.Equal(0, (int)answer["result"]);
                 Assert.Null(offered);
-                Assert.DoesNotContain(bob.Uid, Me().Friends);
+                Assert.DoesNotContain(bob.Uid, me.Friends);
             }
         }
 
@@ -276,9 +283,10 @@ namespace GinRummy.Tests
         public void OwnProfileCrownAndFlagTogglesReachTheServer()
         {
             LoginResponse login = OtherPlayer.LogIn(session);
+            Account me = session.ServerAccount();
             lock (session.Server.World.Sync)
             {
-                Me().Level = 10;
+                me.Level = 10;
             }
             UserProfilePopup popup = OpenProfile(login.user.uid);
             Assert.False(popup.addButton.gameObject.activeSelf);
@@ -286,9 +294,9 @@ namespace GinRummy.Tests
             popup.OnFlagTogglePressed(true);
             UserModel users = session.Get<UserModel>();
             Assert.True(users.user.IsCrownEnabled);
-            Assert.True(session.RunUntil(() => Me().ShowCrown && Me().ShowFlag, 5));
+            Assert.True(session.RunUntil(() => me.ShowCrown && me.ShowFlag, 5));
             popup.OnCrownTogglePressed(false);
-            Assert.True(session.RunUntil(() => !Me().ShowCrown, 5));
+            Assert.True(session.RunUntil(() => !me.ShowCrown, 5));
         }
 
         [Fact]
@@ -297,7 +305,7 @@ namespace GinRummy.Tests
             LoginResponse login = OtherPlayer.LogIn(session);
             using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
             {
-                OpenTable(ann, 100);
+                ann.OpenTable(100);
                 JsonObject invite = new JsonObject();
                 invite["userId"] = login.user.uid.ToString();
                 ann.Send(2005, invite);
@@ -305,11 +313,11 @@ namespace GinRummy.Tests
                 Assert.True(session.RunUntil(() => lobbyModel.ChallengeRequests.Count == 1, 5));
                 Assert.Equal(ann.Uid, lobbyModel.ChallengeRequests.Peek().invitingUser.uid);
 
-                LobbyScreenView lobby = ShowLobby();
+                LobbyScreenView lobby = ShowLobby(session);
                 GameModel game = session.Get<GameModel>();
                 JoinFriend(ann.Uid);
                 Assert.True(session.RunUntil(() => game.TableInfo != null && game.TableInfo.tableId == ann.Account.Table.TableId, 5));
-                Assert.Same(ann.Account.Table, Me().Table);
+                Assert.Same(ann.Account.Table, session.ServerAccount().Table);
             }
         }
 
@@ -327,9 +335,9 @@ namespace GinRummy.Tests
                 {
                     rich.Account.Chips = 10000000;
                 }
-                OpenTable(rich, 100000);
+                rich.OpenTable(100000);
                 rich.Send(2005, invite.DeepClone().AsObject());
-                OpenTable(ann, 100);
+                ann.OpenTable(100);
                 session.Get<SettingsModel>().ChallengeOn = false;
                 ann.Send(2005, invite.DeepClone().AsObject());
                 session.RunFor(1);
@@ -348,23 +356,21 @@ namespace GinRummy.Tests
             OtherPlayer.LogIn(session);
             using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
             {
-                LobbyScreenView lobby = ShowLobby();
+                LobbyScreenView lobby = ShowLobby(session);
                 JoinFriendTableResponse error = null;
                 session.Get<JoinFriendTableErrorSignal>().AddListener(r => error = r);
                 JoinFriend(ann.Uid);
                 Assert.True(session.RunUntil(() => error != null, 5));
                 Assert.False(error.InsufficientChipsError);
                 Assert.True(lobby.challengeMissedNotificationView.gameObject.activeSelf);
-                Assert.Null(Me().Table);
+                Assert.Null(session.ServerAccount().Table);
             }
         }
 
         /// <summary>The game scene with the lobby shown, as the scene manager activates it.
         /// </summary>
-        private LobbyScreenView ShowLobby()
+        internal static LobbyScreenView ShowLobby(GameSession session)
         {
-            // The root scene's camera carries the back button manager.
-            GinCamera.MainCamera.gameObject.AddComponent<BackButtonManager>();
             GameContextView scene = session.AddView<GameContextView>();
             LobbyScreenView lobby = session.AddView<LobbyScreenView>(scene);
             session.RunFor(0.2);
@@ -381,23 +387,6 @@ namespace GinRummy.Tests
             FriendsTab tab = session.AddView<FriendsTab>();
             session.RunFor(0.05);
             tab.OnFriendCellButtonClicked(uid, BottomTabButtonActionType.Join);
-        }
-
-        /// <summary>The other player opens a public table of this bet in its room and sits at it.
-        /// </summary>
-        private static void OpenTable(OtherPlayer player, long bet)
-        {
-            JsonObject room = new JsonObject();
-            room["room"] = bet >= 100000 ? 4 : 1;
-            player.Send(1001, room);
-            player.Await(1001);
-            JsonObject table = new JsonObject();
-            table["bet"] = bet;
-            table["gameType"] = 0;
-            table["isPrivate"] = false;
-            table["isOnlyGin"] = false;
-            player.Send(2000, table);
-            player.Await(2001);
         }
     }
 }

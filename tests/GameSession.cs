@@ -25,18 +25,14 @@ namespace GinRummy.Tests
         public GinRummyRoot Root { get; private set; }
         public IInjectionBinder Injector { get; private set; }
 
-        public GameSession(Action<StandInServer> configure = null)
+        public GameSession()
         {
             Server = new StandInServer(new ServerSettings { HttpPort = 0, SocketPort = 0 });
-            if (configure != null)
-            {
-                configure(Server);
-            }
             Server.Start();
             DataDirectory = Path.Combine(Path.GetTempPath(), "ginrummy-test-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("GINRUMMY_WEB_ADDRESS", Server.WebAddress);
             Environment.SetEnvironmentVariable("GINRUMMY_DATA_DIR", DataDirectory);
-            StandInPlayerLoop.Reset();
+            NewRun();
         }
 
         /// <summary>Boots GinRummyRoot as the player does, with what else the root scene holds: the
@@ -63,6 +59,15 @@ namespace GinRummy.Tests
         public T Get<T>()
         {
             return Injector.GetInstance<T>();
+        }
+
+        /// <summary>The server stand-in's account of the signed-in player.</summary>
+        public Account ServerAccount()
+        {
+            lock (Server.World.Sync)
+            {
+                return Server.World.Find(Get<UserModel>().UserId);
+            }
         }
 
         /// <summary>Runs frames in real time until the condition holds or the seconds pass; returns
@@ -125,15 +130,7 @@ namespace GinRummy.Tests
 
         public void Dispose()
         {
-            StandInPlayerLoop.Reset();
-            // The next session is a new run of the app: the statics that a process starts with
-            // afresh (the library singletons' proxies went with the reset's objects).
-            SetStatic(typeof(BillingUnityLibraries.BillingFacade), "_instance", null);
-            SetStatic(typeof(net.fendenor.analytics.AnalyticsFacade), "instance", null);
-            SetStatic(typeof(IntroScreenMediator), "isFirstStart", false);
-            net.fendenor.gaminglib.build.DeviceIdManager.FromCache = false;
-            Facebook.Unity.FB.LogOut();
-            Facebook.Unity.FB.StandInSetUser(null, null, null);
+            NewRun();
             Server.Stop();
             Environment.SetEnvironmentVariable("GINRUMMY_WEB_ADDRESS", null);
             Environment.SetEnvironmentVariable("GINRUMMY_DATA_DIR", null);
@@ -143,9 +140,37 @@ namespace GinRummy.Tests
             }
         }
 
+        /// <summary>What a new run of the app finds, whatever ran in the process before and after a
+        /// session: no engine objects, and the statics that a process starts with afresh (the
+        /// library singletons' proxies went with the reset's objects; the ad SDK keeps its
+        /// listeners in statics).</summary>
+        private static void NewRun()
+        {
+            StandInPlayerLoop.Reset();
+            SetStatic(typeof(BillingUnityLibraries.BillingFacade), "_instance", null);
+            SetStatic(typeof(net.fendenor.analytics.AnalyticsFacade), "instance", null);
+            SetStatic(typeof(IntroScreenMediator), "isFirstStart", false);
+            net.fendenor.gaminglib.build.DeviceIdManager.FromCache = false;
+            Facebook.Unity.FB.LogOut();
+            Facebook.Unity.FB.StandInSetUser(null, null, null);
+            MoPubAndroid.StandInReset();
+        }
+
         private static void SetStatic(Type type, string field, object value)
         {
             type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
+        }
+    }
+
+    /// <summary>A test class whose tests each run in a session of their own: xunit makes a new
+    /// instance for each test and disposes of it after.</summary>
+    public abstract class GameTest : IDisposable
+    {
+        protected readonly GameSession session = new GameSession();
+
+        public void Dispose()
+        {
+            session.Dispose();
         }
     }
 }

@@ -14,47 +14,21 @@ namespace GinRummy.Tests
 {
     /// <summary>J25 table gifts, J23 the inbox's coins (collect, send free coins), J40 Facebook
     /// app requests.</summary>
-    public class GiftsTests : IDisposable
+    public class GiftsTests : GameTest
     {
-        // No bot takes the free seat of a table that a test opens.
-        private readonly GameSession session = new GameSession(server => server.World.BotJoinSeconds = 600);
-
-        public void Dispose()
+        public GiftsTests()
         {
-            session.Dispose();
-        }
-
-        private Account Me()
-        {
-            lock (session.Server.World.Sync)
-            {
-                return session.Server.World.Accounts.Values.First(a => a.IsGuest);
-            }
+            // No bot takes the free seat of a table that a test opens.
+            session.Server.World.BotJoinSeconds = 600;
         }
 
         /// <summary>The other player opens a public table and the player joins it from the
         /// friends tab; returns the game scene's context view.</summary>
         private GameContextView SitWith(OtherPlayer other)
         {
-            JsonObject room = new JsonObject();
-            room["room"] = 1;
-            other.Send(1001, room);
-            other.Await(1001);
-            JsonObject table = new JsonObject();
-            table["bet"] = 100;
-            table["gameType"] = 0;
-            table["isPrivate"] = false;
-            table["isOnlyGin"] = false;
-            other.Send(2000, table);
-            other.Await(2001);
-
-            // The lobby of the game scene, as the scene manager activates it, takes the join.
-            GinCamera.MainCamera.gameObject.AddComponent<BackButtonManager>();
-            GameContextView scene = session.AddView<GameContextView>();
-            LobbyScreenView lobby = session.AddView<LobbyScreenView>(scene);
-            session.RunFor(0.2);
-            lobby.Activate();
-            session.Get<IPopupManager>().CloseAllPopups();
+            other.OpenTable(100);
+            // The lobby of the game scene takes the join.
+            GameContextView scene = FriendsTests.ShowLobby(session).GetComponentInParent<GameContextView>();
             FriendsTab tab = session.AddView<FriendsTab>(scene);
             session.RunFor(0.05);
             tab.OnFriendCellButtonClicked(other.Uid, BottomTabButtonActionType.Join);
@@ -116,12 +90,12 @@ namespace GinRummy.Tests
                 Assert.True(session.RunUntil(() => SeatGift(panel, "opponentGift") == 1, 5));
                 lock (session.Server.World.Sync)
                 {
-                    Assert.Equal(2, Me().Gifts[1]);
+                    Assert.Equal(2, session.ServerAccount().Gifts[1]);
                     Assert.Equal(1, ann.Account.GiftId);
                 }
 
                 JsonObject gift = new JsonObject();
-                gift["targetUid"] = Me().Uid;
+                gift["targetUid"] = session.ServerAccount().Uid;
                 gift["giftId"] = 2;
                 ann.Send(6300, gift);
                 UserModel users = session.Get<UserModel>();
@@ -139,8 +113,9 @@ namespace GinRummy.Tests
                 GameContextView scene = SitWith(ann);
                 GiftView panel = AddGiftPanel(scene);
                 UserModel users = session.Get<UserModel>();
+                Account me = session.ServerAccount();
                 JsonObject gift = new JsonObject();
-                gift["targetUid"] = Me().Uid;
+                gift["targetUid"] = me.Uid;
                 gift["giftId"] = 2;
                 ann.Send(6300, gift);
                 ann.Await(6301);
@@ -166,14 +141,14 @@ namespace GinRummy.Tests
                 session.Get<GiftErrorSignal>().AddListener(code => error = code);
                 lock (session.Server.World.Sync)
                 {
-                    Me().Gifts[1] = 0;
+                    me.Gifts[1] = 0;
                 }
                 Cell(panel, 0).OnPressed();
                 Assert.True(session.RunUntil(() => error != 0, 5));
                 lock (session.Server.World.Sync)
                 {
                     Assert.Equal(0, ann.Account.GiftId);
-                    Assert.False(Me().Gifts.ContainsKey(3));
+                    Assert.False(me.Gifts.ContainsKey(3));
                 }
             }
         }
@@ -238,7 +213,8 @@ namespace GinRummy.Tests
         public void TheInboxListsTheLevelUpRewardAndItsCollectButtonPaysIt()
         {
             EconomyTests.LoginInLobby(session);
-            long chips = Me().Chips;
+            Account me = session.ServerAccount();
+            long chips = me.Chips;
             CollectCoinsTab tab = OpenInbox();
             session.RunFor(0.5);
             // The player turns to the coins tab.
@@ -247,8 +223,8 @@ namespace GinRummy.Tests
             Assert.True(session.RunUntil(() => (row = tab.GetComponentsInChildren<CollectCoinsItem>().FirstOrDefault()) != null, 5));
 
             row.OnButtonPressed();
-            Assert.True(session.RunUntil(() => Me().Inbox.Count == 0, 5));
-            Assert.Equal(chips + 1000, Me().Chips);
+            Assert.True(session.RunUntil(() => me.Inbox.Count == 0, 5));
+            Assert.Equal(chips + 1000, me.Chips);
             UserModel users = session.Get<UserModel>();
             Assert.True(session.RunUntil(() => users.user.chips == chips + 1000, 5));
         }

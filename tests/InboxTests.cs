@@ -1,43 +1,22 @@
-using System;
 using System.Linq;
 using System.Text.Json.Nodes;
 using GinRummy.GameServer;
 using net.fendenor.ginrummy;
-using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 namespace GinRummy.Tests
 {
     /// <summary>J24 private messages.</summary>
-    public class InboxTests : IDisposable
+    public class InboxTests : GameTest
     {
-        private readonly GameSession session = new GameSession();
-
-        public void Dispose()
-        {
-            session.Dispose();
-        }
-
-        private Account Me()
-        {
-            lock (session.Server.World.Sync)
-            {
-                return session.Server.World.Accounts.Values.First(a => a.IsGuest);
-            }
-        }
-
         [Fact]
         public void AFriendsMessageOpensAThreadAndTheFooterSendsTheReply()
         {
             OtherPlayer.LogIn(session);
             using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
             {
-                lock (session.Server.World.Sync)
-                {
-                    Me().Friends.Add(ann.Uid);
-                    ann.Account.Friends.Add(Me().Uid);
-                }
+                ann.BecomeFriends();
                 // Opening the inbox asks for the friends, the threads and the day's message count.
                 InboxContextView scene = session.AddView<InboxContextView>();
                 session.AddView<InboxView>(scene);
@@ -45,7 +24,7 @@ namespace GinRummy.Tests
                 Assert.True(session.RunUntil(() => messages.Available && messages.maxMessagesPerDay == World.MaxMessagesPerDay, 5));
 
                 JsonObject text = new JsonObject();
-                text["toUid"] = Me().Uid;
+                text["toUid"] = session.ServerAccount().Uid;
                 text["text"] = "hi there";
                 ann.Send(6201, text);
                 InboxMessageThread thread = null;

@@ -17,19 +17,13 @@ namespace GinRummy.Tests
     /// facades make the editor proxies, which answer after the delays they fake (run here at ten
     /// times the speed through the engine's time scale).
     /// </summary>
-    public class LibraryTests : IDisposable
+    public class LibraryTests : GameTest
     {
         private readonly ConcurrentQueue<string> serverLog = new ConcurrentQueue<string>();
-        private readonly GameSession session;
 
         public LibraryTests()
         {
-            session = new GameSession(server => server.World.Logger = serverLog.Enqueue);
-        }
-
-        public void Dispose()
-        {
-            session.Dispose();
+            session.Server.World.Logger = serverLog.Enqueue;
         }
 
         [Fact]

@@ -15,31 +15,8 @@ namespace GinRummy.Tests
 {
     /// <summary>Offers and bonuses: campaigns, locked features, the daily and time bonuses and
     /// rewarded videos.</summary>
-    public class OffersTests : IDisposable
+    public class OffersTests : GameTest
     {
-        private readonly GameSession session;
-
-        public OffersTests()
-        {
-            // The ad SDK's listeners are static: the runs of other tests left theirs.
-            MoPubAndroid.StandInReset();
-            session = new GameSession();
-        }
-
-        public void Dispose()
-        {
-            session.Dispose();
-            MoPubAndroid.StandInReset();
-        }
-
-        private Account ServerAccount()
-        {
-            lock (session.Server.World.Sync)
-            {
-                return session.Server.World.Find(session.Get<UserModel>().UserId);
-            }
-        }
-
         /// <summary>Logs in as a guest with the game scene held, and waits for the lobby.</summary>
         private LobbyScreenView EnterLobby()
         {
@@ -48,7 +25,6 @@ namespace GinRummy.Tests
             {
                 session.Start();
             }
-            Camera.main.gameObject.AddComponent<BackButtonManager>();
             session.LoginAsGuest();
             Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.LOBBY, 5));
             // The game screen's profile view lies below the depth that the engine stand-in fills
@@ -137,14 +113,14 @@ namespace GinRummy.Tests
                     session.Server.ApprovePurchase(r.receipt);
                 }
             });
-            long chips = ServerAccount().Chips;
+            long chips = session.ServerAccount().Chips;
 
             FollowLink(page, "?buyItem=offer_birthday");
 
-            Assert.True(session.RunUntil(() => ServerAccount().Chips == chips + 25000, 10));
+            Assert.True(session.RunUntil(() => session.ServerAccount().Chips == chips + 25000, 10));
             Assert.True(session.RunUntil(() => session.Get<UserModel>().user.chips == chips + 25000, 5));
-            Assert.Equal(1, ServerAccount().OfferUses["birthday"]);
-            Assert.Empty(ServerAccount().ActiveOffers);
+            Assert.Equal(1, session.ServerAccount().OfferUses["birthday"]);
+            Assert.Empty(session.ServerAccount().ActiveOffers);
             Assert.Null(session.Get<CampaignModel>().GetCampaignByType(Campaign.Type.birthday));
             Assert.DoesNotContain(session.Get<ExclusiveOfferManager>().offers, o => o.campaignType == Campaign.Type.birthday);
         }
@@ -167,8 +143,8 @@ namespace GinRummy.Tests
             ExclusiveOfferData kept = session.Get<ExclusiveOfferManager>().offers.Single(o => o.campaignType == Campaign.Type.birthday);
             Assert.Equal("HAPPY BIRTHDAY", kept.header);
             Assert.Equal("offer_birthday", kept.proxyProduct.Identifier);
-            Assert.False(ServerAccount().OfferUses.ContainsKey("birthday"));
-            Assert.True(ServerAccount().ActiveOffers.ContainsKey("birthday"));
+            Assert.False(session.ServerAccount().OfferUses.ContainsKey("birthday"));
+            Assert.True(session.ServerAccount().ActiveOffers.ContainsKey("birthday"));
         }
 
         [Fact]
@@ -197,7 +173,7 @@ namespace GinRummy.Tests
             Assert.True(failed >= 1);
             Assert.Equal(1, triggers);
             Assert.False(campaigns.IsThereAnyCampaign);
-            Assert.Empty(ServerAccount().ActiveOffers);
+            Assert.Empty(session.ServerAccount().ActiveOffers);
         }
 
         /// <summary>The daily bonus popup on top of the lobby, once the bonus that the lobby fetched
@@ -206,7 +182,7 @@ namespace GinRummy.Tests
         {
             EnterLobby();
             DailyBonusPopup popup = PopupOnTop<DailyBonusPopup>();
-            Assert.True(session.RunUntil(() => session.Get<UserModel>().user.chips == ServerAccount().Chips, 5));
+            Assert.True(session.RunUntil(() => session.Get<UserModel>().user.chips == session.ServerAccount().Chips, 5));
             return popup;
         }
 
@@ -217,7 +193,7 @@ namespace GinRummy.Tests
             // A new player's first day at level 1 with no friends: 500 for the day, 100 for the
             // level, credited when the lobby fetched it.
             Assert.Equal(600u, session.Get<AppModel>().lastConsumedTotalDailyBonus);
-            Assert.Equal(50600, ServerAccount().Chips);
+            Assert.Equal(50600, session.ServerAccount().Chips);
             long shown = 0;
             session.Get<UpdateProfileViewSignal>().AddListener((amount, coins) => shown += coins ? amount : 0);
 
@@ -225,7 +201,7 @@ namespace GinRummy.Tests
 
             Assert.True(session.RunUntil(() => session.Get<IPopupManager>().GetActivePopup<DailyBonusPopup>() == null, 5));
             Assert.Equal(600, shown);
-            Assert.Equal(50600, ServerAccount().Chips);
+            Assert.Equal(50600, session.ServerAccount().Chips);
         }
 
         [Fact]
@@ -250,7 +226,7 @@ namespace GinRummy.Tests
             Assert.True(session.Server.RewardVideo(MoPubAndroid.StandInRewardedCustomData.Single()));
             Assert.True(session.RunUntil(() => claimed != null, 5));
             Assert.Equal("REWARDED_AD", claimed);
-            Assert.Equal(51200, ServerAccount().Chips);
+            Assert.Equal(51200, session.ServerAccount().Chips);
             Assert.Equal(51200, session.Get<UserModel>().user.chips);
         }
 
@@ -267,7 +243,7 @@ namespace GinRummy.Tests
             Assert.Equal(600, shown);
             Assert.Contains(session.Get<ExclusiveOfferManager>().offers, o => o.campaignType == Campaign.Type.rewarded_ad_video);
             Assert.Empty(MoPubAndroid.StandInRewardedCustomData);
-            Assert.Equal(50600, ServerAccount().Chips);
+            Assert.Equal(50600, session.ServerAccount().Chips);
         }
 
         /// <summary>A returning player on this device who has lost his chips down to this many and
@@ -311,7 +287,7 @@ namespace GinRummy.Tests
             // told of it, takes the player to a game in the first room.
             Assert.True(session.Server.RewardVideo(MoPubAndroid.StandInRewardedCustomData.Single()));
             Assert.True(session.RunUntil(() => playNowRoom != 0, 5));
-            Assert.Equal(1500, ServerAccount().Chips);
+            Assert.Equal(1500, session.ServerAccount().Chips);
             Assert.Equal(1500, session.Get<UserModel>().user.chips);
             Assert.Equal(GameScene.Find<LobbyScreenView>().carousel.rooms[0].Model.roomId, playNowRoom);
         }
@@ -334,7 +310,7 @@ namespace GinRummy.Tests
             Assert.False(completed);
             Assert.Empty(MoPubAndroid.StandInRewardedCustomData);
             session.RunFor(0.5);
-            Assert.Equal(500, ServerAccount().Chips);
+            Assert.Equal(500, session.ServerAccount().Chips);
             Assert.Equal(500, session.Get<UserModel>().user.chips);
             Assert.Equal(1, session.Get<VideoAdModel>().data.lobby_after_lost_chips.watch_count);
         }
@@ -369,8 +345,8 @@ namespace GinRummy.Tests
 
             Assert.True(session.RunUntil(() => unlocked, 5));
             Assert.True(user.features.auto_card_sort.ActiveNow);
-            Assert.Equal(10, ServerAccount().Gems);
-            Assert.Contains("auto_card_sort", ServerAccount().Features);
+            Assert.Equal(10, session.ServerAccount().Gems);
+            Assert.Contains("auto_card_sort", session.ServerAccount().Features);
         }
 
         [Fact]
@@ -392,8 +368,8 @@ namespace GinRummy.Tests
             session.RunFor(1);
             Assert.False(bought);
             Assert.False(session.Get<UserModel>().features.auto_card_sort.ActiveNow);
-            Assert.Equal(20, ServerAccount().Gems);
-            Assert.DoesNotContain("auto_card_sort", ServerAccount().Features);
+            Assert.Equal(20, session.ServerAccount().Gems);
+            Assert.DoesNotContain("auto_card_sort", session.ServerAccount().Features);
         }
 
         [Fact]
@@ -421,8 +397,8 @@ namespace GinRummy.Tests
             Assert.True(autoSort.is_trial);
             Assert.False(autoSort.IsLifetime);
             Assert.False(autoSort.trigger);
-            Assert.Equal(2, ServerAccount().AutoSortTrials);
-            Assert.DoesNotContain("auto_card_sort", ServerAccount().Features);
+            Assert.Equal(2, session.ServerAccount().AutoSortTrials);
+            Assert.DoesNotContain("auto_card_sort", session.ServerAccount().Features);
         }
 
         [Fact]
@@ -433,7 +409,7 @@ namespace GinRummy.Tests
             lock (session.Server.World.Sync)
             {
                 // The first stage's wait has passed on the server's clock.
-                ServerAccount().LastTimeBonus = DateTime.UtcNow.AddSeconds(-World.TimeBonusStageSeconds[0]);
+                session.ServerAccount().LastTimeBonus = DateTime.UtcNow.AddSeconds(-World.TimeBonusStageSeconds[0]);
             }
             ITimeBonusManager timeBonus = session.Get<ITimeBonusManager>();
             Assert.False(timeBonus.CanClaimBonus);
@@ -444,7 +420,7 @@ namespace GinRummy.Tests
             Assert.True(timeBonus.CanClaimBonus);
             TimeBonusResponse collected = null;
             session.Get<TimeBonusSignal>().AddListener(r => collected = r);
-            long chips = ServerAccount().Chips;
+            long chips = session.ServerAccount().Chips;
 
             // The button that the view finds among its children in the scene.
             TimeBonusView view = GameScene.Find<GameScreenHUD>().timeBonusView;
@@ -453,10 +429,10 @@ namespace GinRummy.Tests
 
             Assert.True(session.RunUntil(() => collected != null, 5));
             Assert.Equal(100u, collected.addedChips);
-            Assert.Equal(chips + 100, ServerAccount().Chips);
+            Assert.Equal(chips + 100, session.ServerAccount().Chips);
             Assert.True(session.RunUntil(() => session.Get<UserModel>().user.chips == chips + 100, 5));
             // Both sides are at the second stage: 250 chips after ten minutes.
-            Assert.Equal(1, ServerAccount().TimeBonusStage);
+            Assert.Equal(1, session.ServerAccount().TimeBonusStage);
             Assert.Equal(250u, timeBonus.CurrentBonusValue);
             Assert.Equal(600u, timeBonus.CurrentBonusTime);
             Assert.False(timeBonus.CanClaimBonus);

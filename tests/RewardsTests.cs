@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
@@ -16,50 +15,40 @@ using Xunit;
 namespace GinRummy.Tests
 {
     /// <summary>J32 wheel of fortune and quest events, J34 win streak.</summary>
-    public class RewardsTests : IDisposable
+    public class RewardsTests : GameTest
     {
-        private readonly GameSession session = new GameSession(server =>
+        public RewardsTests()
         {
-            server.World.BotJoinSeconds = 0.2;
-            server.World.GameStartSeconds = 0.2;
-        });
-
-        public void Dispose()
-        {
-            session.Dispose();
+            session.Server.World.BotJoinSeconds = 0.2;
+            session.Server.World.GameStartSeconds = 0.2;
         }
 
-        private Account Me()
+        /// <summary>Enters the lobby, where the player closes the first visit's welcome and daily
+        /// bonus popups; the recover popup's prefab holds the streak's digit art.</summary>
+        private LobbyScreenView EnterLobbyAndClosePopups()
         {
-            lock (session.Server.World.Sync)
-            {
-                return session.Server.World.Accounts.Values.First(a => a.IsGuest);
-            }
-        }
-
-        /// <summary>The recover popup's prefab holds the streak's digit art.</summary>
-        private static void HoldRecoverPopupArt()
-        {
+            LobbyScreenView lobby = GameScene.EnterLobby(session);
             WinStreakRecoverButton button = Resources.Load<GameObject>("WinStreakRecoverPopup").GetComponentInChildren<WinStreakRecoverButton>(true);
             typeof(WinStreakRecoverButton).GetField("digits", BindingFlags.Instance | BindingFlags.NonPublic)
                 .SetValue(button, Enumerable.Range(0, 10).Select(i => Sprite.Create(null, new Rect(), Vector2.zero)).ToArray());
+            IPopupManager popups = session.Get<IPopupManager>();
+            Assert.True(session.RunUntil(() => session.Get<LobbyModel>().didCheckLobbyViews, 10));
+            popups.CloseAllPopups();
+            Assert.True(session.RunUntil(() => popups.ActivePopupCount == 0, 5));
+            return lobby;
         }
 
         [Fact]
         public void LeavingAGameBreaksTheStreakWhichTheLobbyOffersBackForGems()
         {
-            LobbyScreenView lobby = GameScene.EnterLobby(session);
-            HoldRecoverPopupArt();
+            LobbyScreenView lobby = EnterLobbyAndClosePopups();
             IPopupManager popups = session.Get<IPopupManager>();
-            // The player closes the first visit's welcome and daily bonus popups.
-            Assert.True(session.RunUntil(() => session.Get<LobbyModel>().didCheckLobbyViews, 10));
-            popups.CloseAllPopups();
-            Assert.True(session.RunUntil(() => popups.ActivePopupCount == 0, 5));
+            Account me = session.ServerAccount();
             // The player's last three games were won.
             lock (session.Server.World.Sync)
             {
-                Me().WinStreak = 3;
-                session.Server.World.SendUserInfo(Me(), "GAME_END");
+                me.WinStreak = 3;
+                session.Server.World.SendUserInfo(me, "GAME_END");
             }
             bool started = false;
             session.Get<StartGameSignal>().AddListener(r => started = true);
@@ -73,8 +62,8 @@ namespace GinRummy.Tests
             Assert.Contains("WINNING STREAK", warning.infoText.text);
             warning.YesButtonPressed();
             Assert.True(session.RunUntil(() => users.HasWinStreakRecoverChance, 5));
-            Assert.Equal(0, Me().WinStreak);
-            long gems = Me().Gems;
+            Assert.Equal(0, me.WinStreak);
+            long gems = me.Gems;
 
             // Back in the lobby, the offer comes up; its button buys the streak back.
             WinStreakRecoverPopup offer = null;
@@ -82,26 +71,23 @@ namespace GinRummy.Tests
             Assert.Equal(SceneMeta.Type.LOBBY, GinCamera.GetTopScene());
             offer.OnRecoverButtonPressed();
             Assert.True(session.RunUntil(() => users.user.winLoseCount == 3, 5));
-            Assert.Equal(gems - World.GemsToRecover(3), Me().Gems);
-            Assert.Equal(3, Me().WinStreak);
+            Assert.Equal(gems - World.GemsToRecover(3), me.Gems);
+            Assert.Equal(3, me.WinStreak);
             Assert.True(session.RunUntil(() => popups.GetActivePopup<WinStreakRecoverPopup>() == null, 5));
         }
 
         [Fact]
         public void ARecoverWithTooFewGemsOpensTheStoreAndALapsedOfferIsRefused()
         {
-            LobbyScreenView lobby = GameScene.EnterLobby(session);
-            HoldRecoverPopupArt();
+            LobbyScreenView lobby = EnterLobbyAndClosePopups();
             IPopupManager popups = session.Get<IPopupManager>();
-            Assert.True(session.RunUntil(() => session.Get<LobbyModel>().didCheckLobbyViews, 10));
-            popups.CloseAllPopups();
-            Assert.True(session.RunUntil(() => popups.ActivePopupCount == 0, 5));
+            Account me = session.ServerAccount();
             UserModel users = session.Get<UserModel>();
             lock (session.Server.World.Sync)
             {
-                Me().Gems = 5;
-                Me().WinStreak = 4;
-                session.Server.World.BreakWinStreak(Me());
+                me.Gems = 5;
+                me.WinStreak = 4;
+                session.Server.World.BreakWinStreak(me);
             }
             Assert.True(session.RunUntil(() => users.HasWinStreakRecoverChance, 5));
             Assert.True(lobby.GetComponent<LobbyScreenMediator>().CheckWinStreakRecoverPopup());
@@ -112,19 +98,19 @@ namespace GinRummy.Tests
             offer.OnRecoverButtonPressed();
             Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.BUY_COINS, 5));
             Assert.Same(offer, popups.GetActivePopup<WinStreakRecoverPopup>());
-            Assert.Equal(4, Me().LostStreak);
-            Assert.Equal(5, Me().Gems);
+            Assert.Equal(4, me.LostStreak);
+            Assert.Equal(5, me.Gems);
 
             // Once the offer has lapsed on the server, the retry is refused and the popup goes.
             lock (session.Server.World.Sync)
             {
-                Me().Gems = 100;
-                Me().LostStreak = 0;
+                me.Gems = 100;
+                me.LostStreak = 0;
             }
             offer.OnRecoverButtonPressed();
             Assert.True(session.RunUntil(() => popups.GetActivePopup<WinStreakRecoverPopup>() == null, 5));
             Assert.Equal(0, users.user.winLoseCount);
-            Assert.Equal(100, Me().Gems);
+            Assert.Equal(100, me.Gems);
         }
 
         [Fact]
@@ -139,15 +125,11 @@ namespace GinRummy.Tests
 
             using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
             {
-                lock (session.Server.World.Sync)
-                {
-                    Me().Friends.Add(ann.Uid);
-                    ann.Account.Friends.Add(Me().Uid);
-                }
+                ann.BecomeFriends();
                 bool updated = false;
                 session.Get<WinStreakDataUpdateSignal>().AddListener(() => updated = true);
                 JsonObject join = new JsonObject();
-                join["userId"] = Me().Uid.ToString();
+                join["userId"] = session.ServerAccount().Uid.ToString();
                 ann.Send(2012, join);
                 Assert.True(session.RunUntil(() => updated && game.Opponent.uid == ann.Uid, 5));
                 Assert.Equal(WinStreakData.WinStreakWarning.Friend, game.WinStreakData.reasonCode);
@@ -208,7 +190,7 @@ namespace GinRummy.Tests
             Assert.False(game.questEventResponse.CanSpin);
             lock (session.Server.World.Sync)
             {
-                Account me = Me();
+                Account me = session.ServerAccount();
                 me.GameCount = 5;
                 me.WinCount = 3;
                 me.GinCount = 1;
@@ -250,8 +232,8 @@ namespace GinRummy.Tests
             Assert.True(session.Get<GameModel>().questEventResponse.WOFEvent.isSpinMade);
             Assert.True(session.RunUntil(() => users.user.chips == chips + spin.earnedChips, 5));
             // The wheel's end: the gift call takes the private tables that the booster won.
-            Assert.True(session.RunUntil(() => Me().Features.Contains("private_table"), 10));
-            Assert.True(Me().SpinMade);
+            Assert.True(session.RunUntil(() => session.ServerAccount().Features.Contains("private_table"), 10));
+            Assert.True(session.ServerAccount().SpinMade);
         }
 
         [Fact]
@@ -261,7 +243,7 @@ namespace GinRummy.Tests
             lock (session.Server.World.Sync)
             {
                 // The day's spin was made on another device.
-                Me().SpinMade = true;
+                session.ServerAccount().SpinMade = true;
             }
             int spins = 0;
             session.Get<QuestEventSpinRequestSignal>().AddListener(() => spins++);

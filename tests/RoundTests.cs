@@ -17,19 +17,14 @@ namespace GinRummy.Tests
     /// first in the first round, is offered the upcard first. Then the table's other ways in: the
     /// private table and the tutorial's offline table.
     /// </summary>
-    public class RoundTests : IDisposable
+    public class RoundTests : GameTest
     {
-        private readonly GameSession session = new GameSession(server =>
+        public RoundTests()
         {
-            server.World.BotJoinSeconds = 0.2;
-            server.World.GameStartSeconds = 0.2;
-            server.World.BotThinkSeconds = 0.2;
-            server.World.NextRoundSeconds = 30;
-        });
-
-        public void Dispose()
-        {
-            session.Dispose();
+            session.Server.World.BotJoinSeconds = 0.2;
+            session.Server.World.GameStartSeconds = 0.2;
+            session.Server.World.BotThinkSeconds = 0.2;
+            session.Server.World.NextRoundSeconds = 30;
         }
 
         private GameScreenView Table
@@ -175,7 +170,7 @@ namespace GinRummy.Tests
                 new[] { C(0, 5), C(1, 5), C(3, 5), C(1, 9), C(1, 10), C(1, 11), C(3, 1), C(3, 2), C(3, 4), C(2, 6) },
                 C(2, 13), C(3, 3));
             SitAndPass(0);
-            GinRummy.GameServer.Account me = session.Server.World.Accounts[Game.Player.uid];
+            GinRummy.GameServer.Account me = session.ServerAccount();
             GinRummy.GameServer.Account opponent = session.Server.World.Accounts[Game.Opponent.uid];
             long[] chips = { me.Chips, opponent.Chips };
             long bet = Game.TableInfo.bet;

@@ -19,28 +19,14 @@ namespace GinRummy.Tests
     /// (force update, ban, terms), reconnect, logout and the keep-alive ping, each through the
     /// intro screen and the commands it starts, against the server stand-in.
     /// </summary>
-    public class SessionTests : IDisposable
+    public class SessionTests : GameTest
     {
         private readonly ConcurrentQueue<string> serverLog = new ConcurrentQueue<string>();
-        private readonly GameSession session;
         private Error loginError;
 
         public SessionTests()
         {
-            session = new GameSession(server => server.World.Logger = serverLog.Enqueue);
-        }
-
-        public void Dispose()
-        {
-            session.Dispose();
-        }
-
-        private Account ServerAccount(string uid)
-        {
-            lock (session.Server.World.Sync)
-            {
-                return session.Server.World.Find(uid);
-            }
+            session.Server.World.Logger = serverLog.Enqueue;
         }
 
         private int Received(string fragment)
@@ -79,7 +65,7 @@ namespace GinRummy.Tests
             Assert.True(user.user.IsGuest);
             Assert.Equal(login.user.uid.ToString(), user.UserId);
             Assert.Equal(4, session.Get<LobbyModel>().Rooms.Count);
-            Assert.True(ServerAccount(user.UserId).Online);
+            Assert.True(session.ServerAccount().Online);
             Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.LOBBY, 5));
         }
 
@@ -90,8 +76,8 @@ namespace GinRummy.Tests
             UserModel user = session.Get<UserModel>();
             GiftManager gifts = session.Get<GiftManager>();
 
-            Assert.True(session.RunUntil(() => ServerAccount(user.UserId).PushPlayerId != null && gifts.GetGifts() != null && user.unreadMessages > 0, 10));
-            Assert.Equal(OneSignal.StandInPlayerId, ServerAccount(user.UserId).PushPlayerId);
+            Assert.True(session.RunUntil(() => session.ServerAccount().PushPlayerId != null && gifts.GetGifts() != null && user.unreadMessages > 0, 10));
+            Assert.Equal(OneSignal.StandInPlayerId, session.ServerAccount().PushPlayerId);
             Assert.Equal(World.GiftNames.Length, gifts.GetGifts().Length);
             Assert.NotNull(session.Get<GameModel>().questEventResponse);
             Assert.True(session.Get<LobbyModel>().didReceiveDailyBonusResponse);
@@ -115,7 +101,7 @@ namespace GinRummy.Tests
             Assert.True(session.RunUntil(() => login != null));
 
             Assert.False(login.user.IsGuest);
-            Account account = ServerAccount(login.user.uid.ToString());
+            Account account = session.ServerAccount();
             Assert.Equal("4711", account.FacebookId);
             Assert.True(account.Online);
             Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.LOBBY, 5));
@@ -171,7 +157,7 @@ namespace GinRummy.Tests
 
             popup.AcceptButtonPressed();
             Assert.True(session.RunUntil(() => login != null));
-            Assert.Equal(2, ServerAccount(login.user.uid.ToString()).AcceptedTermsVersion);
+            Assert.Equal(2, session.ServerAccount().AcceptedTermsVersion);
             Assert.True(session.RunUntil(() => Received("\"command\":6302") == 1, 5));
         }
 
@@ -179,20 +165,20 @@ namespace GinRummy.Tests
         public void LostConnectionLogsInAgainAndABannedPlayerIsRefused()
         {
             session.LoginAsGuest();
-            UserModel user = session.Get<UserModel>();
             Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.LOBBY, 5));
+            Account account = session.ServerAccount();
             session.Get<LoginFailedSignal>().AddListener((type, error) => loginError = error);
             UserBan ban = null;
             session.Get<LoginFailedBecauseOfBanSignal>().AddListener(b => ban = b);
             AppModel app = session.Get<AppModel>();
 
-            ServerAccount(user.UserId).Session.Close();
+            account.Session.Close();
             Assert.True(session.RunUntil(() => Received("\"command\":1000") == 2 && app.loginStatus == LoginState.LOGGED_IN, 10));
-            Assert.True(ServerAccount(user.UserId).Online);
+            Assert.True(account.Online);
             Assert.Equal(1, Received("\"command\":6302"));
 
-            ServerAccount(user.UserId).BanCode = 93;
-            ServerAccount(user.UserId).Session.Close();
+            account.BanCode = 93;
+            account.Session.Close();
             Assert.True(session.RunUntil(() => loginError != null, 10));
             Assert.Equal((int)Error.Type.USER_BAN, loginError.errorCode);
             Assert.Equal(93, ban.banCode);
@@ -205,7 +191,7 @@ namespace GinRummy.Tests
             session.LoginAsGuest();
             UserModel user = session.Get<UserModel>();
             Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.LOBBY, 5));
-            Account account = ServerAccount(user.UserId);
+            Account account = session.ServerAccount();
 
             // Another device logs in to the same account.
             using (System.Net.Sockets.TcpClient other = new System.Net.Sockets.TcpClient("127.0.0.1", session.Server.SocketPort))
@@ -233,6 +219,7 @@ namespace GinRummy.Tests
             session.Get<LoginSuccessSignal>().AddListener((type, response) => login = response);
             intro.FacebookButtonPressed();
             Assert.True(session.RunUntil(() => login != null && GinCamera.GetTopScene() == SceneMeta.Type.LOBBY));
+            Account account = session.ServerAccount();
 
             SettingsView settings = session.AddView<SettingsView>(session.AddView<SettingsContextView>());
             // The scene's settings object carries its canvas and back-key handler.
@@ -248,7 +235,7 @@ namespace GinRummy.Tests
             Assert.Equal(SocketState.Closed, session.Get<INetworkService>().connectionState);
             Assert.False(FB.IsLoggedIn);
             Assert.Equal(SceneMeta.Type.INTRO, GinCamera.GetTopScene());
-            Assert.True(session.RunUntil(() => !ServerAccount(login.user.uid.ToString()).Online, 5));
+            Assert.True(session.RunUntil(() => !account.Online, 5));
         }
 
         [Fact]

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using GinRummy.GameServer;
 using net.fendenor.ginrummy;
@@ -12,29 +11,19 @@ namespace GinRummy.Tests
     /// Settings, push and deep links (jobs 37 to 39), each started as the player or the server
     /// starts it, after a guest login.
     /// </summary>
-    public class SettingsTests : IDisposable
+    public class SettingsTests : GameTest
     {
-        private readonly GameSession session = new GameSession(server => { server.World.BotJoinSeconds = 0.1; server.World.GameStartSeconds = 0.1; });
-
-        public void Dispose()
+        public SettingsTests()
         {
-            session.Dispose();
-        }
-
-        /// <summary>Logs in as a guest; returns the server stand-in's account of the player.</summary>
-        internal static Account LoginAsGuest(GameSession session)
-        {
-            session.LoginAsGuest();
-            lock (session.Server.World.Sync)
-            {
-                return session.Server.World.Find(session.Get<UserModel>().user.uid);
-            }
+            session.Server.World.BotJoinSeconds = 0.1;
+            session.Server.World.GameStartSeconds = 0.1;
         }
 
         [Fact]
         public void SettingsSwitchesSaveTheChoiceAndTheNotificationSwitchTellsPushAndServer()
         {
-            Account account = LoginAsGuest(session);
+            session.LoginAsGuest();
+            Account account = session.ServerAccount();
             SettingsModel settings = session.Get<SettingsModel>();
             SettingsContextView scene = session.AddView<SettingsContextView>();
             GameObject screen = new GameObject("SettingsView");
@@ -64,7 +53,8 @@ namespace GinRummy.Tests
             session.Start();
             // The player switched notifications off in an earlier version.
             session.Get<SettingsModel>().NotificationOn = false;
-            Account account = LoginAsGuest(session);
+            session.LoginAsGuest();
+            Account account = session.ServerAccount();
             Assert.True(session.RunUntil(() => { lock (session.Server.World.Sync) { return account.PushPlayerId != null && !account.PushNotifications; } }));
             Assert.Equal(OneSignal.StandInPlayerId, account.PushPlayerId);
             Assert.Equal(OneSignal.StandInPushToken, account.DeviceToken);
@@ -74,7 +64,7 @@ namespace GinRummy.Tests
         [Fact]
         public void APausedPlayerIsToldOfTheNewRoundByALocalNotification()
         {
-            LoginAsGuest(session);
+            session.LoginAsGuest();
             List<KeyValuePair<string, string>> shown = UnityNativePlugins.Notification.NotificationFacade.GetInstance().StandInShown;
             shown.Clear();
             session.Get<LobbyPlayNowRequestSignal>().Dispatch(1);
@@ -89,12 +79,11 @@ namespace GinRummy.Tests
         {
             GameScene.Hold();
             session.Start();
-            Camera.main.gameObject.AddComponent<BackButtonManager>();
             List<KeyValuePair<int, long>> shown = new List<KeyValuePair<int, long>>();
             session.Get<ShowCampaignNotificationSignal>().AddListener((status, chips) => shown.Add(new KeyValuePair<int, long>(status, chips)));
             // The player opened a notification while the app was closed.
             OneSignal.StandInOpenNotification(new Dictionary<string, object> { { "data", "campaign-token" } }, false);
-            LoginAsGuest(session);
+            session.LoginAsGuest();
             Assert.True(session.RunUntil(() => shown.Count == 1));
             Assert.Equal(new KeyValuePair<int, long>((int)CampaignNotificationView.ResultType.SUCCESS, HttpBackend.EventLinkChips), shown[0]);
             Assert.True(session.RunUntil(() => GameScene.Find<CampaignNotificationView>() != null, 2));

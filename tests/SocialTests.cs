@@ -1,5 +1,3 @@
-using System;
-using System.Linq;
 using GinRummy.GameServer;
 using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.leaderboard;
@@ -10,24 +8,8 @@ using Xunit;
 namespace GinRummy.Tests
 {
     /// <summary>J26 balance and level updates, J41 leaderboard.</summary>
-    public class SocialTests : IDisposable
+    public class SocialTests : GameTest
     {
-        private readonly GameSession session = new GameSession();
-
-        public void Dispose()
-        {
-            Time.timeScale = 1;
-            session.Dispose();
-        }
-
-        private Account Me()
-        {
-            lock (session.Server.World.Sync)
-            {
-                return session.Server.World.Accounts.Values.First(a => a.IsGuest);
-            }
-        }
-
         [Fact]
         public void ALevelUpPushUpdatesTheUserAndAnnouncesTheNewLevel()
         {
@@ -41,7 +23,7 @@ namespace GinRummy.Tests
             World world = session.Server.World;
             lock (world.Sync)
             {
-                Account me = Me();
+                Account me = session.ServerAccount();
                 while (me.Level < 5)
                 {
                     me.AddExperience((int)me.ExpForNextLevel());
@@ -51,7 +33,7 @@ namespace GinRummy.Tests
             }
             Assert.True(session.RunUntil(() => reached == 5, 5));
             Assert.Equal(5, users.user.level);
-            Assert.Equal(Me().Chips, users.user.chips);
+            Assert.Equal(session.ServerAccount().Chips, users.user.chips);
             Assert.Equal(4, users.completedLevel);
         }
 
@@ -65,7 +47,7 @@ namespace GinRummy.Tests
             // content that is not written here).
             leaderboard.FetchLeaderboard(r => shown = r);
             Assert.True(session.RunUntil(() => shown != null, 5));
-            Assert.Contains(shown.top25.user_list, u => u.uid == Me().Uid);
+            Assert.Contains(shown.top25.user_list, u => u.uid == session.ServerAccount().Uid);
 
             // A richer player joins; within the cache window the same answer comes back.
             using (OtherPlayer rich = new OtherPlayer(session, "Rich"))

@@ -1,4 +1,3 @@
-using System;
 using net.fendenor.gaminglib.encryption;
 using net.fendenor.gaminglib.network;
 using net.fendenor.ginrummy;
@@ -12,14 +11,12 @@ namespace GinRummy.Tests
     /// Boots GinRummyRoot as the player does, against the server stand-in started in-process on
     /// free ports, and checks what start-up sets up.
     /// </summary>
-    public class StartUpTests : IDisposable
+    public class StartUpTests : GameTest
     {
-        // Every build is below the minimum, so the ad network answer asks for the update ad.
-        private readonly GameSession session = new GameSession(server => server.World.MinimumBuildNumber = int.MaxValue);
-
-        public void Dispose()
+        public StartUpTests()
         {
-            session.Dispose();
+            // Every build is below the minimum, so the ad network answer asks for the update ad.
+            session.Server.World.MinimumBuildNumber = int.MaxValue;
         }
 
         [Fact]

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
 using GinRummy.GameServer;
 using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.signals;
@@ -13,19 +11,12 @@ namespace GinRummy.Tests
     /// Feedback and the server's log request, rating the app and the cheat panel (jobs 42, 43
     /// and 45), after a guest login.
     /// </summary>
-    public class SupportTests : IDisposable
+    public class SupportTests : GameTest
     {
-        private readonly GameSession session = new GameSession();
-
-        public void Dispose()
-        {
-            session.Dispose();
-        }
-
         [Fact]
         public void FeedbackIsPostedAndTheServersLogRequestUploadsTheLogsUnderTheSameGroup()
         {
-            SettingsTests.LoginAsGuest(session);
+            session.LoginAsGuest();
             FeedbackView view = session.AddView<FeedbackView>();
             session.RunFor(0.1);
             // The help screen hands its screenshot to the form.
@@ -52,7 +43,8 @@ namespace GinRummy.Tests
         [Fact]
         public void TheCheatPanelStaysShutInThisProductionBuildWhileTheCheatRequestReachesTheServer()
         {
-            Account account = SettingsTests.LoginAsGuest(session);
+            session.LoginAsGuest();
+            Account account = session.ServerAccount();
             CheatPanel panel = session.AddView<CheatPanel>();
             panel.RefreshChestsPressed();
             panel.SwitchServerType();

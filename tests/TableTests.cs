@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using GinRummy.GameServer;
 using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.director;
 using net.fendenor.ginrummy.game;
@@ -44,7 +43,6 @@ namespace GinRummy.Tests
         {
             Hold();
             session.Start();
-            Camera.main.gameObject.AddComponent<BackButtonManager>();
             session.Injector.Unbind<IUserInput>();
             session.Injector.Bind<IUserInput>().To<MockUserInput>().ToSingleton().CrossContext();
             session.LoginAsGuest();
@@ -249,19 +247,14 @@ namespace GinRummy.Tests
     /// The table's jobs as the player runs them, from the lobby to the end of the game, against
     /// the server stand-in's table and its opponent.
     /// </summary>
-    public class TableTests : IDisposable
+    public class TableTests : GameTest
     {
-        private readonly GameSession session = new GameSession(server =>
+        public TableTests()
         {
-            server.World.BotJoinSeconds = 0.2;
-            server.World.GameStartSeconds = 0.2;
-            server.World.BotThinkSeconds = 0.2;
-            server.World.NextRoundSeconds = 0.5;
-        });
-
-        public void Dispose()
-        {
-            session.Dispose();
+            session.Server.World.BotJoinSeconds = 0.2;
+            session.Server.World.GameStartSeconds = 0.2;
+            session.Server.World.BotThinkSeconds = 0.2;
+            session.Server.World.NextRoundSeconds = 0.5;
         }
 
         private LobbyScreenView EnterLobby()

@@ -1,31 +1,14 @@
-using System;
 using GinRummy.GameServer;
 using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.director;
 using net.fendenor.ginrummy.tournament;
-using UnityEngine;
 using Xunit;
 
 namespace GinRummy.Tests
 {
     /// <summary>The tournament: joined from the lobby, played from its own scene.</summary>
-    public class TournamentTests : IDisposable
+    public class TournamentTests : GameTest
     {
-        private readonly GameSession session = new GameSession();
-
-        public void Dispose()
-        {
-            session.Dispose();
-        }
-
-        private Account ServerAccount()
-        {
-            lock (session.Server.World.Sync)
-            {
-                return session.Server.World.Find(session.Get<UserModel>().UserId);
-            }
-        }
-
         /// <summary>
         /// Plays the transition scene's part: once a change through it towards the target has
         /// begun, the scene's AnimatedSceneTransition is there to carry it on. Scenes are empty
@@ -75,15 +58,15 @@ namespace GinRummy.Tests
             Assert.Equal(TournamentState.IsNotStarted, tournament.State);
 
             // The play button first pays the entry, then looks for an opponent.
-            long chips = ServerAccount().Chips;
+            long chips = session.ServerAccount().Chips;
             view.OnPlayButtonPressed();
             Assert.True(session.RunUntil(() => tournament.State == TournamentState.Active, 5));
-            Assert.Equal(chips - World.TournamentEntryChips, ServerAccount().Chips);
+            Assert.Equal(chips - World.TournamentEntryChips, session.ServerAccount().Chips);
             // The start animation needs the scene's prize art, which is not here; the play button
             // it brings up runs this.
             view.GetComponent<TournamentSceneMediator>().SendPlayRequest();
-            Assert.True(session.RunUntil(() => ServerAccount().Table != null, 5));
-            Assert.True(ServerAccount().Table.IsTournament);
+            Assert.True(session.RunUntil(() => session.ServerAccount().Table != null, 5));
+            Assert.True(session.ServerAccount().Table.IsTournament);
             Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.PRIVATE_GAME, 10));
         }
     }

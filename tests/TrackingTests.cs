@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -11,19 +10,13 @@ namespace GinRummy.Tests
     /// Tracking (job 44): what the batched track service queues from start-up to sign-in reaches
     /// the tracking endpoint under the signed-in player's token.
     /// </summary>
-    public class TrackingTests : IDisposable
+    public class TrackingTests : GameTest
     {
-        private readonly GameSession session = new GameSession();
-
-        public void Dispose()
-        {
-            session.Dispose();
-        }
-
         [Fact]
         public void TheCallsQueuedSinceStartUpAreSentOnceThePlayerSignsIn()
         {
-            Account account = SettingsTests.LoginAsGuest(session);
+            session.LoginAsGuest();
+            Account account = session.ServerAccount();
             Assert.True(session.RunUntil(() => { lock (session.Server.World.Sync) { return account.Tracked.Count > 0; } }));
             List<string> sent;
             lock (session.Server.World.Sync)
