@@ -25,11 +25,26 @@ namespace GinRummy.Tests
     public class NetworkServiceTests : IDisposable
     {
         private readonly TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+        private readonly string dataDirectory = Path.Combine(Path.GetTempPath(), "ginrummy-test-" + Guid.NewGuid().ToString("N"));
+
+        public NetworkServiceTests()
+        {
+            // The start-up's web calls go to a closed port on this machine, its files to a folder
+            // of the test's own.
+            Environment.SetEnvironmentVariable("GINRUMMY_WEB_ADDRESS", "http://127.0.0.1:9");
+            Environment.SetEnvironmentVariable("GINRUMMY_DATA_DIR", dataDirectory);
+        }
 
         public void Dispose()
         {
             server.Stop();
             StandInPlayerLoop.Reset();
+            Environment.SetEnvironmentVariable("GINRUMMY_WEB_ADDRESS", null);
+            Environment.SetEnvironmentVariable("GINRUMMY_DATA_DIR", null);
+            if (Directory.Exists(dataDirectory))
+            {
+                Directory.Delete(dataDirectory, true);
+            }
         }
 
         [Fact]
