@@ -49,21 +49,6 @@ namespace GinRummy.Tests
 
         public long Uid { get { return Account.Uid; } }
 
-        /// <summary>Guest login, then the player's "no" to the account-linking popup that it
-        /// presents (it would hold back every later popup).</summary>
-        public static LoginResponse LogIn(GameSession session)
-        {
-            LoginResponse login = session.LoginAsGuest();
-            IPopupManager popups = session.Get<IPopupManager>();
-            PlatformLoginConfirmPopup linking = null;
-            if (session.RunUntil(() => (linking = popups.GetActivePopup<PlatformLoginConfirmPopup>()) != null, 3))
-            {
-                linking.OnCancelPressed();
-                session.RunUntil(() => popups.ActivePopupCount == 0, 3);
-            }
-            return login;
-        }
-
         private string Receive()
         {
             try
@@ -172,7 +157,7 @@ namespace GinRummy.Tests
         [Fact]
         public void ProfileTapShowsThePlayersPopupAndItsAddButtonMakesAFriendOnceTheyAccept()
         {
-            LoginResponse login = OtherPlayer.LogIn(session);
+            LoginResponse login = session.LoginAsGuest();
             using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
             {
                 UserProfilePopup popup = OpenProfile(ann.Uid);
@@ -195,7 +180,7 @@ namespace GinRummy.Tests
         [Fact]
         public void FriendsTabListsTheFriendsFollowsTheirStatusAndTheProfileRemovesOne()
         {
-            OtherPlayer.LogIn(session);
+            session.LoginAsGuest();
             using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
             {
                 ann.BecomeFriends();
@@ -221,7 +206,7 @@ namespace GinRummy.Tests
         [Fact]
         public void IncomingFriendshipIsOfferedWhenAllowedAndDeclinedAtOnceWhenTurnedOff()
         {
-            OtherPlayer.LogIn(session);
+            session.LoginAsGuest();
             using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
             using (OtherPlayer bob = new OtherPlayer(session, "Bob"))
             {
@@ -250,7 +235,7 @@ namespace GinRummy.Tests
         [Fact]
         public void ProfilePopupShowsTheGinKnockRatioOnlyPastTenRoundWins()
         {
-            OtherPlayer.LogIn(session);
+            session.LoginAsGuest();
             using (OtherPlayer ginner = new OtherPlayer(session, "Ginner"))
             using (OtherPlayer knocker = new OtherPlayer(session, "Knocker"))
             using (OtherPlayer rookie = new OtherPlayer(session, "Rookie"))
@@ -282,7 +267,7 @@ namespace GinRummy.Tests
         [Fact]
         public void OwnProfileCrownAndFlagTogglesReachTheServer()
         {
-            LoginResponse login = OtherPlayer.LogIn(session);
+            LoginResponse login = session.LoginAsGuest();
             Account me = session.ServerAccount();
             lock (session.Server.World.Sync)
             {
@@ -302,7 +287,7 @@ namespace GinRummy.Tests
         [Fact]
         public void AnInvitationIsQueuedAndJoiningTheFriendsTableSeatsThePlayer()
         {
-            LoginResponse login = OtherPlayer.LogIn(session);
+            LoginResponse login = session.LoginAsGuest();
             using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
             {
                 ann.OpenTable(100);
@@ -324,7 +309,7 @@ namespace GinRummy.Tests
         [Fact]
         public void InvitationsAreFilteredBySettingsChipsAndFriendship()
         {
-            LoginResponse login = OtherPlayer.LogIn(session);
+            LoginResponse login = session.LoginAsGuest();
             using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
             using (OtherPlayer rich = new OtherPlayer(session, "Rich"))
             {
@@ -353,7 +338,7 @@ namespace GinRummy.Tests
         [Fact]
         public void JoiningAFriendWhoIsAtNoTableTellsThePlayerTheyMissedIt()
         {
-            OtherPlayer.LogIn(session);
+            session.LoginAsGuest();
             using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
             {
                 LobbyScreenView lobby = ShowLobby(session);

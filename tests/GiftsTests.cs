@@ -45,16 +45,11 @@ namespace GinRummy.Tests
             go.SetActive(false);
             go.transform.SetParent(scene.transform, false);
             GiftView panel = go.AddComponent<GiftView>();
-            Set(panel, "tabs", Enumerable.Range(0, 4).Select(i => new GameObject("Tab").AddComponent<Image>()).ToArray());
-            Set(panel, "newGiftBadges", Enumerable.Range(0, 3).Select(i => new GameObject("Badge")).ToArray());
+            SetField(panel, "tabs", Enumerable.Range(0, 4).Select(i => new GameObject("Tab").AddComponent<Image>()).ToArray());
+            SetField(panel, "newGiftBadges", Enumerable.Range(0, 3).Select(i => new GameObject("Badge")).ToArray());
             go.SetActive(true);
             session.RunFor(0.1);
             return panel;
-        }
-
-        private static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
 
         /// <summary>The gift that a seat of the table shows (0: none).</summary>
@@ -73,7 +68,7 @@ namespace GinRummy.Tests
         [Fact]
         public void AGiftPickedFromThePanelReachesTheOpponentsSeatAndOneReceivedShowsAtThePlayers()
         {
-            OtherPlayer.LogIn(session);
+            session.LoginAsGuest();
             using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
             {
                 GameContextView scene = SitWith(ann);
@@ -107,7 +102,7 @@ namespace GinRummy.Tests
         [Fact]
         public void TheOwnSeatsGiftIsRemovedOnRequestAndGiftsThePlayerDoesNotHoldAreNotSent()
         {
-            OtherPlayer.LogIn(session);
+            session.LoginAsGuest();
             using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
             {
                 GameContextView scene = SitWith(ann);

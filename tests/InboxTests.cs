@@ -13,7 +13,7 @@ namespace GinRummy.Tests
         [Fact]
         public void AFriendsMessageOpensAThreadAndTheFooterSendsTheReply()
         {
-            OtherPlayer.LogIn(session);
+            session.LoginAsGuest();
             using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
             {
                 ann.BecomeFriends();

@@ -2,9 +2,8 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 using System.Threading.Tasks;
-using net.fendenor.gaminglib.encryption;
+using GinRummy.GameServer;
 using net.fendenor.gaminglib.network;
 using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.signals;
@@ -20,7 +19,7 @@ namespace GinRummy.Tests
 {
     /// <summary>
     /// The network service that the root context binds, against a loopback socket of the test's
-    /// own that speaks the client's framing and cipher.
+    /// own that speaks the client's framing and cipher (the server stand-in's FrameCipher).
     /// </summary>
     public class NetworkServiceTests : IDisposable
     {
@@ -52,16 +51,16 @@ namespace GinRummy.Tests
         {
             IInjectionBinder binder = ((GinRummyContext)Game.Start().context).injectionBinder;
             INetworkService network = binder.GetInstance<INetworkService>();
-            IEncryption cipher = binder.GetInstance<IEncryption>();
             JoinRoomResponse answer = null;
             binder.GetInstance<JoinRoomResponseSignal>().AddListener(response => answer = response);
 
             server.Start();
             Task<string> served = Task.Run(() =>
             {
+                FrameCipher cipher = new FrameCipher(ServerSettings.ClientEncryptionKey);
                 NetworkStream stream = server.AcceptTcpClient().GetStream();
-                string request = Encoding.UTF8.GetString(cipher.Decrypt(ReadFrame(stream)));
-                WriteFrame(stream, cipher.Encrypt(Encoding.UTF8.GetBytes("{\"command\":1001,\"error_code\":0,\"roomId\":7}")));
+                string request = cipher.ReadFrame(stream);
+                cipher.WriteFrame(stream, "{\"command\":1001,\"error_code\":0,\"roomId\":7}");
                 return request;
             });
             network.Connect("127.0.0.1", ((IPEndPoint)server.LocalEndpoint).Port, binder.GetInstance<AppModel>().ping, 5000);
@@ -74,33 +73,6 @@ namespace GinRummy.Tests
             Assert.Contains("\"room\":7", sent);
             Assert.NotNull(answer);
             Assert.Equal(7, answer.roomId);
-        }
-
-        private static byte[] ReadFrame(Stream stream)
-        {
-            byte[] header = ReadExactly(stream, 4);
-            return ReadExactly(stream, (header[0] << 24) | (header[1] << 16) | (header[2] << 8) | header[3]);
-        }
-
-        private static byte[] ReadExactly(Stream stream, int length)
-        {
-            byte[] buffer = new byte[length];
-            for (int read = 0; read < length;)
-            {
-                int n = stream.Read(buffer, read, length - read);
-                if (n <= 0)
-                {
-                    throw new EndOfStreamException();
-                }
-                read += n;
-            }
-            return buffer;
-        }
-
-        private static void WriteFrame(Stream stream, byte[] body)
-        {
-            stream.Write(new[] { (byte)(body.Length >> 24), (byte)(body.Length >> 16), (byte)(body.Length >> 8), (byte)body.Length }, 0, 4);
-            stream.Write(body, 0, body.Length);
         }
     }
 }

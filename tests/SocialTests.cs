@@ -13,7 +13,7 @@ namespace GinRummy.Tests
         [Fact]
         public void ALevelUpPushUpdatesTheUserAndAnnouncesTheNewLevel()
         {
-            OtherPlayer.LogIn(session);
+            session.LoginAsGuest();
             UserModel users = session.Get<UserModel>();
             Assert.False(users.features.private_table.active);
             int reached = 0;
@@ -40,7 +40,7 @@ namespace GinRummy.Tests
         [Fact]
         public void TheLeaderboardIsFetchedOnceAHundredSecondsAndAfreshAfterALogin()
         {
-            OtherPlayer.LogIn(session);
+            session.LoginAsGuest();
             ILeaderboardService leaderboard = session.Get<ILeaderboardService>();
             LeaderboardResponse shown = null;
             // The lobby's leaderboard button asks through the service (its panel's tabs are scene

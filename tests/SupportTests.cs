@@ -8,8 +8,8 @@ using Xunit;
 namespace GinRummy.Tests
 {
     /// <summary>
-    /// Feedback and the server's log request, rating the app and the cheat panel (jobs 42, 43
-    /// and 45), after a guest login.
+    /// Feedback and the server's log request and the cheat panel (jobs 42 and 45), after a guest
+    /// login.
     /// </summary>
     public class SupportTests : GameTest
     {

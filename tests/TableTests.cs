@@ -244,7 +244,7 @@ namespace GinRummy.Tests
     }
 
     /// <summary>
-    /// The table's jobs as the player runs them, from the lobby to the end of the game, against
+    /// The table's jobs as the player runs them, from the lobby to a turn, against
     /// the server stand-in's table and its opponent.
     /// </summary>
     public class TableTests : GameTest

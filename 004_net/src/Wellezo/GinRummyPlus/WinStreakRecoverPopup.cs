@@ -36,11 +36,6 @@ namespace Wellezo.GinRummyPlus
             WinStreakRecoverRequestSignal.Dispatch();
         }
 
-        public void OnCloseButtonPressed()
-        {
-            Dismiss();
-        }
-
         private void OnRecoverResult(int errorCode)
         {
             switch (errorCode)

@@ -194,7 +194,7 @@ namespace net.fendenor.ginrummy
             developerPayload.productId = proxyProduct.Identifier;
             developerPayload.campaignName = Campaign.Type.not_enough_coins_for_next_bet.ToString();
             startPurchaseProductSignal.Dispatch(developerPayload);
-            LoadingWidget.Add(buyButton.gameObject, new Vector2(50, 50), 30f, new GameObject[] { buttonText.gameObject });
+            LoadingWidget.Add(buyButton.gameObject, new Vector2(50, 50), 30f, buttonText.gameObject);
             SendOfferEvent("click");
         }
 

@@ -143,7 +143,7 @@ namespace net.fendenor.ginrummy
         {
             // Puts a 50x50 loading widget on the buy button, passing 30f and the button text.
             // StopTimeout removes it.
-            LoadingWidget.Add(buyButton.gameObject, new Vector2(50, 50), 30f, new GameObject[] { buyButtonText.gameObject });
+            LoadingWidget.Add(buyButton.gameObject, new Vector2(50, 50), 30f, buyButtonText.gameObject);
         }
 
         private void StopTimeout()

@@ -1,5 +1,6 @@
 using System;
 using net.fendenor.gaminglib.facebook;
+using net.fendenor.gaminglib.util;
 
 namespace net.fendenor.ginrummy
 {
@@ -60,7 +61,7 @@ namespace net.fendenor.ginrummy
 			{
 				return 4;
 			}
-			DateTime lastSeen = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(last_seen);
+			DateTime lastSeen = CommonUtil.GetDateTimeFromUnixTimestamp(last_seen / 1000.0);
 			double days = (DateTime.UtcNow - lastSeen).TotalDays;
 			if (days <= 1)
 			{

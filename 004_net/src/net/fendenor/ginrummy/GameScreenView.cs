@@ -300,7 +300,7 @@ namespace net.fendenor.ginrummy
                 // other case the profile is redrawn without animation.
                 if (mediator.retainedCoinAnimation == null || !sceneType.IsMeld())
                 {
-                    hud.profileView.UpdateProfile(0, true);
+                    hud.profileView.UpdateProfile(0);
                 }
                 else
                 {

@@ -1,6 +1,5 @@
 using System.Collections;
 using DG.Tweening;
-using net.fendenor.gaminglib.util;
 using net.fendenor.ginrummy.signals;
 using Wellezo.GinRummyPlus.Analytics;
 using strange.extensions.mediation.impl;

@@ -215,7 +215,7 @@ namespace net.fendenor.ginrummy
         {
             // Waits for the opening scale so the list does not fill while the panel is still
             // growing.
-            if (DOTween.IsTweening(container))
+            if (container.IsTweening())
             {
                 yield return new WaitForSeconds(scaleDuration);
             }
@@ -228,7 +228,7 @@ namespace net.fendenor.ginrummy
         
         private IEnumerator SaveAfterPanelClosed(string userIDs)
         {
-            if (DOTween.IsTweening(container))
+            if (container.IsTweening())
             {
                 yield return new WaitForSeconds(scaleDuration);
             }

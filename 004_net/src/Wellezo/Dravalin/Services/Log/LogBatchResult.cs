@@ -7,12 +7,5 @@ namespace Wellezo.Dravalin.Services.Log
     /// </summary>
     public class LogBatchResult : Result
     {
-        public LogBatchResult()
-        {
-        }
-
-        public LogBatchResult(ErrorInfo error) : base(error)
-        {
-        }
     }
 }

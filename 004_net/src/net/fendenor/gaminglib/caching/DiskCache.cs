@@ -1,6 +1,5 @@
 using System.IO;
-using System.Security.Cryptography;
-using System.Text;
+using net.fendenor.gaminglib.util;
 using UnityEngine;
 
 namespace net.fendenor.gaminglib.caching {
@@ -53,14 +52,7 @@ namespace net.fendenor.gaminglib.caching {
         }
 
         private string PathOf(string key) {
-            using (var md5 = MD5.Create()) {
-                byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(key));
-                var name = new StringBuilder();
-                foreach (byte b in hash) {
-                    name.Append(b.ToString("x2"));
-                }
-                return Path.Combine(folder, name.ToString());
-            }
+            return Path.Combine(folder, CommonUtil.GetMD5FromString(key));
         }
     }
 }

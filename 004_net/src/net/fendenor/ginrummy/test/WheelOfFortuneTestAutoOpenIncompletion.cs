@@ -8,6 +8,7 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
+using UnityEngine.TestTools;
 using UnityEngine.UI;
 using UnityEngine.Networking;
 using UnityEngine.UI.Extensions;

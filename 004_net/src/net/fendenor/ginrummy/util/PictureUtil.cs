@@ -4,7 +4,6 @@ using strange.extensions.injector;
 using UnityEngine.UI;
 using net.fendenor.gaminglib.image;
 using net.fendenor.gaminglib.util;
-using ImageUtil = net.fendenor.gaminglib.image.ImageUtil;
 using net.fendenor.gaminglib.logger;
 namespace net.fendenor.ginrummy.util {
     /// <summary>

@@ -1,6 +1,5 @@
 using net.fendenor.gaminglib.image;
 using net.fendenor.gaminglib.util;
-using ImageUtil = net.fendenor.gaminglib.image.ImageUtil;
 
 using UnityEngine;
 using UnityEngine.UI;

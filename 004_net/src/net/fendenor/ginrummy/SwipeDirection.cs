@@ -1,8 +1,0 @@
-namespace net.fendenor.ginrummy
-{
-    public enum SwipeDirection
-    {
-        left,
-        right
-    }
-}
