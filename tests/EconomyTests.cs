@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using BillingUnityLibraries;
 using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.billing;
@@ -41,8 +40,8 @@ namespace GinRummy.Tests
             BuyCoinsView view = screen.AddComponent<BuyCoinsView>();
             Classic template = session.AddView<Classic>(view);
             ClassicItem item = session.AddView<ClassicItem>(template);
-            typeof(Classic).GetField("coinItems", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(template, new List<ClassicItem> { item });
-            typeof(BuyCoinsView).GetField("buyCoinsTemplateGameObjects", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(view, new[] { template.gameObject });
+            GameSession.SetField(template, "coinItems", new List<ClassicItem> { item });
+            GameSession.SetField(view, "buyCoinsTemplateGameObjects", new[] { template.gameObject });
             screen.SetActive(true);
             session.RunFor(0.2);
             return item;

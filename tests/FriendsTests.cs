@@ -5,6 +5,7 @@ using System.Text.Json.Nodes;
 using System.Threading;
 using GinRummy.GameServer;
 using net.fendenor.ginrummy;
+using net.fendenor.ginrummy.director;
 using net.fendenor.ginrummy.signals;
 using Xunit;
 
@@ -310,6 +311,7 @@ namespace GinRummy.Tests
         public void InvitationsAreFilteredBySettingsChipsAndFriendship()
         {
             LoginResponse login = session.LoginAsGuest();
+            Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.LOBBY, 5));
             using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
             using (OtherPlayer rich = new OtherPlayer(session, "Rich"))
             {

@@ -156,6 +156,30 @@ namespace GinRummy.Tests
             MoPubAndroid.StandInReset();
         }
 
+        /// <summary>A private field of the target or of a base class (what a scene would set).</summary>
+        private static FieldInfo Field(object target, string field)
+        {
+            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (info != null)
+                {
+                    return info;
+                }
+            }
+            throw new MissingFieldException(field);
+        }
+
+        public static object GetField(object target, string field)
+        {
+            return Field(target, field).GetValue(target);
+        }
+
+        public static void SetField(object target, string field, object value)
+        {
+            Field(target, field).SetValue(target, value);
+        }
+
         private static void SetStatic(Type type, string field, object value)
         {
             type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using GinRummy.GameServer;
 using net.fendenor.ginrummy;
@@ -45,8 +44,8 @@ namespace GinRummy.Tests
             go.SetActive(false);
             go.transform.SetParent(scene.transform, false);
             GiftView panel = go.AddComponent<GiftView>();
-            SetField(panel, "tabs", Enumerable.Range(0, 4).Select(i => new GameObject("Tab").AddComponent<Image>()).ToArray());
-            SetField(panel, "newGiftBadges", Enumerable.Range(0, 3).Select(i => new GameObject("Badge")).ToArray());
+            GameSession.SetField(panel, "tabs", Enumerable.Range(0, 4).Select(i => new GameObject("Tab").AddComponent<Image>()).ToArray());
+            GameSession.SetField(panel, "newGiftBadges", Enumerable.Range(0, 3).Select(i => new GameObject("Badge")).ToArray());
             go.SetActive(true);
             session.RunFor(0.1);
             return panel;
@@ -55,8 +54,7 @@ namespace GinRummy.Tests
         /// <summary>The gift that a seat of the table shows (0: none).</summary>
         private static int SeatGift(GiftView panel, string seat)
         {
-            object player = panel.GetType().GetField(seat, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
-            return (int)player.GetType().GetField("currentGiftId", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(player);
+            return (int)GameSession.GetField(GameSession.GetField(panel, seat), "currentGiftId");
         }
 
         /// <summary>A cell of the panel's list, as it shows them: most held first.</summary>
@@ -165,43 +163,20 @@ namespace GinRummy.Tests
             GameObject row = new GameObject("CollectCoinsItem");
             row.SetActive(false);
             row.transform.SetParent(tab.transform, false);
-            SetField(tab, "prefab", row.AddComponent<CollectCoinsItem>());
+            GameSession.SetField(tab, "prefab", row.AddComponent<CollectCoinsItem>());
             inbox.AddComponent<TabController>();
             InboxView view = inbox.AddComponent<InboxView>();
-            UnityEngine.Object.DestroyImmediate(((Component)GetField(view, "collectCoinsTabView")).gameObject);
-            SetField(view, "collectCoinsTabView", tab);
-            SetField(tab, "type", TabView.TabType.COLLECT_COINS);
-            SetField(GetField(view, "messageTabView"), "type", TabView.TabType.MESSAGE);
+            UnityEngine.Object.DestroyImmediate(((Component)GameSession.GetField(view, "collectCoinsTabView")).gameObject);
+            GameSession.SetField(view, "collectCoinsTabView", tab);
+            GameSession.SetField(tab, "type", TabView.TabType.COLLECT_COINS);
+            GameSession.SetField(GameSession.GetField(view, "messageTabView"), "type", TabView.TabType.MESSAGE);
             // The tab's empty-list notice names the scene's one inbox view (a blank copy of it,
             // three levels down, would hold a coins tab with no list).
-            object notice = GetField(tab, "notification");
-            UnityEngine.Object.DestroyImmediate(((Component)GetField(notice, "inbox")).gameObject);
-            SetField(notice, "inbox", view);
+            object notice = GameSession.GetField(tab, "notification");
+            UnityEngine.Object.DestroyImmediate(((Component)GameSession.GetField(notice, "inbox")).gameObject);
+            GameSession.SetField(notice, "inbox", view);
             root.SetActive(true);
             return tab;
-        }
-
-        private static FieldInfo Field(object target, string field)
-        {
-            for (Type type = target.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                if (info != null)
-                {
-                    return info;
-                }
-            }
-            throw new MissingFieldException(field);
-        }
-
-        private static object GetField(object target, string field)
-        {
-            return Field(target, field).GetValue(target);
-        }
-
-        private static void SetField(object target, string field, object value)
-        {
-            Field(target, field).SetValue(target, value);
         }
 
         [Fact]

@@ -322,7 +322,7 @@ namespace GinRummy.Tests
         {
             Assert.True(session.RunUntil(() => session.Get<UserModel>().lockedFeatures != null, 10));
             UnlockFeatureButton[] buttons = { session.AddView<UnlockFeatureButton>(view), session.AddView<UnlockFeatureButton>(view) };
-            typeof(AutoSortUnlockView).GetField("buttons", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(view, buttons);
+            GameSession.SetField(view, "buttons", buttons);
             view.gameObject.SetActive(false);
             view.gameObject.SetActive(true);
             return buttons;
@@ -378,8 +378,8 @@ namespace GinRummy.Tests
             EnterLobby();
             DeadwoodPanel panel = GameScene.Find<DeadwoodPanel>();
             // The countdown that the scene's timer text carries.
-            TextMeshProUGUI timer = (TextMeshProUGUI)typeof(DeadwoodPanel).GetField("timerText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
-            typeof(DeadwoodPanel).GetField("countdown", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(panel, timer.gameObject.AddComponent<Countdown>());
+            TextMeshProUGUI timer = (TextMeshProUGUI)GameSession.GetField(panel, "timerText");
+            GameSession.SetField(panel, "countdown", timer.gameObject.AddComponent<Countdown>());
             UserModel user = session.Get<UserModel>();
             Assert.True(session.RunUntil(() => user.features != null && user.features.auto_card_sort.trigger, 5));
             bool unlocked = false;
@@ -387,7 +387,7 @@ namespace GinRummy.Tests
             // The table's tutorial offers the trial (after a lost game, as HowToPlayManager
             // decides); the player taps the locked switch.
             session.Get<DisplayAutoSortTutorialSignal>().Dispatch("TRY NOW!");
-            SwitchSlider locked = (SwitchSlider)typeof(DeadwoodPanel).GetField("autoSortSwitch", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
+            SwitchSlider locked = (SwitchSlider)GameSession.GetField(panel, "autoSortSwitch");
 
             locked.OnPointerClick();
 
@@ -424,7 +424,7 @@ namespace GinRummy.Tests
 
             // The button that the view finds among its children in the scene.
             TimeBonusView view = GameScene.Find<GameScreenHUD>().timeBonusView;
-            typeof(TimeBonusView).GetField("collectButton", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(view, session.AddView<Button>(view));
+            GameSession.SetField(view, "collectButton", session.AddView<Button>(view));
             GameScene.Find<GameScreenView>().TimeBonusButtonPressed();
 
             Assert.True(session.RunUntil(() => collected != null, 5));

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using GinRummy.GameServer;
 using net.fendenor.ginrummy;
@@ -29,8 +28,7 @@ namespace GinRummy.Tests
         {
             LobbyScreenView lobby = GameScene.EnterLobby(session);
             WinStreakRecoverButton button = Resources.Load<GameObject>("WinStreakRecoverPopup").GetComponentInChildren<WinStreakRecoverButton>(true);
-            typeof(WinStreakRecoverButton).GetField("digits", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(button, Enumerable.Range(0, 10).Select(i => Sprite.Create(null, new Rect(), Vector2.zero)).ToArray());
+            GameSession.SetField(button, "digits", Enumerable.Range(0, 10).Select(i => Sprite.Create(null, new Rect(), Vector2.zero)).ToArray());
             IPopupManager popups = session.Get<IPopupManager>();
             Assert.True(session.RunUntil(() => session.Get<LobbyModel>().didCheckLobbyViews, 10));
             popups.CloseAllPopups();
@@ -157,7 +155,7 @@ namespace GinRummy.Tests
                 // Three rows of quests on each side of the wheel.
                 foreach (string side in new[] { "leftQuests", "rightQuests" })
                 {
-                    typeof(WheelOfFortuneQuests).GetField(side, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(quests,
+                    GameSession.SetField(quests, side,
                         Enumerable.Range(0, 3).Select(i => new GameObject(side).AddComponent<WheelOfFortuneQuest>()).ToArray());
                 }
                 wheel.AddComponent<WheelOfFortuneLights>();

@@ -139,11 +139,11 @@ namespace GinRummy.Tests
             game.hud.scorePopup.scoreLinePrefab.AddComponent<ScoreLine>();
             foreach (WinStreakMeter meter in root.GetComponentsInChildren<WinStreakMeter>(true))
             {
-                Set(meter, "digits", Enumerable.Range(0, 10).Select(i => Sprite.Create(null, new Rect(), Vector2.zero)).ToArray());
+                GameSession.SetField(meter, "digits", Enumerable.Range(0, 10).Select(i => Sprite.Create(null, new Rect(), Vector2.zero)).ToArray());
             }
             // The chat panel's emoticon art: a sprite each plain one, a prefab each animated one.
-            Set(game.chatPanelView, "normalEmotes", Enumerable.Range(0, 64).Select(i => Sprite.Create(null, new Rect(), Vector2.zero)).ToArray());
-            Set(game.chatPanelView, "animatedEmotes", Enumerable.Repeat(Resources.Load<GameObject>("AnimatedEmoticonScript"), 10).ToArray());
+            GameSession.SetField(game.chatPanelView, "normalEmotes", Enumerable.Range(0, 64).Select(i => Sprite.Create(null, new Rect(), Vector2.zero)).ToArray());
+            GameSession.SetField(game.chatPanelView, "animatedEmotes", Enumerable.Repeat(Resources.Load<GameObject>("AnimatedEmoticonScript"), 10).ToArray());
             // The shuffle, hidden until a shuffle shows it, and its clip, which ends in the
             // shuffle's end event.
             game.Shuffle.SetActive(false);
@@ -151,12 +151,12 @@ namespace GinRummy.Tests
             game.Shuffle.AddComponent<ShuffleClip>();
             // The inbox badge's count; the meld panel's group labels, and the labels' images
             // in the order of their names.
-            Set(game.hud.menuPopup.menuButtonCount, "countText", Child<TMPro.TextMeshProUGUI>(game.hud.menuPopup.menuButtonCount.gameObject));
+            GameSession.SetField(game.hud.menuPopup.menuButtonCount, "countText", Child<TMPro.TextMeshProUGUI>(game.hud.menuPopup.menuButtonCount.gameObject));
             meld.meldPanel.meldTexts = Enumerable.Range(0, 3).Select(i => Child<FeedbackText>(meld.meldPanel.gameObject)).ToList();
             foreach (FeedbackText text in root.GetComponentsInChildren<FeedbackText>(true))
             {
                 text.gameObject.AddComponent<UnityEngine.UI.Image>();
-                Set(text, "sprites", Enumerable.Range(0, 21).Select(i => Sprite.Create(null, new Rect(), Vector2.zero)).ToArray());
+                GameSession.SetField(text, "sprites", Enumerable.Range(0, 21).Select(i => Sprite.Create(null, new Rect(), Vector2.zero)).ToArray());
             }
             root.SetActive(true);
         }
@@ -210,11 +210,6 @@ namespace GinRummy.Tests
             {
                 UnityEngine.Object.DestroyImmediate(go);
             }
-        }
-
-        private static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
         }
 
         private static int Depth(Component component)
