@@ -22,7 +22,6 @@ namespace EnhancedUI.EnhancedScroller
 
     public class EnhancedScrollerCellView : MonoBehaviour
     {
-        public int cellIndex;
         public int dataIndex;
         public bool active;
 
@@ -132,7 +131,6 @@ namespace EnhancedUI.EnhancedScroller
             {
                 m_CellSizes.Add(m_Delegate.GetCellViewSize(this, i));
             }
-            Transform container = ScrollRect.content;
             for (int i = 0; i < count; i++)
             {
                 EnhancedScrollerCellView cellView = m_Delegate.GetCellView(this, i, i);
@@ -140,10 +138,8 @@ namespace EnhancedUI.EnhancedScroller
                 {
                     continue;
                 }
-                cellView.cellIndex = i;
                 cellView.dataIndex = i;
                 cellView.active = true;
-                cellView.transform.SetParent(container, false);
                 cellView.transform.SetAsLastSibling();
                 cellView.gameObject.SetActive(true);
                 m_ActiveCellViews.Add(cellView);
@@ -204,7 +200,7 @@ namespace EnhancedUI.EnhancedScroller
 
         public void JumpToDataIndex(int dataIndex, float tweenTime = 0f)
         {
-            float target = Mathf.Clamp(GetScrollPositionForDataIndex(dataIndex, CellViewPositionEnum.Before), 0f, ScrollSize);
+            float target = GetScrollPositionForDataIndex(dataIndex, CellViewPositionEnum.Before);
             if (tweenTime <= 0f)
             {
                 ScrollPosition = target;

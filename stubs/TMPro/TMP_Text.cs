@@ -19,7 +19,7 @@ namespace TMPro
 
     public abstract class TMP_Text : MaskableGraphic
     {
-        private static readonly Regex Placeholder = new Regex(@"\{(\d)(?::(\d))?\}");
+        private static readonly Regex Placeholder = new Regex(@"\{(\d)\}");
 
         [SerializeField]
         private string m_text = string.Empty;
@@ -70,17 +70,12 @@ namespace TMPro
             set { m_lineSpacing = value; }
         }
 
-        public void SetText(string text)
-        {
-            this.text = text;
-        }
-
         public void SetText(string text, float arg0)
         {
             SetText(text, arg0, 0f);
         }
 
-        // {n} takes argument n as a whole number, {n:d} with d decimals.
+        // {n} takes argument n as a whole number.
         public void SetText(string text, float arg0, float arg1)
         {
             float[] args = { arg0, arg1 };
@@ -91,8 +86,7 @@ namespace TMPro
                 {
                     return match.Value;
                 }
-                int decimals = match.Groups[2].Success ? match.Groups[2].Value[0] - '0' : 0;
-                return Math.Round(args[index], decimals, MidpointRounding.AwayFromZero).ToString("F" + decimals, CultureInfo.InvariantCulture);
+                return Math.Round(args[index], MidpointRounding.AwayFromZero).ToString("F0", CultureInfo.InvariantCulture);
             });
         }
     }

@@ -35,10 +35,6 @@ namespace UnityEngine.UI
         {
             get { return transform as RectTransform; }
         }
-
-        public virtual void SetNativeSize()
-        {
-        }
     }
 
     public abstract class MaskableGraphic : Graphic
@@ -88,7 +84,7 @@ namespace UnityEngine.UI
             get { return 1f; }
         }
 
-        public override void SetNativeSize()
+        public void SetNativeSize()
         {
             if (m_Sprite != null)
             {

@@ -50,7 +50,6 @@ namespace UnityEngine.UI
         [SerializeField]
         private ColorBlock m_Colors = new ColorBlock { normalColor = Color.white, disabledColor = Color.gray };
         private Graphic m_TargetGraphic;
-        private SelectionState m_State = SelectionState.Normal;
 
         public bool interactable
         {
@@ -62,8 +61,7 @@ namespace UnityEngine.UI
                     return;
                 }
                 m_Interactable = value;
-                m_State = value ? SelectionState.Normal : SelectionState.Disabled;
-                DoStateTransition(m_State, false);
+                DoStateTransition(value ? SelectionState.Normal : SelectionState.Disabled, false);
             }
         }
 
@@ -108,7 +106,6 @@ namespace UnityEngine.UI
 
         protected virtual void DoStateTransition(SelectionState state, bool instant)
         {
-            m_State = state;
         }
 
         public virtual void OnPointerDown(PointerEventData eventData)

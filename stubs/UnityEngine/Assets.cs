@@ -9,9 +9,7 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        RGB24,
-        RGBA32,
-        ARGB32
+        RGB24
     }
 
     public class Texture : Object
@@ -278,11 +276,6 @@ namespace UnityEngine
             return m_Floats.TryGetValue(Shader.PropertyToID(name), out value) ? value : 0f;
         }
 
-        public void SetColor(string name, Color value)
-        {
-            SetColor(Shader.PropertyToID(name), value);
-        }
-
         public void SetColor(int nameID, Color value)
         {
             m_Colors[nameID] = value;
@@ -321,11 +314,6 @@ namespace UnityEngine
             }
         }
 
-        public byte[] bytes
-        {
-            get { return m_Bytes; }
-        }
-
         public override string ToString()
         {
             return text;
@@ -334,11 +322,6 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            return (T)CreateInstance(typeof(T));
-        }
-
         public static ScriptableObject CreateInstance(Type type)
         {
             ScriptableObject instance = (ScriptableObject)EngineSerialization.NewInstance(type);

@@ -22,24 +22,16 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : PropertyAttribute
     {
-        public readonly string header;
-
         public HeaderAttribute(string header)
         {
-            this.header = header;
         }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class RangeAttribute : PropertyAttribute
     {
-        public readonly float min;
-        public readonly float max;
-
         public RangeAttribute(float min, float max)
         {
-            this.min = min;
-            this.max = max;
         }
     }
 
@@ -48,7 +40,6 @@ namespace UnityEngine
     {
         public readonly Type m_Type0;
         public readonly Type m_Type1;
-        public readonly Type m_Type2;
 
         public RequireComponent(Type requiredComponent)
         {
@@ -61,16 +52,9 @@ namespace UnityEngine
             m_Type1 = requiredComponent2;
         }
 
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-            m_Type2 = requiredComponent3;
-        }
-
         internal Type[] Types
         {
-            get { return new Type[] { m_Type0, m_Type1, m_Type2 }; }
+            get { return new Type[] { m_Type0, m_Type1 }; }
         }
     }
 
@@ -96,7 +80,5 @@ namespace UnityEngine
     public sealed class CreateAssetMenuAttribute : Attribute
     {
         public string menuName { get; set; }
-        public string fileName { get; set; }
-        public int order { get; set; }
     }
 }

@@ -62,16 +62,6 @@ namespace UnityEngine
             return m_GameObject.GetComponentInParent<T>();
         }
 
-        public void SendMessage(string methodName)
-        {
-            m_GameObject.SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            m_GameObject.SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             m_GameObject.SendMessage(methodName, value, options);
@@ -106,7 +96,6 @@ namespace UnityEngine
     {
         internal bool m_Awoken;
         internal bool m_Started;
-        internal bool m_StartQueued;
         internal bool m_OnEnableSent;
 
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -119,11 +108,6 @@ namespace UnityEngine
             StandInPlayerLoop.StopCoroutine(this, routine);
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            StandInPlayerLoop.StopCoroutine(routine);
-        }
-
         public void StopAllCoroutines()
         {
             StandInPlayerLoop.StopAllCoroutines(this);
@@ -131,22 +115,7 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time)
         {
-            StandInPlayerLoop.AddInvoke(this, methodName, time, -1f);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            StandInPlayerLoop.AddInvoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            StandInPlayerLoop.CancelInvoke(this, null);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            StandInPlayerLoop.CancelInvoke(this, methodName);
+            StandInPlayerLoop.AddInvoke(this, methodName, time);
         }
     }
 }

@@ -158,13 +158,11 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        public int shortNameHash { get; internal set; }
     }
 
     public sealed class Animator : Behaviour
     {
         private float m_Speed = 1f;
-        private readonly System.Collections.Generic.Dictionary<int, int> m_Integers = new System.Collections.Generic.Dictionary<int, int>();
 
         public float speed
         {
@@ -194,14 +192,8 @@ namespace UnityEngine
         {
         }
 
-        public void SetInteger(string name, int value)
-        {
-            SetInteger(StringToHash(name), value);
-        }
-
         public void SetInteger(int id, int value)
         {
-            m_Integers[id] = value;
         }
 
         public void Play(string stateName)
@@ -260,16 +252,6 @@ namespace UnityEngine
         public struct MinMaxCurve
         {
             public float constantMax { get; set; }
-
-            public MinMaxCurve(float constant) : this()
-            {
-                constantMax = constant;
-            }
-
-            public static implicit operator MinMaxCurve(float constant)
-            {
-                return new MinMaxCurve(constant);
-            }
         }
 
         // Holds its values in a shared box, as the engine's module is a view on the system.

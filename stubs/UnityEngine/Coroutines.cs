@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's yield instructions (WaitForSeconds, WaitForEndOfFrame,
-// WaitUntil, WaitWhile, CustomYieldInstruction), Coroutine and AsyncOperation. StandInPlayerLoop
-// resumes the coroutine that yields one of them when its wait is over.
-using System;
+// CustomYieldInstruction), Coroutine and AsyncOperation. StandInPlayerLoop resumes the coroutine
+// that yields one of them when its wait is over; a CustomYieldInstruction is an IEnumerator, so it
+// runs as a nested routine until keepWaiting turns false.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -41,36 +41,6 @@ namespace UnityEngine
 
         public virtual void Reset()
         {
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !m_Predicate(); }
-        }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return m_Predicate(); }
         }
     }
 

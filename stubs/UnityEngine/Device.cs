@@ -177,7 +177,7 @@ namespace UnityEngine
     {
         public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
         {
-            if ((object)cam == null || cam == null)
+            if (cam == null)
             {
                 return new Vector2(worldPoint.x, worldPoint.y);
             }

@@ -9,16 +9,8 @@ namespace UnityEngine.Serialization
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class FormerlySerializedAsAttribute : Attribute
     {
-        private readonly string m_OldName;
-
         public FormerlySerializedAsAttribute(string oldName)
         {
-            m_OldName = oldName;
-        }
-
-        public string oldName
-        {
-            get { return m_OldName; }
         }
     }
 }
@@ -35,13 +27,6 @@ namespace UnityEngine.Assertions
 {
     public static class Assert
     {
-        public static void IsTrue(bool condition)
-        {
-            if (!condition)
-            {
-                Debug.LogError("Assertion failed: value was False");
-            }
-        }
     }
 }
 

@@ -82,6 +82,32 @@ namespace UnityEngine
                 && type.Assembly != typeof(object).Assembly && type.IsDefined(typeof(SerializableAttribute), false);
         }
 
+        // What the engine gives a null string, array or list field: an empty one (null for other
+        // types).
+        public static object EmptyValue(Type type)
+        {
+            if (type == typeof(string))
+            {
+                return string.Empty;
+            }
+            if (type.IsArray)
+            {
+                return Array.CreateInstance(type.GetElementType(), 0);
+            }
+            if (IsList(type))
+            {
+                return Activator.CreateInstance(type);
+            }
+            return null;
+        }
+
+        // A type of the engine and UI stand-ins (namespaces UnityEngine* and TMPro).
+        public static bool IsEngineType(Type type)
+        {
+            string ns = type.Namespace ?? string.Empty;
+            return ns == "UnityEngine" || ns.StartsWith("UnityEngine.") || ns == "TMPro";
+        }
+
         public static object NewInstance(Type type)
         {
             try
@@ -148,17 +174,10 @@ namespace UnityEngine
 
         private static object Make(Type type, string name, GameObject owner, int classDepth)
         {
-            if (type == typeof(string))
+            object empty = EngineSerialization.EmptyValue(type);
+            if (empty != null)
             {
-                return string.Empty;
-            }
-            if (type.IsArray)
-            {
-                return Array.CreateInstance(type.GetElementType(), 0);
-            }
-            if (EngineSerialization.IsList(type))
-            {
-                return Activator.CreateInstance(type);
+                return empty;
             }
             if (typeof(Object).IsAssignableFrom(type))
             {
@@ -233,7 +252,7 @@ namespace UnityEngine
         private const int MaxClassDepth = 10;
         private static readonly object Skip = new object();
 
-        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
+        public static Object Instantiate(Object original, Transform parent, Vector3? position, Quaternion? rotation)
         {
             if ((object)original == null || original.m_Destroyed)
             {
@@ -253,7 +272,7 @@ namespace UnityEngine
                 return copy;
             }
 
-            Dictionary<object, object> map = new Dictionary<object, object>(ReferenceComparer.Instance);
+            Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
             GameObject cloneRoot = CloneTree(sourceRoot, null, map, pairs);
             cloneRoot.name = sourceRoot.name + "(Clone)";
@@ -263,7 +282,7 @@ namespace UnityEngine
             }
             if ((object)parent != null)
             {
-                cloneRoot.m_Transform.SetParent(parent, worldPositionStays);
+                cloneRoot.m_Transform.SetParent(parent, false);
             }
             if (position.HasValue)
             {
@@ -354,7 +373,7 @@ namespace UnityEngine
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
             {
-                if (!IsEngineType(t))
+                if (!EngineSerialization.IsEngineType(t))
                 {
                     foreach (FieldInfo field in t.GetFields(flags))
                     {
@@ -375,12 +394,6 @@ namespace UnityEngine
                     }
                 }
             }
-        }
-
-        private static bool IsEngineType(Type type)
-        {
-            string ns = type.Namespace ?? string.Empty;
-            return ns == "UnityEngine" || ns.StartsWith("UnityEngine.") || ns == "TMPro";
         }
 
         private static object CopyValue(object value, Dictionary<object, object> map, int depth)
@@ -440,21 +453,6 @@ namespace UnityEngine
                 return copy;
             }
             return Skip;
-        }
-
-        private sealed class ReferenceComparer : IEqualityComparer<object>
-        {
-            public static readonly ReferenceComparer Instance = new ReferenceComparer();
-
-            public new bool Equals(object x, object y)
-            {
-                return ReferenceEquals(x, y);
-            }
-
-            public int GetHashCode(object obj)
-            {
-                return RuntimeHelpers.GetHashCode(obj);
-            }
         }
     }
 }

@@ -25,14 +25,6 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type type in components)
-            {
-                AddComponent(type);
-            }
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -61,11 +53,6 @@ namespace UnityEngine
         {
             get { return m_Tag; }
             set { m_Tag = value; }
-        }
-
-        public SceneManagement.Scene scene
-        {
-            get { return new SceneManagement.Scene(transform.root.gameObject.m_SceneHandle); }
         }
 
         public bool activeSelf
@@ -112,7 +99,7 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
-            return StandInPlayerLoop.AddComponent(this, componentType, true);
+            return StandInPlayerLoop.AddComponent(this, componentType);
         }
 
         public T GetComponent<T>()
@@ -135,17 +122,11 @@ namespace UnityEngine
             }
             // A blank object that a serialized field names carries the engine's parts (image,
             // renderer, canvas group, ...) that the code asks of it; the program's scripts it lacks.
-            if (m_IsBlankPlaceholder && IsEnginePart(type) && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+            if (m_IsBlankPlaceholder && EngineSerialization.IsEngineType(type) && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
             {
                 return AddComponent(type);
             }
             return null;
-        }
-
-        private static bool IsEnginePart(Type type)
-        {
-            string space = type.Namespace ?? string.Empty;
-            return type.Assembly == typeof(GameObject).Assembly && (space.StartsWith("UnityEngine") || space == "TMPro");
         }
 
         // Scenes are not written here, so an object that a scene holds is made when the code first
@@ -218,11 +199,6 @@ namespace UnityEngine
                 }
             }
             return default(T);
-        }
-
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         }
 
         public void SendMessage(string methodName, object value)

@@ -71,6 +71,9 @@ namespace UnityEngine
 
         private sealed class EngineContractResolver : DefaultContractResolver
         {
+            // How deep the engine goes into nested [Serializable] classes.
+            private const int MaxClassDepth = 10;
+
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
                 List<MemberInfo> members = new List<MemberInfo>();
@@ -108,7 +111,7 @@ namespace UnityEngine
                 foreach (FieldInfo field in EngineSerialization.SerializedFields(target.GetType()))
                 {
                     Type type = field.FieldType;
-                    if (depth < 10 && !type.IsValueType && !typeof(Object).IsAssignableFrom(type)
+                    if (depth < MaxClassDepth && !type.IsValueType && !typeof(Object).IsAssignableFrom(type)
                         && EngineSerialization.IsSerializableClass(type) && field.GetValue(target) == null)
                     {
                         object instance = EngineSerialization.NewInstance(type);
@@ -143,23 +146,7 @@ namespace UnityEngine
             public object GetValue(object target)
             {
                 object value = m_Inner.GetValue(target);
-                if (value != null)
-                {
-                    return value;
-                }
-                if (m_Type == typeof(string))
-                {
-                    return string.Empty;
-                }
-                if (m_Type.IsArray)
-                {
-                    return Array.CreateInstance(m_Type.GetElementType(), 0);
-                }
-                if (EngineSerialization.IsList(m_Type))
-                {
-                    return Activator.CreateInstance(m_Type);
-                }
-                return null;
+                return value ?? EngineSerialization.EmptyValue(m_Type);
             }
 
             public void SetValue(object target, object value)

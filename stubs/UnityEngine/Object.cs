@@ -40,11 +40,6 @@ namespace UnityEngine
             return MemberwiseClone();
         }
 
-        internal bool IsAlive
-        {
-            get { return !m_Destroyed; }
-        }
-
         public override string ToString()
         {
             return (name ?? string.Empty) + " (" + GetType().FullName + ")";
@@ -129,32 +124,22 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)ObjectCopier.Instantiate(original, null, false, null, null);
+            return (T)ObjectCopier.Instantiate(original, null, null, null);
         }
 
         public static Object Instantiate(Object original)
         {
-            return ObjectCopier.Instantiate(original, null, false, null, null);
+            return ObjectCopier.Instantiate(original, null, null, null);
         }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            return (T)ObjectCopier.Instantiate(original, parent, false, null, null);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)ObjectCopier.Instantiate(original, parent, worldPositionStays, null, null);
+            return (T)ObjectCopier.Instantiate(original, parent, null, null);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            return (T)ObjectCopier.Instantiate(original, null, false, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)ObjectCopier.Instantiate(original, parent, true, position, rotation);
+            return (T)ObjectCopier.Instantiate(original, null, position, rotation);
         }
 
         public static T FindObjectOfType<T>() where T : Object
@@ -179,11 +164,6 @@ namespace UnityEngine
                 result.Add((T)found);
             }
             return result.ToArray();
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return new List<Object>(StandInPlayerLoop.FindObjects(type, false)).ToArray();
         }
     }
 }

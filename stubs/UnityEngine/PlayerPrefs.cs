@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's PlayerPrefs: int, float and string values by key, kept in one
+// Stand-in for the Unity engine's PlayerPrefs: int and string values by key, kept in one
 // file (PlayerPrefs.json) under Application.persistentDataPath and written on each change.
 using System.Collections.Generic;
 using System.IO;
@@ -14,7 +14,6 @@ namespace UnityEngine
         private sealed class Store
         {
             public Dictionary<string, int> ints = new Dictionary<string, int>();
-            public Dictionary<string, float> floats = new Dictionary<string, float>();
             public Dictionary<string, string> strings = new Dictionary<string, string>();
         }
 
@@ -56,7 +55,6 @@ namespace UnityEngine
         private static void RemoveKey(Store store, string key)
         {
             store.ints.Remove(key);
-            store.floats.Remove(key);
             store.strings.Remove(key);
         }
 
@@ -81,30 +79,6 @@ namespace UnityEngine
             {
                 int value;
                 return Current.ints.TryGetValue(key, out value) ? value : defaultValue;
-            }
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            lock (s_Lock)
-            {
-                RemoveKey(Current, key);
-                Current.floats[key] = value;
-                Write();
-            }
-        }
-
-        public static float GetFloat(string key)
-        {
-            return GetFloat(key, 0f);
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            lock (s_Lock)
-            {
-                float value;
-                return Current.floats.TryGetValue(key, out value) ? value : defaultValue;
             }
         }
 
@@ -137,7 +111,7 @@ namespace UnityEngine
             lock (s_Lock)
             {
                 Store store = Current;
-                return store.ints.ContainsKey(key) || store.floats.ContainsKey(key) || store.strings.ContainsKey(key);
+                return store.ints.ContainsKey(key) || store.strings.ContainsKey(key);
             }
         }
 

@@ -165,9 +165,7 @@ namespace UnityEngine
                 string name = line.Trim();
                 if (name.Length > 0)
                 {
-                    Object sprite = Placeholders.BlankAsset(typeof(Sprite), name);
-                    sprite.name = name;
-                    sprites.Add((T)sprite);
+                    sprites.Add((T)Placeholders.BlankAsset(typeof(Sprite), name));
                 }
             }
             return sprites.ToArray();

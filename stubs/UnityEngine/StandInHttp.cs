@@ -71,6 +71,8 @@ namespace UnityEngine
                             request.Content.Headers.TryAddWithoutValidation("Content-Type", contentType);
                         }
                     }
+                    // A header that the request cannot carry (Content-Type and the other content
+                    // headers) goes on the body, replacing contentType; with no body it is dropped.
                     if (headers != null)
                     {
                         foreach (KeyValuePair<string, string> header in headers)

@@ -183,7 +183,7 @@ namespace UnityEngine
 
         // ---- components and messages ----
 
-        internal static Component AddComponent(GameObject go, Type type, bool fillPlaceholders)
+        internal static Component AddComponent(GameObject go, Type type)
         {
             if ((object)go == null || go.m_Destroyed)
             {
@@ -204,15 +204,12 @@ namespace UnityEngine
                 {
                     if (required != null && go.GetComponent(required) == null)
                     {
-                        AddComponent(go, required, fillPlaceholders);
+                        AddComponent(go, required);
                     }
                 }
             }
             Component component = CreateComponent(go, type);
-            if (fillPlaceholders)
-            {
-                Placeholders.Fill(component);
-            }
+            Placeholders.Fill(component);
             if (go.activeInHierarchy)
             {
                 Awaken(component as MonoBehaviour);
@@ -532,7 +529,7 @@ namespace UnityEngine
             if ((object)behaviour != null)
             {
                 StopAllCoroutines(behaviour);
-                CancelInvoke(behaviour, null);
+                s_Invokes.RemoveAll(call => (object)call.Owner == behaviour);
                 if (behaviour.m_Awoken)
                 {
                     SendMessageTo(behaviour, "OnDestroy", null);
@@ -579,14 +576,6 @@ namespace UnityEngine
                 {
                     Finish(coroutine);
                 }
-            }
-        }
-
-        internal static void StopCoroutine(Coroutine coroutine)
-        {
-            if (coroutine != null)
-            {
-                Finish(coroutine);
             }
         }
 
@@ -655,24 +644,8 @@ namespace UnityEngine
                     return ((Coroutine)c.m_WaitObject).m_Done;
                 case WaitKind.Operation:
                     return ((AsyncOperation)c.m_WaitObject).isDone;
-                case WaitKind.KeepWaiting:
-                    return !KeepWaiting(c.m_WaitObject);
                 default:
                     return Time.s_FrameCount > c.m_WaitFrame;
-            }
-        }
-
-        private static bool KeepWaiting(object instruction)
-        {
-            PropertyInfo property = instruction.GetType().GetProperty("keepWaiting", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            try
-            {
-                return (bool)property.GetValue(instruction, null);
-            }
-            catch (TargetInvocationException e)
-            {
-                Debug.LogException(e.InnerException ?? e);
-                return false;
             }
         }
 
@@ -746,10 +719,6 @@ namespace UnityEngine
             {
                 c.m_Wait = WaitKind.Operation;
             }
-            else if (instruction != null && instruction.GetType().GetProperty("keepWaiting", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null)
-            {
-                c.m_Wait = WaitKind.KeepWaiting;
-            }
             else
             {
                 c.m_Wait = WaitKind.Frame;
@@ -758,14 +727,9 @@ namespace UnityEngine
 
         // ---- Invoke ----
 
-        internal static void AddInvoke(MonoBehaviour owner, string methodName, float delay, float repeatRate)
+        internal static void AddInvoke(MonoBehaviour owner, string methodName, float delay)
         {
-            s_Invokes.Add(new InvokeCall(owner, methodName, Time.time + delay, repeatRate));
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string methodName)
-        {
-            s_Invokes.RemoveAll(call => (object)call.Owner == owner && (methodName == null || call.MethodName == methodName));
+            s_Invokes.Add(new InvokeCall(owner, methodName, Time.time + delay));
         }
 
         private static void RunInvokes()
@@ -776,18 +740,10 @@ namespace UnityEngine
                 {
                     continue;
                 }
+                s_Invokes.Remove(call);
                 if (call.Owner.m_Destroyed)
                 {
-                    s_Invokes.Remove(call);
                     continue;
-                }
-                if (call.RepeatRate > 0f)
-                {
-                    call.Time += call.RepeatRate;
-                }
-                else
-                {
-                    s_Invokes.Remove(call);
                 }
                 if (!SendMessageTo(call.Owner, call.MethodName, null))
                 {
@@ -802,23 +758,20 @@ namespace UnityEngine
             Seconds,
             EndOfFrame,
             Coroutine,
-            Operation,
-            KeepWaiting
+            Operation
         }
 
         private sealed class InvokeCall
         {
             public readonly MonoBehaviour Owner;
             public readonly string MethodName;
-            public float Time;
-            public readonly float RepeatRate;
+            public readonly float Time;
 
-            public InvokeCall(MonoBehaviour owner, string methodName, float time, float repeatRate)
+            public InvokeCall(MonoBehaviour owner, string methodName, float time)
             {
                 Owner = owner;
                 MethodName = methodName;
                 Time = time;
-                RepeatRate = repeatRate;
             }
         }
 

@@ -31,23 +31,8 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             m_Url = url;
-            string contentType = null;
-            Dictionary<string, string> requestHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            if (headers != null)
-            {
-                foreach (KeyValuePair<string, string> header in headers)
-                {
-                    requestHeaders[header.Key] = header.Value;
-                }
-            }
-            if (postData != null)
-            {
-                if (!requestHeaders.TryGetValue("Content-Type", out contentType))
-                {
-                    contentType = "application/x-www-form-urlencoded";
-                }
-                requestHeaders.Remove("Content-Type");
-            }
+            string contentType = postData == null ? null : "application/x-www-form-urlencoded";
+            Dictionary<string, string> requestHeaders = headers == null ? null : new Dictionary<string, string>(headers);
             StandInHttp.Send(postData == null ? "GET" : "POST", url, postData, contentType, requestHeaders, 0, m_Cancel.Token)
                 .ContinueWith(task => m_Result = task.Result);
         }

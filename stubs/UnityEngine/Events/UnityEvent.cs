@@ -9,8 +9,6 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-
     [Serializable]
     public abstract class UnityEventBase
     {
@@ -29,15 +27,6 @@ namespace UnityEngine.Events
             }
         }
 
-        internal void Remove(Delegate listener)
-        {
-            int index = m_Listeners.FindLastIndex(item => Equals(item, listener));
-            if (index >= 0)
-            {
-                m_Listeners.RemoveAt(index);
-            }
-        }
-
         internal Delegate[] Snapshot()
         {
             return m_Listeners.ToArray();
@@ -50,11 +39,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call)
         {
             Add(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            Remove(call);
         }
 
         public void Invoke()
@@ -74,38 +58,11 @@ namespace UnityEngine.Events
             Add(call);
         }
 
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            Remove(call);
-        }
-
         public void Invoke(T0 arg0)
         {
             foreach (Delegate listener in Snapshot())
             {
                 ((UnityAction<T0>)listener)(arg0);
-            }
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call)
-        {
-            Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0, T1> call)
-        {
-            Remove(call);
-        }
-
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (Delegate listener in Snapshot())
-            {
-                ((UnityAction<T0, T1>)listener)(arg0, arg1);
             }
         }
     }

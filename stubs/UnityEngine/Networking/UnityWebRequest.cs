@@ -18,21 +18,6 @@ namespace UnityEngine.Networking
         private UnityWebRequestAsyncOperation m_Operation;
         private volatile StandInHttpResult m_Result;
 
-        public UnityWebRequest()
-        {
-            method = kHttpVerbGET;
-        }
-
-        public UnityWebRequest(string url) : this(url, kHttpVerbGET)
-        {
-        }
-
-        public UnityWebRequest(string url, string method)
-        {
-            this.url = url;
-            this.method = method;
-        }
-
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
         {
             this.url = url;
@@ -75,24 +60,9 @@ namespace UnityEngine.Networking
             get { return m_Result == null ? null : m_Result.Error; }
         }
 
-        public float uploadProgress
-        {
-            get { return isDone ? 1f : (m_Operation == null ? -1f : 0f); }
-        }
-
-        public float downloadProgress
-        {
-            get { return isDone ? 1f : (m_Operation == null ? -1f : 0f); }
-        }
-
         public void SetRequestHeader(string name, string value)
         {
             m_Headers[name] = value;
-        }
-
-        public Dictionary<string, string> GetResponseHeaders()
-        {
-            return m_Result == null ? null : new Dictionary<string, string>(m_Result.Headers);
         }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
@@ -101,16 +71,10 @@ namespace UnityEngine.Networking
             {
                 throw new InvalidOperationException("UnityWebRequest has already been sent.");
             }
-            m_Operation = new UnityWebRequestAsyncOperation(this);
+            m_Operation = new UnityWebRequestAsyncOperation();
             byte[] body = uploadHandler == null ? null : uploadHandler.data;
             string contentType = uploadHandler == null ? null : uploadHandler.contentType;
             Dictionary<string, string> headers = new Dictionary<string, string>(m_Headers, StringComparer.OrdinalIgnoreCase);
-            string headerType;
-            if (headers.TryGetValue("Content-Type", out headerType))
-            {
-                contentType = headerType;
-                headers.Remove("Content-Type");
-            }
             if (body == null && method == kHttpVerbPOST)
             {
                 body = new byte[0];
@@ -121,17 +85,11 @@ namespace UnityEngine.Networking
                 if (downloadHandler != null)
                 {
                     downloadHandler.m_Data = result.Body;
-                    downloadHandler.m_IsDone = true;
                 }
                 m_Result = result;
                 m_Operation.Complete();
             });
             return m_Operation;
-        }
-
-        public AsyncOperation Send()
-        {
-            return SendWebRequest();
         }
 
         public void Dispose()
@@ -142,32 +100,18 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        internal UnityWebRequestAsyncOperation(UnityWebRequest request)
+        internal UnityWebRequestAsyncOperation()
         {
-            webRequest = request;
         }
-
-        public UnityWebRequest webRequest { get; private set; }
     }
 
     public class DownloadHandler : IDisposable
     {
         internal volatile byte[] m_Data;
-        internal volatile bool m_IsDone;
-
-        public byte[] data
-        {
-            get { return m_Data; }
-        }
 
         public string text
         {
             get { return m_Data == null ? null : Encoding.UTF8.GetString(m_Data); }
-        }
-
-        public bool isDone
-        {
-            get { return m_IsDone; }
         }
 
         public void Dispose()
@@ -189,11 +133,6 @@ namespace UnityEngine.Networking
         }
 
         public string contentType { get; set; }
-
-        public float progress
-        {
-            get { return 0f; }
-        }
 
         public void Dispose()
         {

@@ -37,15 +37,6 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        public int buildIndex
-        {
-            get
-            {
-                SceneManager.SceneData data = SceneManager.Find(m_Handle);
-                return data == null ? -1 : data.BuildIndex;
-            }
-        }
-
         public bool isLoaded
         {
             get
@@ -55,13 +46,6 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        public bool IsValid()
-        {
-            return SceneManager.Find(m_Handle) != null;
-        }
-
-        public static bool operator ==(Scene a, Scene b) { return a.m_Handle == b.m_Handle; }
-        public static bool operator !=(Scene a, Scene b) { return a.m_Handle != b.m_Handle; }
         public bool Equals(Scene other) { return m_Handle == other.m_Handle; }
         public override bool Equals(object other) { return other is Scene && Equals((Scene)other); }
         public override int GetHashCode() { return m_Handle; }
@@ -183,11 +167,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
         {
             Load(BuildName(sceneBuildIndex), sceneBuildIndex, mode);
-        }
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
-        {
-            Load(sceneName, StandInPlayerLoop.BuildScenes.IndexOf(sceneName), mode);
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
