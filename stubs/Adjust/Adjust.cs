@@ -1,8 +1,7 @@
 // Stand-in for the Adjust attribution SDK for Unity (com.adjust.sdk): no attribution service is
-// reached. The configuration's log delegate hears what is tracked; session parameters are kept
-// in memory; once started the SDK has a stable stand-in adid.
+// reached. The configuration's log delegate hears what is tracked; the other settings and the
+// session callback parameters are dropped; once started the SDK has a stable stand-in adid.
 using System;
-using System.Collections.Generic;
 
 namespace com.adjust.sdk
 {
@@ -20,21 +19,16 @@ namespace com.adjust.sdk
 
     public class AdjustConfig
     {
-        internal readonly string appToken;
         internal readonly AdjustEnvironment environment;
-        internal AdjustLogLevel logLevel = AdjustLogLevel.Info;
         internal Action<string> logDelegate;
-        internal bool eventBufferingEnabled;
 
         public AdjustConfig(string appToken, AdjustEnvironment environment)
         {
-            this.appToken = appToken;
             this.environment = environment;
         }
 
         public void setLogLevel(AdjustLogLevel logLevel)
         {
-            this.logLevel = logLevel;
         }
 
         public void setLogDelegate(Action<string> logDelegate)
@@ -44,7 +38,6 @@ namespace com.adjust.sdk
 
         public void setEventBufferingEnabled(bool eventBufferingEnabled)
         {
-            this.eventBufferingEnabled = eventBufferingEnabled;
         }
     }
 
@@ -53,7 +46,6 @@ namespace com.adjust.sdk
         internal readonly string eventToken;
         internal double? revenue;
         internal string currency;
-        internal string transactionId;
 
         public AdjustEvent(string eventToken)
         {
@@ -68,16 +60,12 @@ namespace com.adjust.sdk
 
         public void setTransactionId(string transactionId)
         {
-            this.transactionId = transactionId;
         }
     }
 
     public class Adjust
     {
-        public const string StandInAdid = "stand-in-adjust-adid";
-
         private static AdjustConfig config;
-        private static readonly Dictionary<string, string> sessionCallbackParameters = new Dictionary<string, string>();
 
         public static void start(AdjustConfig adjustConfig)
         {
@@ -92,12 +80,10 @@ namespace com.adjust.sdk
 
         public static void addSessionCallbackParameter(string key, string value)
         {
-            sessionCallbackParameters[key] = value;
         }
 
         public static void removeSessionCallbackParameter(string key)
         {
-            sessionCallbackParameters.Remove(key);
         }
 
         public static void setDeviceToken(string deviceToken)
@@ -107,7 +93,7 @@ namespace com.adjust.sdk
 
         public static string getAdid()
         {
-            return config == null ? null : StandInAdid;
+            return config == null ? null : "stand-in-adjust-adid";
         }
 
         private static void Log(string message)

@@ -50,11 +50,6 @@ namespace DG.Tweening
             return false;
         }
 
-        public static int Kill(object targetOrId)
-        {
-            return Kill(targetOrId, false);
-        }
-
         public static int Pause(object targetOrId)
         {
             return ForEach(targetOrId, t => t.playing = false);
@@ -65,7 +60,7 @@ namespace DG.Tweening
             return ForEach(targetOrId, t => t.Restart());
         }
 
-        internal static int Kill(object targetOrId, bool complete)
+        public static int Kill(object targetOrId, bool complete = false)
         {
             return ForEach(targetOrId, t =>
             {

@@ -130,12 +130,7 @@ namespace DG.Tweening
         internal void Restart()
         {
             delayElapsed = 0f;
-            if (started)
-            {
-                MoveTo(0f, false);
-                passCompleted = false;
-                RewindContent();
-            }
+            RewindNested();
             playing = true;
         }
 

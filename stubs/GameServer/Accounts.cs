@@ -235,7 +235,6 @@ namespace GinRummy.GameServer
         public int Wins;
         public int Losses;
         public int BestRecord;
-        public long EntryChips;
         public HashSet<int> ClaimedSteps = new HashSet<int>();
         public DateTime Created = DateTime.UtcNow;
     }

@@ -13,7 +13,6 @@ namespace GinRummy.GameServer
         public const string StateStarting = "GAME_STARTING";
         public const string StateStarted = "GAME_STARTED";
         public const string StateEnd = "GAME_END";
-        public const string StateClosed = "CLOSED";
         private const int FromDeck = 1;
         private const int FromPile = -1;
         private static readonly int[] GameTypePoints = { 100, 50, 10, 1 };
@@ -125,27 +124,57 @@ namespace GinRummy.GameServer
                     World.Send(other, World.Message(2027, "OPPONENT_IS_READY_TO_START", 0));
                 }
             }
-            int e = epoch;
             if (FreeSeat() >= 0)
             {
-                world.Schedule(world.BotJoinSeconds, () =>
-                {
-                    if (e == epoch && State == StateStarting && FreeSeat() >= 0 && HumanCount() > 0)
-                    {
-                        Seat(world.CreateBot());
-                    }
-                });
+                BotJoinLater();
             }
             else if (!IsPrivate)
             {
-                world.Schedule(world.GameStartSeconds, () =>
-                {
-                    if (e == epoch && State == StateStarting && FreeSeat() < 0)
-                    {
-                        StartGame();
-                    }
-                });
+                StartGameLater(world.GameStartSeconds);
             }
+        }
+
+        /// <summary>Runs the action after the delay unless the table moved on (a seat, round,
+        /// turn or state changed) in between.</summary>
+        private void Later(double seconds, Action action)
+        {
+            int e = epoch;
+            world.Schedule(seconds, () =>
+            {
+                if (e == epoch)
+                {
+                    action();
+                }
+            });
+        }
+
+        private void BotJoinLater()
+        {
+            Later(world.BotJoinSeconds, () =>
+            {
+                if (State == StateStarting && FreeSeat() >= 0 && HumanCount() > 0)
+                {
+                    Seat(world.CreateBot());
+                }
+            });
+        }
+
+        private void StartGameLater(double seconds)
+        {
+            Later(seconds, () =>
+            {
+                if (State == StateStarting && FreeSeat() < 0)
+                {
+                    StartGame();
+                }
+            });
+        }
+
+        private void AnnounceLeft(Account account, int position)
+        {
+            JsonObject left = World.Message(2008, "USER_LEFT", 0);
+            left["player"] = account.ToUser(position);
+            Broadcast(left);
         }
 
         private void RemoveBot(int position)
@@ -154,9 +183,7 @@ namespace GinRummy.GameServer
             Seats[position] = null;
             bot.Table = null;
             world.Accounts.Remove(bot.Uid);
-            JsonObject left = World.Message(2008, "USER_LEFT", 0);
-            left["player"] = bot.ToUser(position);
-            Broadcast(left);
+            AnnounceLeft(bot, position);
         }
 
         /// <summary>The player leaves; a game in progress is lost to the opponent.</summary>
@@ -184,9 +211,7 @@ namespace GinRummy.GameServer
                 response["tableId"] = TableId;
                 World.Send(account, response);
             }
-            JsonObject left = World.Message(2008, "USER_LEFT", 0);
-            left["player"] = account.ToUser(position);
-            Broadcast(left);
+            AnnounceLeft(account, position);
             if (HumanCount() == 0)
             {
                 Close();
@@ -201,19 +226,11 @@ namespace GinRummy.GameServer
                     RemoveBot(i);
                 }
             }
-            int e = epoch;
-            world.Schedule(world.BotJoinSeconds, () =>
-            {
-                if (e == epoch && State == StateStarting && FreeSeat() >= 0 && HumanCount() > 0)
-                {
-                    Seat(world.CreateBot());
-                }
-            });
+            BotJoinLater();
         }
 
         private void Close()
         {
-            State = StateClosed;
             epoch++;
             for (int i = 0; i < Seats.Length; i++)
             {
@@ -277,14 +294,7 @@ namespace GinRummy.GameServer
             }
             State = StateStarting;
             epoch++;
-            int e = epoch;
-            world.Schedule(1, () =>
-            {
-                if (e == epoch && State == StateStarting && FreeSeat() < 0)
-                {
-                    StartGame();
-                }
-            });
+            StartGameLater(1);
         }
 
         #endregion
@@ -452,14 +462,7 @@ namespace GinRummy.GameServer
                 start["winLoseInfo"] = WinStreakJson(Seats[i]);
                 World.Send(Seats[i], start);
             }
-            int e = epoch;
-            world.Schedule(0.5, () =>
-            {
-                if (e == epoch)
-                {
-                    TurnChange();
-                }
-            });
+            Later(0.5, TurnChange);
         }
 
         private void TurnChange()
@@ -469,27 +472,14 @@ namespace GinRummy.GameServer
             message["turnInfo"] = TurnInfoJson();
             message["desktop"] = DesktopJson();
             Broadcast(message);
-            int e = epoch;
             int position = current;
             if (Seats[position].IsBot)
             {
-                world.Schedule(world.BotThinkSeconds, () =>
-                {
-                    if (e == epoch)
-                    {
-                        BotTurn();
-                    }
-                });
+                Later(world.BotThinkSeconds, BotTurn);
             }
             else
             {
-                world.Schedule(world.TurnSeconds + 2, () =>
-                {
-                    if (e == epoch)
-                    {
-                        AutoPlay(position);
-                    }
-                });
+                Later(world.TurnSeconds + 2, () => AutoPlay(position));
             }
         }
 
@@ -594,11 +584,10 @@ namespace GinRummy.GameServer
             knocker = position;
             awaitingMeld = true;
             epoch++;
-            int e = epoch;
             Account defender = Seats[1 - position];
-            world.Schedule(defender.IsBot ? world.BotThinkSeconds : world.TurnSeconds, () =>
+            Later(defender.IsBot ? world.BotThinkSeconds : world.TurnSeconds, () =>
             {
-                if (e == epoch && awaitingMeld)
+                if (awaitingMeld)
                 {
                     FinishRound();
                 }
@@ -652,10 +641,9 @@ namespace GinRummy.GameServer
 
         private void ScheduleNextRound()
         {
-            int e = epoch;
-            world.Schedule(world.NextRoundSeconds, () =>
+            Later(world.NextRoundSeconds, () =>
             {
-                if (e == epoch && State == StateStarted)
+                if (State == StateStarted)
                 {
                     StartRound();
                 }
@@ -804,14 +792,7 @@ namespace GinRummy.GameServer
                 ScheduleNextRound();
                 return;
             }
-            int e = epoch;
-            world.Schedule(1, () =>
-            {
-                if (e == epoch)
-                {
-                    EndGame(winner);
-                }
-            });
+            Later(1, () => EndGame(winner));
         }
 
         public void ForceWin(Account account)

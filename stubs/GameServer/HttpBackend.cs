@@ -133,7 +133,6 @@ namespace GinRummy.GameServer
         {
             int status = 200;
             string body;
-            string contentType = "application/json";
             try
             {
                 HttpCall call = Read(context.Request);
@@ -141,16 +140,7 @@ namespace GinRummy.GameServer
                 {
                     call.Account = world.FindByToken(call.Token) ?? (call.Param("device_id") != null ? world.FindByDevice(call.Param("device_id")) : null);
                     world.Log("http <- " + call.Method + " " + call.Path + " " + context.Request.Url.Query);
-                    if (call.Path == "static/mobile_popup/rate" || call.Path == "legal_redirect.php")
-                    {
-                        contentType = "text/html";
-                        body = "<html><body>" + WebUtility.HtmlEncode(call.Path) + "</body></html>";
-                    }
-                    else
-                    {
-                        JsonObject answer = Answer(call, ref status);
-                        body = answer.ToJsonString();
-                    }
+                    body = Answer(call, ref status).ToJsonString();
                     world.Log("http -> " + status + " " + body);
                 }
             }
@@ -164,7 +154,7 @@ namespace GinRummy.GameServer
             {
                 byte[] bytes = Encoding.UTF8.GetBytes(body);
                 context.Response.StatusCode = status;
-                context.Response.ContentType = contentType;
+                context.Response.ContentType = "application/json";
                 context.Response.ContentLength64 = bytes.Length;
                 context.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 context.Response.Close();

@@ -28,8 +28,6 @@ namespace GinRummy.GameServer
             stream = client.GetStream();
         }
 
-        public bool Closed { get { return closed; } }
-
         public void Send(JsonObject message)
         {
             if (closed)

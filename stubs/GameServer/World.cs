@@ -10,6 +10,13 @@ using System.Threading;
 
 namespace GinRummy.GameServer
 {
+    /// <summary>Push numbers that the client's constants name and its requests do not carry.</summary>
+    public static class ProtocolNumbers
+    {
+        public const int IncomingFriendship = 3006;
+        public const int SentFriendship = 3008;
+    }
+
     public class Room
     {
         public int Id;
@@ -21,11 +28,9 @@ namespace GinRummy.GameServer
 
     public class ThreadMessage
     {
-        public long From;
         public long To;
         public string Text;
         public DateTime Date;
-        public bool Read;
     }
 
     public class MessageThread

@@ -1,7 +1,6 @@
 // Stand-in of the game's server (not the game's own code): the socket requests other than login
 // and ping, each answered from the request and the in-memory state.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -9,10 +8,6 @@ namespace GinRummy.GameServer
 {
     public partial class World
     {
-        // The client's constants class names these two pushes; the numbers are the ones it uses.
-        public int IncomingFriendshipCommand = ProtocolNumbers.IncomingFriendship;
-        public int SentFriendshipCommand = ProtocolNumbers.SentFriendship;
-
         private void Dispatch(Account account, int command, JsonObject request)
         {
             GameTable table = account.Table;
@@ -83,8 +78,6 @@ namespace GinRummy.GameServer
                 case 6200: MessageCount(account); break;
                 case 6201: SendPrivateMessage(account, Long(request, "toUid"), Str(request, "text")); break;
                 case 6202: MessageThreads(account); break;
-                case 6203: ThreadContent(account, Long(request, "threadId")); break;
-                case 6205: ReadThread(account, Long(request, "threadId")); break;
                 case 6300: GiftSend(account, Long(request, "targetUid"), Int(request, "giftId")); break;
                 case 6302: GiftGetAll(account); break;
                 case 6303: GiftGained(account); break;
@@ -279,10 +272,7 @@ namespace GinRummy.GameServer
             }
             JsonObject message = Message(1011, "CHAT", 0);
             message["message"] = text;
-            JsonObject from = new JsonObject();
-            from["uid"] = account.Uid;
-            from["name"] = account.Name;
-            message["fromUser"] = from;
+            message["fromUser"] = FromUser(account);
             account.Table.Broadcast(message);
         }
 
@@ -294,11 +284,16 @@ namespace GinRummy.GameServer
             }
             JsonObject message = Message(2022, "EMOTICON", 0);
             message["id"] = id;
+            message["fromUser"] = FromUser(account);
+            account.Table.Broadcast(message);
+        }
+
+        private static JsonObject FromUser(Account account)
+        {
             JsonObject from = new JsonObject();
             from["uid"] = account.Uid;
             from["name"] = account.Name;
-            message["fromUser"] = from;
-            account.Table.Broadcast(message);
+            return from;
         }
 
         /// <summary>
@@ -378,9 +373,7 @@ namespace GinRummy.GameServer
                 {
                     account.Tournament.Losses = TournamentHearts;
                 }
-                JsonObject info = Message(6001, "TOURNAMENT_INFO", 0);
-                info["tournamentInfo"] = TournamentInfoJson(account);
-                Send(account, info);
+                SendTournamentInfo(account);
             }
         }
 
@@ -421,7 +414,7 @@ namespace GinRummy.GameServer
                 return;
             }
             target.FriendRequestsReceived.Add(account.Uid);
-            JsonObject incoming = Message(IncomingFriendshipCommand, "INCOMING_FRIENDSHIP", 0);
+            JsonObject incoming = Message(ProtocolNumbers.IncomingFriendship, "INCOMING_FRIENDSHIP", 0);
             incoming["user"] = account.ToFriend();
             Send(target, incoming);
         }
@@ -438,7 +431,7 @@ namespace GinRummy.GameServer
                 replier.Friends.Add(requester.Uid);
                 requester.Friends.Add(replier.Uid);
             }
-            JsonObject sent = Message(SentFriendshipCommand, "SENT_FRIENDSHIP", 0);
+            JsonObject sent = Message(ProtocolNumbers.SentFriendship, "SENT_FRIENDSHIP", 0);
             sent["user"] = replier.ToFriend();
             sent["result"] = accept ? 1 : 0;
             Send(requester, sent);
@@ -495,7 +488,7 @@ namespace GinRummy.GameServer
         {
             JsonObject response = Message(2016, "INBOX_COUNT", 0);
             response["inboxCount"] = account.Inbox.Count(i => !i.Seen && i.Expires >= DateTime.UtcNow);
-            response["messageCount"] = Threads.Values.Sum(t => t.Messages.Count(m => m.To == account.Uid && !m.Read));
+            response["messageCount"] = Threads.Values.Sum(t => t.Messages.Count(m => m.To == account.Uid));
             Send(account, response);
         }
 
@@ -530,7 +523,7 @@ namespace GinRummy.GameServer
             }
             account.MessagesSentToday++;
             MessageThread thread = ThreadBetween(account.Uid, toUid);
-            ThreadMessage message = new ThreadMessage { From = account.Uid, To = toUid, Text = text, Date = DateTime.UtcNow };
+            ThreadMessage message = new ThreadMessage { To = toUid, Text = text, Date = DateTime.UtcNow };
             thread.Messages.Add(message);
             JsonObject pushed = Message(6204, "INBOX_MESSAGE_RECEIVE", 0);
             pushed["text"] = text;
@@ -555,43 +548,12 @@ namespace GinRummy.GameServer
                     JsonObject json = new JsonObject();
                     json["toUid"] = t.A == account.Uid ? t.B : t.A;
                     json["threadId"] = t.Id;
-                    json["unreadCount"] = t.Messages.Count(m => m.To == account.Uid && !m.Read);
+                    json["unreadCount"] = t.Messages.Count(m => m.To == account.Uid);
                     json["latestMessageDate"] = t.Messages.Count == 0 ? 0 : new DateTimeOffset(t.Messages.Last().Date).ToUnixTimeSeconds();
                     json["lockedUntil"] = 0;
                     return json;
                 }));
             Send(account, response);
-        }
-
-        private void ThreadContent(Account account, long threadId)
-        {
-            MessageThread thread;
-            bool found = Threads.TryGetValue(threadId, out thread) && (thread.A == account.Uid || thread.B == account.Uid);
-            JsonObject response = Message(6203, "INBOX_MESSAGE_THREAD_CONTENT", found ? 0 : 1);
-            response["threadId"] = threadId;
-            response["messages"] = Objects((found ? thread.Messages : new List<ThreadMessage>()).Select(m =>
-            {
-                JsonObject json = new JsonObject();
-                json["toUid"] = m.To;
-                json["fromUid"] = m.From;
-                json["isRead"] = m.Read;
-                json["text"] = m.Text;
-                json["messageDate"] = new DateTimeOffset(m.Date).ToUnixTimeSeconds();
-                return json;
-            }));
-            Send(account, response);
-        }
-
-        private void ReadThread(Account account, long threadId)
-        {
-            MessageThread thread;
-            if (Threads.TryGetValue(threadId, out thread))
-            {
-                foreach (ThreadMessage message in thread.Messages.Where(m => m.To == account.Uid))
-                {
-                    message.Read = true;
-                }
-            }
         }
 
         #endregion
@@ -644,14 +606,19 @@ namespace GinRummy.GameServer
             target.GiftSender = account.Uid;
             target.GiftSenderName = account.Name;
             target.GiftValidTill = DateTime.UtcNow.AddHours(1);
+            account.Table.Broadcast(GiftReceived(giftId, account, target));
+            SendUserInfo(target, "GIFT_RECEIVED");
+        }
+
+        private static JsonObject GiftReceived(int giftId, Account sender, Account target)
+        {
             JsonObject received = Message(6301, "GIFT_RECEIVED", 0);
             received["giftId"] = giftId;
-            received["senderUid"] = account.Uid;
+            received["senderUid"] = sender.Uid;
             received["targetUid"] = target.Uid;
             received["isReadyMessage"] = false;
-            received["senderName"] = account.Name;
-            account.Table.Broadcast(received);
-            SendUserInfo(target, "GIFT_RECEIVED");
+            received["senderName"] = sender.Name;
+            return received;
         }
 
         private void GiftRemove(Account account)
@@ -663,13 +630,7 @@ namespace GinRummy.GameServer
             if (account.Table != null)
             {
                 // Gift 0 at a seat: the table's players take the gift off it.
-                JsonObject removed = Message(6301, "GIFT_RECEIVED", 0);
-                removed["giftId"] = 0;
-                removed["senderUid"] = account.Uid;
-                removed["targetUid"] = account.Uid;
-                removed["isReadyMessage"] = false;
-                removed["senderName"] = account.Name;
-                account.Table.Broadcast(removed);
+                account.Table.Broadcast(GiftReceived(0, account, account));
             }
             SendUserInfo(account, "GIFT_DELETED");
         }

@@ -6,13 +6,6 @@ using System.Text.Json.Nodes;
 
 namespace GinRummy.GameServer
 {
-    /// <summary>Push numbers that the client's constants name and its requests do not carry.</summary>
-    public static class ProtocolNumbers
-    {
-        public const int IncomingFriendship = 3006;
-        public const int SentFriendship = 3008;
-    }
-
     public partial class World
     {
         public const int TournamentSteps = 12;
@@ -79,6 +72,13 @@ namespace GinRummy.GameServer
             return info;
         }
 
+        private void SendTournamentInfo(Account account)
+        {
+            JsonObject info = Message(6001, "TOURNAMENT_INFO", 0);
+            info["tournamentInfo"] = TournamentInfoJson(account);
+            Send(account, info);
+        }
+
         private void TournamentJoin(Account account)
         {
             if (account.Tournament == null)
@@ -99,7 +99,6 @@ namespace GinRummy.GameServer
             {
                 account.Chips -= TournamentEntryChips;
                 tournament.Started = true;
-                tournament.EntryChips = TournamentEntryChips;
             }
             JsonObject response = Message(6002, "TOURNAMENT_START", error);
             response["tournamentInfo"] = TournamentInfoJson(account);
@@ -120,7 +119,7 @@ namespace GinRummy.GameServer
             }
             if (refund && tournament.Started && tournament.Wins == 0 && tournament.Losses == 0)
             {
-                account.Chips += tournament.EntryChips;
+                account.Chips += TournamentEntryChips;
             }
             account.Tournament = null;
             Send(account, Message(command, name, 0));
@@ -192,9 +191,7 @@ namespace GinRummy.GameServer
             Send(account, Message(6031, "TOURNAMENT_CONTINUE", error));
             if (error == 0)
             {
-                JsonObject info = Message(6001, "TOURNAMENT_INFO", 0);
-                info["tournamentInfo"] = TournamentInfoJson(account);
-                Send(account, info);
+                SendTournamentInfo(account);
                 SendUserInfo(account, "TOURNAMENT");
             }
         }
@@ -261,9 +258,7 @@ namespace GinRummy.GameServer
             {
                 tournament.Losses++;
             }
-            JsonObject info = Message(6001, "TOURNAMENT_INFO", 0);
-            info["tournamentInfo"] = TournamentInfoJson(account);
-            Send(account, info);
+            SendTournamentInfo(account);
         }
     }
 }

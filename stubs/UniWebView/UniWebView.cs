@@ -1,6 +1,6 @@
 // Stand-in for the UniWebView plug-in (a native web view component): nothing is shown or
 // fetched. Load reports the load's begin and, on the next frame, its success; Show and Hide keep
-// the visible state; a test's own call to StandInReceiveMessage delivers a message from the page.
+// the visible state; no message comes from the page and the user never closes the view.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,12 +12,6 @@ public enum UniWebViewTransitionEdge
 
 public class UniWebViewMessage
 {
-    public UniWebViewMessage(string path, Dictionary<string, string> args)
-    {
-        this.path = path;
-        this.args = args ?? new Dictionary<string, string>();
-    }
-
     public string path { get; private set; }
 
     public Dictionary<string, string> args { get; private set; }
@@ -83,24 +77,6 @@ public class UniWebView : MonoBehaviour
         if (finishAction != null)
         {
             finishAction();
-        }
-    }
-
-    // For tests only: the page sends a message to the game.
-    public void StandInReceiveMessage(string path, Dictionary<string, string> args)
-    {
-        if (OnReceivedMessage != null)
-        {
-            OnReceivedMessage(this, new UniWebViewMessage(path, args));
-        }
-    }
-
-    // For tests only: the user closes the view; the view goes away when a listener agrees.
-    public void StandInClose()
-    {
-        if (OnWebViewShouldClose != null && OnWebViewShouldClose(this))
-        {
-            Hide();
         }
     }
 

@@ -19,10 +19,7 @@ namespace IntegrationTest
     {
         public DynamicTestAttribute(string sceneName)
         {
-            SceneName = sceneName;
         }
-
-        public string SceneName { get; private set; }
     }
 
     // The seconds the test may run before it counts as failed.
@@ -31,10 +28,7 @@ namespace IntegrationTest
     {
         public TimeoutAttribute(float seconds)
         {
-            Seconds = seconds;
         }
-
-        public float Seconds { get; private set; }
     }
 
     // The platforms the test does not run on.
@@ -43,10 +37,7 @@ namespace IntegrationTest
     {
         public ExcludePlatformAttribute(params RuntimePlatform[] platformsToExclude)
         {
-            PlatformsToExclude = platformsToExclude;
         }
-
-        public RuntimePlatform[] PlatformsToExclude { get; private set; }
     }
 
     // The logged exception messages that do not fail the test.
@@ -55,10 +46,7 @@ namespace IntegrationTest
     {
         public ExpectExceptionsAttribute(params string[] exceptionTypeNames)
         {
-            ExceptionTypeNames = exceptionTypeNames;
         }
-
-        public string[] ExceptionTypeNames { get; private set; }
     }
 }
 
@@ -68,7 +56,7 @@ namespace net.fendenor.ginrummy.test
     {
         public static void Pass()
         {
-            TestRunner.Report(new TestResult("integration test", true));
+            TestRunner.Report(new TestResult());
         }
 
         public class DynamicTestAttribute : global::IntegrationTest.DynamicTestAttribute

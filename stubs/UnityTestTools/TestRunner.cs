@@ -17,15 +17,6 @@ namespace UnityTest
 
     public class TestResult
     {
-        public TestResult(string name, bool isSuccess)
-        {
-            Name = name;
-            IsSuccess = isSuccess;
-        }
-
-        public string Name { get; private set; }
-
-        public bool IsSuccess { get; private set; }
     }
 
     public interface ITestRunnerCallback
@@ -70,24 +61,15 @@ namespace UnityTest
     {
         public TestRunnerCallbackList TestRunnerCallback = new TestRunnerCallbackList();
 
-        private readonly List<TestResult> results = new List<TestResult>();
-
-        // The results reported so far.
-        public List<TestResult> StandInResults
-        {
-            get { return results; }
-        }
-
+        // IntegrationTest.Pass: the running test ended; the registered callbacks hear of it.
         internal static void Report(TestResult result)
         {
-            Debug.Log("Integration test " + (result.IsSuccess ? "passed" : "failed") + ": " + result.Name);
+            Debug.Log("Integration test passed");
             TestRunner runner = FindObjectOfType<TestRunner>();
-            if (runner == null)
+            if (runner != null)
             {
-                return;
+                runner.TestRunnerCallback.TestFinished(result);
             }
-            runner.results.Add(result);
-            runner.TestRunnerCallback.TestFinished(result);
         }
     }
 }

@@ -126,19 +126,10 @@ namespace strange.extensions.command.impl
         private readonly Dictionary<IBaseSignal, Action<IBaseSignal, object[]>> hooks =
             new Dictionary<IBaseSignal, Action<IBaseSignal, object[]>>();
 
-        /// <param name="value">a signal, or a signal type that is resolved through the injection binder</param>
+        /// <param name="value">a signal</param>
         public override ICommandBinding Bind(object value)
         {
             IBaseSignal signal = value as IBaseSignal;
-            Type type = value as Type;
-            if (signal == null && type != null)
-            {
-                if (injectionBinder.GetBinding(type) == null)
-                {
-                    injectionBinder.Bind(type).ToSingleton();
-                }
-                signal = injectionBinder.GetInstance(type) as IBaseSignal;
-            }
             if (signal == null)
             {
                 throw new InjectionException("Only signals can be bound to commands, not " + value);

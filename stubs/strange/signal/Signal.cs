@@ -116,7 +116,6 @@ namespace strange.extensions.signal.impl
         public void AddListener(Action<T> listener) { listeners.Add(listener); }
         public void AddOnce(Action<T> listener) { listeners.AddOnce(listener); }
         public void RemoveListener(Action<T> listener) { listeners.Remove(listener); }
-        public void RemoveAllListeners() { listeners.Clear(); }
         public override Type[] GetTypes() { return new[] { typeof(T) }; }
 
         public void Dispatch(T arg1)
@@ -136,7 +135,6 @@ namespace strange.extensions.signal.impl
         public void AddListener(Action<T, U> listener) { listeners.Add(listener); }
         public void AddOnce(Action<T, U> listener) { listeners.AddOnce(listener); }
         public void RemoveListener(Action<T, U> listener) { listeners.Remove(listener); }
-        public void RemoveAllListeners() { listeners.Clear(); }
         public override Type[] GetTypes() { return new[] { typeof(T), typeof(U) }; }
 
         public void Dispatch(T arg1, U arg2)
