@@ -115,17 +115,29 @@ namespace GinRummy.Tests
             ((GooglePlayAccountHelper)Get<AndroidThirdPartyAccount>()).SaveCancelDate();
             LoginResponse login = null;
             Get<LoginSuccessSignal>().AddOnce((type, response) => login = response);
-            IntroContextView scene = AddView<IntroContextView>();
-            IntroScreenView intro = AddView<IntroScreenView>(scene);
-            RunFor(0.5);
-            intro.GuestButtonPressed();
-            RunFor(1);
-            intro.GuestButtonPressed();
+            PressGuest(AddIntro());
             if (!RunUntil(() => login != null))
             {
                 throw new InvalidOperationException("guest login did not succeed");
             }
             return login;
+        }
+
+        /// <summary>Puts the intro screen into the intro scene, as the scene holds it, and lets it
+        /// wake.</summary>
+        public IntroScreenView AddIntro()
+        {
+            IntroScreenView intro = AddView<IntroScreenView>(AddView<IntroContextView>());
+            RunFor(0.5);
+            return intro;
+        }
+
+        /// <summary>The player's two taps on the guest button.</summary>
+        public void PressGuest(IntroScreenView intro)
+        {
+            intro.GuestButtonPressed();
+            RunFor(1);
+            intro.GuestButtonPressed();
         }
 
         public void Dispose()

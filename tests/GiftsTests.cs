@@ -207,8 +207,7 @@ namespace GinRummy.Tests
             session.Start();
             LoginResponse login = null;
             session.Get<LoginSuccessSignal>().AddListener((type, response) => login = response);
-            IntroScreenView intro = session.AddView<IntroScreenView>(session.AddView<IntroContextView>());
-            session.RunFor(0.5);
+            IntroScreenView intro = session.AddIntro();
             intro.FacebookButtonPressed();
             Assert.True(session.RunUntil(() => login != null));
 

@@ -43,16 +43,7 @@ namespace GinRummy.Tests
                 session.Start();
             }
             session.Get<LoginFailedSignal>().AddListener((type, error) => loginError = error);
-            IntroScreenView intro = session.AddView<IntroScreenView>(session.AddView<IntroContextView>());
-            session.RunFor(0.5);
-            return intro;
-        }
-
-        private void PressGuest(IntroScreenView intro)
-        {
-            intro.GuestButtonPressed();
-            session.RunFor(1);
-            intro.GuestButtonPressed();
+            return session.AddIntro();
         }
 
         [Fact]
@@ -111,7 +102,7 @@ namespace GinRummy.Tests
         public void AFreshGuestIsOfferedTheLinkAndWithNoPlatformAccountGoesOnUnlinked()
         {
             IntroScreenView intro = Intro();
-            PressGuest(intro);
+            session.PressGuest(intro);
             Assert.True(session.RunUntil(() => UnityEngine.Object.FindObjectOfType<PlatformLoginConfirmPopup>() != null, 10));
             session.RunFor(0.5);
             Assert.Equal(0, Received("\"command\":6302"));
@@ -131,7 +122,7 @@ namespace GinRummy.Tests
         public void AnOutdatedBuildIsToldToUpdateBeforeTheSocketIsReached()
         {
             session.Server.World.MinimumBuildNumber = int.MaxValue;
-            PressGuest(Intro());
+            session.PressGuest(Intro());
 
             Assert.True(session.RunUntil(() => loginError != null, 10));
             Assert.Equal((int)Error.Type.FORCE_UPDATE, loginError.errorCode);
@@ -147,7 +138,7 @@ namespace GinRummy.Tests
             session.Start();
             session.Get<LoginSuccessSignal>().AddListener((type, response) => login = response);
             ((GooglePlayAccountHelper)session.Get<AndroidThirdPartyAccount>()).SaveCancelDate();
-            PressGuest(Intro());
+            session.PressGuest(Intro());
 
             UserAgreementPopup popup = null;
             Assert.True(session.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<UserAgreementPopup>()) != null, 10));
