@@ -7,9 +7,10 @@ using UnityEngine;
 namespace GinRummy.Player
 {
     /// <summary>
-    /// What the engine does when it opens the root scene: the root GameObject with GinRummyRoot,
-    /// whose Awake creates the game's context; then frames in real time. The player and the tests
-    /// start and run the game here.
+    /// What the engine does when it opens the root scene: the build's first scenes, the root
+    /// GameObject with GinRummyRoot, whose Awake creates the game's context, and the main camera
+    /// with the scene director that loads the intro scene; then frames in real time. The player
+    /// and the tests start and run the game here.
     /// </summary>
     public static class Game
     {
@@ -18,8 +19,18 @@ namespace GinRummy.Player
 
         public static GinRummyRoot Start()
         {
+            StandInPlayerLoop.BuildScenes.Clear();
+            StandInPlayerLoop.BuildScenes.AddRange(new[] { "RootScene", "IntroScene" });
             GameObject root = new GameObject(RootObjectName);
-            return root.AddComponent<GinRummyRoot>();
+            GinRummyRoot ginRummyRoot = root.AddComponent<GinRummyRoot>();
+            // The engine stand-in makes a blank main camera when start-up first asks for one.
+            GameObject camera = Camera.main.gameObject;
+            camera.AddComponent<UnityStandardAssets.ImageEffects.BlurOptimized>();
+            camera.AddComponent<GinCamera>();
+            camera.AddComponent<BackButtonManager>();
+            camera.AddComponent<CameraScript>();
+            camera.AddComponent<net.fendenor.ginrummy.director.PeakDirector>();
+            return ginRummyRoot;
         }
 
         /// <summary>

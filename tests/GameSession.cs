@@ -35,23 +35,13 @@ namespace GinRummy.Tests
             NewRun();
         }
 
-        /// <summary>Boots GinRummyRoot as the player does, with what else the root scene holds: the
-        /// build's first scenes and the main camera that carries the scene director; returns once
-        /// the director has loaded the intro scene (build index 1), where the intro views go.
+        /// <summary>Boots the root scene as the player does (Game.Start); returns once the
+        /// director has loaded the intro scene (build index 1), where the intro views go.
         /// </summary>
         public GameSession Start()
         {
-            StandInPlayerLoop.BuildScenes.Clear();
-            StandInPlayerLoop.BuildScenes.AddRange(new[] { "RootScene", "IntroScene" });
             Root = Game.Start();
             Injector = ((GinRummyContext)Root.context).injectionBinder;
-            // The engine stand-in makes a blank main camera when start-up first asks for one.
-            GameObject camera = Camera.main.gameObject;
-            camera.AddComponent<UnityStandardAssets.ImageEffects.BlurOptimized>();
-            camera.AddComponent<GinCamera>();
-            camera.AddComponent<BackButtonManager>();
-            camera.AddComponent<CameraScript>();
-            camera.AddComponent<net.fendenor.ginrummy.director.PeakDirector>();
             RunUntil(() => SceneManager.GetSceneByName("IntroScene").isLoaded, 5);
             return this;
         }

@@ -3,12 +3,13 @@ using net.fendenor.gaminglib.network;
 using net.fendenor.ginrummy;
 using strange.extensions.injector.api;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace GinRummy.Tests
 {
     /// <summary>
-    /// Boots GinRummyRoot as the player does, against the server stand-in started in-process on
+    /// Boots the root scene as the player does, against the server stand-in started in-process on
     /// free ports, and checks what start-up sets up.
     /// </summary>
     public class StartUpTests : GameTest
@@ -24,6 +25,8 @@ namespace GinRummy.Tests
         {
             GinRummyRoot root = session.Start().Root;
             IInjectionBinder injector = session.Injector;
+            // The root scene's director has loaded the intro scene.
+            Assert.True(SceneManager.GetSceneByName("IntroScene").isLoaded);
 
             INetworkService network = injector.GetInstance<INetworkService>();
             Assert.Same(network, injector.GetInstance<INetworkService>());
