@@ -8,8 +8,8 @@ using Wellezo.GinRummyPlus.Signals;
 namespace net.fendenor.ginrummy
 {
     /// <summary>
-    /// Overlay that shows emoticons in the game and meld scenes and hides itself in the lobby,
-    /// buy-coins and inbox scenes.
+    /// Overlay that shows emoticons and chat in the game and meld scenes and hides itself in the
+    /// lobby, buy-coins and inbox scenes.
     /// </summary>
     public class GameMeldSharedCanvas : strange.extensions.mediation.impl.View, SceneListener
     {
@@ -33,6 +33,15 @@ namespace net.fendenor.ginrummy
 
         [Inject]
         public DisplayEmoticonChatSignal DisplayEmoticonChatSignal { get; set; }
+
+        [Inject]
+        public PlayerChatSignal PlayerChatSignal { get; set; }
+
+        [Inject]
+        public OpponentChatSignal OpponentChatSignal { get; set; }
+
+        [Inject]
+        public DisplayTextChatSignal DisplayTextChatSignal { get; set; }
 
         [Inject]
         public GameModel GameModel { get; set; }
@@ -91,6 +100,8 @@ namespace net.fendenor.ginrummy
             AnimatedEmoticonSignal.AddListener(OnAnimatedEmoticonSignal);
             PlayerEmoticonSignal.AddListener(OnPlayerEmoticonSignal);
             OpponentEmoticonSignal.AddListener(OnOpponentEmoticonSignal);
+            PlayerChatSignal.AddListener(OnPlayerChatSignal);
+            OpponentChatSignal.AddListener(OnOpponentChatSignal);
             GameStartPopupToggledSignal.AddListener(OnGameStartPopupToggled);
             ChestPanelToggledSignal.AddListener(OnChestPanelToggled);
         }
@@ -122,6 +133,16 @@ namespace net.fendenor.ginrummy
             DisplayEmoticonChatSignal.Dispatch(true, normalSprite);
         }
 
+        private void OnPlayerChatSignal(string message)
+        {
+            DisplayTextChatSignal.Dispatch(false, message);
+        }
+
+        private void OnOpponentChatSignal(string message)
+        {
+            DisplayTextChatSignal.Dispatch(true, message);
+        }
+
         protected override void OnDestroy()
         {
             base.OnDestroy();
@@ -136,6 +157,8 @@ namespace net.fendenor.ginrummy
             AnimatedEmoticonSignal.RemoveListener(OnAnimatedEmoticonSignal);
             PlayerEmoticonSignal.RemoveListener(OnPlayerEmoticonSignal);
             OpponentEmoticonSignal.RemoveListener(OnOpponentEmoticonSignal);
+            PlayerChatSignal.RemoveListener(OnPlayerChatSignal);
+            OpponentChatSignal.RemoveListener(OnOpponentChatSignal);
             GameStartPopupToggledSignal.RemoveListener(OnGameStartPopupToggled);
             ChestPanelToggledSignal.RemoveListener(OnChestPanelToggled);
         }
