@@ -197,6 +197,8 @@ namespace GinRummy.Tests
                 UserProfilePopup popup = OpenProfile(ann.Uid);
                 Assert.True(popup.removeButton.gameObject.activeSelf);
                 Assert.False(popup.addButton.gameObject.activeSelf);
+                // A friend made in the game (not on Facebook) may be removed.
+                Assert.True(popup.removeButton.interactable);
                 popup.RemoveButtonPressed();
                 Assert.True(session.RunUntil(() => users.GetFriendWithUserId(ann.Uid) == null, 5));
                 Assert.Empty(session.ServerAccount().Friends);

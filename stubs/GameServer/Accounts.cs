@@ -207,7 +207,8 @@ namespace GinRummy.GameServer
             friend["online"] = Online;
             friend["isInTable"] = Table != null;
             friend["isInTournament"] = Tournament != null && Tournament.Started;
-            friend["fType"] = 0;
+            // The stand-in knows no Facebook friend lists: its friendships are all made in the game.
+            friend["fType"] = 1;
             return friend;
         }
 

@@ -22,8 +22,9 @@ namespace net.fendenor.ginrummy
 		public bool isInTournament;
 		public string pictureURL;
 		/// <summary>
-		/// The friend type the server sends; a set one keeps the friend out of the Facebook query
-		/// for friends who cannot be sent coins.
+		/// The friend type the server sends: set for a friendship made in the game, unset for a
+		/// Facebook friend. A set one keeps the friend out of the Facebook query for friends who
+		/// cannot be sent coins.
 		/// </summary>
 		public bool fType;
 
@@ -47,7 +48,7 @@ namespace net.fendenor.ginrummy
 		/// </summary>
 		public bool IsInstalledFriend()
 		{
-			return !IsGuest && !IsInvitable;
+			return !IsGuest && !IsInvitable && !fType;
 		}
 
 		/// <summary>
