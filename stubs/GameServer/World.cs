@@ -31,6 +31,7 @@ namespace GinRummy.GameServer
         public long To;
         public string Text;
         public DateTime Date;
+        public bool Read;
     }
 
     public class MessageThread

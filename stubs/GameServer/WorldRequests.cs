@@ -78,6 +78,8 @@ namespace GinRummy.GameServer
                 case 6200: MessageCount(account); break;
                 case 6201: SendPrivateMessage(account, Long(request, "toUid"), Str(request, "text")); break;
                 case 6202: MessageThreads(account); break;
+                case 6203: MessageThreadContent(account, Long(request, "threadId")); break;
+                case 6205: MarkThreadRead(account, Long(request, "threadId")); break;
                 case 6300: GiftSend(account, Long(request, "targetUid"), Int(request, "giftId")); break;
                 case 6302: GiftGetAll(account); break;
                 case 6303: GiftGained(account); break;
@@ -488,7 +490,7 @@ namespace GinRummy.GameServer
         {
             JsonObject response = Message(2016, "INBOX_COUNT", 0);
             response["inboxCount"] = account.Inbox.Count(i => !i.Seen && i.Expires >= DateTime.UtcNow);
-            response["messageCount"] = Threads.Values.Sum(t => t.Messages.Count(m => m.To == account.Uid));
+            response["messageCount"] = Threads.Values.Sum(t => t.Messages.Count(m => m.To == account.Uid && !m.Read));
             Send(account, response);
         }
 
@@ -548,12 +550,53 @@ namespace GinRummy.GameServer
                     JsonObject json = new JsonObject();
                     json["toUid"] = t.A == account.Uid ? t.B : t.A;
                     json["threadId"] = t.Id;
-                    json["unreadCount"] = t.Messages.Count(m => m.To == account.Uid);
+                    json["unreadCount"] = t.Messages.Count(m => m.To == account.Uid && !m.Read);
                     json["latestMessageDate"] = t.Messages.Count == 0 ? 0 : new DateTimeOffset(t.Messages.Last().Date).ToUnixTimeSeconds();
                     json["lockedUntil"] = 0;
                     return json;
                 }));
             Send(account, response);
+        }
+
+        /// <summary>A thread of the account's own, else null.</summary>
+        private MessageThread OwnThread(Account account, long threadId)
+        {
+            MessageThread thread;
+            return Threads.TryGetValue(threadId, out thread) && (thread.A == account.Uid || thread.B == account.Uid) ? thread : null;
+        }
+
+        private void MessageThreadContent(Account account, long threadId)
+        {
+            MessageThread thread = OwnThread(account, threadId);
+            JsonObject response = Message(6203, "INBOX_MESSAGE_THREAD_CONTENT", thread == null ? 1 : 0);
+            response["threadId"] = threadId;
+            if (thread != null)
+            {
+                response["messages"] = Objects(thread.Messages.Select(m =>
+                {
+                    JsonObject json = new JsonObject();
+                    json["toUid"] = m.To;
+                    json["fromUid"] = m.To == thread.A ? thread.B : thread.A;
+                    json["isRead"] = m.Read;
+                    json["text"] = m.Text;
+                    json["messageDate"] = new DateTimeOffset(m.Date).ToUnixTimeSeconds();
+                    return json;
+                }));
+            }
+            Send(account, response);
+        }
+
+        private void MarkThreadRead(Account account, long threadId)
+        {
+            MessageThread thread = OwnThread(account, threadId);
+            if (thread == null)
+            {
+                return;
+            }
+            foreach (ThreadMessage message in thread.Messages.Where(m => m.To == account.Uid))
+            {
+                message.Read = true;
+            }
         }
 
         #endregion
