@@ -1,7 +1,9 @@
+using System.Linq;
 using GinRummy.GameServer;
 using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.director;
 using net.fendenor.ginrummy.tournament;
+using UnityEngine;
 using Xunit;
 
 namespace GinRummy.Tests
@@ -40,6 +42,17 @@ namespace GinRummy.Tests
             GinCamera.Director.UnregisterListener(type, listener);
         }
 
+        /// <summary>The art that the scene holds for the path and the prize: the twelve steps, and a
+        /// sprite each digit and the comma with a renderer each of the prize's fifteen places.</summary>
+        internal static void AddPathAndPrizeArt(GameSession session, TournamentSceneView view)
+        {
+            TournamentWaypointManager path = (TournamentWaypointManager)GameSession.GetField(view, "waypointManager");
+            GameSession.SetField(path, "waypoints", Enumerable.Range(0, 12).Select(i => session.AddView<TournamentWaypoint>(path)).ToArray());
+            TournamentPrizeImage prize = (TournamentPrizeImage)GameSession.GetField(view, "prizeImage");
+            GameSession.SetField(prize, "prizeDigitImages", Enumerable.Range(0, 11).Select(i => Sprite.Create(null, new Rect(), Vector2.zero)).ToArray());
+            GameSession.SetField(prize, "prizeDigitImageContainers", Enumerable.Range(0, 15).Select(i => session.AddView<SpriteRenderer>(prize)).ToArray());
+        }
+
         [Fact]
         public void LobbyJoinsThenTheSceneStartsAndPlaysTheTournament()
         {
@@ -49,6 +62,7 @@ namespace GinRummy.Tests
             TournamentContextView scene = session.AddView<TournamentContextView>();
             UnityEngine.Object.DontDestroyOnLoad(scene.gameObject);
             TournamentSceneView view = session.AddView<TournamentSceneView>(scene);
+            AddPathAndPrizeArt(session, view);
             session.RunFor(0.5);
             TournamentModel tournament = session.Get<TournamentModel>();
 
@@ -62,9 +76,10 @@ namespace GinRummy.Tests
             view.OnPlayButtonPressed();
             Assert.True(session.RunUntil(() => tournament.State == TournamentState.Active, 5));
             Assert.Equal(chips - World.TournamentEntryChips, session.ServerAccount().Chips);
-            // The start animation needs the scene's prize art, which is not here; the play button
-            // it brings up runs this.
-            view.GetComponent<TournamentSceneMediator>().SendPlayRequest();
+            // The start animation brings up the play button.
+            TournamentPlayButton play = (TournamentPlayButton)GameSession.GetField(view, "playButton");
+            Assert.True(session.RunUntil(() => play.CurrentState == ButtonState.Play, 10));
+            view.OnPlayButtonPressed();
             Assert.True(session.RunUntil(() => session.ServerAccount().Table != null, 5));
             Assert.True(session.ServerAccount().Table.IsTournament);
             Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.PRIVATE_GAME, 10));

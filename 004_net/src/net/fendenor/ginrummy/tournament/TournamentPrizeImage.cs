@@ -95,8 +95,9 @@ namespace net.fendenor.ginrummy.tournament
             Hide();
 
             // Reversed so index 0 is the rightmost character; the digit containers are filled from
-            // the right.
-            var chipStringChars = TextUtil.GetFormattedChipString(prizeAmount).Reverse().ToArray();
+            // the right. Grouped with commas and never shortened, as the sprites hold only the
+            // digits and the comma.
+            var chipStringChars = TextUtil.GetFormattedChipString(prizeAmount, ",", false, true, true, true).Reverse().ToArray();
             // Lengths outside 1 to 15 would index past the position and scale tables, so nothing
             // is shown.
             if (chipStringChars.Length < 1 || chipStringChars.Length > 15)
