@@ -1,8 +1,11 @@
+using System.Collections.Generic;
 using System.Linq;
 using GinRummy.GameServer;
 using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.director;
+using net.fendenor.ginrummy.game;
 using net.fendenor.ginrummy.tournament;
+using net.fendenor.ginrummy.util.statemachine;
 using UnityEngine;
 using Xunit;
 
@@ -53,25 +56,53 @@ namespace GinRummy.Tests
             GameSession.SetField(prize, "prizeDigitImageContainers", Enumerable.Range(0, 15).Select(i => session.AddView<SpriteRenderer>(prize)).ToArray());
         }
 
+        /// <summary>The transition and tournament scenes as the engine loads them: the transition
+        /// that carries the change on, and the tournament's context view with its screen and art.
+        /// </summary>
+        internal static void HoldTournamentScenes(GameSession session)
+        {
+            StandInPlayerLoop.SceneContents["TransitionScene"] = () => new GameObject("TransitionScene").AddComponent<AnimatedSceneTransition>();
+            StandInPlayerLoop.SceneContents["TournamentScene"] = () =>
+            {
+                GameObject root = new GameObject("TournamentScene");
+                root.SetActive(false);
+                root.AddComponent<TournamentContextView>();
+                AddPathAndPrizeArt(session, session.AddView<TournamentSceneView>(root.transform));
+                root.SetActive(true);
+            };
+        }
+
+        /// <summary>A card as the client and server number it.</summary>
+        private static int C(int suit, int rank)
+        {
+            return suit * 13 + rank;
+        }
+
         [Fact]
         public void LobbyJoinsThenTheSceneStartsAndPlaysTheTournament()
         {
-            EconomyTests.LoginInLobby(session);
-            GameContextView lobbyScene = session.AddView<GameContextView>();
-            LobbyScreenView lobby = session.AddView<LobbyScreenView>(lobbyScene);
-            TournamentContextView scene = session.AddView<TournamentContextView>();
-            UnityEngine.Object.DontDestroyOnLoad(scene.gameObject);
-            TournamentSceneView view = session.AddView<TournamentSceneView>(scene);
-            AddPathAndPrizeArt(session, view);
-            session.RunFor(0.5);
+            World world = session.Server.World;
+            world.GameStartSeconds = 0.2;
+            world.BotThinkSeconds = 0.2;
+            // The tournament's table seats the opponent first, so the player is dealt the second
+            // ten: A-2-3 of spades, three fours and 7-8-9 of clubs with the king of diamonds, and
+            // knocks with the two of hearts drawn; the opponent holds no meld (88 points).
+            List<int> deck = new[] { C(0, 8), C(1, 10), C(3, 12), C(0, 11), C(1, 6), C(3, 8), C(0, 13), C(1, 12), C(3, 6), C(3, 10) }
+                .Concat(new[] { C(0, 1), C(0, 2), C(0, 3), C(1, 4), C(2, 4), C(3, 4), C(2, 7), C(2, 8), C(2, 9), C(1, 13) })
+                .Concat(new[] { C(2, 13), C(3, 2) }).ToList();
+            deck.AddRange(Enumerable.Range(1, 52).Except(deck));
+            world.NextDeck = () => new List<int>(deck);
+            HoldTournamentScenes(session);
+            LobbyScreenView lobby = GameScene.EnterLobby(session);
+            Assert.True(session.RunUntil(() => session.Get<LobbyModel>().didReceiveDailyBonusResponse, 10));
             TournamentModel tournament = session.Get<TournamentModel>();
 
             lobby.GetComponent<LobbyScreenMediator>().JoinTournamentRequest();
-            HoldTransitionScene(session, SceneMeta.Type.TOURNAMENT);
             RunUntilShown(session, SceneMeta.Type.TOURNAMENT);
             Assert.Equal(TournamentState.IsNotStarted, tournament.State);
 
             // The play button first pays the entry, then looks for an opponent.
+            TournamentSceneView view = GameScene.Find<TournamentSceneView>();
             long chips = session.ServerAccount().Chips;
             view.OnPlayButtonPressed();
             Assert.True(session.RunUntil(() => tournament.State == TournamentState.Active, 5));
@@ -82,7 +113,21 @@ namespace GinRummy.Tests
             view.OnPlayButtonPressed();
             Assert.True(session.RunUntil(() => session.ServerAccount().Table != null, 5));
             Assert.True(session.ServerAccount().Table.IsTournament);
-            Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.PRIVATE_GAME, 10));
+
+            // The game scene loads again for the table, which deals to the player's hand.
+            GameModel game = session.Get<GameModel>();
+            Assert.True(session.RunUntil(() => GinCamera.GetTopScene().IsGame() && game.GameState == FsmState.MY_TURN_PASS, 20));
+            GameScreenView table = GameScene.Find<GameScreenView>();
+            Assert.True(session.RunUntil(() => !table.deck.IsDealing && table.hand.CardCount == 10, 10));
+            table.PassButtonPressed();
+            Assert.True(session.RunUntil(() => game.GameState == FsmState.MY_TURN_PICK, 20));
+            GameScene.DrawFromDeck(session);
+            Assert.True(session.RunUntil(() => table.hud.knockButton.gameObject.activeSelf, 5));
+            table.Knock();
+
+            // The knock's 86 points win the game of 10: the step is taken, back on the scene.
+            Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.TOURNAMENT && tournament.WinsCount == 1, 40));
+            Assert.Equal(1, session.ServerAccount().Tournament.Wins);
         }
     }
 }

@@ -20,7 +20,8 @@ namespace net.fendenor.gaminglib.fsm
 		TState currentState;
 		TState initialState;
 		/// <summary>
-		/// Adding a second transition for the same state and event throws from Dictionary.Add.
+		/// A second transition for the same state and event replaces the first and its action: the
+		/// machine can outlive the scene whose mediators added them, and a reload adds them again.
 		/// </summary>
 		Dictionary<KeyValuePair<TState, TEvent>, Transition<TState, TEvent>> transitions
                 = new Dictionary<KeyValuePair<TState, TEvent>, Transition<TState, TEvent>>();
@@ -182,7 +183,14 @@ namespace net.fendenor.gaminglib.fsm
 		Transition<TState, TEvent> NewTransition(TState from, TEvent evt, TState to)
 		{
 			Transition<TState, TEvent> newTransition = new Transition<TState, TEvent>(from, evt, to);
-			transitions.Add(new KeyValuePair<TState, TEvent>(from, evt), newTransition);
+			var key = new KeyValuePair<TState, TEvent>(from, evt);
+			Transition<TState, TEvent> oldTransition;
+			if (transitions.TryGetValue(key, out oldTransition))
+			{
+				actions.Remove(oldTransition);
+				actionsWithParameters.Remove(oldTransition);
+			}
+			transitions[key] = newTransition;
 			return newTransition;
 		}
 
