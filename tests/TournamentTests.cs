@@ -1,9 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using GinRummy.GameServer;
 using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.director;
 using net.fendenor.ginrummy.game;
+using net.fendenor.ginrummy.signals;
 using net.fendenor.ginrummy.tournament;
 using net.fendenor.ginrummy.util.statemachine;
 using UnityEngine;
@@ -72,6 +74,18 @@ namespace GinRummy.Tests
             };
         }
 
+        /// <summary>Boots with the game, transition and tournament scenes held, signs in and joins
+        /// the tournament from the lobby; returns the tournament's screen once shown.</summary>
+        private TournamentSceneView JoinFromTheLobby()
+        {
+            HoldTournamentScenes(session);
+            LobbyScreenView lobby = GameScene.EnterLobby(session);
+            Assert.True(session.RunUntil(() => session.Get<LobbyModel>().didReceiveDailyBonusResponse, 10));
+            lobby.GetComponent<LobbyScreenMediator>().JoinTournamentRequest();
+            RunUntilShown(session, SceneMeta.Type.TOURNAMENT);
+            return GameScene.Find<TournamentSceneView>();
+        }
+
         /// <summary>A card as the client and server number it.</summary>
         private static int C(int suit, int rank)
         {
@@ -92,17 +106,11 @@ namespace GinRummy.Tests
                 .Concat(new[] { C(2, 13), C(3, 2) }).ToList();
             deck.AddRange(Enumerable.Range(1, 52).Except(deck));
             world.NextDeck = () => new List<int>(deck);
-            HoldTournamentScenes(session);
-            LobbyScreenView lobby = GameScene.EnterLobby(session);
-            Assert.True(session.RunUntil(() => session.Get<LobbyModel>().didReceiveDailyBonusResponse, 10));
+            TournamentSceneView view = JoinFromTheLobby();
             TournamentModel tournament = session.Get<TournamentModel>();
-
-            lobby.GetComponent<LobbyScreenMediator>().JoinTournamentRequest();
-            RunUntilShown(session, SceneMeta.Type.TOURNAMENT);
             Assert.Equal(TournamentState.IsNotStarted, tournament.State);
 
             // The play button first pays the entry, then looks for an opponent.
-            TournamentSceneView view = GameScene.Find<TournamentSceneView>();
             long chips = session.ServerAccount().Chips;
             view.OnPlayButtonPressed();
             Assert.True(session.RunUntil(() => tournament.State == TournamentState.Active, 5));
@@ -128,6 +136,49 @@ namespace GinRummy.Tests
             // The knock's 86 points win the game of 10: the step is taken, back on the scene.
             Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.TOURNAMENT && tournament.WinsCount == 1, 40));
             Assert.Equal(1, session.ServerAccount().Tournament.Wins);
+            // The join was tracked with the tournament's day, its dates read in seconds.
+            DateTime today = DateTime.UtcNow.Date;
+            string dates = string.Format("{0} - {1}]", today, today.AddDays(1));
+            Assert.True(session.RunUntil(() => Tracked(session, "join_click").Contains(dates), 30));
+        }
+
+        /// <summary>The Family field of each tournament event of the phylum that the tracking
+        /// service has received from the player.</summary>
+        private static List<string> Tracked(GameSession session, string phylum)
+        {
+            lock (session.Server.World.Sync)
+            {
+                return session.ServerAccount().Tracked.Select(call => call["data"]["taxonomy"])
+                    .Where(taxonomy => taxonomy != null && (string)taxonomy["Phylum"] == phylum)
+                    .Select(taxonomy => (string)taxonomy["Family"]).ToList();
+            }
+        }
+
+        [Fact]
+        public void AJoinRefusedForTooFewChipsLeavesThePlayerOnTheSceneToJoinAgain()
+        {
+            TournamentSceneView view = JoinFromTheLobby();
+            TournamentPlayButton play = (TournamentPlayButton)GameSession.GetField(view, "playButton");
+            Assert.Equal(ButtonState.Join, play.CurrentState);
+            int error = 0;
+            session.Get<TournamentErrorSignal>().AddListener(code => error = code);
+
+            // The chips went elsewhere since the client last heard: the server refuses the entry.
+            long chips = session.ServerAccount().Chips;
+            session.ServerAccount().Chips = 0;
+            view.OnPlayButtonPressed();
+            Assert.True(session.RunUntil(() => error != 0, 5));
+            session.RunFor(2);
+
+            // The client reads too few chips as a cause to stay: the button is back, the player
+            // on the scene and still in the tournament.
+            Assert.Equal(Vector3.one, play.transform.localScale);
+            Assert.Equal(ButtonState.Join, play.CurrentState);
+            Assert.Equal(SceneMeta.Type.TOURNAMENT, GinCamera.GetTopScene());
+            Assert.NotNull(session.ServerAccount().Tournament);
+            session.ServerAccount().Chips = chips;
+            view.OnPlayButtonPressed();
+            Assert.True(session.RunUntil(() => session.Get<TournamentModel>().State == TournamentState.Active, 5));
         }
     }
 }

@@ -19,8 +19,8 @@ namespace GinRummy.GameServer
             DateTime start = now.Date;
             JsonObject details = new JsonObject();
             details["tournamentId"] = now.DayOfYear;
-            details["tournamentStartDate"] = new DateTimeOffset(start).ToUnixTimeMilliseconds();
-            details["tournamentEndDate"] = new DateTimeOffset(start.AddDays(1)).ToUnixTimeMilliseconds();
+            details["tournamentStartDate"] = new DateTimeOffset(start).ToUnixTimeSeconds();
+            details["tournamentEndDate"] = new DateTimeOffset(start.AddDays(1)).ToUnixTimeSeconds();
             details["pointsToWin"] = TournamentPointsToWin;
             details["gameWinType"] = "KNOCK_AND_GIN";
             details["remainingTime"] = SecondsToMidnight();
@@ -68,7 +68,7 @@ namespace GinRummy.GameServer
             info["giftSteps"] = steps;
             info["status"] = TournamentStatus(tournament);
             info["bestRecord"] = tournament != null ? tournament.BestRecord : 0;
-            info["createTime"] = tournament != null ? new DateTimeOffset(tournament.Created).ToUnixTimeMilliseconds() : 0;
+            info["createTime"] = tournament != null ? new DateTimeOffset(tournament.Created).ToUnixTimeSeconds() : 0;
             return info;
         }
 
@@ -94,7 +94,9 @@ namespace GinRummy.GameServer
         private void TournamentStart(Account account)
         {
             Tournament tournament = account.Tournament;
-            int error = tournament == null ? 1 : tournament.Started ? 2 : account.Chips < TournamentEntryChips ? 4 : 0;
+            // The client's TournamentError codes: 3 no user tournament, 6 already started, 5 not
+            // enough to pay (chips here, gems for lives).
+            int error = tournament == null ? 3 : tournament.Started ? 6 : account.Chips < TournamentEntryChips ? 5 : 0;
             if (error == 0)
             {
                 account.Chips -= TournamentEntryChips;
@@ -114,7 +116,7 @@ namespace GinRummy.GameServer
             Tournament tournament = account.Tournament;
             if (tournament == null)
             {
-                Send(account, Message(command, name, 1));
+                Send(account, Message(command, name, 3));
                 return;
             }
             if (refund && tournament.Started && tournament.Wins == 0 && tournament.Losses == 0)
@@ -155,7 +157,9 @@ namespace GinRummy.GameServer
             {
                 table.Leave(account, false);
             }
-            Send(account, Message(6033, "TOURNAMENT_PLAY_NOW_CANCEL", canCancel ? 0 : 1));
+            // Nothing to cancel (the game has begun) is no fault of the tournament: the client's
+            // view ignores 7 (invalid status) and goes on to the table.
+            Send(account, Message(6033, "TOURNAMENT_PLAY_NOW_CANCEL", canCancel ? 0 : 7));
         }
 
         private void TournamentChanceToContinue(Account account)
@@ -182,7 +186,7 @@ namespace GinRummy.GameServer
         {
             Tournament tournament = account.Tournament;
             long cost = lives >= 3 ? 25 : 10;
-            int error = tournament == null ? 1 : account.Gems < cost ? 4 : 0;
+            int error = tournament == null ? 3 : account.Gems < cost ? 5 : 0;
             if (error == 0)
             {
                 account.Gems -= cost;
