@@ -49,7 +49,7 @@ namespace GinRummy.Tests
 
         /// <summary>The art that the scene holds for the path and the prize: the twelve steps, and a
         /// sprite each digit and the comma with a renderer each of the prize's fifteen places.</summary>
-        internal static void AddPathAndPrizeArt(GameSession session, TournamentSceneView view)
+        private static void AddPathAndPrizeArt(GameSession session, TournamentSceneView view)
         {
             TournamentWaypointManager path = (TournamentWaypointManager)GameSession.GetField(view, "waypointManager");
             GameSession.SetField(path, "waypoints", Enumerable.Range(0, 12).Select(i => session.AddView<TournamentWaypoint>(path)).ToArray());
@@ -61,7 +61,7 @@ namespace GinRummy.Tests
         /// <summary>The transition and tournament scenes as the engine loads them: the transition
         /// that carries the change on, and the tournament's context view with its screen and art.
         /// </summary>
-        internal static void HoldTournamentScenes(GameSession session)
+        private static void HoldTournamentScenes(GameSession session)
         {
             StandInPlayerLoop.SceneContents["TransitionScene"] = () => new GameObject("TransitionScene").AddComponent<AnimatedSceneTransition>();
             StandInPlayerLoop.SceneContents["TournamentScene"] = () =>
