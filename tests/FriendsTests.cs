@@ -266,7 +266,7 @@ namespace GinRummy.Tests
         }
 
         [Fact]
-        public void OwnProfileCrownAndFlagTogglesReachTheServer()
+        public void OwnProfileShowsTheGuestPictureAndTheCrownAndItsTogglesReachTheServer()
         {
             LoginResponse login = session.LoginAsGuest();
             Account me = session.ServerAccount();
@@ -276,10 +276,17 @@ namespace GinRummy.Tests
             }
             UserProfilePopup popup = OpenProfile(login.user.uid);
             Assert.False(popup.addButton.gameObject.activeSelf);
+            // A guest's own picture is the guest avatar that the uid picks.
+            Assert.Equal("Guest-" + Math.Abs(login.user.uid) % 5, popup.userImage.texture.name);
+            // The player taps the toggle once the popup has opened.
+            session.RunFor(0.5);
             popup.OnCrownTogglePressed(true);
             popup.OnFlagTogglePressed(true);
             UserModel users = session.Get<UserModel>();
             Assert.True(users.user.IsCrownEnabled);
+            UnityEngine.UI.Image crown = popup.crown.GetComponent<UnityEngine.UI.Image>();
+            Assert.True(crown.enabled);
+            Assert.Equal("crown_1", crown.sprite.name);
             Assert.True(session.RunUntil(() => me.ShowCrown && me.ShowFlag, 5));
             popup.OnCrownTogglePressed(false);
             Assert.True(session.RunUntil(() => !me.ShowCrown, 5));

@@ -34,6 +34,21 @@ namespace UnityEngine
             TypeNameHandling = TypeNameHandling.None
         };
 
+        // A serialized asset's data file (see Resources): its fields as JSON, where a reference to
+        // an engine object is that object's name and reads as a blank asset of that name.
+        private static readonly JsonSerializerSettings s_AssetSettings = new JsonSerializerSettings
+        {
+            ContractResolver = new EngineContractResolver(true),
+            MissingMemberHandling = MissingMemberHandling.Ignore,
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
+            Converters = { new AssetNameConverter() }
+        };
+
+        internal static void FromAssetJson(string json, object asset)
+        {
+            JsonConvert.PopulateObject(json, asset, s_AssetSettings);
+        }
+
         public static string ToJson(object obj)
         {
             return ToJson(obj, false);
@@ -73,13 +88,19 @@ namespace UnityEngine
         {
             // How deep the engine goes into nested [Serializable] classes.
             private const int MaxClassDepth = 10;
+            private readonly bool m_AssetReferences;
+
+            public EngineContractResolver(bool assetReferences = false)
+            {
+                m_AssetReferences = assetReferences;
+            }
 
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
                 List<MemberInfo> members = new List<MemberInfo>();
                 foreach (FieldInfo field in EngineSerialization.SerializedFields(objectType))
                 {
-                    if (!typeof(Object).IsAssignableFrom(field.FieldType) && !IsObjectCollection(field.FieldType))
+                    if (m_AssetReferences || !typeof(Object).IsAssignableFrom(field.FieldType) && !IsObjectCollection(field.FieldType))
                     {
                         members.Add(field);
                     }
@@ -129,6 +150,30 @@ namespace UnityEngine
                 property.Writable = true;
                 property.ValueProvider = new EmptyForNullProvider(property.ValueProvider, ((FieldInfo)member).FieldType);
                 return property;
+            }
+        }
+
+        private sealed class AssetNameConverter : JsonConverter
+        {
+            public override bool CanConvert(Type objectType)
+            {
+                return typeof(Object).IsAssignableFrom(objectType);
+            }
+
+            public override bool CanWrite
+            {
+                get { return false; }
+            }
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                string name = reader.Value as string;
+                return name == null ? null : Placeholders.BlankAsset(objectType, name);
+            }
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+            {
+                throw new NotSupportedException();
             }
         }
 

@@ -1,10 +1,12 @@
 // Stand-in for the Unity engine's Resources. A path loads, in this order: a data file under the
-// output's Resources/ folder (shipped from 004_net/Resources/) as a TextAsset; for a prefab, a
-// blank GameObject of that name carrying the program's MonoBehaviour whose class has the same
-// name as the path's last segment, if there is one (else one that gains the components asked of
-// it, as a scene placeholder does); else a blank placeholder of the asked type
-// (missing art). Loaded objects are kept, as the engine keeps them, until Reset. LoadAll of sprites
-// reads the sheet's sprite names from a data file at its path.
+// output's Resources/ folder (shipped from 004_net/Resources/) as a TextAsset, or as a
+// ScriptableObject whose serialized fields the file gives as JSON (an engine object by its name,
+// a blank asset); for a prefab, a blank GameObject of that name carrying the
+// program's MonoBehaviour whose class has the same name as the path's last segment, if there is
+// one (else one that gains the components asked of it, as a scene placeholder does); else a
+// blank placeholder of the asked type (missing art). Loaded objects are kept, as the engine keeps
+// them, until Reset. LoadAll of sprites reads the sheet's sprite names from a data file at its
+// path.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -63,6 +65,13 @@ namespace UnityEngine
             if (file != null && type.IsAssignableFrom(typeof(TextAsset)))
             {
                 TextAsset asset = new TextAsset(File.ReadAllBytes(file));
+                asset.name = name;
+                return asset;
+            }
+            if (file != null && typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                ScriptableObject asset = ScriptableObject.CreateInstance(type);
+                JsonUtility.FromAssetJson(File.ReadAllText(file), asset);
                 asset.name = name;
                 return asset;
             }
