@@ -158,6 +158,16 @@ namespace GinRummy.Tests
                 text.gameObject.AddComponent<UnityEngine.UI.Image>();
                 GameSession.SetField(text, "sprites", Enumerable.Range(0, 21).Select(i => Sprite.Create(null, new Rect(), Vector2.zero)).ToArray());
             }
+            // The scene's objects are UI objects, but for the table's world: the hand, the deck,
+            // the pile and the cards.
+            foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
+            {
+                if (t.GetComponentInParent<Hand>() == null && t.GetComponentInParent<Deck>() == null
+                    && t.GetComponentInParent<Pile>() == null && t.GetComponentInParent<Card>() == null)
+                {
+                    t.gameObject.AddComponent<RectTransform>();
+                }
+            }
             root.SetActive(true);
         }
 
@@ -370,6 +380,55 @@ namespace GinRummy.Tests
             Assert.Equal(thrown.RawIndex, plays[0].throwCard);
             Assert.Equal(1, plays[0].from);
             Assert.Equal(10, Table.hand.CardCount);
+        }
+
+        private TutorialView tutorial;
+
+        /// <summary>Waits for the tutorial's notification to open, with the green button's text
+        /// where it shows one, does what the player does and waits for it to close.</summary>
+        private void Step(string greenText, Action play)
+        {
+            Assert.True(session.RunUntil(() => tutorial.tutorialNotificationView.isOpen
+                && tutorial.tutorialNotificationView.greenButtonParent.activeSelf == (greenText != null)
+                && (greenText == null || tutorial.tutorialNotificationView.greenButtonText.text == greenText), 20), "no step " + greenText);
+            play();
+            Assert.True(session.RunUntil(() => !tutorial.tutorialNotificationView.isOpen, 10), "step stays " + greenText);
+        }
+
+        private void Green(string text)
+        {
+            Step(text, () => tutorial.tutorialNotificationView.GreenButtonPressed());
+        }
+
+        private void Pick(Component holder)
+        {
+            Step(null, () => GameScene.Tap(session, holder.GetComponentsInChildren<Card>().Last(), Vector3.zero));
+        }
+
+        [Fact]
+        public void TheTutorialPlaysItsScriptedHandThroughToGinAndFindTable()
+        {
+            LobbyScreenView lobby = EnterLobby();
+            lobby.TutorialButtonPressed();
+            Assert.True(session.RunUntil(() => (tutorial = GameScene.Find<TutorialView>()) != null && tutorial.tutorialNotificationView != null));
+            Green("HELLO");
+            Green("GO ON");
+            Step(null, () => Table.PassButtonPressed());
+            Green("I SEE");
+            Pick(Table.deck);
+            Step(null, () => Table.Group());
+            Step(null, () => Throw(Table.hand.GetCardFromRawIndex(13)));
+            Pick(Table.pile);
+            Green("I SEE");
+            Green("GOTCHA");
+            Step(null, () => Throw(Table.hand.GetCardFromRawIndex(35)));
+            Pick(Table.deck);
+            Step(null, () => Table.Run());
+            Step(null, () => Table.Knock());
+            Green("GOT IT");
+            Green("GOT IT");
+            Assert.True(session.RunUntil(() => tutorial.tutorialNotificationView.isOpen
+                && tutorial.tutorialNotificationView.greenButtonText.text == "FIND\nTABLE", 20));
         }
     }
 }

@@ -4,6 +4,8 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
+    // UI components sit on a RectTransform, as the engine requires.
+    [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField]

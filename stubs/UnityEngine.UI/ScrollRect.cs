@@ -4,6 +4,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
+    [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour
     {
         public enum MovementType
@@ -29,7 +30,7 @@ namespace UnityEngine.UI
                 {
                     GameObject child = new GameObject("Content");
                     child.transform.SetParent(transform, false);
-                    m_Content = child.transform as RectTransform;
+                    m_Content = child.AddComponent<RectTransform>();
                 }
                 return m_Content;
             }
@@ -55,6 +56,7 @@ namespace UnityEngine.UI
         }
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class Mask : UIBehaviour
     {
         public RectTransform rectTransform
@@ -63,6 +65,7 @@ namespace UnityEngine.UI
         }
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class RectMask2D : UIBehaviour
     {
     }

@@ -28,6 +28,8 @@ namespace UnityEngine.UI
         }
     }
 
+    // A control sits on a RectTransform, as its graphic does in every scene.
+    [RequireComponent(typeof(RectTransform))]
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         public enum Transition

@@ -211,7 +211,9 @@ namespace UnityEngine
                     child.m_Transform.SetParent(owner.m_Transform, false);
                     if (type == typeof(GameObject))
                     {
+                        // A blank object that a field names stands for a UI object of the scene.
                         child.m_IsBlankPlaceholder = true;
+                        child.UseRectTransform();
                         return child;
                     }
                     return child.AddComponent(type);
@@ -309,6 +311,10 @@ namespace UnityEngine
             clone.m_IsBlankPlaceholder = source.m_IsBlankPlaceholder;
             map[source] = clone;
             Transform from = source.m_Transform;
+            if (from is RectTransform)
+            {
+                clone.UseRectTransform();
+            }
             Transform to = clone.m_Transform;
             map[from] = to;
             if ((object)parent != null)

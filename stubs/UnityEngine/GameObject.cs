@@ -28,9 +28,9 @@ namespace UnityEngine
         public GameObject(string name)
         {
             this.name = name;
-            // Every object carries a RectTransform: the UI objects that scenes and prefabs would
-            // give one are made here by code.
-            m_Transform = new RectTransform();
+            // A plain Transform; a UI component that requires a RectTransform, or the code asking
+            // for one, puts a RectTransform in its place (UseRectTransform).
+            m_Transform = new Transform();
             m_Transform.m_GameObject = this;
             m_Components.Add(m_Transform);
             m_SceneHandle = SceneManagement.SceneManager.ActiveSceneHandle;
@@ -129,12 +129,43 @@ namespace UnityEngine
             return null;
         }
 
+        // As the engine does, a RectTransform takes the plain Transform's place, with its parent,
+        // children and local values; the old Transform is destroyed.
+        internal void UseRectTransform()
+        {
+            Transform old = m_Transform;
+            if (old is RectTransform)
+            {
+                return;
+            }
+            RectTransform rect = new RectTransform();
+            rect.m_GameObject = this;
+            rect.localPosition = old.localPosition;
+            rect.localRotation = old.localRotation;
+            rect.localScale = old.localScale;
+            rect.m_Parent = old.m_Parent;
+            if ((object)old.m_Parent != null)
+            {
+                old.m_Parent.m_Children[old.m_Parent.m_Children.IndexOf(old)] = rect;
+            }
+            foreach (Transform child in old.m_Children)
+            {
+                child.m_Parent = rect;
+                rect.m_Children.Add(child);
+            }
+            m_Components[m_Components.IndexOf(old)] = rect;
+            m_Transform = rect;
+            old.m_Destroyed = true;
+        }
+
         // Scenes are not written here, so an object that a scene holds is made when the code first
-        // looks it up by its tag: a blank placeholder that carries the tag.
+        // looks it up by its tag: a blank placeholder that carries the tag, a UI object as the
+        // canvases and panels found by tag are.
         internal static GameObject ScenePlaceholder(string name, string tag, Transform parent)
         {
             GameObject go = new GameObject(name);
             go.m_IsScenePlaceholder = true;
+            go.UseRectTransform();
             if (tag != null)
             {
                 go.m_Tag = tag;

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's Resources. A path loads, in this order: a data file under the
 // output's Resources/ folder (shipped from 004_net/Resources/) as a TextAsset, or as a
 // ScriptableObject whose serialized fields the file gives as JSON (an engine object by its name,
-// a blank asset); for a prefab, a blank GameObject of that name carrying the
+// a blank asset); for a prefab, a blank UI object (RectTransform) of that name carrying the
 // program's MonoBehaviour whose class has the same name as the path's last segment, if there is
 // one (else one that gains the components asked of it, as a scene placeholder does); else a
 // blank placeholder of the asked type (missing art). Loaded objects are kept, as the engine keeps
@@ -80,6 +80,7 @@ namespace UnityEngine
                 GameObject prefab = new GameObject(name);
                 prefab.m_IsAsset = true;
                 prefab.m_DontDestroyOnLoad = true;
+                prefab.UseRectTransform();
                 Type behaviour = FindBehaviour(name);
                 if (behaviour != null)
                 {

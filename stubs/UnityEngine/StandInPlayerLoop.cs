@@ -191,6 +191,10 @@ namespace UnityEngine
             }
             if (typeof(Transform).IsAssignableFrom(type))
             {
+                if (type == typeof(RectTransform))
+                {
+                    go.UseRectTransform();
+                }
                 return go.m_Transform;
             }
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface)
