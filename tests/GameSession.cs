@@ -154,8 +154,8 @@ namespace GinRummy.Tests
 
         /// <summary>What a new run of the app finds, whatever ran in the process before and after a
         /// session: no engine objects, and the statics that a process starts with afresh (the
-        /// library singletons' proxies went with the reset's objects; the ad SDK keeps its
-        /// listeners in statics).</summary>
+        /// library singletons' proxies went with the reset's objects; the ad SDK and the platform
+        /// sign-in keep their listeners in statics).</summary>
         private static void NewRun()
         {
             StandInPlayerLoop.Reset();
@@ -166,6 +166,7 @@ namespace GinRummy.Tests
             Facebook.Unity.FB.LogOut();
             Facebook.Unity.FB.StandInSetUser(null, null, null);
             MoPubAndroid.StandInReset();
+            UnityNativePlugins.GuestAuthentication.GuestAuthenticationFacade.StandInReset();
         }
 
         /// <summary>A private field of the target or of a base class (what a scene would set).</summary>

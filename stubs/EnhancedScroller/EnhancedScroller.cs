@@ -1,8 +1,9 @@
 // Stand-in for EnhancedUI.EnhancedScroller (a list view for Unity's ScrollRect): ReloadData asks
 // its delegate for the number of cells, their sizes and each cell view, which the delegate makes
 // with GetCellView from a cell prefab (a copy made by Instantiate, or a recycled one). Every cell
-// is made, not only the visible ones; nothing is drawn. The scroll position is kept in content
-// units and moves over time in Update when a jump asks for a tween.
+// is made, not only the visible ones; nothing is drawn. A new delegate reloads at the next
+// Update. The scroll position is kept in content units and moves over time in Update when a jump
+// asks for a tween.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -50,11 +51,13 @@ namespace EnhancedUI.EnhancedScroller
         private float m_TweenTo;
         private float m_TweenTime;
         private float m_TweenElapsed = -1f;
+        private bool m_ReloadData;
 
         public IEnhancedScrollerDelegate Delegate
         {
             get { return m_Delegate; }
-            set { m_Delegate = value; }
+            // A new delegate's cells are built at the next Update, unless ReloadData comes first.
+            set { m_Delegate = value; m_ReloadData = true; }
         }
 
         public int NumberOfCells
@@ -102,6 +105,10 @@ namespace EnhancedUI.EnhancedScroller
 
         private void Update()
         {
+            if (m_ReloadData)
+            {
+                ReloadData();
+            }
             if (m_TweenElapsed < 0f)
             {
                 return;
@@ -119,6 +126,7 @@ namespace EnhancedUI.EnhancedScroller
         // scrollPositionFactor (0..1) places the scroll position within the list.
         public void ReloadData(float scrollPositionFactor = 0f)
         {
+            m_ReloadData = false;
             RecycleAllCellViews();
             m_CellSizes.Clear();
             if (m_Delegate == null)

@@ -80,6 +80,8 @@ namespace GinRummy.GameServer
         public bool NewInstall = true;
         public bool ShowCrown;
         public bool ShowFlag;
+        /// <summary>The country whose flag the player shows (null: none).</summary>
+        public string Country;
         /// <summary>Games won in a row, and the streak that the last loss ended while it may be
         /// bought back (0: none).</summary>
         public int WinStreak;
@@ -126,6 +128,12 @@ namespace GinRummy.GameServer
         /// <summary>The chips of the last daily bonus.</summary>
         public long DailyBonusTotal;
         public int AdWatchCount;
+        public int AfterWinVideos;
+        /// <summary>The lobby button's videos watched on the day of the last one, and when.</summary>
+        public int LobbyVideos;
+        public DateTime LobbyVideoWatched;
+        /// <summary>Level-ups whose video may still add to the reward: event id, level reached.</summary>
+        public Dictionary<long, int> LevelUpEvents = new Dictionary<long, int>();
         public bool SpinMade;
         /// <summary>The feature that the wheel's spin won, handed over at the wheel's end call.</summary>
         public string WheelGift;
@@ -187,7 +195,7 @@ namespace GinRummy.GameServer
             JsonObject accessories = new JsonObject();
             accessories["crown"] = Level >= 10 ? "crown_" + (Level / 10) : "";
             accessories["showCrown"] = ShowCrown;
-            accessories["flag"] = "";
+            accessories["flag"] = Country ?? "";
             accessories["showFlag"] = ShowFlag;
             accessories["lucky_vegas_count"] = 0;
             user["accessories"] = accessories;

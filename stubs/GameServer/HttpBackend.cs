@@ -264,7 +264,7 @@ namespace GinRummy.GameServer
             if (path == "ad/get/pre_login")
             {
                 JsonObject json = new JsonObject();
-                json["banned_user_ad"] = false;
+                json["banned_user_ad"] = world.BannedUserVideo;
                 json["force_update_ad"] = IsOutdated(call);
                 return json;
             }
@@ -320,7 +320,8 @@ namespace GinRummy.GameServer
                 case "mobile/popup/login":
                     JsonObject popup = new JsonObject();
                     JsonObject popupData = new JsonObject();
-                    popupData["show_in_lobby"] = false;
+                    popupData["show_in_lobby"] = world.LobbyPopupUrl != null;
+                    popupData["popup_url"] = world.LobbyPopupUrl;
                     popup["data"] = popupData;
                     return popup;
                 case "dailybonus/collect": return DailyBonus(account);
@@ -334,13 +335,13 @@ namespace GinRummy.GameServer
                         account.PushNotifications = call.Param("push_notification") == "1";
                     }
                     return Success(true);
-                case "mobile/get_device_information_by_google_id":
+                case "mobile/get_device_information_by_google_id": return GoogleDevices(call.Param("google_id"));
+                case "mobile/get_user_info_by_device_id": return UsersOfDevices(call.Param("ids"));
+                case "mobile/device_information/google_id": return SaveGoogleDevice(call.Param("google_id"), call.Param("device_id"));
                 case "mobile/get_device_information_by_game_center_id":
-                case "mobile/get_user_info_by_device_id":
                     JsonObject devices = new JsonObject();
                     devices["data"] = new JsonArray();
                     return devices;
-                case "mobile/device_information/google_id":
                 case "mobile/device_information/game_center_id":
                     JsonObject saved = new JsonObject();
                     saved["success"] = "true";
@@ -384,6 +385,12 @@ namespace GinRummy.GameServer
             {
                 json["status"] = "error";
                 json["message"] = "device_id and uid are required";
+                return json;
+            }
+            if (world.CountryBlocked)
+            {
+                json["status"] = "blocked_country";
+                json["message"] = "The game is not offered in this country.";
                 return json;
             }
             Account account;
@@ -432,7 +439,7 @@ namespace GinRummy.GameServer
             JsonObject gdpr = new JsonObject();
             gdpr["can_auth"] = true;
             gdpr["enabled"] = false;
-            gdpr["current_status"] = 0;
+            gdpr["current_status"] = world.GdprStatus;
             gdpr["popup_url"] = "";
             json["gdpr"] = gdpr;
             JsonObject wellezo = new JsonObject();
@@ -444,7 +451,7 @@ namespace GinRummy.GameServer
             wellezo["privacy_site_url"] = "";
             json["wellezo"] = wellezo;
             JsonObject config = new JsonObject();
-            config["chips_coefficient_per_level"] = 100;
+            config["chips_coefficient_per_level"] = World.ChipsPerLevel;
             config["min_level_for_chest"] = 1;
             config["wellezo_iap_blacklist_request"] = false;
             config["min_bet_for_chest"] = 100;
@@ -469,6 +476,65 @@ namespace GinRummy.GameServer
                 return host;
             }
             return IPAddress.Loopback.ToString();
+        }
+
+        /// <summary>A guest's link to a Google account: the device id is kept for the account.</summary>
+        private JsonObject SaveGoogleDevice(string googleId, string deviceId)
+        {
+            JsonObject json = new JsonObject();
+            if (string.IsNullOrEmpty(googleId) || string.IsNullOrEmpty(deviceId))
+            {
+                json["success"] = "false";
+                json["error"] = "google_id and device_id are required";
+                return json;
+            }
+            List<string> devices;
+            if (!world.GoogleDevices.TryGetValue(googleId, out devices))
+            {
+                world.GoogleDevices[googleId] = devices = new List<string>();
+            }
+            if (!devices.Contains(deviceId))
+            {
+                devices.Add(deviceId);
+            }
+            json["success"] = "true";
+            return json;
+        }
+
+        /// <summary>The device ids kept for a Google account.</summary>
+        private JsonObject GoogleDevices(string googleId)
+        {
+            List<string> devices;
+            world.GoogleDevices.TryGetValue(googleId ?? "", out devices);
+            JsonObject json = new JsonObject();
+            json["data"] = World.Objects((devices ?? new List<string>()).Select(d =>
+            {
+                JsonObject pair = new JsonObject();
+                pair["device_id"] = d;
+                pair["google_id"] = googleId;
+                return pair;
+            }));
+            return json;
+        }
+
+        /// <summary>The guest accounts of the devices named (ids separated by commas).</summary>
+        private JsonObject UsersOfDevices(string ids)
+        {
+            JsonArray users = new JsonArray();
+            foreach (string id in (ids ?? "").Split(','))
+            {
+                Account account = world.FindByDevice(id);
+                if (account != null)
+                {
+                    JsonObject user = new JsonObject();
+                    user["device_id"] = id;
+                    user["user"] = account.ToUser(-1);
+                    users.Add(user);
+                }
+            }
+            JsonObject json = new JsonObject();
+            json["data"] = users;
+            return json;
         }
 
         #endregion
@@ -602,33 +668,28 @@ namespace GinRummy.GameServer
             return json;
         }
 
-        private static JsonObject VideoAds(Account account)
+        private JsonObject VideoAds(Account account)
         {
             JsonObject data = new JsonObject();
             JsonObject dailyBonus = new JsonObject();
             dailyBonus["show"] = true;
-            dailyBonus["should_insist_ad"] = false;
+            dailyBonus["should_insist_ad"] = world.InsistDailyBonusVideo;
             dailyBonus["bonus_percent"] = World.DailyBonusAdPercent;
             data["daily_bonus"] = dailyBonus;
             JsonObject login = new JsonObject();
-            login["show"] = false;
-            login["first_show"] = false;
-            login["cycle_count"] = 0;
-            login["trigger_type"] = 0;
+            login["show"] = world.LoginVideoGames > 0;
+            login["first_show"] = world.LoginVideoGames > 0;
+            login["cycle_count"] = world.LoginVideoGames;
+            // 3: after any game, won or lost.
+            login["trigger_type"] = world.LoginVideoGames > 0 ? 3 : 0;
             data["login"] = login;
-            JsonObject button = new JsonObject();
-            button["show"] = false;
-            button["is_completed"] = true;
-            button["current_step"] = 0;
-            button["total_duration"] = 0;
-            button["steps"] = new JsonArray();
-            data["lobby_button"] = button;
+            data["lobby_button"] = LobbyVideos(account);
             JsonObject afterWin = new JsonObject();
-            afterWin["show"] = false;
-            afterWin["bonus_percent"] = 0;
-            afterWin["win_game_count"] = 0;
-            afterWin["max_watch_limit"] = 0;
-            afterWin["watch_count"] = 0;
+            afterWin["show"] = world.AfterWinVideoPercent > 0;
+            afterWin["bonus_percent"] = world.AfterWinVideoPercent;
+            afterWin["win_game_count"] = world.AfterWinVideoPercent > 0 ? 1 : 0;
+            afterWin["max_watch_limit"] = world.AfterWinVideoPercent > 0 ? World.AfterWinVideoLimit : 0;
+            afterWin["watch_count"] = account.AfterWinVideos;
             afterWin["max_bet"] = 0;
             data["lobby_after_win"] = afterWin;
             JsonObject lostChips = new JsonObject();
@@ -639,12 +700,41 @@ namespace GinRummy.GameServer
             lostChips["bonus"] = World.LostChipsAdBonus;
             data["lobby_after_lost_chips"] = lostChips;
             JsonObject levelUp = new JsonObject();
-            levelUp["show"] = false;
-            levelUp["bonus_percent"] = 0;
+            levelUp["show"] = world.LevelUpVideoPercent > 0;
+            levelUp["bonus_percent"] = world.LevelUpVideoPercent;
             data["level_up"] = levelUp;
             JsonObject json = new JsonObject();
             json["data"] = data;
             return json;
+        }
+
+        /// <summary>The lobby button's videos of the day: the step the player is on (from 1) and
+        /// how long until it may be watched, until the day ends.</summary>
+        private JsonObject LobbyVideos(Account account)
+        {
+            int watched = World.LobbyVideosToday(account);
+            JsonObject button = new JsonObject();
+            button["show"] = world.LobbyVideoSteps.Count > 0;
+            button["is_completed"] = watched >= world.LobbyVideoSteps.Count;
+            button["current_step"] = world.LobbyVideoSteps.Count > 0 ? watched + 1 : 0;
+            DateTime since = watched > 0 ? account.LobbyVideoWatched : DateTime.UtcNow.Date;
+            button["remaining_time_to_next_step"] = watched < world.LobbyVideoSteps.Count
+                ? Math.Max(0, (long)(since.AddSeconds(world.LobbyVideoSteps[watched].Seconds) - DateTime.UtcNow).TotalSeconds) : 0;
+            button["remaining_time_to_reset"] = World.SecondsToMidnight();
+            button["total_duration"] = world.LobbyVideoSteps.Count > 0 ? 86400 : 0;
+            JsonArray steps = new JsonArray();
+            foreach (VideoStep step in world.LobbyVideoSteps)
+            {
+                JsonObject reward = new JsonObject();
+                reward["type"] = step.Gems ? "gems" : "chips";
+                reward["amount"] = step.Amount;
+                JsonObject json = new JsonObject();
+                json["duration"] = step.Seconds;
+                json["reward"] = reward;
+                steps.Add(json);
+            }
+            button["steps"] = steps;
+            return button;
         }
 
         private JsonObject DailyBonus(Account account)

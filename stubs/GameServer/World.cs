@@ -41,6 +41,15 @@ namespace GinRummy.GameServer
         public List<ThreadMessage> Messages = new List<ThreadMessage>();
     }
 
+    /// <summary>One step of the lobby button's videos: the wait before it (counted from the
+    /// step before, or the day's start) and what it pays, chips or gems.</summary>
+    public class VideoStep
+    {
+        public int Seconds;
+        public long Amount;
+        public bool Gems;
+    }
+
     /// <summary>
     /// Everything the stand-in knows. Requests and timers run one at a time under Sync.
     /// </summary>
@@ -87,6 +96,29 @@ namespace GinRummy.GameServer
 
         /// <summary>The feedback posts received, each its form fields.</summary>
         public readonly List<Dictionary<string, string>> Feedback = new List<Dictionary<string, string>>();
+
+        // What the server offers and answers; a test may turn each on. Off, each answers as before.
+        /// <summary>The web popup that the lobby shows once after login (null: none).</summary>
+        public string LobbyPopupUrl;
+        /// <summary>The daily bonus popup closed without its video asks again for it.</summary>
+        public bool InsistDailyBonusVideo;
+        /// <summary>The login video plays as the lobby opens and again every this many games (0: none).</summary>
+        public int LoginVideoGames;
+        /// <summary>The lobby button's videos of the day, step by step (none: no button).</summary>
+        public readonly List<VideoStep> LobbyVideoSteps = new List<VideoStep>();
+        /// <summary>The video after a won game adds this percent of the bet (0: none).</summary>
+        public int AfterWinVideoPercent;
+        /// <summary>The level-up video adds this percent of the level's reward (0: none).</summary>
+        public int LevelUpVideoPercent;
+        /// <summary>A banned player is shown a video at the refused login.</summary>
+        public bool BannedUserVideo;
+        /// <summary>The GDPR status that logins answer (0: none; 1: deletion pending; 2: suspended).</summary>
+        public int GdprStatus;
+        /// <summary>Logins come from a country where the game is not offered.</summary>
+        public bool CountryBlocked;
+
+        /// <summary>The device ids saved for each Google account.</summary>
+        public readonly Dictionary<string, List<string>> GoogleDevices = new Dictionary<string, List<string>>();
 
         private readonly HashSet<Timer> timers = new HashSet<Timer>();
         private volatile bool stopped;
@@ -366,7 +398,7 @@ namespace GinRummy.GameServer
             JsonObject message = Message(1020, "USER_INFO_CHANGE", 0);
             message["user"] = account.ToUser(account.Table != null ? account.Table.PositionOf(account) : -1);
             message["place"] = place;
-            message["eventId"] = 0;
+            message["eventId"] = place == "LEVEL_CHANGE" ? LevelUpEvent(account) : 0;
             Send(account, message);
         }
 
@@ -379,10 +411,33 @@ namespace GinRummy.GameServer
         public const int LostChipsAdBonus = 1000;
         public const int LostChipsAdLimit = 3;
 
+        /// <summary>A level's reward is the level times this many chips.</summary>
+        public const int ChipsPerLevel = 100;
+
+        /// <summary>The after-win video is offered after each win, this many times a day.</summary>
+        public const int AfterWinVideoLimit = 3;
+
+        private long nextEventId = 1;
+
+        /// <summary>A new level-up event, whose video may add to the level's reward once.</summary>
+        private long LevelUpEvent(Account account)
+        {
+            long id = nextEventId++;
+            account.LevelUpEvents[id] = account.Level;
+            return id;
+        }
+
+        /// <summary>The lobby button's videos that the player watched today.</summary>
+        public static int LobbyVideosToday(Account account)
+        {
+            return account.LobbyVideoWatched.Date == DateTime.UtcNow.Date ? account.LobbyVideos : 0;
+        }
+
         /// <summary>
         /// The ad network's reward callback for a video watched to the end: the custom data the
-        /// client gave the video (Base64 of its JSON: the web token and the reward's type) names
-        /// the player and what the video pays. Returns whether it paid.
+        /// client gave the video (Base64 of its JSON: the web token, the reward's type and, after a
+        /// win, the chips it adds or, at a level-up, its event) names the player and what the video
+        /// pays. Returns whether it paid.
         /// </summary>
         public bool RewardVideo(string customData)
         {
@@ -394,6 +449,9 @@ namespace GinRummy.GameServer
             }
             string type = Str(data, "type");
             long chips = 0;
+            long gems = 0;
+            int level;
+            int step = LobbyVideosToday(account);
             if (type == "daily_bonus")
             {
                 chips = account.DailyBonusTotal * DailyBonusAdPercent / 100;
@@ -403,11 +461,29 @@ namespace GinRummy.GameServer
                 account.AdWatchCount++;
                 chips = LostChipsAdBonus;
             }
-            if (chips == 0)
+            else if (type == "lobby_after_win" && AfterWinVideoPercent > 0 && account.AfterWinVideos < AfterWinVideoLimit)
+            {
+                account.AfterWinVideos++;
+                chips = Long(data, "chips_bonus");
+            }
+            else if (type == "level_up" && account.LevelUpEvents.TryGetValue(Long(data, "event_id"), out level))
+            {
+                account.LevelUpEvents.Remove(Long(data, "event_id"));
+                chips = (long)level * ChipsPerLevel * LevelUpVideoPercent / 100;
+            }
+            else if (type == "lobby_button" && step < LobbyVideoSteps.Count)
+            {
+                account.LobbyVideos = step + 1;
+                account.LobbyVideoWatched = DateTime.UtcNow;
+                gems = LobbyVideoSteps[step].Gems ? LobbyVideoSteps[step].Amount : 0;
+                chips = LobbyVideoSteps[step].Gems ? 0 : LobbyVideoSteps[step].Amount;
+            }
+            if (chips == 0 && gems == 0)
             {
                 return false;
             }
             account.Chips += chips;
+            account.Gems += gems;
             SendUserInfo(account, type == "lobby_after_lost_chips" ? "REWARDED_AD_LOBBY_AFTER_LOST_CHIPS" : "REWARDED_AD");
             return true;
         }

@@ -1,7 +1,7 @@
 // Stand-in for the native device plug-ins (UnityNativePlugins.Permission, .DeviceSupport,
 // .Notification, .GuestAuthentication): every permission is granted, every feature is supported
 // and the screen has no unsafe edges, local notifications are kept in memory, and the platform's
-// guest sign-in answers with no account.
+// guest sign-in answers with no account unless a test's own call to StandInSetAccount names one.
 using System;
 using System.Collections.Generic;
 
@@ -126,8 +126,22 @@ namespace UnityNativePlugins.GuestAuthentication
     public class GuestAuthenticationFacade
     {
         private static GuestAuthenticationFacade instance;
+        private static string standInAccount;
 
         public event Action<string, string> LoginCallback;
+
+        // For tests only: the platform account that sign-ins name (null: none).
+        public static void StandInSetAccount(string accountId)
+        {
+            standInAccount = accountId;
+        }
+
+        // For tests only: the plug-in as a new run of the app finds it (no listeners, no account).
+        public static void StandInReset()
+        {
+            instance = null;
+            standInAccount = null;
+        }
 
         public static GuestAuthenticationFacade GetInstance()
         {
@@ -138,12 +152,12 @@ namespace UnityNativePlugins.GuestAuthentication
             return instance;
         }
 
-        // The answer comes through LoginCallback (uid, message); there is no platform account.
+        // The answer comes through LoginCallback (uid, message).
         public void Login(string platformType, bool silent)
         {
             if (LoginCallback != null)
             {
-                LoginCallback(null, "No " + platformType + " account on this device.");
+                LoginCallback(standInAccount, standInAccount == null ? "No " + platformType + " account on this device." : "");
             }
         }
     }
