@@ -286,6 +286,26 @@ namespace GinRummy.Tests
         }
 
         [Fact]
+        public void AProfileShowsTheFlagOfThePlayersCountry()
+        {
+            session.LoginAsGuest();
+            using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
+            {
+                lock (session.Server.World.Sync)
+                {
+                    ann.Account.Country = "TR";
+                    ann.Account.ShowFlag = true;
+                }
+                UserProfilePopup popup = OpenProfile(ann.Uid);
+                // The flag that the popup's flag view asks its sprites for.
+                User shown = (User)GameSession.GetField(popup.flag, "flagUser");
+                Assert.Equal(ann.Uid, shown.uid);
+                Assert.True(shown.IsFlagEnabled);
+                Assert.Equal("TR", shown.Flag);
+            }
+        }
+
+        [Fact]
         public void AnInvitationIsQueuedAndJoiningTheFriendsTableSeatsThePlayer()
         {
             LoginResponse login = session.LoginAsGuest();

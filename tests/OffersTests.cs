@@ -148,6 +148,20 @@ namespace GinRummy.Tests
         }
 
         [Fact]
+        public void TheServersLobbyWebPopupIsShownOnceAfterLogin()
+        {
+            string url = session.Server.WebAddress + "/static/popup/survey";
+            session.Server.World.LobbyPopupUrl = url;
+            EnterLobby();
+
+            UniWebView page = PopupOnTop<UniWebView>();
+            Assert.Equal(url, page.url);
+            Assert.True(page.StandInVisible);
+            Assert.True(session.Get<LobbyModel>().customWebPopupResponse.shownOnLobby);
+            Assert.False(GameScene.Find<LobbyScreenView>().GetComponent<LobbyScreenMediator>().CheckCustomWebPopup());
+        }
+
+        [Fact]
         public void OfferRefusedByTheServerIsNotAskedForAgain()
         {
             int triggers = 0;

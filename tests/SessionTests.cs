@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using Facebook.Unity;
 using GinRummy.GameServer;
@@ -116,6 +117,96 @@ namespace GinRummy.Tests
             Assert.Equal(1, Received("\"command\":6302"));
             Assert.Equal(0, Received("mobile/get_device_information_by_google_id"));
             Assert.Null(session.Get<AndroidThirdPartyAccount>().AccountId);
+        }
+
+        [Fact]
+        public void AGuestWhoseGoogleAccountHoldsAnotherDevicesPlayerChoosesItAndLogsInAsThatPlayer()
+        {
+            World world = session.Server.World;
+            Account earlier;
+            lock (world.Sync)
+            {
+                earlier = world.CreateAccount("earlier-phone", null);
+                earlier.Name = "Ann";
+                // The player's earlier phone linked its guest to the Google account.
+                world.GoogleDevices["g-4711"] = new List<string> { "earlier-phone" };
+            }
+            UnityNativePlugins.GuestAuthentication.GuestAuthenticationFacade.StandInSetAccount("g-4711");
+            IntroScreenView intro = Intro();
+            // The selection popup's prefab: its row carries its background image.
+            Resources.Load<GameObject>("AccountSelectionPopup").GetComponent<AccountSelectionPopup>().accountSelectionCellPrefab.gameObject.AddComponent<UnityEngine.UI.Image>();
+            session.PressGuest(intro);
+            PlatformLoginConfirmPopup offer = null;
+            Assert.True(session.RunUntil(() => (offer = UnityEngine.Object.FindObjectOfType<PlatformLoginConfirmPopup>()) != null, 10));
+            long guest = session.Get<UserModel>().user.uid;
+
+            // What the offer's connect button does on an Android device.
+            session.Get<StartGuestAuthenticationSignal>().Dispatch();
+            offer.Dismiss();
+
+            AccountSelectionPopup popup = null;
+            Assert.True(session.RunUntil(() => (popup = session.Get<IPopupManager>().GetActivePopup<AccountSelectionPopup>()) != null, 10));
+            AccountSelectionCell[] cells = null;
+            Assert.True(session.RunUntil(() => (cells = popup.scroller.GetComponentsInChildren<AccountSelectionCell>()).Length == 2, 5));
+            Assert.Equal(new[] { "Guest", "Ann" }, cells.Select(c => c.nameText.text));
+            cells[1].OnSelectButtonTapped();
+
+            UserModel user = session.Get<UserModel>();
+            Assert.True(session.RunUntil(() => user.user != null && user.user.uid == earlier.Uid && session.Get<AppModel>().loginStatus == LoginState.LOGGED_IN, 10));
+            Assert.True(earlier.Online);
+            Assert.False(world.Find(guest).Online);
+            Assert.Equal("earlier-phone", net.fendenor.gaminglib.build.DeviceIdManager.GetDeviceId);
+            Assert.Equal(new[] { "earlier-phone" }, world.GoogleDevices["g-4711"]);
+        }
+
+        [Fact]
+        public void ABannedPlayerIsShownTheServersVideoAtTheRefusedLogin()
+        {
+            World world = session.Server.World;
+            world.BannedUserVideo = true;
+            MoPubAndroid.StandInFill(true, true);
+            lock (world.Sync)
+            {
+                world.CreateAccount(Wellezo.Core.Platform.DeviceInfo.AndroidId, null).BanCode = 91;
+            }
+            IntroScreenView intro = Intro();
+            string shown = null;
+            session.Get<RewardedAdCompletedSignal>().AddListener(placement => shown = placement);
+            session.PressGuest(intro);
+
+            Assert.True(session.RunUntil(() => loginError != null, 10));
+            Assert.Equal((int)Error.Type.USER_BAN, loginError.errorCode);
+            Assert.True(session.RunUntil(() => shown != null, 5));
+            Assert.Equal("banned", shown);
+            Assert.Equal("Policy Violation", session.Get<IPopupManager>().GetActivePopup<InfoPopup>().headerText.text);
+        }
+
+        [Fact]
+        public void ABlockedCountryAndASuspensionUnderGdprStopTheLoginWithTheirPopups()
+        {
+            World world = session.Server.World;
+            world.CountryBlocked = true;
+            IntroScreenView intro = Intro();
+            session.PressGuest(intro);
+
+            Assert.True(session.RunUntil(() => loginError != null, 10));
+            Assert.Equal((int)Error.Type.COUNTRY_NOT_SUPPORT, loginError.errorCode);
+            InfoPopup sorry = session.Get<IPopupManager>().GetActivePopup<InfoPopup>();
+            Assert.Equal("SORRY", sorry.headerText.text);
+            sorry.DefaultButtonPressed();
+
+            // Served again, the player's account is suspended under GDPR: the retry (the guest
+            // panel is open now) is refused and its page is asked for.
+            world.CountryBlocked = false;
+            world.GdprStatus = 2;
+            loginError = null;
+            intro.GuestButtonPressed();
+            Assert.True(session.RunUntil(() => loginError != null, 10));
+            Assert.Equal((int)Error.Type.BLOCKED_DUE_TO_GDPR, loginError.errorCode);
+            IWebViewPopup page = (IWebViewPopup)GameSession.GetField(session.Get<GdprWebViewHelper>(), "webViewPopup");
+            Assert.StartsWith("suspended.html?client=unity&zid=" + Math.Abs(world.FindByDevice(Wellezo.Core.Platform.DeviceInfo.AndroidId).Uid) + "&", page.WebView.url);
+            Assert.Equal(LoginState.NOT_LOGGED_IN, session.Get<AppModel>().loginStatus);
+            Assert.Equal(0, Received("socket <-"));
         }
 
         [Fact]
