@@ -13,8 +13,8 @@ using Xunit;
 
 namespace GinRummy.Tests
 {
-    /// <summary>Offers and bonuses: campaigns, locked features, the daily and time bonuses and
-    /// rewarded videos.</summary>
+    /// <summary>Offers and bonuses: campaigns, the lobby's web popup, locked features, the daily
+    /// and time bonuses and rewarded videos.</summary>
     public class OffersTests : GameTest
     {
         /// <summary>Logs in as a guest with the game scene held, and waits for the lobby.</summary>

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using GinRummy.GameServer;
@@ -13,7 +14,7 @@ using Xunit;
 
 namespace GinRummy.Tests
 {
-    /// <summary>J32 wheel of fortune and quest events, J34 win streak.</summary>
+    /// <summary>J32 wheel of fortune and quest events, J34 win streak, J36 the videos' places.</summary>
     public class RewardsTests : GameTest
     {
         public RewardsTests()
@@ -34,6 +35,131 @@ namespace GinRummy.Tests
             popups.CloseAllPopups();
             Assert.True(session.RunUntil(() => popups.ActivePopupCount == 0, 5));
             return lobby;
+        }
+
+        /// <summary>Closes the popups shown above T's, as the player's taps on them do, and returns
+        /// T once its popup is on top.</summary>
+        private T PopupOnTop<T>() where T : Popup
+        {
+            IPopupManager popups = session.Get<IPopupManager>();
+            T wanted = null;
+            Assert.True(session.RunUntil(() =>
+            {
+                Popup top = popups.GetActivePopup<Popup>();
+                wanted = top as T;
+                if (top != null && wanted == null)
+                {
+                    top.Dismiss();
+                }
+                return wanted != null;
+            }, 10));
+            return wanted;
+        }
+
+        /// <summary>The ad network's reward callback for the last video that the player watched.
+        /// </summary>
+        private void ServerRewardsTheLastVideo()
+        {
+            Assert.True(session.Server.RewardVideo(MoPubAndroid.StandInRewardedCustomData.Last()));
+        }
+
+        [Fact]
+        public void TheInsistAndLobbyButtonVideosPlayAndTheServerPaysEachItsReward()
+        {
+            World world = session.Server.World;
+            world.InsistDailyBonusVideo = true;
+            world.LobbyVideoSteps.Add(new VideoStep { Amount = 500 });
+            world.LobbyVideoSteps.Add(new VideoStep { Seconds = 600, Amount = 2, Gems = true });
+            MoPubAndroid.StandInFill(true, true);
+            GameScene.Hold();
+            session.Start();
+            List<string> watched = new List<string>();
+            session.Get<RewardedAdCompletedSignal>().AddListener(watched.Add);
+            session.LoginAsGuest();
+            UserModel users = session.Get<UserModel>();
+            VideoAdModel videos = session.Get<VideoAdModel>();
+
+            // The daily bonus collected without its video: the player is asked again, and watches.
+            PopupOnTop<DailyBonusPopup>().CollectButtonPressed();
+            AdInsistPopup insist = PopupOnTop<AdInsistPopup>();
+            Account me = session.ServerAccount();
+            long chips = me.Chips;
+            insist.YesButtonPressed();
+            Assert.True(session.RunUntil(() => watched.Contains("daily_bonus"), 5));
+            ServerRewardsTheLastVideo();
+            Assert.Equal(chips + me.DailyBonusTotal, me.Chips);
+
+            // The lobby button's first step pays 500 chips; the next one waits its ten minutes.
+            RALobbyButton button = session.AddView<RALobbyButton>(GameScene.Find<LobbyScreenView>());
+            session.RunFor(0.2);
+            button.OnPressed();
+            PopupOnTop<RALobbyButtonPopup>().WatchButtonPressed();
+            Assert.True(session.RunUntil(() => watched.Contains("lobby"), 5));
+            ServerRewardsTheLastVideo();
+            Assert.Equal(chips + me.DailyBonusTotal + 500, me.Chips);
+            Assert.True(session.RunUntil(() => users.user.chips == me.Chips, 5));
+            Assert.Equal(2, videos.data.lobby_button.current_step);
+            Assert.Equal(1, World.LobbyVideosToday(me));
+        }
+
+        [Fact]
+        public void AfterAWonGameTheLoginAfterWinAndLevelUpVideosPlayAndTheServerPaysTheirRewards()
+        {
+            World world = session.Server.World;
+            world.LoginVideoGames = 1;
+            world.AfterWinVideoPercent = 20;
+            world.LevelUpVideoPercent = 100;
+            MoPubAndroid.StandInFill(true, true);
+            LobbyScreenView lobby = EnterLobbyAndClosePopups();
+            List<string> watched = new List<string>();
+            session.Get<RewardedAdCompletedSignal>().AddListener(watched.Add);
+            Account me = session.ServerAccount();
+            lock (world.Sync)
+            {
+                // The win's experience takes the player to level 2.
+                me.Exp = me.ExpForNextLevel() - 10;
+            }
+            bool started = false;
+            session.Get<StartGameSignal>().AddListener(r => started = true);
+            lobby.PlayNow(lobby.carousel.rooms[0]);
+            Assert.True(session.RunUntil(() => started, 10));
+            bool ended = false;
+            session.Get<EndGameSignal>().AddListener(r => ended = true);
+            lock (world.Sync)
+            {
+                // The opponent gives up the game.
+                me.Table.ForceWin(me);
+            }
+            Assert.True(session.RunUntil(() => ended && session.Get<UserModel>().user.level == 2, 5));
+            // The game's end popup's leave button; the player confirms leaving the table.
+            GameEndPopup end = null;
+            Assert.True(session.RunUntil(() => (end = GameScene.Find<GameEndPopup>()) != null, 5));
+            end.GreyButtonPressed();
+            StatefulConfirmPopup confirm = null;
+            Assert.True(session.RunUntil(() => (confirm = GameScene.Find<StatefulConfirmPopup>()) != null, 5));
+            confirm.YesButtonPressed();
+            Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.LOBBY, 10));
+
+            // Back in the lobby the login video plays, then the after-win and level-up videos are
+            // offered; the player watches both.
+            Assert.True(session.RunUntil(() => watched.Contains("consecutive_3_games"), 10));
+            long chips = me.Chips;
+            long afterWin = DailyWinCounter.GetLastBet() * 20 / 100;
+            PopupOnTop<RewardedAdPopup>().WatchButtonPressed();
+            Assert.True(session.RunUntil(() => watched.Contains("consecutive_wins"), 5));
+            ServerRewardsTheLastVideo();
+            Assert.Equal(chips + afterWin, me.Chips);
+
+            LevelUpPopup levelUp = PopupOnTop<LevelUpPopup>();
+            session.RunFor(0.6);
+            Assert.True(((Component)GameSession.GetField(levelUp, "rewardedAdWatchButton")).gameObject.activeSelf);
+            levelUp.WatchButtonPressed();
+            Assert.True(session.RunUntil(() => watched.Contains("level_up"), 5));
+            ServerRewardsTheLastVideo();
+            // Double the level's reward: level 2 times 100 chips.
+            Assert.Equal(chips + afterWin + 200, me.Chips);
+            Assert.True(session.RunUntil(() => session.Get<UserModel>().user.chips == me.Chips, 5));
+            Assert.False(session.Server.RewardVideo(MoPubAndroid.StandInRewardedCustomData.Last()));
         }
 
         [Fact]

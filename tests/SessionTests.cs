@@ -16,9 +16,10 @@ using Xunit;
 namespace GinRummy.Tests
 {
     /// <summary>
-    /// Guest and Facebook login, the post-login start, guest account linking, the gates on login
-    /// (force update, ban, terms), reconnect, logout and the keep-alive ping, each through the
-    /// intro screen and the commands it starts, against the server stand-in.
+    /// Guest and Facebook login, the post-login start, guest account linking and recovery, the
+    /// gates on login (force update, ban, terms, blocked country, GDPR), reconnect, logout and the
+    /// keep-alive ping, each through the intro screen and the commands it starts, against the
+    /// server stand-in.
     /// </summary>
     public class SessionTests : GameTest
     {
