@@ -13,8 +13,8 @@ using Xunit;
 
 namespace GinRummy.Tests
 {
-    /// <summary>Offers and bonuses: campaigns, locked features, the daily and time bonuses and
-    /// rewarded videos.</summary>
+    /// <summary>Offers and bonuses: campaigns, the lobby's web popup, locked features, the daily
+    /// and time bonuses and rewarded videos.</summary>
     public class OffersTests : GameTest
     {
         /// <summary>Logs in as a guest with the game scene held, and waits for the lobby.</summary>
@@ -145,6 +145,20 @@ namespace GinRummy.Tests
             Assert.Equal("offer_birthday", kept.proxyProduct.Identifier);
             Assert.False(session.ServerAccount().OfferUses.ContainsKey("birthday"));
             Assert.True(session.ServerAccount().ActiveOffers.ContainsKey("birthday"));
+        }
+
+        [Fact]
+        public void TheServersLobbyWebPopupIsShownOnceAfterLogin()
+        {
+            string url = session.Server.WebAddress + "/static/popup/survey";
+            session.Server.World.LobbyPopupUrl = url;
+            EnterLobby();
+
+            UniWebView page = PopupOnTop<UniWebView>();
+            Assert.Equal(url, page.url);
+            Assert.True(page.StandInVisible);
+            Assert.True(session.Get<LobbyModel>().customWebPopupResponse.shownOnLobby);
+            Assert.False(GameScene.Find<LobbyScreenView>().GetComponent<LobbyScreenMediator>().CheckCustomWebPopup());
         }
 
         [Fact]
