@@ -72,7 +72,7 @@ namespace GinRummy.GameServer
                 case 6033: TournamentPlayNowCancel(account); break;
                 case 6034: TournamentFriends(account); break;
                 case 6051: RecoverWinStreak(account); break;
-                case 6100: ChestOpen(account, Int(request, "chestIndex"), Bool(request, "watchedAds")); break;
+                case 6100: ChestOpen(account, Int(request, "chestIndex"), Bool(request, "clientCooldownEnded")); break;
                 case 6102: ChestActivate(account, Int(request, "chestIndex")); break;
                 case 6104: ChestInfo(account); break;
                 case 6200: MessageCount(account); break;
@@ -240,7 +240,7 @@ namespace GinRummy.GameServer
             }
             else if (account.Chips < table.Bet)
             {
-                error = 4;
+                error = 3;
             }
             Send(account, Message(2012, "JOIN_FRIEND_TABLE", error));
             if (error != 0)
@@ -712,7 +712,8 @@ namespace GinRummy.GameServer
         private void ChestActivate(Account account, int index)
         {
             Chest chest = index >= 0 && index < account.Chests.Length ? account.Chests[index] : null;
-            int error = chest == null ? 1 : chest.Active || account.Chests.Any(c => c != null && c.Active && c.RemainingSeconds(DateTime.UtcNow) > 0) ? 2 : 0;
+            // The client's ChestError codes: 2 no chest at the index, 6 another chest active.
+            int error = chest == null ? 2 : chest.Active || account.Chests.Any(c => c != null && c.Active && c.RemainingSeconds(DateTime.UtcNow) > 0) ? 6 : 0;
             JsonObject response = Message(6102, "CHEST_ACTIVATE", error);
             response["chestIndex"] = index;
             if (error == 0)
@@ -728,20 +729,27 @@ namespace GinRummy.GameServer
             }
         }
 
-        private void ChestOpen(Account account, int index, bool watchedAds)
+        private void ChestOpen(Account account, int index, bool cooldownEnded)
         {
             Chest chest = index >= 0 && index < account.Chests.Length ? account.Chests[index] : null;
             JsonObject response;
             if (chest == null)
             {
-                Send(account, Message(6100, "CHEST_OPEN", 1));
+                Send(account, Message(6100, "CHEST_OPEN", 2));
                 return;
             }
             long remaining = chest.Active || chest.TotalSeconds == 0 ? chest.RemainingSeconds(DateTime.UtcNow) : chest.TotalSeconds;
-            int gemsCost = remaining > 0 ? Math.Max(1, (int)Math.Ceiling(remaining / 600.0)) : 0;
+            // The client takes a chest as ready in its last second (ChestModel) and then opens it
+            // for free; one with longer to run is not ready (5). Too few gems is 4.
+            if (cooldownEnded && remaining > 1)
+            {
+                Send(account, Message(6100, "CHEST_OPEN", 5));
+                return;
+            }
+            int gemsCost = remaining > 0 && !cooldownEnded ? Math.Max(1, (int)Math.Ceiling(remaining / 600.0)) : 0;
             if (gemsCost > account.Gems)
             {
-                Send(account, Message(6100, "CHEST_OPEN", 3));
+                Send(account, Message(6100, "CHEST_OPEN", 4));
                 return;
             }
             account.Gems -= gemsCost;
@@ -789,6 +797,8 @@ namespace GinRummy.GameServer
                     won["status"] = "THIS_GAME_COUNTS";
                     won["gameId"] = gameId;
                     Send(account, won);
+                    // The client keeps its chests from the chest update.
+                    SendChestUpdate(account);
                     return chest;
                 }
             }
