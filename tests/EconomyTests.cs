@@ -89,5 +89,32 @@ namespace GinRummy.Tests
             Assert.Equal(chips, user.user.chips);
             Assert.Equal(chips, session.ServerAccount().Chips);
         }
+
+        [Fact]
+        public void ChatBoughtWithGemsTakesThemOffTheLobbysBalance()
+        {
+            LobbyScreenView lobby = GameScene.EnterLobby(session);
+            UserModel user = session.Get<UserModel>();
+            Assert.True(session.RunUntil(() => user.lockedFeatures != null, 10));
+            Assert.Equal(20, user.user.gems);
+            // The chat unlock slider of the game screen with its button, as the scene holds them;
+            // the view binds the button to the server's first offer, ten gems for a week.
+            ChatUnlockView chat = session.AddView<ChatUnlockView>(GameScene.Find<GameScreenView>());
+            UnlockFeatureButton button = session.AddView<UnlockFeatureButton>(chat);
+            GameSession.SetField(chat, "buttons", new[] { button });
+            chat.gameObject.SetActive(false);
+            chat.gameObject.SetActive(true);
+            Assert.Equal("10", button.gemAmountText.text);
+            bool bought = false;
+            session.Get<LockedFeaturesPurchasedSignal>().AddListener(() => bought = true);
+
+            chat.UnlockButtonPressed(button);
+
+            Assert.True(session.RunUntil(() => bought, 5));
+            Assert.True(session.RunUntil(() => user.user.gems == 10, 5));
+            Assert.True(session.RunUntil(() => lobby.profile.gemsText.text == "10", 5));
+            Assert.Equal(10, session.ServerAccount().Gems);
+            Assert.Contains("chat", session.ServerAccount().Features);
+        }
     }
 }

@@ -569,7 +569,7 @@ namespace GinRummy.GameServer
             return json;
         }
 
-        private static JsonObject BuyFeature(Account account, string id)
+        private JsonObject BuyFeature(Account account, string id)
         {
             string name = LockedFeatureNames.FirstOrDefault(n => id != null && id.StartsWith(n + "_", StringComparison.Ordinal));
             int days;
@@ -592,6 +592,8 @@ namespace GinRummy.GameServer
             }
             account.Gems -= gems;
             account.Features.Add(name);
+            // The client's balance moves only on the user info push, as with every gem spend.
+            world.SendUserInfo(account, "FEATURE_PURCHASE");
             JsonObject data = new JsonObject();
             data["feature_name"] = name;
             data["gems"] = gems;
