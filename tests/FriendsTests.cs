@@ -338,7 +338,7 @@ namespace GinRummy.Tests
         }
 
         [Fact]
-        public void JoiningAFriendWhoIsAtNoTableTellsThePlayerTheyMissedIt()
+        public void JoiningAFriendWhoIsAtNoTableTellsThePlayerTheyMissedItAndOneAboveTheChipsOpensTheStore()
         {
             session.LoginAsGuest();
             using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
@@ -350,6 +350,21 @@ namespace GinRummy.Tests
                 Assert.True(session.RunUntil(() => error != null, 5));
                 Assert.False(error.InsufficientChipsError);
                 Assert.True(lobby.challengeMissedNotificationView.gameObject.activeSelf);
+                Assert.Null(session.ServerAccount().Table);
+
+                // Ann's table takes more chips than the player has: the store opens for chips.
+                Assert.True(session.RunUntil(() => !lobby.challengeMissedNotificationView.gameObject.activeSelf, 10));
+                lock (session.Server.World.Sync)
+                {
+                    ann.Account.Chips = 10000000;
+                }
+                ann.OpenTable(100000);
+                error = null;
+                JoinFriend(ann.Uid);
+                Assert.True(session.RunUntil(() => error != null, 5));
+                Assert.True(error.InsufficientChipsError);
+                Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.BUY_COINS, 5));
+                Assert.False(lobby.challengeMissedNotificationView.gameObject.activeSelf);
                 Assert.Null(session.ServerAccount().Table);
             }
         }
