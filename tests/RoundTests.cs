@@ -196,6 +196,61 @@ namespace GinRummy.Tests
         }
 
         [Fact]
+        public void AfterAGameTheStartPopupsReadyStartsTheNextGameAtTheTable()
+        {
+            // The opponent's gin on its first draw ends a game of 10 points, as above; the next
+            // game is due well after the test's wait, so only the Ready can start it in time.
+            session.Server.World.NextGameSeconds = 60;
+            Stack(new[] { C(1, 12), C(0, 1), C(1, 2), C(2, 3), C(3, 8), C(0, 11), C(0, 13), C(2, 8), C(2, 10), C(1, 7) },
+                new[] { C(0, 5), C(1, 5), C(3, 5), C(1, 9), C(1, 10), C(1, 11), C(3, 1), C(3, 2), C(3, 4), C(2, 6) },
+                C(2, 13), C(3, 3));
+            SitAndPass(0);
+            int firstGame = Game.gameId;
+            GameEndPopup end = null;
+            Assert.True(session.RunUntil(() => (end = GameScene.Find<GameEndPopup>()) != null, 40));
+            Assert.Equal(60, Game.endGameResponse.nextGameTime);
+            IPopupManager popups = session.Get<IPopupManager>();
+            bool started = false;
+            session.Get<StartGameSignal>().AddListener(response => started = true);
+
+            // The end popup's play button brings the start popup with the same opponent.
+            end.GreenButtonPressed();
+            GameStartPopup start = null;
+            Assert.True(session.RunUntil(() => (start = popups.GetActiveGameStartPopup()) != null && start.Kind == GameStartPopup.PopupKind.Start, 10));
+            start.GreenButtonPressed();
+
+            Assert.Equal(GameStartPopup.PopupKind.Ready, start.Kind);
+            Assert.True(session.RunUntil(() => started && State == FsmState.MY_TURN_PASS, 20));
+            Assert.NotEqual(firstGame, Game.gameId);
+            Assert.Equal(SceneMeta.Type.PUBLIC_GAME, GinCamera.GetTopScene());
+            Assert.Equal(10, Table.hand.CardCount);
+            Assert.Null(popups.GetActiveGameStartPopup());
+        }
+
+        [Fact]
+        public void TheOpponentsFirstMoveWaitsOutTheDeal()
+        {
+            // The opponent, first to play, can knock at once: it takes the upcard, the two of
+            // hearts, for A-2-3 of spades, three fours and 7-8-9 of clubs, and throws the king.
+            // The shuffle clip before the deal is art that the code does not time: the opponent's
+            // think, here longer than the scene's one-second clip, covers it.
+            session.Server.World.BotThinkSeconds = 2;
+            Stack(new[] { C(1, 1), C(1, 3), C(1, 6), C(1, 8), C(1, 10), C(1, 12), C(2, 1), C(2, 3), C(2, 5), C(2, 11) },
+                new[] { C(0, 1), C(0, 2), C(0, 3), C(1, 4), C(2, 4), C(3, 4), C(2, 7), C(2, 8), C(2, 9), C(1, 13) },
+                C(3, 2));
+            LobbyScreenView lobby = GameScene.EnterLobby(session);
+            bool? dealingAtTheKnock = null;
+            session.Get<OpponentPlaySignal>().AddListener(play => dealingAtTheKnock = Table.deck.IsDealing);
+
+            GameScene.CreateTable(lobby);
+
+            // The knock comes after the deal has laid the upcard, and the meld scene shows it.
+            Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.PUBLIC_MELD, 30));
+            Assert.False(dealingAtTheKnock);
+            Assert.Equal(Game.Opponent.uid, Game.roundFinishResponse.roundResult.meltUser);
+        }
+
+        [Fact]
         public void APrivateTableIsLockedForANewGuest()
         {
             LobbyScreenView lobby = GameScene.EnterLobby(session);

@@ -16,6 +16,9 @@ namespace GinRummy.GameServer
         private const int FromDeck = 1;
         private const int FromPile = -1;
         private static readonly int[] GameTypePoints = { 100, 50, 10, 1 };
+        // The client's deal (Deck): ten rounds of a card to each hand, 0.25 s apart, then 0.5 s
+        // for the upcard to reach the pile.
+        private const double DealSeconds = 10 * 2 * 0.25 + 0.5;
 
         private readonly World world;
         public readonly int TableId;
@@ -250,8 +253,14 @@ namespace GinRummy.GameServer
         public void ReadyToStart(Account account)
         {
             int position = PositionOf(account);
-            if (State != StateStarting || position < 0)
+            if ((State != StateStarting && State != StateEnd) || position < 0)
             {
+                return;
+            }
+            // After a game the start popup's Ready asks for the next one.
+            if (State == StateEnd && account.Chips < Bet)
+            {
+                Leave(account, true, false, true);
                 return;
             }
             ready[position] = true;
@@ -475,7 +484,9 @@ namespace GinRummy.GameServer
             int position = current;
             if (Seats[position].IsBot)
             {
-                Later(world.BotThinkSeconds, BotTurn);
+                // A round's first turn comes as the client starts its deal: the opponent waits it
+                // out, as a player at the table would.
+                Later((turnId == 1 ? DealSeconds : 0) + world.BotThinkSeconds, BotTurn);
             }
             else
             {
@@ -811,6 +822,22 @@ namespace GinRummy.GameServer
             {
                 Close();
             }
+            else if (!IsPrivate)
+            {
+                // The next game starts when the end message says, unless both are ready before;
+                // a player short of the bet leaves.
+                Later(world.NextGameSeconds, () =>
+                {
+                    foreach (Account player in Humans().Where(h => h.Chips < Bet).ToList())
+                    {
+                        Leave(player, true, false, true);
+                    }
+                    if (State == StateEnd)
+                    {
+                        StartGame();
+                    }
+                });
+            }
         }
 
         /// <summary>Ends the game: chips change hands, the counts and experience go up, each
@@ -852,7 +879,7 @@ namespace GinRummy.GameServer
                 if (announce)
                 {
                     JsonObject end = World.Message(4008, "END_GAME", 0);
-                    end["nextGameTime"] = 15;
+                    end["nextGameTime"] = world.NextGameSeconds;
                     end["winner"] = won.Uid.ToString();
                     end["winSafe"] = false;
                     JsonObject earned = player == won && chest != null

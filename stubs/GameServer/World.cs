@@ -54,6 +54,7 @@ namespace GinRummy.GameServer
         public double GameStartSeconds = 3;
         public double BotThinkSeconds = 1.5;
         public double NextRoundSeconds = 8;
+        public int NextGameSeconds = 15;
         public int TurnSeconds = 30;
 
         /// <summary>The boosters that the day's wheel offers (a test may narrow them).</summary>
