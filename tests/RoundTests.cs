@@ -169,6 +169,8 @@ namespace GinRummy.Tests
             Stack(new[] { C(1, 12), C(0, 1), C(1, 2), C(2, 3), C(3, 8), C(0, 11), C(0, 13), C(2, 8), C(2, 10), C(1, 7) },
                 new[] { C(0, 5), C(1, 5), C(3, 5), C(1, 9), C(1, 10), C(1, 11), C(3, 1), C(3, 2), C(3, 4), C(2, 6) },
                 C(2, 13), C(3, 3));
+            // The next game is not due before the player leaves.
+            session.Server.World.NextGameSeconds = 60;
             SitAndPass(0);
             GinRummy.GameServer.Account me = session.ServerAccount();
             GinRummy.GameServer.Account opponent = session.Server.World.Accounts[Game.Opponent.uid];
