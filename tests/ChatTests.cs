@@ -47,11 +47,11 @@ namespace GinRummy.Tests
         {
             session.Server.World.GameStartSeconds = 0.2;
             LobbyScreenView lobby = GameScene.EnterLobby(session);
-            // The table's chat bar and its two bubbles, as the game scene holds them.
+            // The table's chat bar and its two bubbles (on UI objects), as the game scene holds them.
             GameScreenView table = GameScene.Find<GameScreenView>();
             ChatView chat = session.AddView<ChatView>(table);
-            ChatBubble mine = session.AddView<ChatBubble>(table);
-            ChatBubble theirs = session.AddView<ChatBubble>(table);
+            ChatBubble mine = session.AddView<UnityEngine.RectTransform>(table).gameObject.AddComponent<ChatBubble>();
+            ChatBubble theirs = session.AddView<UnityEngine.RectTransform>(table).gameObject.AddComponent<ChatBubble>();
             theirs.isOpponent = true;
             bool started = false;
             session.Get<StartGameSignal>().AddListener(response => started = true);

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using GinRummy.GameServer;
 using net.fendenor.ginrummy;
+using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
@@ -39,6 +40,9 @@ namespace GinRummy.Tests
                 InboxView inbox = session.AddView<InboxView>(scene);
                 MessageTab tab = (MessageTab)GameSession.GetField(inbox, "messageTabView");
                 GameSession.SetField(tab, "type", TabView.TabType.MESSAGE);
+                // Its cell prefabs are UI objects.
+                ((MessageFriendCell)GameSession.GetField(tab, "threadCellPrefab")).gameObject.AddComponent<RectTransform>();
+                ((MessageCell)GameSession.GetField(tab, "messageCellPrefab")).gameObject.AddComponent<RectTransform>();
                 TabController tabs = inbox.gameObject.AddComponent<TabController>();
                 session.RunFor(0.05);
                 tabs.SelectTab(tab);
