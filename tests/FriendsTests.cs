@@ -404,6 +404,11 @@ namespace GinRummy.Tests
         {
             GameContextView scene = session.AddView<GameContextView>();
             LobbyScreenView lobby = session.AddView<LobbyScreenView>(scene);
+            // The lobby's objects are UI objects.
+            foreach (UnityEngine.Transform t in lobby.GetComponentsInChildren<UnityEngine.Transform>(true))
+            {
+                t.gameObject.AddComponent<UnityEngine.RectTransform>();
+            }
             session.RunFor(0.2);
             lobby.Activate();
             // The scene keeps the play-with-friends balloon hidden; as a blank placeholder it is
