@@ -89,8 +89,9 @@ namespace GinRummy.Tests
             ServerRewardsTheLastVideo();
             Assert.Equal(chips + me.DailyBonusTotal, me.Chips);
 
-            // The lobby button's first step pays 500 chips; the next one waits its ten minutes.
-            RALobbyButton button = session.AddView<RALobbyButton>(GameScene.Find<LobbyScreenView>());
+            // The lobby button (a UI object of the lobby) pays 500 chips at its first step; the
+            // next one waits its ten minutes.
+            RALobbyButton button = session.AddView<RectTransform>(GameScene.Find<LobbyScreenView>()).gameObject.AddComponent<RALobbyButton>();
             session.RunFor(0.2);
             button.OnPressed();
             PopupOnTop<RALobbyButtonPopup>().WatchButtonPressed();

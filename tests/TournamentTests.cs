@@ -56,6 +56,9 @@ namespace GinRummy.Tests
             TournamentPrizeImage prize = (TournamentPrizeImage)GameSession.GetField(view, "prizeImage");
             GameSession.SetField(prize, "prizeDigitImages", Enumerable.Range(0, 11).Select(i => Sprite.Create(null, new Rect(), Vector2.zero)).ToArray());
             GameSession.SetField(prize, "prizeDigitImageContainers", Enumerable.Range(0, 15).Select(i => session.AddView<SpriteRenderer>(prize)).ToArray());
+            // The reward's profile badge is a UI object of the scene.
+            TournamentRewardView reward = (TournamentRewardView)GameSession.GetField(view, "rewardView");
+            GameSession.SetField(reward, "profile", ((Transform)GameSession.GetField(reward, "profile")).gameObject.AddComponent<RectTransform>());
         }
 
         /// <summary>The transition and tournament scenes as the engine loads them: the transition
