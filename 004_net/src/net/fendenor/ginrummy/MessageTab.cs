@@ -32,6 +32,9 @@ namespace net.fendenor.ginrummy
         [SerializeField]
         private MessageFooterView footer;
 
+        [SerializeField]
+        private MessageDataNotification noMessageNotification;
+
         [Inject]
         public InboxMessageModel InboxMessageModel { get; set; }
         [Inject]
@@ -46,6 +49,8 @@ namespace net.fendenor.ginrummy
         public InboxMessageThreadContentAvailableSignal InboxMessageThreadContentAvailableSignal { get; set; }
         [Inject]
         public InboxMessageReceiveSignal InboxMessageReceiveSignal { get; set; }
+        [Inject]
+        public InboxMessageStartNewThreadSignal InboxMessageStartNewThreadSignal { get; set; }
 
         private int unreadCount;
 
@@ -59,6 +64,7 @@ namespace net.fendenor.ginrummy
             InboxMessageModelAvailableSignal.AddListener(ReloadThreads);
             InboxMessageThreadContentAvailableSignal.AddListener(OnThreadContentAvailable);
             InboxMessageReceiveSignal.AddListener(OnMessageReceived);
+            InboxMessageStartNewThreadSignal.AddListener(StartNewThread);
         }
 
         protected override void OnDestroy()
@@ -67,6 +73,7 @@ namespace net.fendenor.ginrummy
             InboxMessageModelAvailableSignal.RemoveListener(ReloadThreads);
             InboxMessageThreadContentAvailableSignal.RemoveListener(OnThreadContentAvailable);
             InboxMessageReceiveSignal.RemoveListener(OnMessageReceived);
+            InboxMessageStartNewThreadSignal.RemoveListener(StartNewThread);
         }
 
         public void UpdateTabCount(int unreadCount)
@@ -121,13 +128,43 @@ namespace net.fendenor.ginrummy
             }
         }
 
+        /// <summary>
+        /// With no thread yet (and none being started), the footer has nothing to send to and the
+        /// notice offers the friends to start one with.
+        /// </summary>
         private void ReloadThreads()
         {
             threadScroller.ReloadData();
+            bool noThread = InboxMessageModel.Available && InboxMessageModel.sortedThreads.Count == 0 && InboxMessageModel.mockThread == null;
+            noMessageNotification.gameObject.SetActive(noThread);
+            if (noThread)
+            {
+                InboxMessageThreadSelectedSignal.Dispatch(InboxMessageModel.NO_MESSAGE_THREAD_ID);
+                noMessageNotification.UpdateData();
+            }
+        }
+
+        /// <summary>
+        /// A friend picked from the notice's list gets the mock thread until the first message
+        /// makes the real one.
+        /// </summary>
+        private void StartNewThread(Friend friend)
+        {
+            InboxMessageModel.mockThread = new InboxMessageThread(friend);
+            selectedThread = InboxMessageModel.mockThread;
+            noMessageNotification.gameObject.SetActive(false);
+            InboxMessageThreadSelectedSignal.Dispatch(InboxMessageModel.MOCK_THREAD_ID);
+            messageScroller.ReloadData();
         }
 
         private void OnMessageReceived(InboxMessageThread thread, InboxMessage message)
         {
+            if (selectedThread != null && selectedThread.threadId == InboxMessageModel.MOCK_THREAD_ID && thread.friend != null && thread.friend.uid == selectedThread.friend.uid)
+            {
+                // The first message's thread takes the mock thread's place.
+                InboxMessageModel.mockThread = null;
+                SelectThread(thread);
+            }
             ReloadThreads();
             if (thread == selectedThread)
             {
