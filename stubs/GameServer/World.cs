@@ -59,12 +59,13 @@ namespace GinRummy.GameServer
         public readonly object Sync = new object();
         public readonly Random Random = new Random();
 
-        // Pacing of the table (seconds); tests may shorten them.
+        // Pacing of the table (seconds); tests may shorten them. The next round waits out the
+        // client's layout of the round, the next game its end-of-game popup.
         public double BotJoinSeconds = 2;
         public double GameStartSeconds = 3;
         public double BotThinkSeconds = 1.5;
-        public double NextRoundSeconds = 8;
-        public int NextGameSeconds = 15;
+        public double NextRoundSeconds = 20;
+        public int NextGameSeconds = 30;
         public int TurnSeconds = 30;
 
         /// <summary>The boosters that the day's wheel offers (a test may narrow them).</summary>
