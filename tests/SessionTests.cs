@@ -183,6 +183,35 @@ namespace GinRummy.Tests
         }
 
         [Fact]
+        public void TheDataRequestButtonOpensThePageWithThePlayersPinFromThePinService()
+        {
+            World world = session.Server.World;
+            world.GdprEnabled = true;
+            session.LoginAsGuest();
+            Assert.True(session.RunUntil(() => GinCamera.GetTopScene() == SceneMeta.Type.LOBBY, 5));
+            // The lobby's button, shown only while GDPR is enabled.
+            DataRequestButton button = session.AddView<DataRequestButton>();
+            GameSession.SetField(button, "autoShow", true);
+            session.RunFor(0.1);
+            Assert.True(button.gameObject.activeSelf);
+
+            GdprWebViewHelper pages = session.Get<GdprWebViewHelper>();
+            string[] pins = new string[2];
+            for (int press = 0; press < 2; press++)
+            {
+                object before = GameSession.GetField(pages, "webViewPopup");
+                IWebViewPopup page = null;
+                button.OnPressed();
+                Assert.True(session.RunUntil(() => (page = (IWebViewPopup)GameSession.GetField(pages, "webViewPopup")) != before, 10));
+                Assert.StartsWith("dataRequest.html?", page.WebView.url);
+                pins[press] = page.WebView.url.Split('&').Single(part => part.StartsWith("pin=", StringComparison.Ordinal)).Substring(4);
+            }
+            Assert.Equal(session.ServerAccount().Pin, pins[0]);
+            Assert.Equal(6, pins[0].Length);
+            Assert.Equal(pins[0], pins[1]);
+        }
+
+        [Fact]
         public void ABlockedCountryAndASuspensionUnderGdprStopTheLoginWithTheirPopups()
         {
             World world = session.Server.World;

@@ -93,6 +93,8 @@ namespace GinRummy.GameServer
         public int AcceptedTermsVersion;
         public string Hash;
         public string WebToken;
+        /// <summary>The player's PIN for the GDPR pages (null: none yet).</summary>
+        public string Pin;
         public Session Session;
 
         // Where the player is

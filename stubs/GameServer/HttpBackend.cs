@@ -178,6 +178,11 @@ namespace GinRummy.GameServer
                 // The tracking service's calls carry the wellezo token, which is the web token.
                 call.Token = bearer.Substring(7);
             }
+            else if (call.Token == null && bearer != null && bearer.StartsWith("token ", StringComparison.Ordinal))
+            {
+                // So do the PIN service's.
+                call.Token = bearer.Substring(6);
+            }
             if (request.HasEntityBody)
             {
                 byte[] data;
@@ -288,6 +293,11 @@ namespace GinRummy.GameServer
             if (path == "leaderboard")
             {
                 return Leaderboard(call.Account);
+            }
+            string[] parts = path.Split('/');
+            if (call.Method == "POST" && parts.Length == 5 && parts[0] == "apps" && parts[2] == "players" && parts[4] == "pin")
+            {
+                return Pin(call, parts[1], parts[3]);
             }
             Account account = call.Account;
             if (account == null)
@@ -438,7 +448,7 @@ namespace GinRummy.GameServer
             json["features"] = Features(account);
             JsonObject gdpr = new JsonObject();
             gdpr["can_auth"] = true;
-            gdpr["enabled"] = false;
+            gdpr["enabled"] = world.GdprEnabled;
             gdpr["current_status"] = world.GdprStatus;
             gdpr["popup_url"] = "";
             json["gdpr"] = gdpr;
@@ -447,7 +457,7 @@ namespace GinRummy.GameServer
             wellezo["ztoken"] = account.WebToken;
             wellezo["app_id"] = 1;
             wellezo["cs_site_url"] = "";
-            wellezo["pin_generate_url"] = "";
+            wellezo["pin_generate_url"] = "http://" + LoopbackHost(call.Host) + ":" + Port + "/";
             wellezo["privacy_site_url"] = "";
             json["wellezo"] = wellezo;
             JsonObject config = new JsonObject();
@@ -457,6 +467,38 @@ namespace GinRummy.GameServer
             config["min_bet_for_chest"] = 100;
             json["config"] = config;
             json["payload"] = "";
+            return json;
+        }
+
+        /// <summary>The PIN service: the player's PIN, the current one again when the body asks
+        /// for it (send_current_if_exists), else a new one; only with the player's web token.
+        /// </summary>
+        private JsonObject Pin(HttpCall call, string appId, string zid)
+        {
+            JsonObject json = new JsonObject();
+            Account account = call.Account;
+            if (account == null || Math.Abs(account.Uid).ToString() != zid)
+            {
+                JsonObject error = new JsonObject();
+                error["code"] = 401;
+                error["category"] = "auth";
+                error["message"] = "the token is not this player's";
+                json["status_code"] = 401;
+                json["error_data"] = error;
+                return json;
+            }
+            JsonNode body = string.IsNullOrEmpty(call.Body) ? null : JsonNode.Parse(call.Body);
+            bool current = body != null && body["send_current_if_exists"] != null && (bool)body["send_current_if_exists"];
+            if (account.Pin == null || !current)
+            {
+                account.Pin = world.Random.Next(100000, 1000000).ToString();
+            }
+            JsonObject data = new JsonObject();
+            data["app_id"] = long.Parse(appId);
+            data["pin"] = account.Pin;
+            data["player_id"] = Math.Abs(account.Uid);
+            json["status_code"] = 0;
+            json["data"] = data;
             return json;
         }
 

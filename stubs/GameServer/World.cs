@@ -115,6 +115,8 @@ namespace GinRummy.GameServer
         public int LevelUpVideoPercent;
         /// <summary>A banned player is shown a video at the refused login.</summary>
         public bool BannedUserVideo;
+        /// <summary>GDPR applies to the players (the data request is offered).</summary>
+        public bool GdprEnabled;
         /// <summary>The GDPR status that logins answer (0: none; 1: deletion pending; 2: suspended).</summary>
         public int GdprStatus;
         /// <summary>Logins come from a country where the game is not offered.</summary>
