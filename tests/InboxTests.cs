@@ -50,7 +50,7 @@ namespace GinRummy.Tests
             GameSession.SetField(cell, "cellColors", new[] { Color.white });
             foreach (string texts in new[] { "playerNames", "playerChips", "playerLevels" })
             {
-                GameSession.SetField(cell, texts, columns.Select(c => new GameObject(texts).AddComponent<TMPro.TextMeshProUGUI>()).ToArray());
+                GameSession.SetField(cell, texts, columns.Select(c => session.AddView<TMPro.TextMeshProUGUI>(c.transform)).ToArray());
             }
             TabController tabs = inbox.gameObject.AddComponent<TabController>();
             session.RunFor(0.05);
