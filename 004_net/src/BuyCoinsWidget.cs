@@ -108,9 +108,10 @@ public class BuyCoinsWidget : View, ITopSlider, IBackButtonHandler
     {
         if (buyCoinsWidget == null)
         {
-            // FindWithTag returns null when no active object has the tag, and calling GetComponent
-            // on that throws before the null check below is reached.
-            buyCoinsWidget = GameObject.FindWithTag("BuyCoinsWidget").GetComponent<BuyCoinsWidget>();
+            // FindWithTag returns null when no active object has the tag, so GetComponent is only
+            // called on a found object and the null check below handles the rest.
+            GameObject widgetObject = GameObject.FindWithTag("BuyCoinsWidget");
+            buyCoinsWidget = widgetObject != null ? widgetObject.GetComponent<BuyCoinsWidget>() : null;
 
             if (buyCoinsWidget == null)
             {
