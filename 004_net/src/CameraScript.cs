@@ -9,8 +9,15 @@ public class CameraScript : MonoBehaviour {
     public AudioSource soundSource;
     public AudioSource musicSource;
 
+    private Coroutine shakeCoroutine;
+    private Vector3 shakeRestPosition;
+
     public void Shake() {
-        StartCoroutine(ShakeCoroutine());
+        if (shakeCoroutine != null) {
+            StopCoroutine(shakeCoroutine);
+            transform.position = shakeRestPosition;
+        }
+        shakeCoroutine = StartCoroutine(ShakeCoroutine());
     }
 
     /// <summary>
@@ -20,6 +27,7 @@ public class CameraScript : MonoBehaviour {
     private IEnumerator ShakeCoroutine() {
         float elapsedTime = 0.0f;
         Vector3 initialPosition = transform.position;
+        shakeRestPosition = initialPosition;
 
         while (elapsedTime < SHAKE_DURATION) {
             elapsedTime += Time.deltaTime;
@@ -30,5 +38,6 @@ public class CameraScript : MonoBehaviour {
             transform.position = initialPosition + new Vector3(0.0f, shake.Evaluate(t), 0.0f);
             yield return null;
         }
+        shakeCoroutine = null;
     }
 }

@@ -108,6 +108,11 @@ namespace UnityEngine
             StandInPlayerLoop.StopCoroutine(this, routine);
         }
 
+        public void StopCoroutine(Coroutine routine)
+        {
+            StandInPlayerLoop.StopCoroutine(this, routine);
+        }
+
         public void StopAllCoroutines()
         {
             StandInPlayerLoop.StopAllCoroutines(this);

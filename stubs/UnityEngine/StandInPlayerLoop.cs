@@ -583,6 +583,14 @@ namespace UnityEngine
             }
         }
 
+        internal static void StopCoroutine(MonoBehaviour owner, Coroutine routine)
+        {
+            if (routine != null && (object)routine.m_Owner == owner && s_Coroutines.Contains(routine))
+            {
+                Finish(routine);
+            }
+        }
+
         internal static void StopAllCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine coroutine in s_Coroutines.ToArray())
