@@ -21,6 +21,11 @@ public class LoginFailedHandler : View {
 		loginFailedSignal.AddListener(OnLoginFailed);
 	}
 
+	protected override void OnDestroy() {
+		loginFailedSignal.RemoveListener(OnLoginFailed);
+		base.OnDestroy();
+	}
+
 	private void OnLoginFailed(LoginType loginType, Error error) {
 		// Reads error.errorText, so the signal must carry a non-null error.
 		logger.E($"{loginType} failed with error: {error.errorText}");
