@@ -62,6 +62,7 @@ namespace Wellezo.GinRummyPlus.Gifts
         /// </summary>
         protected override void Awake()
         {
+            base.Awake();
             GiftSetTableVisibilitySignal.AddListener(OnGiftVisibilityChanged);
         }
 
