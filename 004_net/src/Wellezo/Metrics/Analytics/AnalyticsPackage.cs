@@ -61,7 +61,7 @@ namespace Wellezo.Metrics.Analytics
                 // The flag is set before any component is released, so a second call does nothing,
                 // and so does a call that re-enters from a component's Dispose.
                 mDisposed = true;
-                if (disposing)
+                if (disposing && mService != null)
                 {
                     // Service and telemetry hold references to the other parts, so they are
                     // released first. The shared state they were all built from goes last.
