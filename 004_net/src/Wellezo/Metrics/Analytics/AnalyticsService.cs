@@ -445,6 +445,7 @@ namespace Wellezo.Metrics.Analytics
           this.TrackSessionEnd(false, this.mStartSessionUtc, this.mActiveSessionUtc, this.mLastStateTimeUtc, this.mSharedState.SessionId);
           this.mStartSessionUtc = this.mSharedState.UtcNow;
           this.TrackSessionStart(false, this.mStartSessionUtc);
+          this.mActiveSessionUtc = this.mStartSessionUtc;
         }
         this.RecordPotentialEndOfSession(true);
         // The state changes only after the inactivity check above, because that check reads the
