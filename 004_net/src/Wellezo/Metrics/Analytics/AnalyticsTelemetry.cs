@@ -283,7 +283,7 @@ namespace Wellezo.Metrics.Analytics
         {
             // Caps the number of distinct keys; a sample for a new key past the cap is dropped,
             // while existing keys still accumulate.
-            if (!Preconditions.True(this.mRecordedEventSamples.Count < this.mSharedState.Settings.TelemetryRecordEventLimit, "The TelemetryRecordEventLimit of {0} has been reached", this.mSharedState.Settings.TelemetryRecordEventLimit))
+            if (!Preconditions.True(this.mRecordedEventSamples.ContainsKey(key) || this.mRecordedEventSamples.Count < this.mSharedState.Settings.TelemetryRecordEventLimit, "The TelemetryRecordEventLimit of {0} has been reached", this.mSharedState.Settings.TelemetryRecordEventLimit))
             {
                 return;
             }
@@ -827,7 +827,15 @@ namespace Wellezo.Metrics.Analytics
         {
             if (!Preconditions.True(this.mCodeFlowCounts.Count < this.mSharedState.Settings.TelemetryCodeFlowLimit, "The TelemetryCodeFlowLimit of {0} has been reached", this.mSharedState.Settings.TelemetryCodeFlowLimit))
             {
-                return;
+                var limitTimeSpan = TimeSpan.FromSeconds(this.mSharedState.Settings.SendCodeFlowEveryTimeSpan.TotalSeconds * this.CurrentSentCodeFlowLimiter);
+                if (!canSend || this.mLastTimeSentCodeFlowUtc.Add(limitTimeSpan) > this.mSharedState.UtcNow)
+                {
+                    return;
+                }
+
+                SendCodeFlows();
+                this.CurrentSentCodeFlowLimiter *= this.mSharedState.Settings.SentCodeFlowLimiterMultiplier;
+                this.mLastTimeSentCodeFlowUtc = this.mSharedState.UtcNow;
             }
 
             CodeFlowRecords records;
