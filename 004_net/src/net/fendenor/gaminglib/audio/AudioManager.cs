@@ -146,6 +146,10 @@ namespace net.fendenor.gaminglib.audio
                 coroutineRunner.stopCoroutine(volumeDecreasing);
                 volumeDecreasing = null;
             }
+            if (audioSourceProvider == null || audioSourceProvider.musicAudioSource == null) {
+                PeakLogger.W("Audio source(s) are missing.");
+                return;
+            }
             // The volume is reset even when the key turns out to be invalid below, which undoes
             // any earlier fade or AdjustMusicVolume.
             audioSourceProvider.musicAudioSource.volume = 1f;
