@@ -337,8 +337,8 @@ namespace net.fendenor.gaminglib.facebook
 
         public void GetInvitableFriends(FriendsSuccessCallback callback, ErrorCallback errorCallback = null)
         {
-            // Any error callback is not forwarded, so failures here reach no caller.
-            InternalGetFriends(invitableFriendsRequest, callback);
+            // The error callback is forwarded, so failures here reach the caller.
+            InternalGetFriends(invitableFriendsRequest, callback, errorCallback);
         }
 
         public void SendAppRequest(string message, OGActionType type, string objectId, string[] uids, string data, string title, AppRequestCallback callback)
@@ -446,7 +446,7 @@ namespace net.fendenor.gaminglib.facebook
                 }
 
                 FacebookFriendsResponse response = JsonUtility.FromJson<FacebookFriendsResponse>(result.RawResult);
-                if (response.friends.data != null)
+                if (response.friends != null && response.friends.data != null && response.friends.data.Count > 0)
                 {
                     if (callback != null)
                     {
@@ -455,7 +455,7 @@ namespace net.fendenor.gaminglib.facebook
                 }
                 else if (callback != null)
                 {
-                    callback(response.invitable_friends.data);
+                    callback(response.invitable_friends != null ? response.invitable_friends.data : null);
                 }
             });
         }
