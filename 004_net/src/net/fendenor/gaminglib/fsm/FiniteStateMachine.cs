@@ -207,8 +207,8 @@ namespace net.fendenor.gaminglib.fsm
 				StringBuilder commaSeparatedArgs = new StringBuilder();
 				for (int i = 0; i < args.Length; i++)
 				{
-					// A null argument makes ToString throw here, before the state change.
-					commaSeparatedArgs.Append(args[i].ToString());
+					// A null argument is appended as empty text.
+					commaSeparatedArgs.Append(args[i]);
 					if (i < args.Length - 1)
 					{
 						commaSeparatedArgs.Append(", ");
