@@ -93,5 +93,23 @@ namespace GinRummy.Tests
             Assert.True(session.RunUntil(() => shown.Count == 2));
             Assert.Equal(new KeyValuePair<int, long>((int)CampaignNotificationView.ResultType.SAME_LINK, 0), shown[1]);
         }
+
+        [Fact]
+        public void TwoLinksThatDifferOnlyAfterAnAmpersandEachPay()
+        {
+            GameScene.Hold();
+            session.Start();
+            List<int> shown = new List<int>();
+            session.Get<ShowCampaignNotificationSignal>().AddListener((status, chips) => shown.Add(status));
+            OneSignal.StandInOpenNotification(new Dictionary<string, object> { { "data", "campaign=spring&source=push" } }, false);
+            session.LoginAsGuest();
+            Assert.True(session.RunUntil(() => shown.Count == 1));
+
+            OneSignal.StandInOpenNotification(new Dictionary<string, object> { { "data", "campaign=spring&source=mail" } }, true);
+            session.Get<ProcessDeepLinkDataSignal>().Dispatch();
+            Assert.True(session.RunUntil(() => shown.Count == 2));
+            int success = (int)CampaignNotificationView.ResultType.SUCCESS;
+            Assert.Equal(new[] { success, success }, shown);
+        }
     }
 }

@@ -180,7 +180,7 @@ namespace net.fendenor.gaminglib.http {
                 var url = request.Url;
 
                 if (request.Parameters != null) {
-                    var sb = new StringBuilder(url);
+                    var sb = new StringBuilder(System.Uri.EscapeUriString(url));
 
                     // This trimmed url is never used, because sb was built from the untrimmed url.
                     // A trailing '/' stays before '?'.
@@ -188,11 +188,11 @@ namespace net.fendenor.gaminglib.http {
                         url = url.TrimEnd(new char[] { '/' });
                     }
 
-                    // Parameters are appended without encoding each value. Only the whole URL is
-                    // escaped afterwards, so '&' or '=' inside a value will split it.
+                    // Each parameter key and value is percent-encoded before it is appended, so
+                    // '&' or '=' inside a value stays part of that value.
                     sb.Append("?");
                     foreach (KeyValuePair<String, String> pair in request.Parameters) {
-                        sb.Append(pair.Key).Append("=").Append(pair.Value).Append("&");   
+                        sb.Append(System.Uri.EscapeDataString(pair.Key)).Append("=").Append(System.Uri.EscapeDataString(pair.Value ?? string.Empty)).Append("&");   
                     }
 
                     url = sb.ToString();
@@ -202,7 +202,7 @@ namespace net.fendenor.gaminglib.http {
                     }
                 }
 
-                request.Url = System.Uri.EscapeUriString(url);
+                request.Url = request.Parameters != null ? url : System.Uri.EscapeUriString(url);
 
                 if (request.RequestId == null) {
                     // Without an explicit id, the last 6 characters of a 36-character GUID string
