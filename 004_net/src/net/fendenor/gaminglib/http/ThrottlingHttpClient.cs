@@ -55,8 +55,8 @@ namespace net.fendenor.gaminglib.http
 
             // The inner client calls these wrappers. They run the callbacks of the request in
             // flight and then free the slot.
-            wrapper.customSuccessCallback = OnSuccessCallback;
-            wrapper.customErrorCallback = OnErrorCallback;
+            wrapper.customSuccessCallback = response => { if (object.ReferenceEquals(onGoingRequest.request, request)) OnSuccessCallback(response); };
+            wrapper.customErrorCallback = error => { if (object.ReferenceEquals(onGoingRequest.request, request)) OnErrorCallback(error); };
 
             Debug.Log("Enqueued request " + request.RequestId);
             requestQueue.Enqueue(wrapper);
@@ -149,7 +149,7 @@ namespace net.fendenor.gaminglib.http
                 timeoutCounter += (deltaTime * 1000.0f);
                 // On timeout, the caller's error callback gets "Request timeout" and the next
                 // queued request is sent at once, ignoring the cooldown. A late reply from the
-                // timed-out request will then be credited to whichever request is in flight.
+                // timed-out request is ignored.
                 if (timeoutCounter >= timeout)
                 {
                     timeoutCounter = 0.0f;
