@@ -38,10 +38,11 @@ namespace net.fendenor.gaminglib.logger
             {
                 lock (sync)
                 {
-                    // The file is opened without seeking to its end, so new writes start at
-                    // position 0 and overwrite older content.
+                    // The file is opened and positioned at its end, so new writes follow the
+                    // older content.
                     streamWriter = new StreamWriter(FileUtil.CreateFileStream(logFile, FileMode.OpenOrCreate,
                         FileAccess.ReadWrite, FileShare.ReadWrite));
+                    streamWriter.BaseStream.Seek(0, SeekOrigin.End);
                 }
 			}
             catch (Exception e)
@@ -124,9 +125,8 @@ namespace net.fendenor.gaminglib.logger
                     // The creation time is reset because DAY rotation and archive sorting both
                     // rely on creation time.
                     File.SetCreationTime(destination, DateTime.Now);
-                    // FileMode.Open on the just-moved path fails; the exception is logged and the
-                    // old, closed writer stays in place.
-                    streamWriter = new StreamWriter(FileUtil.CreateFileStream(logFile, FileMode.Open,
+                    // FileMode.OpenOrCreate starts a fresh file at the just-moved path.
+                    streamWriter = new StreamWriter(FileUtil.CreateFileStream(logFile, FileMode.OpenOrCreate,
                         FileAccess.ReadWrite, FileShare.ReadWrite));
                 }
 			}
@@ -191,7 +191,8 @@ namespace net.fendenor.gaminglib.logger
                     case RotationStrategy.FILE_SIZE:
                         // The threshold is in bytes; for example 1048576 rotates after roughly 1
                         // MB.
-                        if (streamWriter.BaseStream.Length >= threshold)
+                        if (streamWriter != null && streamWriter.BaseStream != null
+                            && streamWriter.BaseStream.Length >= threshold)
                         {
                             newFilename = config.logPrefix + CurrentTimeMillis() + ".log";
                             MoveToArchive(newFilename);
