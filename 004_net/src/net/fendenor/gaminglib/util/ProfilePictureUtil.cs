@@ -202,7 +202,7 @@ namespace net.fendenor.gaminglib.util
             for (int i = profilePictureRequests.Count - 1; i >= 0; i--)
             {
                 ProfilePictureRequest request = profilePictureRequests[i];
-                if (request.userId == profilePictureRequest.userId)
+                if (request.userId == profilePictureRequest.userId && request.url == profilePictureRequest.url)
                 {
                     if (i != 0)
                     {
@@ -242,6 +242,7 @@ namespace net.fendenor.gaminglib.util
                 // GIF and unrecognised data are not decoded, and waiting slots keep their current
                 // texture.
                 logger.W("Wrong image format: " + type.ToString());
+                activeProfilePictureRequest = null;
             }
         }
 
@@ -283,7 +284,7 @@ namespace net.fendenor.gaminglib.util
             for (int i = profilePictureRequests.Count - 1; i >= 0; i--)
             {
                 var req = profilePictureRequests[i];
-                if (req.userId == request.userId)
+                if (req.userId == request.userId && req.url == request.url)
                 {
                     totalUpdatedImageCount++;
                     req.PopulateRawImage(texture);
