@@ -76,6 +76,11 @@ namespace net.fendenor.ginrummy {
             this.transform.SetAsLastSibling();
             this.gameObject.SetActive(true);
 
+            if (closeCoroutine != null) {
+                StopCoroutine(closeCoroutine);
+                closeCoroutine = null;
+            }
+
             if (openCoroutine == null) {
                 openCoroutine = OpenCoroutine();
                 StartCoroutine(openCoroutine);
