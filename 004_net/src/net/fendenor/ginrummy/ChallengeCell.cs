@@ -114,7 +114,7 @@ public class ChallengeCell : EnhancedScrollerCellView
             offlineIndicator.gameObject.SetActive(false);
             onlineIndicator.gameObject.SetActive(false);
 
-            challengeButton.interactable = true;
+            challengeButton.interactable = !challengeSent;
             buttonText.text = "CHALLENGE";
             buttonText.fontSize = 40;
         }
