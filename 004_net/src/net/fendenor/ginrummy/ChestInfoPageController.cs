@@ -299,9 +299,9 @@ namespace net.fendenor.ginrummy
 
         private void SetDynamicValues()
         {
-            // Without an injected model the labels keep their authored text. chestInfos may still
-            // be null if no successful chest info response has arrived.
-            if(ChestModel == null){
+            // Without an injected model, or before a successful chest info response has arrived,
+            // the labels keep their authored text.
+            if(ChestModel == null || ChestModel.chestInfos == null){
                 return;
             }
             // Expects at least three entries, in bronze, silver, golden order, by position. A
