@@ -199,7 +199,7 @@ namespace net.fendenor.ginrummy
             if (UserChests == null || UserChests.Length != 3) return false;
 
             foreach (var chest in UserChests) {
-                if (!chest.isFirstTimeChest) return false;
+                if (chest == null || !chest.isFirstTimeChest) return false;
             }
 
             return true;
