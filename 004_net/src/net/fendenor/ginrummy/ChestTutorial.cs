@@ -322,11 +322,13 @@ namespace net.fendenor.ginrummy
 
         void OnSilverChestActivated(ChestActivateResponse res)
         {
+            if (nextStage != 5) return;
             Timing.RunCoroutine(TutorialStep5());
         }
 
         void OnGoldenChestActivated(ChestActivateResponse res)
         {
+            if (nextStage != 8) return;
             Timing.RunCoroutine(TutorialStep8());
         }
 
