@@ -324,6 +324,9 @@ namespace net.fendenor.ginrummy
 			description.gameObject.SetActive(true);
 			resultContent.gameObject.SetActive(false);
 
+			StopAllCoroutines();
+			awaitingCoroutine = null;
+
 			ResetSlideGroupPosition();
 
 			if (resetProfilePicture != null)
