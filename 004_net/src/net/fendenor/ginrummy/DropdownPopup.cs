@@ -19,7 +19,7 @@ namespace net.fendenor.ginrummy
             if (mouseDown && isOpen)
             {
                 RectTransform rect = GetComponent<RectTransform>();
-                bool isInBounds = RectTransformUtility.RectangleContainsScreenPoint(rect, Input.mousePosition);
+                bool isInBounds = RectTransformUtility.RectangleContainsScreenPoint(rect, Input.mousePosition, Camera.main);
                 bool isInTriggerBounds = RectTransformUtility.RectangleContainsScreenPoint(trigger, Input.mousePosition, Camera.main);
                 // The trigger is excluded so that pressing it while open is left to TogglePopup
                 // instead of closing here first and reopening.
