@@ -386,19 +386,20 @@ namespace net.fendenor.ginrummy
         /// </summary>
         private void UpdateContentPosition()
         {
-            if (ShouldHideButton() && (originalY + moveDistance) !=
-                ((RectTransform) profileImage.transform).anchoredPosition.y)
+            float shift = (ShouldHideButton() ? originalY + moveDistance : originalY) -
+                          ((RectTransform) profileImage.transform).anchoredPosition.y;
+            if (shift != 0)
             {
-                Move((RectTransform) rankGroup.transform, moveDistance);
-                Move((RectTransform) username.transform, moveDistance);
-                Move((RectTransform) chips.transform, moveDistance);
-                Move((RectTransform) crownImage.transform, moveDistance);
-                Move((RectTransform) level.transform, moveDistance);
-                Move((RectTransform) profileImage.transform, moveDistance);
-                Move((RectTransform) chipImage.transform, moveDistance);
-                Move((RectTransform) ringImage.transform, moveDistance);
-                Move((RectTransform) levelImage.transform, moveDistance);
-                Move((RectTransform) winStreakImage.transform, moveDistance);
+                Move((RectTransform) rankGroup.transform, shift);
+                Move((RectTransform) username.transform, shift);
+                Move((RectTransform) chips.transform, shift);
+                Move((RectTransform) crownImage.transform, shift);
+                Move((RectTransform) level.transform, shift);
+                Move((RectTransform) profileImage.transform, shift);
+                Move((RectTransform) chipImage.transform, shift);
+                Move((RectTransform) ringImage.transform, shift);
+                Move((RectTransform) levelImage.transform, shift);
+                Move((RectTransform) winStreakImage.transform, shift);
             }
         }
 
