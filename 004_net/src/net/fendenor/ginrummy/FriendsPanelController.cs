@@ -21,8 +21,8 @@ namespace net.fendenor.ginrummy
 
         /// <summary>
         /// While hidden, any change fully resets the list since nothing is on screen. While
-        /// visible, removals and updates choose between reload and full reset based on whether the
-        /// friend's cell is on screen.
+        /// visible, removals always fully reset the list, and updates choose between reload and
+        /// full reset based on whether the friend's cell is on screen.
         /// </summary>
         public void UpdateFriends(string friendId, FriendStatusChange statusChange,UserModel userModel)
         {
@@ -89,14 +89,14 @@ namespace net.fendenor.ginrummy
             }
             for (int i = 0; i < visibleCells.Length; i++)
             {
-                // A visible removed friend forces a full reset; otherwise a reload is enough.
+                // A removed friend forces a full reset, since the list gets shorter.
                 if (removedFriend.Equals(visibleCells[i].GetFriendId()))
                 {
                     SetFriendList(userModel);
                     return;
                 }
             }
-            UpdateFriendList(userModel);
+            SetFriendList(userModel);
         }
 
         public void SetFriends(List<Friend> friends)
