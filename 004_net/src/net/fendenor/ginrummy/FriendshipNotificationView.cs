@@ -114,6 +114,7 @@ namespace net.fendenor.ginrummy
 				return;
 			}
 
+			isOpen = true;
 			currentNotification = notification;
 
 			if (notification.viewType == ViewType.IncomingFriendship)
@@ -240,8 +241,8 @@ namespace net.fendenor.ginrummy
 			}
 
 			rectTransform.anchoredPosition = new Vector2(xPosition, height * (1f - (opening? 1f : 0f)));
-			// Set only after the animation finishes, so a notification arriving mid-animation is
-			// shown directly rather than queued.
+			// Opening is already marked in ShowNotification, so a notification arriving during the
+			// opening slide is queued; closing is marked only after the animation finishes.
 			isOpen = opening;
 		}
 
