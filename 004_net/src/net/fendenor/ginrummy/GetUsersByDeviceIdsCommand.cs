@@ -21,6 +21,8 @@ namespace net.fendenor.ginrummy
         /// </summary>
         private readonly StringBuilder stringBuilder = new StringBuilder();
 
+        private bool isFinished;
+
         [Inject]
         public IPeakLogger PeakLogger { get; set; }
 
@@ -84,11 +86,13 @@ namespace net.fendenor.ginrummy
 
         private void OnRequestFail(HttpError error)
         {
+            if (isFinished) return;
             CommandFailed(error.Text);
         }
 
         private void OnRequestSuccess(HttpResponse response)
         {
+            if (isFinished) return;
             try
             {
                 UserAccountData userAccountData = JsonUtility.FromJson<UserAccountData>(response.Text);
@@ -110,6 +114,7 @@ namespace net.fendenor.ginrummy
 
         private void CommandSuccessful()
         {
+            isFinished = true;
             LoadingWidgetController.HideLoadingWidget();
             StopTimer();
             Release();
@@ -126,6 +131,7 @@ namespace net.fendenor.ginrummy
         /// </summary>
         private void CommandFailed(string errorMessage)
         {
+            isFinished = true;
             LoadingWidgetController.HideLoadingWidget();
             PeakLogger.I(string.Format("Google Play Authentication: {0}", errorMessage));
             this.Fail();
