@@ -485,10 +485,11 @@ namespace net.fendenor.ginrummy
             commandBinder.Bind<LeaveTableRequestSignal>().To<LeaveTableRequestCommand>();
             commandBinder.Bind<LeaveTableResponseSignal>().To<LeaveTableResponseCommand>();
             commandBinder.Bind<LevelUpSignal>().To<HttpLevelUpNotifyCommand>();
-            // This binding has no InSequence, so both commands start on dispatch.
-            // CreateTableRequestCommand does not wait for JoinRoomRequestCommand to finish, unlike
+            // This binding uses InSequence, so the commands run in order.
+            // CreateTableRequestCommand waits for JoinRoomRequestCommand to finish, like
             // the same pair under LobbyCreateTableRequestSignal.
             commandBinder.Bind<LobbyCreatePrivateTableRequestSignal>()
+                .InSequence()
                 .To<JoinRoomRequestCommand>()
                 .To<CreateTableRequestCommand>();
             commandBinder.Bind<OpenTutorialSignal>().To<OpenTutorialCommand>();
