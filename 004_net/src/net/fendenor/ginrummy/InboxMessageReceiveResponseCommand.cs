@@ -45,7 +45,7 @@ namespace net.fendenor.ginrummy
             // Shows a notice and refreshes the count only when the inbox is not on top and the
             // message came from someone else.
             if (!GinCamera.GetTopScene().IsInbox() 
-                && InboxMessageReceiveResponse.fromUid != UserModel.user.uid)
+                && (UserModel.user == null || InboxMessageReceiveResponse.fromUid != UserModel.user.uid))
             {
                 InboxCountRequestSignal.Dispatch();
                 Notification notification = new Notification();
