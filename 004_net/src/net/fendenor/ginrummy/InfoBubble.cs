@@ -14,16 +14,17 @@ namespace net.fendenor.ginrummy {
 
         public void Show() {
             this.gameObject.SetActive(true);
-            // Needs a selected object in the current EventSystem; the offsets below read it before
-            // the null check.
-            RectTransform selectedButton = (RectTransform) EventSystem.current.currentSelectedGameObject.GetComponent<RectTransform>();
-            // Moves from the button's pivot to a point at half its width and 80% of its height: a
-            // pivot of (0,0) on a 100x40 button gives an offset of (50,32).
-            Vector2 pivotToCenterOffset = new Vector2(0.5f, 0.8f) - selectedButton.pivot;
-            Vector2 deltaPosVector2 = new Vector2(selectedButton.rect.size.x * pivotToCenterOffset.x, selectedButton.rect.size.y * pivotToCenterOffset.y);
+            // Needs a selected object in the current EventSystem to place the bubble; the offsets
+            // below are read only after the null check.
+            GameObject selectedObject = EventSystem.current.currentSelectedGameObject;
+            RectTransform selectedButton = selectedObject != null ? selectedObject.GetComponent<RectTransform>() : null;
             Vector2 canvasSize = ViewUtil.GetCanvasSize();
 
             if(selectedButton != null) {
+                // Moves from the button's pivot to a point at half its width and 80% of its height: a
+                // pivot of (0,0) on a 100x40 button gives an offset of (50,32).
+                Vector2 pivotToCenterOffset = new Vector2(0.5f, 0.8f) - selectedButton.pivot;
+                Vector2 deltaPosVector2 = new Vector2(selectedButton.rect.size.x * pivotToCenterOffset.x, selectedButton.rect.size.y * pivotToCenterOffset.y);
                 Vector2 localPos;
                 RectTransform infoBubble = (RectTransform) GetComponent(typeof(RectTransform));
 
