@@ -89,9 +89,11 @@ namespace net.fendenor.ginrummy
                         bonusPerLevelText.text = userModel.config.chips_coefficient_per_level.ToString();
 
                         // Integer percent of the reward, truncated: 6000 chips at 50 percent gives
-                        // 3000, and 7 chips at 50 percent gives 3. This reads
-                        // videoAdModel.data.level_up before ArrangeButtons checks it for null.
-                        adBonus = reward * videoAdModel.data.level_up.bonus_percent / 100;
+                        // 3000, and 7 chips at 50 percent gives 3. Without level_up settings
+                        // there is no ad bonus.
+                        adBonus = videoAdModel.data != null && videoAdModel.data.level_up != null
+                                ? reward * videoAdModel.data.level_up.bonus_percent / 100
+                                : 0;
                         // Must run before SetWatchButton, which reads the button's active state
                         // that this call sets.
                         ArrangeButtons();
