@@ -287,6 +287,23 @@ namespace GinRummy.Tests
         }
 
         [Fact]
+        public void PlayNowFindsTheRoomWhoseServerNameHasCapitals()
+        {
+            foreach (GinRummy.GameServer.Room serverRoom in session.Server.World.Rooms)
+            {
+                serverRoom.Name = char.ToUpper(serverRoom.Name[0]) + serverRoom.Name.Substring(1);
+            }
+            LobbyScreenView lobby = EnterLobby();
+            bool joined = false;
+            session.Get<JoinTableSignal>().AddListener(() => joined = true);
+
+            lobby.PlayNow(lobby.carousel.rooms[1]);
+
+            Assert.True(session.RunUntil(() => joined));
+            Assert.Equal(2, session.Server.World.Tables.Single().RoomId);
+        }
+
+        [Fact]
         public void CreateTableFromTheLobbyOpensAPublicTable()
         {
             LobbyScreenView lobby = EnterLobby();

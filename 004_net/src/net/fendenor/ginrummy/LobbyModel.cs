@@ -95,8 +95,8 @@ namespace net.fendenor.ginrummy
 		}
 
 		/// <summary>
-		/// Matches a room name with spaces removed against the lowercased enum name, so a room
-		/// named "Quick Play" becomes "QuickPlay" and the match is case-sensitive on the room side.
+		/// Matches a lowercased room name with spaces removed against the lowercased enum name, so a room
+		/// named "Quick Play" becomes "quickplay" and the match ignores case.
 		/// Throws if none matches or if rooms is null.
 		/// </summary>
 		public Room this[RoomType type]
@@ -105,7 +105,7 @@ namespace net.fendenor.ginrummy
 			{
 				for (var i = 0; i < rooms.Count; i++)
 				{
-					if (rooms[i].name.Replace(" ", string.Empty).Equals(type.ToString().ToLower()))
+					if (rooms[i].name.Replace(" ", string.Empty).ToLower().Equals(type.ToString().ToLower()))
 					{
 						return rooms[i];
 					}
