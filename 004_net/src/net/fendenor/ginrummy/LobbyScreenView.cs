@@ -986,6 +986,7 @@ namespace net.fendenor.ginrummy {
 		}
 
 		private void HideWheelOfFortuneTutorial() {
+			_chestPanelView.Enable();
 			mediator.lobbyModel.IsWheelOfFortuneTutorialActive = false;
 			HideTutorialMask();
 
@@ -998,6 +999,7 @@ namespace net.fendenor.ginrummy {
 		}
 
 		private void HideTournamentTutorial() {
+			_chestPanelView.Enable();
 			mediator.lobbyModel.IsTournamentTutorialActive = false;
 			HideTutorialMask();
 
