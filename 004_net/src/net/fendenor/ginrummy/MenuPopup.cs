@@ -35,22 +35,23 @@ namespace net.fendenor.ginrummy
             base.Start();
             soundSwitch.switchDelegate = SoundSettingsChanged;
             soundSwitch.Initialize(settingsModel.SoundOn);
+            leaveButtonText.text = gameModel.IsTournamentTable ? "SURRENDER" : "LEAVE TABLE";
         }
 
         override protected void OnEnable()
         {
             base.OnEnable();
-            // OnEnable can run before injection on first activation, so settingsModel may still be
-            // null; Start covers that first case.
+            // OnEnable can run before injection on first activation, so settingsModel and gameModel
+            // may still be null; Start covers that first case.
             if (settingsModel != null)
             {
                 soundSwitch.Initialize(settingsModel.SoundOn);
             }
-            if (gameModel.IsTournamentTable)
+            if (gameModel != null && gameModel.IsTournamentTable)
             {
                 leaveButtonText.text = "SURRENDER";
             }
-            else
+            else if (gameModel != null)
             {
                 leaveButtonText.text = "LEAVE TABLE";
             }
