@@ -90,6 +90,8 @@ namespace net.fendenor.ginrummy
 
         private IEnumerator timeoutCoroutine;
 
+        private Coroutine toggleCoroutine;
+
         private float height;
 
         private float xPosition;
@@ -259,7 +261,11 @@ namespace net.fendenor.ginrummy
             // Drawing last keeps the banner above its siblings.
             gameObject.transform.SetAsLastSibling();
 
-            StartCoroutine(ToggleAnimation(true));
+            if (toggleCoroutine != null)
+            {
+                StopCoroutine(toggleCoroutine);
+            }
+            toggleCoroutine = StartCoroutine(ToggleAnimation(true));
 
             // A timer that is already running is kept, not restarted, so a second notice inherits
             // the remaining time of the first. A timeout of zero or less means the banner stays
@@ -363,7 +369,7 @@ namespace net.fendenor.ginrummy
                 timeoutCoroutine = null;
             }
 
-            StartCoroutine(ToggleAnimation(false));
+            toggleCoroutine = StartCoroutine(ToggleAnimation(false));
 
             // The hide callback runs at once while the slide-out is still under way; the close
             // delegate runs only once the slide finishes.
