@@ -51,7 +51,10 @@ namespace net.fendenor.ginrummy
             ShowCrown(null);
             ShowFlag(null);
             ShowWinStreak(null);
-            crown.Hide();
+            if (crown != null)
+            {
+                crown.Hide();
+            }
         }
 
         protected override void Awake()
@@ -172,7 +175,7 @@ namespace net.fendenor.ginrummy
             }
             while (currentDuration <= duration)
             {
-                float ratio = currentDuration / duration;
+                float ratio = duration > 0 ? currentDuration / duration : 1.0f;
                 float toggleRatio = isOpening ? ratio : 1.0f - ratio;
                 wingsTransform.localScale = new Vector3(toggleRatio, toggleRatio, 1);
                 // Maps toggleRatio 0..1 to scale 0.8..1; e.g. 0.5 gives 0.9.
