@@ -310,6 +310,7 @@ namespace net.fendenor.ginrummy
 		public void DismissPopup(IPopup popup)
 		{
 			bool result = false;
+			bool wasActive = false;
 
 			// A popup can be active or not be initialized yet (in the queue).
 			// In case of not being initialized it will be trying to
@@ -319,6 +320,7 @@ namespace net.fendenor.ginrummy
 				// The active list is checked first. A popup is removed from at most one of the two
 				// lists, and its teardown runs only if it was found.
 				result = activePopups.Remove(popup);
+				wasActive = result;
 				if (!result)
 					result = popupQueue.Remove(popup);
 			}
@@ -327,7 +329,7 @@ namespace net.fendenor.ginrummy
 			// the same popup are no-ops after the first.
 			if (result)
 			{
-				if (popup.IsModal)
+				if (popup.IsModal && wasActive)
 				{
 					transparentBackgroundController.HideWithAnimation(0.1f);
 				}
@@ -541,9 +543,9 @@ namespace net.fendenor.ginrummy
 			if (ActivePopupCount == 0)
 				return false;
 			
-			// Only the first active popup gets the back press. A true result tells the caller that
+			// Only the most recently activated popup gets the back press. A true result tells the caller that
 			// a popup consumed it.
-			activePopups[0].HandleBackButton();
+			activePopups[activePopups.Count - 1].HandleBackButton();
 			
 			return true;
 		}
