@@ -53,7 +53,7 @@ namespace net.fendenor.ginrummy
 		{
 		    if (possibleUsers == null)
 		    {
-		        return null;
+		        possibleUsers = new List<UserAccount>();
 		    }
 
 		    possibleUsers = possibleUsers.Where(x => x.user.uid != currentUser.uid).ToList();
