@@ -266,6 +266,11 @@ namespace net.fendenor.ginrummy
                 }
                 yield return null;
             }
+
+            if (amountText != null)
+            {
+                amountText.text = finishAmount.GetFormattedChipString();
+            }
         }
 
         public static void ShowAlwaysOnProfileView()
