@@ -160,15 +160,18 @@ namespace net.fendenor.ginrummy
 			string[] uids = new string[1]{sendCoinsData.friend.uid.ToString()};
 
 			inboxAnalytics.SendInboxSendCoinsEvent (1, 50);
-			// The callback uses cell.dataIndex at reply time; if rows were removed meanwhile, the
-			// index may point at a different friend.
+			// The callback looks the friend up again by uid at reply time, since rows may have
+			// moved or the cell been recycled meanwhile.
 			inboxHelper.SendCoinsRequest ((SendCoinsResponse response, string[] responseUids) => {
+				int dataIndex = GetDataIndexByUid (uids [0]);
 				if (response.success && response.error == null) {
 					sendCoinsData.sendable = false;
 					// Removing the row shifts every later index down by one.
-					data.RemoveAt(cell.dataIndex);
+					if (dataIndex >= 0) {
+						data.RemoveAt(dataIndex);
+					}
 				} else {
-					SendCoinsItem cellByDataIndex = GetCellByDataIndex (cell.dataIndex);
+					SendCoinsItem cellByDataIndex = dataIndex >= 0 ? GetCellByDataIndex (dataIndex) : null;
 					if (cellByDataIndex != null) {
 						cellByDataIndex.EnableButton ();
 					}
