@@ -140,7 +140,7 @@ namespace net.fendenor.ginrummy
 				uint remainingSeconds = remainingTime / 1000;
 				// Remaining time longer than the stage gives a negative played time, so
 				// RemainingSeconds can exceed the stage length.
-				playedSeconds = CurrentBonusTime - remainingSeconds;
+				playedSeconds = (double)CurrentBonusTime - remainingSeconds;
 			}
 		}
 
