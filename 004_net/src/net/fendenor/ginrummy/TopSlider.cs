@@ -48,12 +48,11 @@ namespace net.fendenor.ginrummy {
 			{
 				StopToggle();
 				StopAutoClose();
-				isOpen = true;
-
 				gameObject.SetActive(true);
 				GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 0);
 				// Lets the controller close whichever other slider is open.
 				TopSliderOpeningSignal.Dispatch(this);
+				isOpen = true;
 
 				backButtonHandler.Register(this);
 
@@ -92,6 +91,12 @@ namespace net.fendenor.ginrummy {
 
 		public void Close(float duration = 0.3f)
 		{
+			// A panel hidden by a parent has no slide to show, so it closes at once.
+			if (!gameObject.activeInHierarchy)
+			{
+				duration = 0;
+			}
+
 			// The back button is released only if the panel counts as open.
 			if (isOpen)
 			{
