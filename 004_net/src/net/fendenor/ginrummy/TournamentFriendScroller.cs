@@ -164,6 +164,10 @@ namespace net.fendenor.ginrummy {
                            TournamentHideMask.Dispatch();
                        });
             }
+            else {
+                noFriendsText.gameObject.SetActive(friends.Length == 0);
+                ReloadData();
+            }
             
             // Reset so that later friends responses show the normal list instead of repeating the
             // post-loss view.
