@@ -27,7 +27,7 @@ namespace net.fendenor.ginrummy
 		public TransparentBackgroundController()
 		{
 			// The colour captured here is the base for UpdateColorAlpha and ResetColor. The other
-			// constructor does not set it.
+			// constructor captures it the same way.
 			background = ViewUtil.GetGameObjectInTopCanvas(TOP_CANVAS_BACKGROUND_NAME);
 			color = background.GetComponent<Image>().color;
 		}
@@ -35,6 +35,7 @@ namespace net.fendenor.ginrummy
 		public TransparentBackgroundController(GameObject background)
 		{
 			this.background = background;
+			color = background.GetComponent<Image>().color;
 		}
 
 		public void Display()
@@ -52,6 +53,7 @@ namespace net.fendenor.ginrummy
 			{
 				coroutineRunner.stopCoroutine(hideBackgroundEnumerator);
 				hideBackgroundEnumerator = null;
+				ResetColor();
 			}
 
 			showBackgroundEnumerator = BackgroundAnimation(duration, true);
