@@ -108,6 +108,7 @@ namespace net.fendenor.ginrummy
 			// time.
 			if (isOpen)
 			{
+				isOpen = false;
 				StartCoroutine(ToggleAnimation(false));
 			}
 		}
