@@ -45,13 +45,14 @@ namespace net.fendenor.ginrummy
 		/// <summary>
 		/// Counts the gift's validity down by the whole seconds passed since the last call. This
 		/// changes giftValidTill and the timestamp as a side effect. For example, if 2.6 seconds
-		/// have passed, 3 is subtracted.
+		/// have passed, 2 is subtracted and the remaining fraction carries over to the next call.
 		/// </summary>
 		public long GetRemainingGiftTime() {
 			float pastTime = UnityEngine.Time.realtimeSinceStartup;
 			if(pastTime > latestGiftTimeUpdate) {
-				giftValidTill -= (long) UnityEngine.Mathf.Round(pastTime - latestGiftTimeUpdate);
-				latestGiftTimeUpdate = UnityEngine.Time.realtimeSinceStartup;
+				long passedSeconds = (long) (pastTime - latestGiftTimeUpdate);
+				giftValidTill -= passedSeconds;
+				latestGiftTimeUpdate += passedSeconds;
 			}
 			return giftValidTill;
 		}
