@@ -59,6 +59,8 @@ namespace net.fendenor.ginrummy
 				Initialize();
 			}
 
+			winStreakUser = null;
+
 			// Three or more wins show the flame whatever the user's fire flag says.
 			if (winCount >= 3)
 			{
@@ -77,6 +79,7 @@ namespace net.fendenor.ginrummy
 				Initialize();
 			}
 
+			winStreakUser = null;
 			StopFireAnimation();
 		}
 
