@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using com.adjust.sdk;
 using net.fendenor.analytics;
 using net.fendenor.gaminglib.build;
@@ -102,7 +103,7 @@ namespace net.fendenor.ginrummy.analytics
 			// A null, unparsable, or non-positive amount leaves revenue at 0, so the event goes
 			// out without revenue or transaction id. For example, "4.99" with "USD" attaches
 			// revenue 4.99.
-			double.TryParse(amount, out revenue);
+			double.TryParse(amount, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out revenue);
 			if (revenue > 0.0)
 			{
 				adjustEvent.setRevenue(revenue, currency);
