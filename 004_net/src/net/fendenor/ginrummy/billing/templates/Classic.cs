@@ -76,6 +76,10 @@ namespace net.fendenor.ginrummy.billing.templates
 
         private bool defaultCampaignGirlIsActive;
 
+        private ClassicItem replacedCoinItem;
+
+        private int replacedCoinIndex = -1;
+
         public GameObject BuyCoinsPanel;
         
         public GameObject BuyGemsPanel;
@@ -161,6 +165,14 @@ namespace net.fendenor.ginrummy.billing.templates
             defaultCampaignGirl.DOFade(0, 0);
             doubleCoinsArrow.enabled = false;
             doubleCoinsItem.gameObject.SetActive(false);
+
+            if (replacedCoinItem != null)
+            {
+                coinItems[replacedCoinIndex] = replacedCoinItem;
+                replacedCoinItem.GameObject.SetActive(true);
+                replacedCoinItem = null;
+                replacedCoinIndex = -1;
+            }
         }
 
         public void SetupView(CampaignFlags campaignFlags, long coin, long gem)
@@ -202,9 +214,8 @@ namespace net.fendenor.ginrummy.billing.templates
             // Auto sizing is turned on for the new text and turned off one second later.
             gemAmountText.enableAutoSizing = true;
 
-            // BuyCoinsViewTriggeredBy may be null if no trigger was passed, which makes Equals
-            // throw.
-            if (mediator.view.BuyCoinsViewTriggeredBy().Equals("PlayWithFriendsBalloonView"))
+            // BuyCoinsViewTriggeredBy may be null if no trigger was passed.
+            if ("PlayWithFriendsBalloonView".Equals(mediator.view.BuyCoinsViewTriggeredBy()))
             {
                 gemAmountText.text = string.Format("(YOU NEED {0} GEMS MORE TO UNLOCK IT)", PlayWithFriendsBalloonView.neededGemsToUnlock);
             }
@@ -246,6 +257,8 @@ namespace net.fendenor.ginrummy.billing.templates
             if (coinItems[index] != doubleCoinsItem)
             {
                 coinItems[index].GameObject.SetActive(false);
+                replacedCoinItem = coinItems[index];
+                replacedCoinIndex = index;
                 coinItems[index] = doubleCoinsItem;
             }
 
