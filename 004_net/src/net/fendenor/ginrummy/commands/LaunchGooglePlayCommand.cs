@@ -40,6 +40,7 @@ namespace net.fendenor.ginrummy.commands
         }
 
         private void CommandSuccessful () {
+            GuestAuthenticationFacade.GetInstance().LoginCallback -= OnLogin;
             StopTimer();
             this.Release();
         }
@@ -53,6 +54,7 @@ namespace net.fendenor.ginrummy.commands
         /// account object.
         /// </summary>
         private void CommandFailed (string errorMessage) {
+            GuestAuthenticationFacade.GetInstance().LoginCallback -= OnLogin;
             PeakLogger.I(string.Format("Google Play Authentication: {0}", errorMessage));
             this.Fail();
             StopTimer();
