@@ -90,6 +90,8 @@ namespace net.fendenor.ginrummy.commands
                     UserLogoutSignal.Dispatch(false);
                     ReconnectWithLoginDataSignal.Dispatch(LoginType.GUEST);
                     LoadingWidgetController.ShowLoadingWidget(10, 0.3f);
+                    StopTimer();
+                    Release();
                 }
                 else
                 {
