@@ -533,7 +533,14 @@ namespace net.fendenor.ginrummy.director
             
             // Unloading happens after the camera has arrived and SceneShown has fired, so the old
             // scene stays visible during the move.
-            yield return UnloadSceneCoroutine(top);
+            if (top.scene == previous.scene)
+            {
+                NotifyListeners(top.type, (l) => l.SceneUnloaded(top.type), "SceneUnloaded");
+            }
+            else
+            {
+                yield return UnloadSceneCoroutine(top);
+            }
         }
         
         private IEnumerator SceneChangeCoroutine(SceneMeta targetScene, bool setScene, CameraTranslationDelegate ctd)
