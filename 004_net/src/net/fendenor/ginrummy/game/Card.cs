@@ -622,7 +622,7 @@ namespace net.fendenor.ginrummy.game
                 InstanceClickable = false;
             }
 
-            transform.DOLocalMove(destination, duration).OnComplete(() =>
+            moveTween = transform.DOLocalMove(destination, duration).OnComplete(() =>
             {
                 InstanceClickable = true;
                 moveTween = null;
@@ -631,7 +631,7 @@ namespace net.fendenor.ginrummy.game
 
         /// <summary>
         /// Each axis is compared modulo 360, so a target of 370 on an axis currently at 10 counts
-        /// as already reached. The tween always runs 0.25 s, whatever duration is passed in.
+        /// as already reached. The tween runs for the duration passed in.
         /// </summary>
         public void Rotate(Vector3 desiredRotation, float duration = .25f)
         {
@@ -649,8 +649,8 @@ namespace net.fendenor.ginrummy.game
                 rotateTween = null;
             }
 
-            transform.DOLocalRotate(new Vector3(desiredRotation.x, desiredRotation.y, desiredRotation.z),
-                .25f).OnComplete(() =>
+            rotateTween = transform.DOLocalRotate(new Vector3(desiredRotation.x, desiredRotation.y, desiredRotation.z),
+                duration).OnComplete(() =>
             {
                 rotateTween = null;
             });
