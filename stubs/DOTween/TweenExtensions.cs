@@ -1,5 +1,5 @@
-// Stand-in for DOTween's TweenExtensions: control of one tween (kill, complete, play, go to a
-// time, whether it plays, a wait for its end in an engine coroutine).
+// Stand-in for DOTween's TweenExtensions: control of one tween (kill, complete, rewind, play, go
+// to a time, whether it plays, a wait for its end in an engine coroutine).
 using UnityEngine;
 
 namespace DG.Tweening
@@ -19,6 +19,17 @@ namespace DG.Tweening
             if (t != null)
             {
                 t.Complete(false);
+            }
+        }
+
+        // Goes back to the start, delay included, and pauses.
+        public static void Rewind(this Tween t)
+        {
+            if (t != null && t.active && t.parent == null)
+            {
+                t.delayElapsed = 0f;
+                t.RewindNested();
+                t.playing = false;
             }
         }
 
