@@ -17,6 +17,13 @@ namespace net.fendenor.ginrummy.tournament
         private Transform chipPlaceholder;
 
         private const float PlaceholderTweenDuration = 1.0f;
+
+        private Vector3 chipAnimationScale;
+
+        private void Awake()
+        {
+            chipAnimationScale = chipAnimation.transform.localScale;
+        }
         
         public void ShowCoinAnimation(TournamentClaimedGift claimedGift, Vector3 giftPosition) {
             var type = claimedGift.type;
@@ -31,9 +38,11 @@ namespace net.fendenor.ginrummy.tournament
             // The wait equals the tween length so the animation starts when the placeholder
             // arrives.
             yield return new WaitForSeconds(PlaceholderTweenDuration);
+            chipAnimation.transform.DOKill();
+            chipAnimation.transform.localScale = chipAnimationScale;
             chipAnimation.SetActive(true);
             yield return new WaitForSeconds(2.5f);
-            // Shrinks the animation to zero but leaves it active, so a later run starts at zero
+            // Shrinks the animation to zero but leaves it active; the next run restores its
             // scale.
             chipAnimation.transform.DOScale(new Vector3(0, 0, 0), .4f).SetEase(Ease.InBack);
         }
