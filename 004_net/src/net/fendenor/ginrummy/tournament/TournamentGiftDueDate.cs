@@ -67,6 +67,12 @@ namespace net.fendenor.ginrummy.tournament
             StartCoroutine(countdown);
         }
         
+        private void OnDisable()
+        {
+            // Unity stops coroutines on deactivation, so the next StartCountdown may begin again.
+            countdown = null;
+        }
+
         private void OnApplicationPause(bool isPaused) {
             if (isPaused)
             {
@@ -93,6 +99,7 @@ namespace net.fendenor.ginrummy.tournament
                 yield return waitForNextUpdate;
                 SetRemainingTime(remainingTime.Subtract(timePassed));
             }
+            countdown = null;
         }
     }
 }
