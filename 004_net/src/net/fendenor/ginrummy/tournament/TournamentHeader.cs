@@ -116,11 +116,10 @@ namespace net.fendenor.ginrummy.tournament
                 return;
             }
             
-            // One enumerator is reused; stopping it first keeps two ticks from running at once.
-            if(countdown == null)
-                countdown = Countdown();
-            else
+            // A fresh enumerator each call; stopping the old one first keeps two ticks from running at once.
+            if(countdown != null)
                 CoroutineRunner.stopCoroutine(countdown);
+            countdown = Countdown();
             
             remainingTimeText.color = aboveThresholdColor;
             CoroutineRunner.startCoroutine(countdown);
