@@ -147,6 +147,8 @@ namespace net.fendenor.ginrummy.tournament
 
 		protected override void Start()
 		{
+			base.Start();
+
 			StartCoroutine(ConvertToSprite());
 
 			PictureUtil.RequestUserProfilePicture(UserModel.user, dummyRaw);
