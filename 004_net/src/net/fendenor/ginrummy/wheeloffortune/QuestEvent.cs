@@ -88,6 +88,8 @@ namespace net.fendenor.ginrummy.wheeloffortune
 
                 // The suit is picked again at random on every call, so the text can change each
                 // time the mission is redrawn.
+                if (cardsToKnock.Count == 0) return missionText;
+
                 int randVal = Random.Range(0, cardsToKnock.Count);
 
                 var cardToKnock = cardsToKnock[randVal];
