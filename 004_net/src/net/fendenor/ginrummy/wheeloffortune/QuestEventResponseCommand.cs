@@ -67,7 +67,7 @@ namespace net.fendenor.ginrummy.wheeloffortune
 		    lobbyModel.didReceiveQuestEventResponse = true;
 		    
 			gameModel.questEventResponse = newResponse;
-		    if (!newResponse.IsExpired)
+		    if (newResponse.WOFEvent != null && !newResponse.IsExpired)
 		    {
                 PlayerPrefs.DeleteKey(GinRummyConstants.GetWheelOfFortuneExpireDisplayKey(userModel.UserId));
             }
