@@ -157,9 +157,9 @@ namespace net.fendenor.gaminglib.logger
 					var fileCreationDate = ExtractDateFromLogFileName (fileInfo, _config.LogPrefix);
 					var differenceInDays = _timeProvider.GetTime ().Subtract (fileCreationDate).Days;
 
-					// With a threshold of zero every file, including the new one, is at least zero
-					// days old and gets deleted here.
-					if (differenceInDays >= _config.RotationThreshold) {
+					// A threshold of zero turns off rotation, so no file is deleted here for its
+					// age.
+					if (_config.RotationThreshold != 0 && differenceInDays >= _config.RotationThreshold) {
 						DeleteLogFile (fileInfo);
 						continue;
 					}
