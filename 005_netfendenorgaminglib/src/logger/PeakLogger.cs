@@ -153,12 +153,16 @@ namespace net.fendenor.gaminglib.logger
 				}
 				try {
 					for (int i = 0, currentLogCount = _messagesBeingWritten.Count; i < currentLogCount; ++i) {
-						var message = _messagesBeingWritten [i].ToString ();
-						_writer.Write (message);
-						if (LogListener != null) {
-							LogListener (message);
+						try {
+							var message = _messagesBeingWritten [i].ToString ();
+							_writer.Write (message);
+							if (LogListener != null) {
+								LogListener (message);
+							}
+						} catch (Exception) {
+						} finally {
+							_messagePool.ReturnInstance (_messagesBeingWritten [i]);
 						}
-						_messagePool.ReturnInstance (_messagesBeingWritten [i]);
 					}
 				} catch (Exception) {
 				} finally {
