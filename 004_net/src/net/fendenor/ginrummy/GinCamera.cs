@@ -112,9 +112,17 @@ namespace net.fendenor.ginrummy
 			blur.enabled = false;
 		}
 
+        private Coroutine shakeCoroutine;
+        private Vector3 shakeRestPosition;
+
         public void Shake()
         {
-            StartCoroutine(ShakeCoroutine());
+            if (shakeCoroutine != null)
+            {
+                StopCoroutine(shakeCoroutine);
+                transform.position = shakeRestPosition;
+            }
+            shakeCoroutine = StartCoroutine(ShakeCoroutine());
         }
 
         private IEnumerator ShakeCoroutine()
@@ -124,6 +132,7 @@ namespace net.fendenor.ginrummy
             // The curve value is added on the Y axis relative to this starting point. When the
             // loop ends, the camera rests at the curve's value near t = 1.
             Vector3 initialPosition = transform.position;
+            shakeRestPosition = initialPosition;
 
             while (elapsedTime < SHAKE_DURATION)
             {
@@ -136,6 +145,7 @@ namespace net.fendenor.ginrummy
 
                 yield return null;
             }
+            shakeCoroutine = null;
         }
 	}
 
