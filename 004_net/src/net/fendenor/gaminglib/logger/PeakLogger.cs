@@ -146,15 +146,24 @@ namespace net.fendenor.gaminglib.logger
 				{
 					for (int i = 0; i < messagesBeingWritten.Count; i++)
                     {
-                        string logText = messagesBeingWritten[i].ToString();
-                        writer.Write(logText);
-						if (LogListener != null)
+						try
 						{
-							LogListener(logText);
+							string logText = messagesBeingWritten[i].ToString();
+							writer.Write(logText);
+							if (LogListener != null)
+							{
+								LogListener(logText);
+							}
 						}
-                        // Entries go back to the pool only after they are formatted, since
-                        // ToString reads their fields.
-                        messagePool.ReturnInstance(messagesBeingWritten[i]);
+						catch (Exception)
+						{
+						}
+						finally
+						{
+							// Entries go back to the pool only after they are formatted, since
+							// ToString reads their fields.
+							messagePool.ReturnInstance(messagesBeingWritten[i]);
+						}
 					}
 				}
 				finally
