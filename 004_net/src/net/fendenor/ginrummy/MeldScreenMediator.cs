@@ -27,7 +27,7 @@ namespace net.fendenor.ginrummy
 
 		private GameEndPopup gameEndPopup;
 		private WinPopup winPopup;
-		private RoundFinishResponse rfr;
+		private RoundFinishResponse roundFinishResponse;
 
 		private bool leaveTableReceivedBecauseOfNotEnoughChips;
 		public bool interrupted;
@@ -169,14 +169,14 @@ namespace net.fendenor.ginrummy
 		/// Loads "Meld" view, setups callbacks and starts timer.
 		/// </summary>
 		/// <param name="sceneLoadDuration">Estimated duration (in seconds) for loading "Meld" view.</param>
-		internal void PrepareMediator(RoundFinishResponse rfr, bool notEnoughChips, float sceneLoadDuration)
+		internal void PrepareMediator(RoundFinishResponse roundFinishResponse, bool notEnoughChips, float sceneLoadDuration)
 		{
 			// Popups and state from the previous round are dropped so Reset and the popup handlers
 			// only act on this round's objects.
 			gameEndPopup = null;
 			winPopup = null;
 			interrupted = false;
-			this.rfr = rfr;
+			this.roundFinishResponse = roundFinishResponse;
 			leaveTableReceivedBecauseOfNotEnoughChips = notEnoughChips;
 
 			EndGameResponse endGameResponse = gameModel.endGameResponse;
@@ -184,8 +184,8 @@ namespace net.fendenor.ginrummy
 			// fed to the FSM, which loops in the meld states until the animations finish.
 			if (endGameResponse == null)
 			{
-				view.countdown.text = rfr.nextRound.ToString();
-				countdownEnumerator = StartCountDown(rfr.CalculateRemainingSeconds(rfr.nextRound));
+				view.countdown.text = roundFinishResponse.nextRound.ToString();
+				countdownEnumerator = StartCountDown(roundFinishResponse.CalculateRemainingSeconds(roundFinishResponse.nextRound));
 				StartCoroutine(countdownEnumerator);
 			}
 			else
@@ -193,7 +193,7 @@ namespace net.fendenor.ginrummy
 				gameModel.StateMachine.HandleEvent(FsmEvent.SERVER_END_GAME, gameModel.endGameResponse);
 			}
 
-			view.PrepareDoppelGangers(rfr);
+			view.PrepareDoppelGangers(roundFinishResponse);
 			view.ResetView();
 			ShowLeaveButton();
 
@@ -205,8 +205,8 @@ namespace net.fendenor.ginrummy
 				gameModel.safeChips = 0;
 			}
 
-			view.rightPanel.OnRoundFinish(rfr);
-			ProcessResponse(rfr, sceneLoadDuration);
+			view.rightPanel.OnRoundFinish(roundFinishResponse);
+			ProcessResponse(roundFinishResponse, sceneLoadDuration);
 		}
 
 		private IEnumerator StartCountDown(int countdown)
@@ -476,7 +476,7 @@ namespace net.fendenor.ginrummy
 			// Unlike ProcessResponse, this ignores undercut, so ordering depends only on who
 			// melded: the melding side's cards animate first and the other side's layoffs go
 			// before the melder's.
-			var meldUserType = (UserType)(rfr.roundResult.meltUser.Equals(gameModel.Player.uid) ? UserType.PLAYER : UserType.OPPONENT);
+			var meldUserType = (UserType)(roundFinishResponse.roundResult.meltUser.Equals(gameModel.Player.uid) ? UserType.PLAYER : UserType.OPPONENT);
 
 			if (meldUserType == UserType.PLAYER)
 			{
@@ -529,7 +529,7 @@ namespace net.fendenor.ginrummy
 		{
 			// After a pause or for batched results the balloon, gin and undercut stages are
 			// skipped, and the flow goes straight to the end-of-animation handling.
-			if (interrupted || rfr.inBatch)
+			if (interrupted || roundFinishResponse.inBatch)
 			{
 				MeldAnimationEndCallback();
 				return;
@@ -540,13 +540,13 @@ namespace net.fendenor.ginrummy
 				opponentIndex = 1;
 			}
 
-			int opponentSum = rfr.roundResult.hands[opponentIndex].sum;
-			int playerSum = rfr.roundResult.hands[gameModel.Player.position].sum;
+			int opponentSum = roundFinishResponse.roundResult.hands[opponentIndex].sum;
+			int playerSum = roundFinishResponse.roundResult.hands[gameModel.Player.position].sum;
 			var balloonChain = view.balloonAnimation.GetBaloonAnimationChain(opponentSum, playerSum);
 
-			if (rfr.IsRoundResultTypeGin)
+			if (roundFinishResponse.IsRoundResultTypeGin)
 				balloonChain.onFinish += StartGinAnimations;
-			else if (rfr.IsRoundResultTypeUndercut)
+			else if (roundFinishResponse.IsRoundResultTypeUndercut)
 				balloonChain.onFinish += StartUndercutAnimations;
 			else
 				balloonChain.onFinish += MeldAnimationEndCallback;
@@ -594,14 +594,14 @@ namespace net.fendenor.ginrummy
 
 		private void StartGinAnimations()
 		{
-			if (interrupted || rfr.inBatch)
+			if (interrupted || roundFinishResponse.inBatch)
 			{
 				MeldAnimationEndCallback();
 				return;
 			}
 			Vector3 scorePosition;
 			ParticleSystem ps;
-			if (rfr.roundResult.meltUser.Equals(gameModel.Player.uid))
+			if (roundFinishResponse.roundResult.meltUser.Equals(gameModel.Player.uid))
 			{
 				scorePosition = view.rightPanel.playerScore.transform.position;
 				ps = view.playerParticle;
@@ -627,13 +627,13 @@ namespace net.fendenor.ginrummy
 
 		private void StartUndercutAnimations()
 		{
-			if (interrupted || rfr.inBatch)
+			if (interrupted || roundFinishResponse.inBatch)
 			{
 				MeldAnimationEndCallback();
 				return;
 			}
 			Vector3 scorePosition;
-			if (rfr.roundResult.meltUser.Equals(gameModel.Player.uid))
+			if (roundFinishResponse.roundResult.meltUser.Equals(gameModel.Player.uid))
 			{
 				// For an undercut the target is the other side's portrait: an undercut melder's
 				// opponent takes the points.
