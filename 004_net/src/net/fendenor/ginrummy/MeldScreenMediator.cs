@@ -372,29 +372,29 @@ namespace net.fendenor.ginrummy
 			throw new ArgumentException("Could not find player card : " + rawIndex);
 		}
 
-		private int[] HandDataToArray(UserHandData uhd)
+		private int[] HandDataToArray(UserHandData userHandData)
 		{
 			// Capacity is fixed at ten. A hand whose left cards plus non-attached meld cards
 			// exceed ten throws IndexOutOfRangeException, and a shorter hand leaves trailing
 			// zeros.
 			int[] cards = new int[10];
 			int index = 0;
-			int leftOverCount = uhd.leftCards.Count;
-			int pileCount = uhd.validPiles.Count;
+			int leftOverCount = userHandData.leftCards.Count;
+			int pileCount = userHandData.validPiles.Count;
 			for (int i = 0; i < leftOverCount; i++)
 			{
-				cards[index++] = uhd.leftCards[i];
+				cards[index++] = userHandData.leftCards[i];
 			}
 			for (int j = 0; j < pileCount; j++)
 			{
-				int cardCount = uhd.validPiles[j].cards.Count;
+				int cardCount = userHandData.validPiles[j].cards.Count;
 				for (int i = 0; i < cardCount; i++)
 				{
-					if (uhd.validPiles[j].attachedCards.Contains(uhd.validPiles[j].cards[i]))
+					if (userHandData.validPiles[j].attachedCards.Contains(userHandData.validPiles[j].cards[i]))
 					{
 						continue;
 					}
-					cards[index++] = uhd.validPiles[j].cards[i];
+					cards[index++] = userHandData.validPiles[j].cards[i];
 				}
 			}
 			return cards;
