@@ -53,7 +53,7 @@ namespace net.fendenor.ginrummy.game
         private static Pile pile;
         private static Hand hand;
         private static Deck deck;
-        private static GameScreenView gsv;
+        private static GameScreenView gameScreen;
 
         private static BezierSpline pKnockPath;
         private static BezierSpline oKnockPath;
@@ -142,13 +142,13 @@ namespace net.fendenor.ginrummy.game
         public static void StaticInitialize(GameScreenView gameScreenView)
         {
             Clickable = true;
-            gsv = gameScreenView;
-            pile = gsv.pile;
-            deck = gsv.deck;
-            hand = gsv.hand;
+            gameScreen = gameScreenView;
+            pile = gameScreen.pile;
+            deck = gameScreen.deck;
+            hand = gameScreen.hand;
 
-            pKnockPath = gsv.playerKnockPath;
-            oKnockPath = gsv.opponentKnockPath;
+            pKnockPath = gameScreen.playerKnockPath;
+            oKnockPath = gameScreen.opponentKnockPath;
         }
 
         public void Initialize(int rawIndex)
@@ -584,13 +584,13 @@ namespace net.fendenor.ginrummy.game
         {
             if (gameModel == null)
             {
-                gsv.logger.I("GameModel is null.");
+                gameScreen.logger.I("GameModel is null.");
                 return;
             }
 
             if (gameModel.shouldLogClicks || forceLog)
             {
-                gsv.logger.I("CardLogger:: " + text);
+                gameScreen.logger.I("CardLogger:: " + text);
             }
         }
 
@@ -869,7 +869,7 @@ namespace net.fendenor.ginrummy.game
 
             // The opponent knock starts from the opponent's seat with a fixed rotation, not from
             // where this card currently is.
-            Vector3 opponentPosition = gsv.OpponentPosition;
+            Vector3 opponentPosition = gameScreen.OpponentPosition;
 
             // The points are converted with pKnockPath's transform but written into oKnockPath.
             oKnockPath.SetControlPoint(0, pKnockPath.transform.InverseTransformPoint(opponentPosition));
@@ -911,7 +911,7 @@ namespace net.fendenor.ginrummy.game
 
         private IEnumerator KnockLensCoroutine()
         {
-            Image knockLens = gsv.knockLens;
+            Image knockLens = gameScreen.knockLens;
             knockLens.gameObject.SetActive(true);
 
             PeakCoroutine lens = t =>
