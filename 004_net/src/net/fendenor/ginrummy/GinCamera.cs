@@ -47,19 +47,19 @@ namespace net.fendenor.ginrummy
 			}
 		}
 		
-		public static void AddScene(SceneMeta.Type type, IDictionary<string,object> parameters = null, PeakDirector.CameraTranslationDelegate ctd = null)
+		public static void AddScene(SceneMeta.Type type, IDictionary<string,object> parameters = null, PeakDirector.CameraTranslationDelegate cameraTranslation = null)
 		{
-			Director.AddScene(type, parameters, ctd);
+			Director.AddScene(type, parameters, cameraTranslation);
 		}
 		
-		public static void SetScene(SceneMeta.Type type, IDictionary<string,object> parameters = null, PeakDirector.CameraTranslationDelegate ctd = null)
+		public static void SetScene(SceneMeta.Type type, IDictionary<string,object> parameters = null, PeakDirector.CameraTranslationDelegate cameraTranslation = null)
 		{
-			Director.SetScene(type, parameters, ctd);
+			Director.SetScene(type, parameters, cameraTranslation);
 		}
 		
-		public static void UnloadTopScene(IDictionary<string,object> parameters = null, PeakDirector.CameraTranslationDelegate ctd = null)
+		public static void UnloadTopScene(IDictionary<string,object> parameters = null, PeakDirector.CameraTranslationDelegate cameraTranslation = null)
 		{
-			Director.UnloadTopScene(parameters, ctd);
+			Director.UnloadTopScene(parameters, cameraTranslation);
 		}
 		
 		public static SceneMeta.Type GetTopScene()

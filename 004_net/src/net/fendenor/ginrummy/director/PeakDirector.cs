@@ -256,22 +256,22 @@ namespace net.fendenor.ginrummy.director
         
         
         public void AddScene(SceneMeta.Type type, IDictionary<string, object> param = null,
-            CameraTranslationDelegate ctd = null)
+            CameraTranslationDelegate cameraTranslation = null)
         {
             // Changes are queued and run one at a time, so a second request made during an
             // animation waits for the first to finish instead of interleaving stack operations.
-            EnqueueSceneChange(SceneChangeInternal(type, false, param, ctd));
+            EnqueueSceneChange(SceneChangeInternal(type, false, param, cameraTranslation));
         }
 
         public void SetScene(SceneMeta.Type type, IDictionary<string, object> param = null,
-            CameraTranslationDelegate ctd = null)
+            CameraTranslationDelegate cameraTranslation = null)
         {
-            EnqueueSceneChange(SceneChangeInternal(type, true, param, ctd));
+            EnqueueSceneChange(SceneChangeInternal(type, true, param, cameraTranslation));
         }
 
-        public void UnloadTopScene(IDictionary<string, object> param = null, CameraTranslationDelegate ctd = null)
+        public void UnloadTopScene(IDictionary<string, object> param = null, CameraTranslationDelegate cameraTranslation = null)
         {
-            EnqueueSceneChange(UnloadTopSceneInternal(param, ctd));
+            EnqueueSceneChange(UnloadTopSceneInternal(param, cameraTranslation));
         }
 
         public SceneMeta GetSceneMeta(SceneMeta.Type type)
@@ -368,7 +368,7 @@ namespace net.fendenor.ginrummy.director
         }
 
         private IEnumerator SceneChangeInternal(SceneMeta.Type type, bool unloadPrevious,
-            IDictionary<string, object> param = null, CameraTranslationDelegate ctd = null)
+            IDictionary<string, object> param = null, CameraTranslationDelegate cameraTranslation = null)
         {
             // Peek runs before the Count check below, so an empty stack throws here and is never
             // reported as the same scene.
@@ -390,12 +390,12 @@ namespace net.fendenor.ginrummy.director
             bool isSameScene = targetScene.scene == currentScene.scene;
             if (isSameScene)
             {
-                yield return HandleScreenChange(targetScene, currentScene, unloadPrevious, ctd);
+                yield return HandleScreenChange(targetScene, currentScene, unloadPrevious, cameraTranslation);
             }
             else
             {
                 // Scene switches are animated to load the scene, so any listener will be triggered after the animation finished
-                yield return HandleSceneChange(targetScene, unloadPrevious, ctd);
+                yield return HandleSceneChange(targetScene, unloadPrevious, cameraTranslation);
             }
         }
 
@@ -405,7 +405,7 @@ namespace net.fendenor.ginrummy.director
         /// SceneShown has fired.
         /// </summary>
         private IEnumerator HandleScreenChange(SceneMeta targetSceneType, SceneMeta currentSceneType,
-            bool unloadPrevious, CameraTranslationDelegate ctd)
+            bool unloadPrevious, CameraTranslationDelegate cameraTranslation)
         {
             NotifyListeners(targetSceneType.type, (sceneListener) => sceneListener.SceneLoading(targetSceneType.type),
                 "SceneLoading");
@@ -414,7 +414,7 @@ namespace net.fendenor.ginrummy.director
                 (sceneListener) => sceneListener.SceneUnloading(currentSceneType.type), "SceneUnloading");
             NotifyListeners(targetSceneType.type, (sceneListener) => sceneListener.SceneLoaded(targetSceneType.type,0),
                 "SceneLoaded");
-            yield return HandleCameraTransform(targetSceneType, ctd);
+            yield return HandleCameraTransform(targetSceneType, cameraTranslation);
             NotifyListeners(currentSceneType.type, (sceneListener) => sceneListener.SceneUnloaded(currentSceneType.type),
                 "SceneUnloaded");
 
@@ -445,22 +445,22 @@ namespace net.fendenor.ginrummy.director
             yield return null;
         }
 
-        private IEnumerator HandleCameraTransform(SceneMeta currentSceneType, CameraTranslationDelegate ctd)
+        private IEnumerator HandleCameraTransform(SceneMeta currentSceneType, CameraTranslationDelegate cameraTranslation)
         {
             // A caller-supplied animation replaces the default tween completely, including the
             // projection change.
-            return ctd == null ? TransformCamera(currentSceneType) : ctd(parentCamera, currentSceneType);
+            return cameraTranslation == null ? TransformCamera(currentSceneType) : cameraTranslation(parentCamera, currentSceneType);
         }
 
         private IEnumerator HandleSceneChange(SceneMeta targetScene, bool unloadPrevious,
-            CameraTranslationDelegate ctd)
+            CameraTranslationDelegate cameraTranslation)
         {
             // Guards against overlapping loads; because changes are drained from a queue, this
             // branch only logs if a load coroutine was left unfinished.
             if (loadSceneCoroutine == null)
             {
                 ShowLoadingWidget(targetScene);
-                loadSceneCoroutine = SceneChangeCoroutine(targetScene, unloadPrevious, ctd);
+                loadSceneCoroutine = SceneChangeCoroutine(targetScene, unloadPrevious, cameraTranslation);
 
                 // The start time is kept per target type and read after loading to report the
                 // duration to SceneLoaded.
@@ -484,7 +484,7 @@ namespace net.fendenor.ginrummy.director
             yield return null;
         }
 
-        private IEnumerator UnloadTopSceneInternal(IDictionary<string, object> param, CameraTranslationDelegate ctd)
+        private IEnumerator UnloadTopSceneInternal(IDictionary<string, object> param, CameraTranslationDelegate cameraTranslation)
         {
             logger.I("UnloadTopScene parameters = " + ParamsToString(param), null);
             parameters = param;
@@ -496,7 +496,7 @@ namespace net.fendenor.ginrummy.director
                 
                 NotifyListeners(top.type, (l) => l.SceneUnloading(top.type), "SceneUnloading");
                 PauseNetworkService();
-                yield return UnloadTopSceneCoroutine(top, previous, ctd);
+                yield return UnloadTopSceneCoroutine(top, previous, cameraTranslation);
             }
             else
             {
@@ -520,9 +520,9 @@ namespace net.fendenor.ginrummy.director
         private SceneMeta.Type previousScene;
 
         IEnumerator UnloadTopSceneCoroutine(SceneMeta top, SceneMeta previous,
-            CameraTranslationDelegate ctd)
+            CameraTranslationDelegate cameraTranslation)
         {
-            yield return HandleCameraTransform(previous, ctd);
+            yield return HandleCameraTransform(previous, cameraTranslation);
             // After going back, the scene just left becomes the previous scene.
             previousScene = top.type;
             NotifyListeners(previous.type, (l) => l.SceneShown(previous.type), "SceneShown");
@@ -543,7 +543,7 @@ namespace net.fendenor.ginrummy.director
             }
         }
         
-        private IEnumerator SceneChangeCoroutine(SceneMeta targetScene, bool setScene, CameraTranslationDelegate ctd)
+        private IEnumerator SceneChangeCoroutine(SceneMeta targetScene, bool setScene, CameraTranslationDelegate cameraTranslation)
         {
             if (setScene)
             {
@@ -588,13 +588,13 @@ namespace net.fendenor.ginrummy.director
             // Scene loaded, notify listeners
             NotifyListeners(targetScene.type, (l) => l.SceneLoaded(targetScene.type, sceneLoadDuration), "SceneLoaded");
 
-            if (ctd == null)
+            if (cameraTranslation == null)
             {
                 yield return TransformCamera(targetScene);
             }
             else
             {
-                yield return ctd(parentCamera, targetScene);
+                yield return cameraTranslation(parentCamera, targetScene);
             }
 
             if (!GetSceneMeta(TopScene).isTransitionScene)
