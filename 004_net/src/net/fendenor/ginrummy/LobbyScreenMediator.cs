@@ -1154,19 +1154,19 @@ namespace net.fendenor.ginrummy
 
         public void OpenWheel()
         {
-            QuestEventResponse qevr = gameModel.questEventResponse;
+            QuestEventResponse questEventResponse = gameModel.questEventResponse;
             // Requires a successful quest response and an active, visible wheel button. Otherwise
             // nothing opens.
-            if (qevr == null || !qevr.isSuccess() || !view.wheelOfFortuneLobbyButton.IsActive ||
+            if (questEventResponse == null || !questEventResponse.isSuccess() || !view.wheelOfFortuneLobbyButton.IsActive ||
                 !view.wheelOfFortuneLobbyButton.gameObject.activeInHierarchy)
             {
                 return;
             }
 
-            var displayWheelPopup = qevr.CanSpin && !qevr.WOFEvent.isSpinMade;
+            var displayWheelPopup = questEventResponse.CanSpin && !questEventResponse.WOFEvent.isSpinMade;
             // The expired-event screen appears once per user. The stored key blocks it from then
             // on, and it is skipped in the same session as the wheel tutorial.
-            var displayExpiredPopup = qevr.IsExpired && !qevr.FreeSpinEarned && qevr.CompleteQuestCount > 0 &&
+            var displayExpiredPopup = questEventResponse.IsExpired && !questEventResponse.FreeSpinEarned && questEventResponse.CompleteQuestCount > 0 &&
                                        !lobbyModel.didShowWheelOfFortuneTutorial &&
                                        !PlayerPrefs.HasKey(GinRummyConstants.GetWheelOfFortuneExpireDisplayKey(userModel.UserId));
 
@@ -1174,7 +1174,7 @@ namespace net.fendenor.ginrummy
             {
                 // When fk is set, quest data is requested again instead of opening the wheel
                 // scene.
-                if (qevr.WOFEvent.fk)
+                if (questEventResponse.WOFEvent.fk)
                 {
                     questEventRequestSignal.Dispatch();
                 }
