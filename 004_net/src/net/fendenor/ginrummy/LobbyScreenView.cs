@@ -49,9 +49,9 @@ namespace net.fendenor.ginrummy {
 		[Inject] public ScreenshotUtil screenshotUtil { get; set; }
 		[Inject] public IPeakLogger logger { get; set; }
 		[Inject] public LoadingWidgetController loadingWidget { get; set; }
-		[Inject] public LevelUpSignal lus { get; set; }
+		[Inject] public LevelUpSignal levelUpSignal { get; set; }
 		[Inject] public AllPopupsClosedSignal AllPopupsClosedSignal { get; set; }
-		[Inject] public PurchaseVerifiedSignal pvs { get; set; }
+		[Inject] public PurchaseVerifiedSignal purchaseVerifiedSignal { get; set; }
 		[Inject] public CampaignModel campaignModel { get; set; }
 		[Inject] public DisplayHelpViewSignal displayHelpViewSignal { get; set; }
 		[Inject] public LobbyModel lobbyModel { get; set; }
@@ -565,11 +565,11 @@ namespace net.fendenor.ginrummy {
 		}
 
 		public void SendLevelUpSignal () {
-			lus.Dispatch (1);
+			levelUpSignal.Dispatch (1);
 		}
 
 		public void SendPurchaseEventSignal () {
-			pvs.Dispatch ();
+			purchaseVerifiedSignal.Dispatch ();
 		}
 
 		public void ShowPushNotificationListView(bool autoShow) {
@@ -581,13 +581,13 @@ namespace net.fendenor.ginrummy {
 
 		public void ShowTutorialWarningPopup () {
 			TutorialWarningPopup.InformDefeatPopupShow ();
-			var twp = popupManager.GetTutorialWarningPopup (TutorialWarningPopup.State.FIRST_DEFEAT);
-			twp.greenButtonAction = (this.TutorialButtonPressed);
-			twp.grayButtonAction = (delegate {
-				twp.Dismiss ();
+			var tutorialWarningPopup = popupManager.GetTutorialWarningPopup (TutorialWarningPopup.State.FIRST_DEFEAT);
+			tutorialWarningPopup.greenButtonAction = (this.TutorialButtonPressed);
+			tutorialWarningPopup.grayButtonAction = (delegate {
+				tutorialWarningPopup.Dismiss ();
 			});
 
-			twp.Present ();
+			tutorialWarningPopup.Present ();
 		}
 
 		public void ShowLeaveTableAutoKickPopup () {
@@ -626,12 +626,12 @@ namespace net.fendenor.ginrummy {
 		}
 
 		public void ShowWelcomePopup () {
-			WelcomePopup wp = popupManager.GetWelcomePopup ();
-			wp.tutorialPressedDelegate = () => {
+			WelcomePopup welcomePopup = popupManager.GetWelcomePopup ();
+			welcomePopup.tutorialPressedDelegate = () => {
 				mediator.DispatchTutorialSignal ();
 			};
 
-			wp.Present ();
+			welcomePopup.Present ();
 		}
 
 		#region Carousel Item Handling
