@@ -242,8 +242,8 @@ namespace net.fendenor.ginrummy.game
 				view.WheelPanelButton.transform.SetParent (TopCanvas, false);
 				view.WheelPanel.transform.SetParent (TopCanvas, false);
 				User opponent = gameModel.Opponent;
-				long opponentUitd = opponent == null ? 0 : opponent.uid;
-				Quest notificationQuest = gameModel.questEventResponse.GetNotificationQuest (opponentUitd, gameModel.TableInfo.gameType, gameModel.TableInfo.bet, gameModel.safeChips);
+				long opponentUid = opponent == null ? 0 : opponent.uid;
+				Quest notificationQuest = gameModel.questEventResponse.GetNotificationQuest (opponentUid, gameModel.TableInfo.gameType, gameModel.TableInfo.bet, gameModel.safeChips);
 				// With no opponent yet, a quest hint can be shown as long as one exists.
 				if (opponent == null) {
 					if (notificationQuest != null) {
@@ -718,8 +718,8 @@ namespace net.fendenor.ginrummy.game
 					}
 				}
 
-				long opponentUitd = opponent == null ? 0 : opponent.uid;
-				Quest notificationQuest = gameModel.questEventResponse == null ? null : gameModel.questEventResponse.GetNotificationQuest (opponentUitd, gameModel.TableInfo.gameType, gameModel.TableInfo.bet, gameModel.safeChips);
+				long opponentUid = opponent == null ? 0 : opponent.uid;
+				Quest notificationQuest = gameModel.questEventResponse == null ? null : gameModel.questEventResponse.GetNotificationQuest (opponentUid, gameModel.TableInfo.gameType, gameModel.TableInfo.bet, gameModel.safeChips);
 				if (notificationQuest == null) {
 					view.WheelPopupNotification.transform.SetParent (view.HUD.uiComponents.transform, false);
 					SetWheelPopupNotificationActive (false);
