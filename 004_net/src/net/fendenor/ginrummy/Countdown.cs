@@ -32,13 +32,13 @@ namespace net.fendenor.ginrummy
 
         private CoroutineHandle countdownCoroutine;
 
-        private TextMeshProUGUI testMesh;
+        private TextMeshProUGUI textMesh;
 
         private TextMeshProUGUI TextMesh
         {
             get
             {
-                return testMesh ?? (testMesh = GetComponent<TextMeshProUGUI>());
+                return textMesh ?? (textMesh = GetComponent<TextMeshProUGUI>());
             }
         }
 
