@@ -87,7 +87,7 @@ namespace net.fendenor.ginrummy
 		}
 
 		void FilterAndDisplay() {
-			List<SendCoinsData> tmpInboxCollectData = new List<SendCoinsData>();
+			List<SendCoinsData> sendableFriends = new List<SendCoinsData>();
 			// Sorts the shared friends list in place, ascending by last_seen, so the order
 			// persists for other readers of userModel.friends.
 			userModel.friends.Sort (friendComparer);
@@ -98,10 +98,10 @@ namespace net.fendenor.ginrummy
 				if (friend.IsGuest) {
 					continue;
 				}
-				tmpInboxCollectData.Add(new SendCoinsData() { friend = friend, sendable = true});
+				sendableFriends.Add(new SendCoinsData() { friend = friend, sendable = true});
 			}
 
-			LoadData (tmpInboxCollectData);
+			LoadData (sendableFriends);
 		}
 
 		public override void LoadData(List<SendCoinsData> sendCoinsData)
