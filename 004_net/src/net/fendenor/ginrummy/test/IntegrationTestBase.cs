@@ -255,13 +255,13 @@ namespace net.fendenor.ginrummy.test
 			Log ("AssertTopPileCard {0} timeout : {1}", rawIndex, timeout);
 
 			AssertionDelegate assertion = () => {
-				GameObject pade = FindByPath("Pile");
-				if (pade == null)
+				GameObject pile = FindByPath("Pile");
+				if (pile == null)
 				{
 					return false;
 				}
 
-				Card[] cards = pade.transform.GetComponentsInChildren<Card>();
+				Card[] cards = pile.transform.GetComponentsInChildren<Card>();
 				if (cards == null || cards.Length == 0)
 				{
 					return false;
