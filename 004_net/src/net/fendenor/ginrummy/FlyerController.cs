@@ -115,9 +115,9 @@ namespace net.fendenor.ginrummy
 			{
 				for (int i = 0; i < delta; i++)
 				{
-					Flyer vic = items[items.Count - i];
-					items.Remove(vic);
-					Destroy(vic);
+					Flyer excessFlyer = items[items.Count - i];
+					items.Remove(excessFlyer);
+					Destroy(excessFlyer);
 				}
 				this.count = count;
 			}
@@ -127,12 +127,12 @@ namespace net.fendenor.ginrummy
 				{
 					// Each new flyer is set up through its own Instantiate hook and then kept
 					// parked until StartAnimation.
-					Flyer ins = Instantiate(prefab);
-                    ins.Instantiate();
-					ins.transform.SetParent(this.transform, false);
-					ins.name = "Item #" + i;
-					ResetItem(ins);
-					items.Add(ins);
+					Flyer newFlyer = Instantiate(prefab);
+                    newFlyer.Instantiate();
+					newFlyer.transform.SetParent(this.transform, false);
+					newFlyer.name = "Item #" + i;
+					ResetItem(newFlyer);
+					items.Add(newFlyer);
 				}
 			}
         }
