@@ -78,9 +78,9 @@ namespace net.fendenor.ginrummy
 
             ServicesCommon = new ServicesCommonPackage(Net, settings);
                         
-            IHeartBeat  ihb = dispatcher.GenerateHeartBeat();
+            IHeartBeat  heartBeat = dispatcher.GenerateHeartBeat();
             // Track needs ServicesCommon, the heartbeat and Net, so this order must be kept.
-            Track= new TrackPackage(ServicesCommon, ihb, Net, dispatcher, unityPrefs, Application.persistentDataPath);
+            Track= new TrackPackage(ServicesCommon, heartBeat, Net, dispatcher, unityPrefs, Application.persistentDataPath);
 
             var trackService = new DravalinTrackServiceAdapter(ServicesCommon.Client, Track.Service);
             var env = isProductionServer ? Environment.Production : Environment.Development;
