@@ -222,18 +222,18 @@ namespace net.fendenor.ginrummy
                 return minBet;
             }
 
-            long cand = userChips / 10;
-            if (cand >= minBet && cand <= maxBet)
+            long suggestedBet = userChips / 10;
+            if (suggestedBet >= minBet && suggestedBet <= maxBet)
             {
-                return cand;
+                return suggestedBet;
             }
 
-            if (cand >= maxBet)
+            if (suggestedBet >= maxBet)
             {
                 return maxBet;
             }
 
-            return Math.Max(minBet, cand);
+            return Math.Max(minBet, suggestedBet);
         }
 
         /// <summary>
