@@ -112,8 +112,8 @@ namespace net.fendenor.ginrummy
 
             // EaseOut(0) is 0, so the button starts at scale zero and waits for InFront to pop it
             // in.
-            float prc = EaseOut(0);
-            Vector3 scale = new Vector3(prc, prc, prc);
+            float startScale = EaseOut(0);
+            Vector3 scale = new Vector3(startScale, startScale, startScale);
             button.transform.localScale = scale;
 
             if (userModel.user.level >= userModel.features.private_table.rules.minimum_level)
