@@ -630,9 +630,9 @@ namespace net.fendenor.ginrummy
 
 		public void PrintHand()
 		{
-			string pout = string.Empty;
-			Array.ForEach(hand.cards, card => pout += card + "\t");
-			Debug.Log(pout);
+			string handDump = string.Empty;
+			Array.ForEach(hand.cards, card => handDump += card + "\t");
+			Debug.Log(handDump);
 		}
 
         public void Knock()
