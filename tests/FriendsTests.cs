@@ -125,7 +125,7 @@ namespace GinRummy.Tests
         }
     }
 
-    /// <summary>J20 friends, J21 challenges and friend tables, J22 profiles, crown and flag.</summary>
+    /// <summary>Friends, challenges and friend tables, profiles, crown and flag.</summary>
     public class FriendsTests : GameTest
     {
         public FriendsTests()

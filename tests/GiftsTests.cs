@@ -11,8 +11,8 @@ using Xunit;
 
 namespace GinRummy.Tests
 {
-    /// <summary>J25 table gifts, J23 the inbox's coins (collect, send free coins), J40 Facebook
-    /// app requests.</summary>
+    /// <summary>Table gifts, the inbox's coins (collect, send free coins), Facebook app
+    /// requests.</summary>
     public class GiftsTests : GameTest
     {
         public GiftsTests()

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace GinRummy.Tests
 {
-    /// <summary>J24 private messages.</summary>
+    /// <summary>Private messages.</summary>
     public class InboxTests : GameTest
     {
         private static T[] Shown<T>(TabView tab) where T : EnhancedUI.EnhancedScroller.EnhancedScrollerCellView

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace GinRummy.Tests
 {
-    /// <summary>J32 wheel of fortune and quest events, J34 win streak, J36 the videos' places.</summary>
+    /// <summary>Wheel of fortune and quest events, win streak, the videos' places.</summary>
     public class RewardsTests : GameTest
     {
         public RewardsTests()

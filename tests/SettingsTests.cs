@@ -8,7 +8,7 @@ using Xunit;
 namespace GinRummy.Tests
 {
     /// <summary>
-    /// Settings, push and deep links (jobs 37 to 39), each started as the player or the server
+    /// Settings, push and deep links, each started as the player or the server
     /// starts it, after a guest login.
     /// </summary>
     public class SettingsTests : GameTest

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace GinRummy.Tests
 {
-    /// <summary>J26 balance and level updates, J41 leaderboard.</summary>
+    /// <summary>Balance and level updates, leaderboard.</summary>
     public class SocialTests : GameTest
     {
         [Fact]

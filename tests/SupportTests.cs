@@ -8,7 +8,7 @@ using Xunit;
 namespace GinRummy.Tests
 {
     /// <summary>
-    /// Feedback and the server's log request and the cheat panel (jobs 42 and 45), after a guest
+    /// Feedback and the server's log request and the cheat panel, after a guest
     /// login.
     /// </summary>
     public class SupportTests : GameTest

@@ -7,7 +7,7 @@ using Xunit;
 namespace GinRummy.Tests
 {
     /// <summary>
-    /// Tracking (job 44): what the batched track service queues from start-up to sign-in reaches
+    /// Tracking: what the batched track service queues from start-up to sign-in reaches
     /// the tracking endpoint under the signed-in player's token.
     /// </summary>
     public class TrackingTests : GameTest
