@@ -773,7 +773,7 @@ namespace net.fendenor.ginrummy.game
 					coinDelta -= gameModel.TableInfo.AmountToSafeChips * 2;
 				}
 			}
-			//CP-13336, CP-13151, we must unload/reset BackgroundCanvas/StarterView
+			// We must unload/reset BackgroundCanvas/StarterView
 			if (currentScene.IsBuyCoins() || currentScene.IsInbox() || currentScene.IsChest()) {
 				GinCamera.UnloadTopScene ();
 			}
@@ -1715,7 +1715,7 @@ namespace net.fendenor.ginrummy.game
 			parameters.Add("NO_CHIPS", leaveTableReceivedBecauseOfNotEnoughChips);
 			parameters.Add("CARDS", view.CardContainer.premadeCards);
 
-			//CP-13336, CP-13151, we must unload/reset BackgroundCanvas/StarterView
+			// We must unload/reset BackgroundCanvas/StarterView
 			SceneMeta.Type currentScene = GinCamera.GetTopScene();
 			if (currentScene.IsBuyCoins() || currentScene.IsInbox() || currentScene.IsChest()) {
 				GinCamera.UnloadTopScene ();
