@@ -104,7 +104,7 @@ namespace net.fendenor.ginrummy
             }
 
             var prefab = (GameObject)Resources.Load("ChipOfferNotificationView");
-            var notificationView = (GameObject)Instantiate(prefab);
+            var notificationView = Instantiate(prefab);
 
             var canvas = GameObject.FindWithTag("TopCanvas");
             notificationView.transform.SetParent(canvas.transform, false);

@@ -21,7 +21,7 @@ namespace net.fendenor.ginrummy {
 
 		void CreateLoadingWidget() {
 			GameObject loadingWidget = Resources.Load("LoadingWidget") as GameObject;
-			loadingWidgetObject = (GameObject) Object.Instantiate(loadingWidget);
+			loadingWidgetObject = Object.Instantiate(loadingWidget);
 			// A zero size keeps the prefab's own size.
 			if (size != default(Vector2)) {
 				loadingWidgetObject.GetComponent<RectTransform>().sizeDelta = size;

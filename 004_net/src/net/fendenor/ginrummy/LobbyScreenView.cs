@@ -601,14 +601,14 @@ namespace net.fendenor.ginrummy {
 		public void ShowNotEnoughChipsNotification () {
 			GameObject canvas = GameObject.FindWithTag("TopCanvas");
 			GameObject notificationPrefab = Resources.Load ("NotEnoughChipsNotification") as GameObject;
-			GameObject view = Instantiate (notificationPrefab) as GameObject;
+			GameObject view = Instantiate (notificationPrefab);
 			view.transform.SetParent(canvas.transform, false);
 		}
 
 		public void ShowCampaignSuccessNotificationView (CampaignNotificationView.ResultType resultType, long chips) {
 			GameObject canvas = GameObject.FindWithTag("TopCanvas");
 			GameObject notificationPrefab = Resources.Load ("CampaignSuccessNotificationView") as GameObject;
-			CampaignNotificationView view = ((GameObject)Instantiate (notificationPrefab)).GetComponent <CampaignNotificationView>();
+			CampaignNotificationView view = Instantiate (notificationPrefab).GetComponent <CampaignNotificationView>();
 			view.transform.SetParent(canvas.transform, false);
 			view.ShowAndDestroy(resultType, chips, userModel.user.IsGuest);
 		}

@@ -329,7 +329,7 @@ namespace net.fendenor.ginrummy
             
             var circleCutObject = (GameObject)Resources.Load("TutorialLens");
             // The lens prefab is a child of the mask, so destroying the mask also removes it.
-            var cutObject = (GameObject) Instantiate(circleCutObject);
+            var cutObject = Instantiate(circleCutObject);
             cutObject.transform.SetParent(mask.transform, false);
         }
 
@@ -347,7 +347,7 @@ namespace net.fendenor.ginrummy
             var animationPrefab = AnimationPrefabFromType(tutorialAnimation.type);
             if (animationPrefab == null)
                 return;
-            var animObj = (GameObject)Instantiate(animationPrefab);
+            var animObj = Instantiate(animationPrefab);
             animObj.name = "HandAnimation";
             animationObject = new GameObject();
             animationObject.name = "ParentHandAnimation";
@@ -379,7 +379,7 @@ namespace net.fendenor.ginrummy
         private void AddText(TutorialText tutorialText, Canvas parentCanvas)
         {
             var textTutorialObject = (GameObject)Resources.Load("TutorialText");
-            textObject = (GameObject)Instantiate(textTutorialObject);
+            textObject = Instantiate(textTutorialObject);
             var tmpTextObject = textObject.GetComponent<TextMeshProUGUI>();
             tmpTextObject.text = tutorialText.message;
             var tmpTextObjectTransform = textObject.GetComponent<RectTransform>();
