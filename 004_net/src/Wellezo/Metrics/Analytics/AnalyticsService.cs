@@ -215,7 +215,7 @@ namespace Wellezo.Metrics.Analytics
         // deleted. This keeps the next launch from reporting it again as a background end.
         this.RemovePotentialEndOfSesssion(true);
         this.mSharedState.HasStarted = false;
-        this.mSharedState.SessionId = (string) null;
+        this.mSharedState.SessionId = null;
         this.DisposeAutoTrack();
         this.mHooks.RaiseAppShutdown();
         return true;
@@ -231,7 +231,7 @@ namespace Wellezo.Metrics.Analytics
       if (this.mAutoTrack == null)
         return;
       this.mAutoTrack.Dispose();
-      this.mAutoTrack = (AutoTrack) null;
+      this.mAutoTrack = null;
     }
 
     internal bool InternalOnAppPaused()
@@ -1338,10 +1338,10 @@ namespace Wellezo.Metrics.Analytics
 
     private bool RetrieveCategories(string categoryPath, out string kingdom, out string phylum, out string clazz, out string family)
     {
-      kingdom = (string) null;
-      phylum = (string) null;
-      clazz = (string) null;
-      family = (string) null;
+      kingdom = null;
+      phylum = null;
+      clazz = null;
+      family = null;
       // The path is split on '/' into at most four levels. Extra levels are ignored and the top
       // level is required. "shop/gems/pack" gives shop, gems, pack and null.
       if (!Preconditions.False(string.IsNullOrEmpty(categoryPath), "Non empty category should be provided.", new object[0]) || !Preconditions.False(categoryPath.IndexOf('\\') >= 0, "Category should be using '/' and not '\\'."))
