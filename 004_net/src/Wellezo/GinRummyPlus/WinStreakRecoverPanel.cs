@@ -155,12 +155,12 @@ namespace Wellezo.GinRummyPlus
                 case 0:
                     SendSuccessEvent();
                     ResetAndClose();
-                    NotificationManager.ShowNotification("CONGRATULATIONS, YOU SUCCESSFULLY BROUGHT BACK YOUR WINNING STREAK SERIES!", 5);
+                    NotificationManager.ShowNotification("CONGRATULATIONS, YOU SUCCESSFULLY BROUGHT BACK YOUR WINNING STREAK SERIES!", Notification.defaultTimeout);
                     break;
                 case 1:
                     SendFailEvent("no_win_streak");
                     ResetAndClose();
-                    NotificationManager.ShowNotification("Sorry, something went wrong while recovering your win streak.", 5);
+                    NotificationManager.ShowNotification("Sorry, something went wrong while recovering your win streak.", Notification.defaultTimeout);
                     break;
                 // Not enough gems keeps the panel and countdown alive and the chance unconsumed
                 // while the buy-coins widget is shown.

@@ -42,11 +42,11 @@ namespace Wellezo.GinRummyPlus
             {
                 case 0:
                     Dismiss();
-                    NotificationManager.ShowNotification("CONGRATULATIONS, YOU SUCCESSFULLY BROUGHT BACK YOUR WINNING STREAK SERIES!", 5);
+                    NotificationManager.ShowNotification("CONGRATULATIONS, YOU SUCCESSFULLY BROUGHT BACK YOUR WINNING STREAK SERIES!", Notification.defaultTimeout);
                     break;
                 case 1:
                     Dismiss();
-                    NotificationManager.ShowNotification("Sorry, something went wrong while recovering your win streak.", 5);
+                    NotificationManager.ShowNotification("Sorry, something went wrong while recovering your win streak.", Notification.defaultTimeout);
                     break;
                 case 2:
                     UserModel.purchaseModel = new PurchaseModel("lobby", "win_streak_bring_back", "not_enough");

@@ -76,7 +76,7 @@ namespace Wellezo.GinRummyPlus.Gifts
             }
             else
             {
-                giftPanel.NotificationManager.ShowNotification("Only way to get this lovely gift is to win & open safes.", 5, net.fendenor.ginrummy.Notification.NotificationId.SamTip);
+                giftPanel.NotificationManager.ShowNotification("Only way to get this lovely gift is to win & open safes.", net.fendenor.ginrummy.Notification.defaultTimeout, net.fendenor.ginrummy.Notification.NotificationId.SamTip);
             }
         }
     }

@@ -204,7 +204,7 @@ namespace net.fendenor.ginrummy
             }
 
             logger.D("CreateTableController | Invalid Bet Amount :" + betString);
-            notificationManager.ShowNotification("Please enter a valid bet amount.", 5,
+            notificationManager.ShowNotification("Please enter a valid bet amount.", Notification.defaultTimeout,
                 Notification.NotificationId.InvalidBetInput);
             return false;
         }

@@ -340,7 +340,7 @@ namespace net.fendenor.ginrummy {
             _panelMediator.AudioManager.PlaySfx("Chest Missed Drop", true);
             yield return Timing.WaitForSeconds(1.5f);
             _panelMediator.AudioManager.PlaySfx("Chest Missed Melt Away", true);
-            _panelMediator.NotificationManager.ShowNotification("Sorry, you don't have enough space for this safe.\nOPEN SAFES & DON'T LET YOUR WINNING STREAK BONUS BE WASTED!", 5, Notification.NotificationId.Default);
+            _panelMediator.NotificationManager.ShowNotification("Sorry, you don't have enough space for this safe.\nOPEN SAFES & DON'T LET YOUR WINNING STREAK BONUS BE WASTED!", Notification.defaultTimeout, Notification.NotificationId.Default);
             chestDissappearParticleSystem.gameObject.SetActive(true);
             chestDissappearParticleSystem.Play();
             yield return Timing.WaitForSeconds(0.6f);

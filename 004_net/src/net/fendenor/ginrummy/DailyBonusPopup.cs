@@ -271,7 +271,7 @@ namespace net.fendenor.ginrummy {
 
                 // If no video is loaded, the player still collects the base total and a video
                 // offer is queued for later.
-                notificationManager.ShowNotification("Sorry... There are no videos available at the moment.\nPlease check your inbox later...", 5, Notification.NotificationId.NoRewardedAd);
+                notificationManager.ShowNotification("Sorry... There are no videos available at the moment.\nPlease check your inbox later...", Notification.defaultTimeout, Notification.NotificationId.NoRewardedAd);
                 addVideoRewardOfferSignal.Dispatch();
 
                 DismissWithCoinAnimation(false);

@@ -257,7 +257,7 @@ namespace net.fendenor.ginrummy {
                     exclusiveOfferManager.RemoveOfferWithCampaignName(Campaign.Type.rewarded_ad_video.ToString());
                 } else {
                     SendAdMonetizationEvent("ad_not_loaded",adId);
-                    notificationManager.ShowNotification("Sorry... There are no videos available at the moment.\nPlease try again later...", 5, Notification.NotificationId.NoRewardedAd);
+                    notificationManager.ShowNotification("Sorry... There are no videos available at the moment.\nPlease try again later...", Notification.defaultTimeout, Notification.NotificationId.NoRewardedAd);
                 }
             } else {
                 // An offer without a product opens the gem shop. One with a product starts the

@@ -143,7 +143,7 @@ namespace net.fendenor.ginrummy {
 			sendButton.interactable = true;
 			// Production builds fail silently; only other builds show the failure notice.
 			if (!BuildInfo.isProductionBuild()) {
-				notificationManager.ShowNotification("Sorry :( Failed to deliver your feedback.", 5, Notification.NotificationId.Default);
+				notificationManager.ShowNotification("Sorry :( Failed to deliver your feedback.", Notification.defaultTimeout, Notification.NotificationId.Default);
 			}
 		}
 

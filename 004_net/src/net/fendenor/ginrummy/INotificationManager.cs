@@ -9,9 +9,9 @@ namespace net.fendenor.ginrummy
         NotificationView notificationView { get; }
 
         /// <summary>
-        /// The timeout is in seconds and defaults to 5.
+        /// The timeout is in seconds and defaults to Notification.defaultTimeout (5).
         /// </summary>
-        void ShowNotification(string message, int timeout = 5, Notification.NotificationId id = Notification.NotificationId.Default);
+        void ShowNotification(string message, int timeout = Notification.defaultTimeout, Notification.NotificationId id = Notification.NotificationId.Default);
         void ShowNotification(Notification notification);
         void RemoveNotificationsWithId(Notification.NotificationId id);
         /// <summary>

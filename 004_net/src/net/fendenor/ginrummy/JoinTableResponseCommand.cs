@@ -131,7 +131,7 @@ namespace net.fendenor.ginrummy
 
             // The leave request is sent before the notice is shown.
             leaveTableRequestSignal.Dispatch();
-            notificationManager.ShowNotification(notificationMessage, 5, Notification.NotificationId.Spectator);
+            notificationManager.ShowNotification(notificationMessage, Notification.defaultTimeout, Notification.NotificationId.Spectator);
         }
 
         /// <summary>

@@ -885,7 +885,7 @@ namespace net.fendenor.ginrummy
                 else
                 {
                     zTrackHelper.SendAdMonetizationEvent("ad_not_loaded", trigger, (int)adReward, id);
-                    notificationManager.ShowNotification("Sorry... There are no videos available at the moment.\nPlease try again later...", 5, Notification.NotificationId.NoRewardedAd);
+                    notificationManager.ShowNotification("Sorry... There are no videos available at the moment.\nPlease try again later...", Notification.defaultTimeout, Notification.NotificationId.NoRewardedAd);
                 }
             });
 
@@ -1087,7 +1087,7 @@ namespace net.fendenor.ginrummy
                 else
                 {
                     zTrackHelper.SendAdMonetizationEvent("ad_not_loaded", trigger, (int)adReward, id);
-                    notificationManager.ShowNotification("Sorry... There are no videos available at the moment.\nPlease try again later...", 5, Notification.NotificationId.NoRewardedAd);
+                    notificationManager.ShowNotification("Sorry... There are no videos available at the moment.\nPlease try again later...", Notification.defaultTimeout, Notification.NotificationId.NoRewardedAd);
                 }
             });
 

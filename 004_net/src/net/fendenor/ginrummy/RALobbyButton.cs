@@ -164,7 +164,7 @@ namespace net.fendenor.ginrummy {
                 message = string.Format("{0}{1}", message, secondMessage);
             }
 
-            notificationManager.ShowNotification(message, (int)5, Notification.NotificationId.Congratulation);
+            notificationManager.ShowNotification(message, Notification.defaultTimeout, Notification.NotificationId.Congratulation);
         }
 
         private void Show() {

@@ -226,7 +226,7 @@ namespace net.fendenor.ginrummy
 				rewardedAdManager.ShowAd(request);
 			}else{
 				SendAdMonetizationEvent("ad_not_loaded", adId);
-				notificationManager.ShowNotification("Sorry... There are no videos available at the moment.\nPlease try again later...", 5, Notification.NotificationId.NoRewardedAd);
+				notificationManager.ShowNotification("Sorry... There are no videos available at the moment.\nPlease try again later...", Notification.defaultTimeout, Notification.NotificationId.NoRewardedAd);
 			}
 
 			// The popup dismisses whether or not an ad was available.

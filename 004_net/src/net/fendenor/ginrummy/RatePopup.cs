@@ -128,7 +128,7 @@ namespace net.fendenor.ginrummy
                                     else
                                     {
                                         string notificationText = string.Format("Ooops...You might already rated & got your award.");
-                                        notificationManager.ShowNotification(notificationText, 5, Notification.NotificationId.Default);
+                                        notificationManager.ShowNotification(notificationText, Notification.defaultTimeout, Notification.NotificationId.Default);
                                         PlayerPrefs.SetInt(userRatedKey, ratedValue);
                                         Dismiss();
                                     }
@@ -180,7 +180,7 @@ namespace net.fendenor.ginrummy
         private void OnError()
         {                  
             string notificationText = string.Format("Ooops...Something has gone wrong, please try another time.");
-            notificationManager.ShowNotification(notificationText, 5, Notification.NotificationId.Default);
+            notificationManager.ShowNotification(notificationText, Notification.defaultTimeout, Notification.NotificationId.Default);
             Dismiss();
         }
 

@@ -227,7 +227,7 @@ namespace net.fendenor.ginrummy
 
             RequestAd();
             // Sound is restored and the next ad is requested before the notice is shown.
-            notificationManager.ShowNotification("Sorry... There are no videos available at the moment.\nPlease try again later...", 5, Notification.NotificationId.NoRewardedAd);
+            notificationManager.ShowNotification("Sorry... There are no videos available at the moment.\nPlease try again later...", Notification.defaultTimeout, Notification.NotificationId.NoRewardedAd);
         }
 
         private void OnRewardedVideoExpiredEvent(string adId)
@@ -325,7 +325,7 @@ namespace net.fendenor.ginrummy
                 return;
             }
 
-            notificationManager.ShowNotification("Congratulations!\nYou just grabbed the reward.", 5, Notification.NotificationId.Congratulation);
+            notificationManager.ShowNotification("Congratulations!\nYou just grabbed the reward.", Notification.defaultTimeout, Notification.NotificationId.Congratulation);
         }
 
         private void SendAnalyticsEvent(bool isRewarded)

@@ -171,7 +171,7 @@ namespace net.fendenor.ginrummy
 			{
 				SendAdMonetizationEvent("ad_not_loaded", text);
 				TournamentAnalytics.SendLivesPurchaseNotSuccessEvent("ad_not_loaded");
-				notificationManager.ShowNotification("Sorry... There are no videos available at the moment.\nPlease try again later...", 5, Notification.NotificationId.NoRewardedAd);
+				notificationManager.ShowNotification("Sorry... There are no videos available at the moment.\nPlease try again later...", Notification.defaultTimeout, Notification.NotificationId.NoRewardedAd);
 				// With no video available, the flow continues as if the user declined: back to the
 				// confirm popup or the tournament ends.
 				HandleClosing();

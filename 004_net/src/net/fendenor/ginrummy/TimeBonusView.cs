@@ -207,7 +207,7 @@ namespace net.fendenor.ginrummy
         private void ShowAllCollectedNotification()
         {
             string message = "You have collected all your bounty for today.\nComeback tommorow & Get More";
-            notificationManager.ShowNotification(message, 5, Notification.NotificationId.SamTip);
+            notificationManager.ShowNotification(message, Notification.defaultTimeout, Notification.NotificationId.SamTip);
         }
     }
 }

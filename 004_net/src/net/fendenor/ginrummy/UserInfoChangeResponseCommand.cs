@@ -127,7 +127,7 @@ namespace net.fendenor.ginrummy {
 
       // The change in chips from this response is shown as the survey reward amount.
       string message = string.Format("Here is your bounty of {0} coins for completing the survey.", change);
-      notificationManager.ShowNotification(message, 5, Notification.NotificationId.SurveyPrize);
+      notificationManager.ShowNotification(message, Notification.defaultTimeout, Notification.NotificationId.SurveyPrize);
 
       // The survey offer is removed once paid so it is not offered again.
       exclusiveOfferManager.RemoveOfferWithCampaignName(Campaign.Type.custom_webview.ToString());

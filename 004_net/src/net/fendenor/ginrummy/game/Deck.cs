@@ -681,11 +681,11 @@ namespace net.fendenor.ginrummy.game
             // through BeginDrag.
             if (state == FsmState.MY_TURN_THROW)
             {
-                notificationManager.ShowNotification("You already picked a card.", 5, Notification.NotificationId.AlreadyPicked);
+                notificationManager.ShowNotification("You already picked a card.", Notification.defaultTimeout, Notification.NotificationId.AlreadyPicked);
             }
             else if (gameModel.IsGameInProgress() && state != FsmState.MY_TURN_PICK && state != FsmState.MY_TURN_PASS)
             {
-                notificationManager.ShowNotification("It is not your turn.", 5, Notification.NotificationId.NotYourTurn);
+                notificationManager.ShowNotification("It is not your turn.", Notification.defaultTimeout, Notification.NotificationId.NotYourTurn);
             }
         }
 

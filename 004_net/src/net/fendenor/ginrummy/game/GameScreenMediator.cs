@@ -256,12 +256,12 @@ namespace net.fendenor.ginrummy.game
 				} else if (userModel.GetFriendWithUserId (opponent.uid) != null) {
 					view.WheelPopupNotification.transform.SetParent (view.HUD.uiComponents.transform, false);
 					SetWheelPopupNotificationActive (false);
-					notificationManager.ShowNotification("Oops...\nUnfortunately Lucky Spin events could not progress against friend.", 5, Notification.NotificationId.QuestEvent);
+					notificationManager.ShowNotification("Oops...\nUnfortunately Lucky Spin events could not progress against friend.", Notification.defaultTimeout, Notification.NotificationId.QuestEvent);
 					view.WheelPanelButton.SetGray("Oops...\nUnfortunately Lucky Spin events could not progress against friend.");
 				} else if (gameModel.questEventResponse != null && !gameModel.questEventResponse.CanProgressAgainstUser (opponent.uid)) {
 					view.WheelPopupNotification.transform.SetParent (view.HUD.uiComponents.transform, false);
 					SetWheelPopupNotificationActive (false);
-					notificationManager.ShowNotification("Oops...\nUnfortunately Lucky Spin events could not progress against this rival.", 5, Notification.NotificationId.QuestEvent);
+					notificationManager.ShowNotification("Oops...\nUnfortunately Lucky Spin events could not progress against this rival.", Notification.defaultTimeout, Notification.NotificationId.QuestEvent);
 					view.WheelPanelButton.SetGray("Oops...\nUnfortunately Lucky Spin events could not progress against this rival.");
 				} else if (notificationQuest != null) {
 					SetWheelPopupNotificationActive (true);
@@ -708,12 +708,12 @@ namespace net.fendenor.ginrummy.game
 					if (userModel.GetFriendWithUserId (opponent.uid) != null) {
 						view.WheelPopupNotification.transform.SetParent (view.HUD.uiComponents.transform, false);
 						SetWheelPopupNotificationActive (false);
-						notificationManager.ShowNotification("Oops...\nUnfortunately Lucky Spin events could not progress against friend.", 5, Notification.NotificationId.QuestEvent);
+						notificationManager.ShowNotification("Oops...\nUnfortunately Lucky Spin events could not progress against friend.", Notification.defaultTimeout, Notification.NotificationId.QuestEvent);
 						view.WheelPanelButton.SetGray("Oops...\nUnfortunately Lucky Spin events could not progress against friend.");
 					} else if (gameModel.questEventResponse != null && !gameModel.questEventResponse.CanProgressAgainstUser (opponent.uid)) {
 						view.WheelPopupNotification.transform.SetParent (view.HUD.uiComponents.transform, false);
 						SetWheelPopupNotificationActive (false);
-						notificationManager.ShowNotification("Oops...\nUnfortunately Lucky Spin events could not progress against this rival.", 5, Notification.NotificationId.QuestEvent);
+						notificationManager.ShowNotification("Oops...\nUnfortunately Lucky Spin events could not progress against this rival.", Notification.defaultTimeout, Notification.NotificationId.QuestEvent);
 						view.WheelPanelButton.SetGray("Oops...\nUnfortunately Lucky Spin events could not progress against this rival.");
 					}
 				}

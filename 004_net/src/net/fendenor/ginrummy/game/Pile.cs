@@ -319,11 +319,11 @@ public class Pile : strange.extensions.mediation.impl.View, ICardListener, IPoin
 		FsmState gameState = gameModel.GameState;
 		if (gameState == FsmState.MY_TURN_THROW)
 		{
-			notificationManager.ShowNotification("You already picked a card.", 5, Notification.NotificationId.AlreadyPicked);
+			notificationManager.ShowNotification("You already picked a card.", Notification.defaultTimeout, Notification.NotificationId.AlreadyPicked);
 		}
 		else if (gameModel.IsGameInProgress() && gameState != FsmState.MY_TURN_PICK && gameState != FsmState.MY_TURN_PASS)
 		{
-			notificationManager.ShowNotification("It is not your turn.", 5, Notification.NotificationId.NotYourTurn);
+			notificationManager.ShowNotification("It is not your turn.", Notification.defaultTimeout, Notification.NotificationId.NotYourTurn);
 		}
 	}
 

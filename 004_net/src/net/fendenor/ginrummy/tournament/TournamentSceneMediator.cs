@@ -461,7 +461,7 @@ namespace net.fendenor.ginrummy.tournament
         public void ShowDefaultNotification(string message)
         {
             // Shows the message for 5 with the default notification id.
-            NotificationManager.ShowNotification(message, 5, Notification.NotificationId.Default);
+            NotificationManager.ShowNotification(message, Notification.defaultTimeout, Notification.NotificationId.Default);
         }
         
         public void ShowLowLevelNotification()

@@ -237,7 +237,7 @@ namespace net.fendenor.ginrummy.wheeloffortune
 
             if (remainingSeconds > 3590)
             {
-                notificationManager.ShowNotification("There's nothing more advantageous than completing all event challenges! Hurry Up...Last 60 minutes for a Spin to be a millionaire!", 5,
+                notificationManager.ShowNotification("There's nothing more advantageous than completing all event challenges! Hurry Up...Last 60 minutes for a Spin to be a millionaire!", Notification.defaultTimeout,
                     Notification.NotificationId.QuestEventFinished);
             }
 
