@@ -9,7 +9,7 @@ namespace Wellezo.GinRummyPlus.Gifts
     {
         public GiftGainedRequest()
         {
-            command = 6303;
+            command = ProtocolConstants.GiftGainedCommand;
         }
     }
 }

@@ -9,7 +9,7 @@ namespace Wellezo.GinRummyPlus.Gifts
     {
         public GiftGetAllRequest()
         {
-            command = 6302;
+            command = ProtocolConstants.GiftGetAllCommand;
         }
     }
 }

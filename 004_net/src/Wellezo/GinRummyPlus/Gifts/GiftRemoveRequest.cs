@@ -9,7 +9,7 @@ namespace Wellezo.GinRummyPlus.Gifts
     {
         public GiftRemoveRequest()
         {
-            command = 6304;
+            command = ProtocolConstants.GiftRemoveCommand;
         }
     }
 }

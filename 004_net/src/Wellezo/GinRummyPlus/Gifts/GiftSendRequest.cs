@@ -12,7 +12,7 @@ namespace Wellezo.GinRummyPlus.Gifts
         
         public GiftSendRequest(long uid, GiftModel gift)
         {
-            command = 6300;
+            command = ProtocolConstants.GiftSendCommand;
             targetUid = uid;
             giftId = gift.id;
         }

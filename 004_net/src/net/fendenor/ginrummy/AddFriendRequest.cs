@@ -9,7 +9,7 @@ namespace net.fendenor.ginrummy
 
 		public AddFriendRequest()
 		{
-			command = 3006;
+			command = ProtocolConstants.addFriendCommand;
 		}
 	}
 }

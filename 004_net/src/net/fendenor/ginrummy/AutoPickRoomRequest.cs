@@ -7,7 +7,7 @@ namespace net.fendenor.ginrummy
 	{
 		public AutoPickRoomRequest ()
 		{
-			command = 1006;
+			command = ProtocolConstants.autoPickRoomCommand;
 		}
 	}
 }

@@ -38,7 +38,7 @@ namespace net.fendenor.ginrummy
 			public ShowCrownRequest (bool shouldShow) : base()
 			{
 				// Wire command id for this request; it must match the server's id.
-				command = 2028;
+				command = ProtocolConstants.showCrownCommand;
 				showCrown = shouldShow;
 			}
 		}

@@ -37,7 +37,7 @@ namespace net.fendenor.ginrummy
 			public ShowFlagRequest (bool shouldShow) : base()
 			{
 				// Wire command id for this request; it must match the server's id.
-				command = 2029;
+				command = ProtocolConstants.showFlagCommand;
 				showFlag = shouldShow;
 			}
 		}

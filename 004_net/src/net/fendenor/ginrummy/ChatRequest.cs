@@ -9,7 +9,7 @@ namespace net.fendenor.ginrummy
 
         public ChatRequest()
         {
-            command = 1011;
+            command = ProtocolConstants.chatCommand;
         }
     }
 }

@@ -13,7 +13,7 @@ namespace net.fendenor.ginrummy
 
 		public CheatRequest()
 		{
-			command = 7685;
+			command = ProtocolConstants.cheatCommand;
 		}
 	}
 }

@@ -11,7 +11,7 @@ namespace net.fendenor.ginrummy
         public ChestActivateRequest():base()
 		{
             // Protocol command id for chest activation. The server uses it to route the request.
-            command = 6102;
+            command = ProtocolConstants.ChestActivateCommand;
         }
 	}
 }

@@ -8,7 +8,7 @@ namespace net.fendenor.ginrummy
         public ChestInfoRequest()
         {
             // Server command id for the chest info query.
-            command = 6104;
+            command = ProtocolConstants.ChestInfoCommand;
         }
     }
 

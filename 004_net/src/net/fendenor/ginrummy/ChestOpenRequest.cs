@@ -17,7 +17,7 @@ namespace net.fendenor.ginrummy
 
         public ChestOpenRequest()
         {
-            command = 6100;
+            command = ProtocolConstants.ChestOpenCommand;
         }
     }
 

@@ -12,7 +12,7 @@ namespace net.fendenor.ginrummy
 
 		public CreateTableRequest()
 		{
-			command = 2000;
+			command = ProtocolConstants.createTableCommand;
 		}
 	}
 }

@@ -9,7 +9,7 @@ namespace net.fendenor.ginrummy
 
 		public EmoticonRequest()
 		{
-			command = 2022;
+			command = ProtocolConstants.emoticonCommand;
 		}
 	}
 }

@@ -9,7 +9,7 @@ namespace net.fendenor.ginrummy
 	
 		public FeedbackRequest()
 		{
-			command = 4011;
+			command = ProtocolConstants.feedbackRequestCommand;
 		}
 	}
 }

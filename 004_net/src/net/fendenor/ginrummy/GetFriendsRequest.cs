@@ -8,7 +8,7 @@ namespace net.fendenor.ginrummy
 		
 		public GetFriendsRequest()
 		{
-			command = 2024;
+			command = ProtocolConstants.GetFriendsCommand;
 		}
 	}
 }

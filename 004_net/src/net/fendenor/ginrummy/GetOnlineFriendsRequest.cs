@@ -8,7 +8,7 @@ namespace net.fendenor.ginrummy
 		
 		public GetOnlineFriendsRequest()
 		{
-			command = 2025;
+			command = ProtocolConstants.GetOnlineFriendsCommand;
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace net.fendenor.ginrummy
 	{
 		public InboxCountRequest()
 		{
-			command = 2016;
+			command = ProtocolConstants.InboxCountCommand;
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace net.fendenor.ginrummy
 	{
 		public InboxMessageCountRequest()
 		{
-			command = 6200;
+			command = ProtocolConstants.InboxMessageCountCommand;
 		}
 	}
 }

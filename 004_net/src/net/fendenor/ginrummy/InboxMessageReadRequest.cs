@@ -8,7 +8,7 @@ namespace net.fendenor.ginrummy
 		public long threadId;
 		public InboxMessageReadRequest()
 		{
-			command = 6205;
+			command = ProtocolConstants.InboxMessageReadCommand;
 		}
 	}
 }

@@ -9,7 +9,7 @@ namespace net.fendenor.ginrummy
 		public string text;
 		public InboxMessageSendRequest()
 		{
-			command = 6201;
+			command = ProtocolConstants.InboxMessageSendCommand;
 		}
 	}
 }

@@ -8,7 +8,7 @@ namespace net.fendenor.ginrummy
 		public long threadId;
 		public InboxMessageThreadContentRequest(long threadId)
 		{
-			command = 6203;
+			command = ProtocolConstants.InboxMessageThreadContentCommand;
 			this.threadId = threadId;
 		}
 	}

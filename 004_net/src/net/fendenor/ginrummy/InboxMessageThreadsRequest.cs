@@ -7,7 +7,7 @@ namespace net.fendenor.ginrummy
 	{
 		public InboxMessageThreadsRequest()
 		{
-			command = 6202;
+			command = ProtocolConstants.InboxMessageThreadsCommand;
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace net.fendenor.ginrummy
 	{
 		public InboxRequest()
 		{
-			command = 2015;
+			command = ProtocolConstants.InboxCommand;
 		}
 	}
 }

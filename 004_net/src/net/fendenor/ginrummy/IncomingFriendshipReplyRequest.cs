@@ -12,7 +12,7 @@ namespace net.fendenor.ginrummy
 
 		public IncomingFriendshipReplyRequest()
 		{
-			command = 3008;
+			command = ProtocolConstants.incomingFriendshipReplyCommand;
 		}
 	}
 }

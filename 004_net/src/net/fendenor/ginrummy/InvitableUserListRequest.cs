@@ -7,7 +7,7 @@ namespace net.fendenor.ginrummy
 	{
 		public InvitableUserListRequest()
 		{
-			command = 2004;
+			command = ProtocolConstants.invitableUserCommand;
 		}
 	}
 }

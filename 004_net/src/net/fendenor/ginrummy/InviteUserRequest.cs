@@ -9,7 +9,7 @@ namespace net.fendenor.ginrummy
 		
 		public InviteUserRequest()
 		{
-			command = 2005;
+			command = ProtocolConstants.inviteUserCommand;
 		}
 	}
 }

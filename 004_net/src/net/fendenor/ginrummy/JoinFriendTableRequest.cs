@@ -15,7 +15,7 @@ namespace net.fendenor.ginrummy
 		/// </summary>
 		private JoinFriendTableRequest()
 		{
-			command = 2012;
+			command = ProtocolConstants.joinFriendTableCommand;
 		}
 
 		public static JoinFriendTableRequest CreateAcceptChallengeRequest(string userId)

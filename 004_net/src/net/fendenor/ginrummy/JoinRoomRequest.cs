@@ -9,7 +9,7 @@ namespace net.fendenor.ginrummy
 
 		public JoinRoomRequest(int roomId)
 		{
-			command = 1001;
+			command = ProtocolConstants.JoinRoomCommand;
 			room = roomId;
 		}
 	}

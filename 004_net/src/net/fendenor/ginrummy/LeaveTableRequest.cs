@@ -10,7 +10,7 @@ namespace net.fendenor.ginrummy
 
         public LeaveTableRequest()
         {
-            command = 2002;
+            command = ProtocolConstants.leaveTableCommand;
         }
     }
 }

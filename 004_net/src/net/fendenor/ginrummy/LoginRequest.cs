@@ -23,7 +23,7 @@ namespace net.fendenor.ginrummy
 
 		public LoginRequest()
 		{
-			command = 1000;
+			command = ProtocolConstants.loginCommand;
 			vers = BuildInfo.BuildNumber;
 			deviceId = BuildInfo.DeviceUID;
 			deviceToken = BuildInfo.DeviceToken;

@@ -9,7 +9,7 @@ namespace net.fendenor.ginrummy
         
         public PassRequest()
         {
-            command = 4003;
+            command = ProtocolConstants.passCommand;
         }
     }
 }

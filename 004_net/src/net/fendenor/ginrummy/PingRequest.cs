@@ -9,7 +9,7 @@ namespace net.fendenor.ginrummy
 
 		public PingRequest()
 		{
-			command = 8888;
+			command = ProtocolConstants.pingCommand;
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace net.fendenor.ginrummy
 	{
 		public PlayNowRequest()
 		{
-			command = 1022;
+			command = ProtocolConstants.playNowCommand;
 		}
 	}
 }

@@ -10,7 +10,7 @@ namespace net.fendenor.ginrummy
 		
 		public PlayRequest()
 		{
-			command = 4004;
+			command = ProtocolConstants.playCommand;
 		}
 
 		/// <summary>

@@ -9,7 +9,7 @@ namespace net.fendenor.ginrummy
 	{
 		public QuestEventRequest()
 		{
-			command = 3001;
+			command = ProtocolConstants.QuestEventCommand;
 		}
 	}
 }

@@ -9,7 +9,7 @@ namespace net.fendenor.ginrummy
 	{
 		public QuestEventSpinRequest()
 		{
-			command = 3003;
+			command = ProtocolConstants.QuestEventSpinCommand;
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace net.fendenor.ginrummy
 	{
 		public ReadyToNewGameRequest()
 		{
-			command = 2014;
+			command = ProtocolConstants.ReadyToNewGameCommand;
 		}
 	}
 }

@@ -10,7 +10,7 @@ namespace net.fendenor.ginrummy
 		public ReadyToStartRequest()
 		{
 			isReady = true;
-			command = 2026;
+			command = ProtocolConstants.readyToStartCommand;
 		}
     }
 }

@@ -8,7 +8,7 @@ namespace net.fendenor.ginrummy
 		public string userId;
 		public RemoveFriendRequest()
 		{
-			command = 3007;
+			command = ProtocolConstants.removeFriendCommand;
 		}
 	}
 }

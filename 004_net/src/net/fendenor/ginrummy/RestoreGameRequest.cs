@@ -7,7 +7,7 @@ namespace net.fendenor.ginrummy
 	{
 		public RestoreGameRequest()
 		{
-			command = 2023;
+			command = ProtocolConstants.RestoreGameCommand;
 		}
 	}
 }

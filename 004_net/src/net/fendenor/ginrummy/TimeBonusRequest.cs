@@ -9,7 +9,7 @@ namespace net.fendenor.ginrummy
 
 		public TimeBonusRequest()
 		{
-			command = 6969;
+			command = ProtocolConstants.timeBonusCommand;
 		}
 	}
 }

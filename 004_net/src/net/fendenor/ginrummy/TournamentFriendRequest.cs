@@ -4,7 +4,7 @@ namespace net.fendenor.ginrummy
     {
         public TournamentFriendRequest()
         {
-            command = 6034;
+            command = ProtocolConstants.TournamentFriendsCommand;
         }
     }
 }

@@ -10,7 +10,7 @@ namespace net.fendenor.ginrummy {
 
 		public TournamentJoinRequest(bool shouldReset) {
 			// Server command id; must match the server.
-			command = 6000;
+			command = ProtocolConstants.TournamentJoinCommand;
 			reset = shouldReset;
 		}
 	}

@@ -14,7 +14,7 @@ namespace net.fendenor.ginrummy
 
         public UserAgreementRequest()
         {
-            command = 9000;
+            command = ProtocolConstants.userAgreementCommand;
         }
     }
 }

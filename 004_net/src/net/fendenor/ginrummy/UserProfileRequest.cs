@@ -9,7 +9,7 @@ namespace net.fendenor.ginrummy
 		
 		public UserProfileRequest()
 		{
-			command = 1100;
+			command = ProtocolConstants.userProfileCommand;
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace net.fendenor.ginrummy
 	{
 		public UserUpdateRequest()
 		{
-			command = 1101;
+			command = ProtocolConstants.userUpdateCommand;
 		}
 	}
 }

@@ -8,7 +8,7 @@ namespace net.fendenor.ginrummy.tournament {
     public class TournamentCancelRequest : GinRummyRequest {
         public TournamentCancelRequest() {
             // Server command id; must match the server.
-            command = 6003;
+            command = ProtocolConstants.TournamentCancelCommand;
         }
     }
 }

@@ -6,7 +6,7 @@ namespace net.fendenor.ginrummy.tournament {
 
 		public TournamentChanceToContinueRequest() {
 			// Server command id; must match the server.
-			command = 6030;
+			command = ProtocolConstants.TournamentChanceToContinueCommand;
 		}
 	}
 }

@@ -12,7 +12,7 @@ namespace net.fendenor.ginrummy.tournament {
         public TournamentClaimGiftRequest(int step) {
             this.step = step;
             // Server command id; must match the server.
-            command = 6032;
+            command = ProtocolConstants.TournamentClaimGiftCommand;
         }
     }
 }

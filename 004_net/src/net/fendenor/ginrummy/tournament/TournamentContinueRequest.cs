@@ -17,7 +17,7 @@ namespace net.fendenor.ginrummy.tournament
         {
             this.lives = lives;
             // Server command id; must match the server.
-            command = 6031;
+            command = ProtocolConstants.TournamentContinueCommand;
         }
     }
 }

@@ -8,7 +8,7 @@ namespace net.fendenor.ginrummy.tournament
         public TournamentPlayRequest()
         {
             // The request is identified to the server by this command number.
-            command = 6022;
+            command = ProtocolConstants.TournamentPlayNowCommand;
         }
     }
 }

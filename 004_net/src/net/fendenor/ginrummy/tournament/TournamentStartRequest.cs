@@ -4,7 +4,7 @@ namespace net.fendenor.ginrummy.tournament {
 
         public TournamentStartRequest() {
             // Protocol command id the server uses for a start request.
-            command = 6002;
+            command = ProtocolConstants.TournamentStartCommand;
         }
     }
 }

@@ -7,7 +7,7 @@ namespace net.fendenor.ginrummy.wheeloffortune
 	{
 		public QuestInfoRequest ()
 		{
-			command = 3004;
+			command = ProtocolConstants.QuestInfoCommand;
 		}
 	}
 }
