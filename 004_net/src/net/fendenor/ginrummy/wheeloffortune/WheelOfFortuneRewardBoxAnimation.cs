@@ -171,22 +171,22 @@ namespace net.fendenor.ginrummy.wheeloffortune
 
 		private void AnimateFreeSpinReward(long chipReward, string boosterReward)
 		{
-			WheelOfFortuneRewards component = base.gameObject.GetComponent<WheelOfFortuneRewards>();
-			GameObject gameObject = GenerateBox(chipRewardInitialPosition);
-			WheelOfFortuneRewardBox component2 = gameObject.GetComponent<WheelOfFortuneRewardBox>();
-			component2.SetChipReward(isMultiplied: false, chipReward);
-			component.SetChipReward(chipReward, component2.chipAmount, false);
+			WheelOfFortuneRewards rewards = base.gameObject.GetComponent<WheelOfFortuneRewards>();
+			GameObject leftBox = GenerateBox(chipRewardInitialPosition);
+			WheelOfFortuneRewardBox leftBoxScript = leftBox.GetComponent<WheelOfFortuneRewardBox>();
+			leftBoxScript.SetChipReward(isMultiplied: false, chipReward);
+			rewards.SetChipReward(chipReward, leftBoxScript.chipAmount, false);
 			GameObject rightBox = GenerateBox(boostRewardInitialPosition);
-			WheelOfFortuneRewardBox component3 = rightBox.GetComponent<WheelOfFortuneRewardBox>();
-			component3.SetBoosterReward(isWinned: true);
-			component.SetBoosterReward(boosterReward, component3.booster, false);
+			WheelOfFortuneRewardBox rightBoxScript = rightBox.GetComponent<WheelOfFortuneRewardBox>();
+			rightBoxScript.SetBoosterReward(isWinned: true);
+			rewards.SetBoosterReward(boosterReward, rightBoxScript.booster, false);
 			rightBox.GetComponent<RectTransform>().localScale = GinRummyConstants.VECTOR_ZERO;
 			RectTransform handParentTransform = handSwipeParent.GetComponent<RectTransform>();
 			Vector2 anchoredPosition = handParentTransform.anchoredPosition;
 			RectTransform handTransform = handSwipe.GetComponent<RectTransform>();
 			// Puts the hand at the booster box position, enlarged to 1.5, so it can shrink and
 			// slide back to its saved layout position.
-			Action action = delegate
+			Action showSwipeHand = delegate
 			{
 				handSwipeParent.SetActive(true);
 				// The hand's Animator is off while the chain drives its transform, and is
@@ -196,7 +196,7 @@ namespace net.fendenor.ginrummy.wheeloffortune
 				handTransform.anchoredPosition = new Vector2(0f, 0f);
 				handTransform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
 			};
-			Action action2 = delegate
+			Action finishPresent = delegate
 			{
 				// The booster box is only needed for the free-spin prompt. It is destroyed before
 				// the present callback fires.
@@ -207,174 +207,174 @@ namespace net.fendenor.ginrummy.wheeloffortune
 					presentFinishedDelegate();
 				}
 			};
-			float num = 0.5f;
-			float num2 = 0.4f;
-			float num3 = 0.8f;
+			float fadeDuration = 0.5f;
+			float slideBackDuration = 0.4f;
+			float swipeDuration = 0.8f;
 			// Free spin sets no collectChain, so CollectRewards starts nothing for this path until
 			// the second spin replaces it.
-			CoroutineChain coroutineChain = CoroutineChain.StartChain(StartCoroutine).Parallel(component2.PositionAnimation(middleLeftPosition, 5f, 0.7f)).Delay(0.3f)
-				.Add(component3.PositionAnimation(middleRightPosition, -5f, 0.7f))
-				.Parallel(component2.StartFloatAnimation(left: true))
-				.Parallel(component3.StartFloatAnimation(left: false))
+			CoroutineChain coroutineChain = CoroutineChain.StartChain(StartCoroutine).Parallel(leftBoxScript.PositionAnimation(middleLeftPosition, 5f, 0.7f)).Delay(0.3f)
+				.Add(rightBoxScript.PositionAnimation(middleRightPosition, -5f, 0.7f))
+				.Parallel(leftBoxScript.StartFloatAnimation(left: true))
+				.Parallel(rightBoxScript.StartFloatAnimation(left: false))
 				.Delay(2f)
-				.Parallel(component3.StopFloatAnimation())
-				.Add(component3.ShakeAnimation(0.6f))
+				.Parallel(rightBoxScript.StopFloatAnimation())
+				.Add(rightBoxScript.ShakeAnimation(0.6f))
 				.Add(delegate
 				{
 					audioManager.PlaySfx("WOF booster smoke");
 				})
-				.Parallel(ViewUtil.FadeCoroutine(rightBox, 1f, 0f, num, easeInEaseOut))
-				.Add(action)
-				.Add(ViewUtil.FadeCoroutine(handSwipeParent, 0f, 1f, num, easeInEaseOut))
-				.Parallel(ViewUtil.ScaleCoroutine(handSwipe, new Vector3(1f, 1f, 1f), num2, easeInEaseOut))
-				.Parallel(ViewUtil.MoveCoroutine(handParentTransform, anchoredPosition, num2, easeInEaseOut))
-				.Add(ViewUtil.MoveCoroutine(handTransform, new Vector2(370f, 50f), num2, easeInEaseOut))
-				.Parallel(ViewUtil.MoveCoroutine(handTransform, new Vector2(450f, -300f), num3, easeInEaseOut))
-				.Add(ViewUtil.FadeCoroutine(handSwipe, 1f, 0f, num3, easeInEaseOut))
-				.Add(action2);
+				.Parallel(ViewUtil.FadeCoroutine(rightBox, 1f, 0f, fadeDuration, easeInEaseOut))
+				.Add(showSwipeHand)
+				.Add(ViewUtil.FadeCoroutine(handSwipeParent, 0f, 1f, fadeDuration, easeInEaseOut))
+				.Parallel(ViewUtil.ScaleCoroutine(handSwipe, new Vector3(1f, 1f, 1f), slideBackDuration, easeInEaseOut))
+				.Parallel(ViewUtil.MoveCoroutine(handParentTransform, anchoredPosition, slideBackDuration, easeInEaseOut))
+				.Add(ViewUtil.MoveCoroutine(handTransform, new Vector2(370f, 50f), slideBackDuration, easeInEaseOut))
+				.Parallel(ViewUtil.MoveCoroutine(handTransform, new Vector2(450f, -300f), swipeDuration, easeInEaseOut))
+				.Add(ViewUtil.FadeCoroutine(handSwipe, 1f, 0f, swipeDuration, easeInEaseOut))
+				.Add(finishPresent);
 			coroutineChain.Start();
 			// These are kept for the second spin. The chip box is not destroyed here; it is merged
 			// or moved by the second-spin animation.
-			firstSpinBox = gameObject;
+			firstSpinBox = leftBox;
 			firstSpinChipReward = chipReward;
 		}
 
 		private void AnimateSecondSpinMultiplierReward(long earnedChips, long chipReward, string boosterReward)
 		{
-			WheelOfFortuneRewards component = base.gameObject.GetComponent<WheelOfFortuneRewards>();
-			GameObject gameObject = GenerateBox(chipRewardInitialPosition);
-			WheelOfFortuneRewardBox component2 = gameObject.GetComponent<WheelOfFortuneRewardBox>();
-			component2.SetChipReward(isMultiplied: false, chipReward);
-			component.SetChipReward(chipReward, component2.chipAmount, false);
-			RectTransform component3 = gameObject.GetComponent<RectTransform>();
-			GameObject gameObject2 = GenerateBox(boostRewardInitialPosition);
-			WheelOfFortuneRewardBox component4 = gameObject2.GetComponent<WheelOfFortuneRewardBox>();
-			component4.SetBoosterReward(isWinned: true);
-			component.SetBoosterReward(boosterReward, component4.booster, false);
-			gameObject2.GetComponent<RectTransform>().localScale = GinRummyConstants.VECTOR_ZERO;
+			WheelOfFortuneRewards rewards = base.gameObject.GetComponent<WheelOfFortuneRewards>();
+			GameObject chipBox = GenerateBox(chipRewardInitialPosition);
+			WheelOfFortuneRewardBox chipBoxScript = chipBox.GetComponent<WheelOfFortuneRewardBox>();
+			chipBoxScript.SetChipReward(isMultiplied: false, chipReward);
+			rewards.SetChipReward(chipReward, chipBoxScript.chipAmount, false);
+			RectTransform chipBoxTransform = chipBox.GetComponent<RectTransform>();
+			GameObject boosterBox = GenerateBox(boostRewardInitialPosition);
+			WheelOfFortuneRewardBox boosterBoxScript = boosterBox.GetComponent<WheelOfFortuneRewardBox>();
+			boosterBoxScript.SetBoosterReward(isWinned: true);
+			rewards.SetBoosterReward(boosterReward, boosterBoxScript.booster, false);
+			boosterBox.GetComponent<RectTransform>().localScale = GinRummyConstants.VECTOR_ZERO;
 			// This box starts hidden and is shown by the side merge, replacing the chip and
 			// booster boxes at middleRightPosition.
-			GameObject gameObject3 = GenerateBox(middleRightPosition);
-			WheelOfFortuneRewardBox component5 = gameObject3.GetComponent<WheelOfFortuneRewardBox>();
-			component5.SetChipReward(isMultiplied: true, earnedChips);
-			component.SetChipReward(earnedChips, component5.chipAmount, false);
-			gameObject3.SetActive(false);
-			RectTransform component6 = gameObject3.GetComponent<RectTransform>();
+			GameObject mergedBox = GenerateBox(middleRightPosition);
+			WheelOfFortuneRewardBox mergedBoxScript = mergedBox.GetComponent<WheelOfFortuneRewardBox>();
+			mergedBoxScript.SetChipReward(isMultiplied: true, earnedChips);
+			rewards.SetChipReward(earnedChips, mergedBoxScript.chipAmount, false);
+			mergedBox.SetActive(false);
+			RectTransform mergedBoxTransform = mergedBox.GetComponent<RectTransform>();
 			// Tilted -5 degrees to match the right-side boxes, which animate with a -5 rotation,
 			// so the merge result appears in the same pose.
-			component6.localRotation = Quaternion.Euler(0f, 0f, -5f);
-			GameObject gameObject4 = GenerateBox(middleCollidePosition);
-			WheelOfFortuneRewardBox component7 = gameObject4.GetComponent<WheelOfFortuneRewardBox>();
+			mergedBoxTransform.localRotation = Quaternion.Euler(0f, 0f, -5f);
+			GameObject totalBox = GenerateBox(middleCollidePosition);
+			WheelOfFortuneRewardBox totalBoxScript = totalBox.GetComponent<WheelOfFortuneRewardBox>();
 			// The total shown is this spin's earned chips plus the first spin's chip reward. For
 			// example, 500 earned plus a 1000 first-spin reward shows 1500.
 			long chipAmount = earnedChips + firstSpinChipReward;
-			component7.SetChipReward(isMultiplied: true, chipAmount);
-			component.SetChipReward(chipAmount, component7.chipAmount, false);
-			gameObject4.SetActive(false);
-			CoroutineChain coroutineChain = CoroutineChain.StartChain(StartCoroutine).Add(component2.PositionAnimation(middleRightPosition, -5f, 0.7f, false)).Delay(0.1f)
-				.Parallel(ViewUtil.MoveCoroutine(component3, bottomRightPosition, 0.4f, easeInEaseOut))
-				.Add(component4.PositionAnimation(topRightPosition, -5f, 0.7f, false))
+			totalBoxScript.SetChipReward(isMultiplied: true, chipAmount);
+			rewards.SetChipReward(chipAmount, totalBoxScript.chipAmount, false);
+			totalBox.SetActive(false);
+			CoroutineChain presentChain = CoroutineChain.StartChain(StartCoroutine).Add(chipBoxScript.PositionAnimation(middleRightPosition, -5f, 0.7f, false)).Delay(0.1f)
+				.Parallel(ViewUtil.MoveCoroutine(chipBoxTransform, bottomRightPosition, 0.4f, easeInEaseOut))
+				.Add(boosterBoxScript.PositionAnimation(topRightPosition, -5f, 0.7f, false))
 				.Delay(0.5f);
-			CoroutineChain coroutineChain2 = GetSideMergeChain(gameObject, gameObject2, gameObject3, middleRightPosition, left: false);
-			coroutineChain.Link(coroutineChain2);
-			coroutineChain.Start();
+			CoroutineChain sideMergeChain = GetSideMergeChain(chipBox, boosterBox, mergedBox, middleRightPosition, left: false);
+			presentChain.Link(sideMergeChain);
+			presentChain.Start();
 			// At collect time, the first-spin box and the merged right box combine into the hidden
 			// total box at the center.
-			collectChain = GetMergeChain(firstSpinBox, gameObject3, gameObject4);
+			collectChain = GetMergeChain(firstSpinBox, mergedBox, totalBox);
 		}
 
 		private void AnimateSecondSpinNonMultiplierReward(long chipReward, string boosterReward)
 		{
-			WheelOfFortuneRewards component = base.gameObject.GetComponent<WheelOfFortuneRewards>();
-			GameObject gameObject = GenerateBox(chipRewardInitialPosition);
-			WheelOfFortuneRewardBox component2 = gameObject.GetComponent<WheelOfFortuneRewardBox>();
-			component2.SetChipReward(isMultiplied: false, chipReward);
-			component.SetChipReward(chipReward, component2.chipAmount, false);
-			RectTransform component3 = gameObject.GetComponent<RectTransform>();
-			component3.localScale = GinRummyConstants.VECTOR_ZERO;
-			GameObject gameObject2 = GenerateBox(boostRewardInitialPosition);
-			WheelOfFortuneRewardBox component4 = gameObject2.GetComponent<WheelOfFortuneRewardBox>();
-			component4.SetBoosterReward(isWinned: true);
-			component.SetBoosterReward(boosterReward, component4.booster, false);
-			RectTransform component5 = gameObject2.GetComponent<RectTransform>();
-			component5.localScale = GinRummyConstants.VECTOR_ZERO;
-			GameObject gameObject3 = GenerateBox(middleLeftPosition);
-			WheelOfFortuneRewardBox component6 = gameObject3.GetComponent<WheelOfFortuneRewardBox>();
+			WheelOfFortuneRewards rewards = base.gameObject.GetComponent<WheelOfFortuneRewards>();
+			GameObject chipBox = GenerateBox(chipRewardInitialPosition);
+			WheelOfFortuneRewardBox chipBoxScript = chipBox.GetComponent<WheelOfFortuneRewardBox>();
+			chipBoxScript.SetChipReward(isMultiplied: false, chipReward);
+			rewards.SetChipReward(chipReward, chipBoxScript.chipAmount, false);
+			RectTransform chipBoxTransform = chipBox.GetComponent<RectTransform>();
+			chipBoxTransform.localScale = GinRummyConstants.VECTOR_ZERO;
+			GameObject boosterBox = GenerateBox(boostRewardInitialPosition);
+			WheelOfFortuneRewardBox boosterBoxScript = boosterBox.GetComponent<WheelOfFortuneRewardBox>();
+			boosterBoxScript.SetBoosterReward(isWinned: true);
+			rewards.SetBoosterReward(boosterReward, boosterBoxScript.booster, false);
+			RectTransform boosterBoxTransform = boosterBox.GetComponent<RectTransform>();
+			boosterBoxTransform.localScale = GinRummyConstants.VECTOR_ZERO;
+			GameObject totalBox = GenerateBox(middleLeftPosition);
+			WheelOfFortuneRewardBox totalBoxScript = totalBox.GetComponent<WheelOfFortuneRewardBox>();
 			// Without a multiplier, the second-spin chips are added straight to the first-spin
 			// chips.
 			long chipAmount = chipReward + firstSpinChipReward;
-			component6.SetChipReward(isMultiplied: true, chipAmount);
-			component.SetChipReward(chipAmount, component6.chipAmount, false);
-			gameObject3.SetActive(false);
-			RectTransform component7 = gameObject3.GetComponent<RectTransform>();
+			totalBoxScript.SetChipReward(isMultiplied: true, chipAmount);
+			rewards.SetChipReward(chipAmount, totalBoxScript.chipAmount, false);
+			totalBox.SetActive(false);
+			RectTransform totalBoxTransform = totalBox.GetComponent<RectTransform>();
 			// Tilted +5 degrees to match the left-side boxes it replaces.
-			component7.localRotation = Quaternion.Euler(0f, 0f, 5f);
-			RectTransform component8 = firstSpinBox.GetComponent<RectTransform>();
-			WheelOfFortuneRewardBox component9 = firstSpinBox.GetComponent<WheelOfFortuneRewardBox>();
-			CoroutineChain coroutineChain = CoroutineChain.StartChain(StartCoroutine).Parallel(component4.PositionAnimation(middleRightPosition, -5f, 0.7f)).Delay(0.3f)
-				.Parallel(component9.StopFloatAnimation())
-				.Parallel(ViewUtil.MoveCoroutine(component8, bottomLeftPosition, 0.4f, easeInEaseOut))
-				.Add(component2.PositionAnimation(topLeftPosition, 5f, 0.7f, false))
+			totalBoxTransform.localRotation = Quaternion.Euler(0f, 0f, 5f);
+			RectTransform firstSpinBoxTransform = firstSpinBox.GetComponent<RectTransform>();
+			WheelOfFortuneRewardBox firstSpinBoxScript = firstSpinBox.GetComponent<WheelOfFortuneRewardBox>();
+			CoroutineChain presentChain = CoroutineChain.StartChain(StartCoroutine).Parallel(boosterBoxScript.PositionAnimation(middleRightPosition, -5f, 0.7f)).Delay(0.3f)
+				.Parallel(firstSpinBoxScript.StopFloatAnimation())
+				.Parallel(ViewUtil.MoveCoroutine(firstSpinBoxTransform, bottomLeftPosition, 0.4f, easeInEaseOut))
+				.Add(chipBoxScript.PositionAnimation(topLeftPosition, 5f, 0.7f, false))
 				.Delay(0.5f);
 			// On this path the first-spin box itself merges with the new chip box on the left.
-			CoroutineChain coroutineChain2 = GetSideMergeChain(firstSpinBox, gameObject, gameObject3, middleLeftPosition, left: true);
-			coroutineChain.Link(coroutineChain2);
-			coroutineChain.Start();
+			CoroutineChain sideMergeChain = GetSideMergeChain(firstSpinBox, chipBox, totalBox, middleLeftPosition, left: true);
+			presentChain.Link(sideMergeChain);
+			presentChain.Start();
 			// Private-table boosters use their own particle; every other booster uses the xp
 			// particle.
 			GameObject boosterParticle = (WheelOfFortuneRewards.IsBoosterPrivateTable(boosterReward) ? ptParticle : xpParticle);
-			// component6 is the merged left total box. It collides with the booster box at collect
+			// totalBoxScript is the merged left total box. It collides with the booster box at collect
 			// time.
-			collectChain = GetCollideChain(component6, component4, boosterParticle);
+			collectChain = GetCollideChain(totalBoxScript, boosterBoxScript, boosterParticle);
 		}
 
 		private void AnimateMergingBoxes(long earnedChips, long chipReward, string boosterReward)
 		{
-			WheelOfFortuneRewards component = base.gameObject.GetComponent<WheelOfFortuneRewards>();
-			GameObject gameObject = GenerateBox(chipRewardInitialPosition);
-			WheelOfFortuneRewardBox component2 = gameObject.GetComponent<WheelOfFortuneRewardBox>();
-			component2.SetChipReward(isMultiplied: false, chipReward);
-			component.SetChipReward(chipReward, component2.chipAmount, false);
-			GameObject gameObject2 = GenerateBox(boostRewardInitialPosition);
-			WheelOfFortuneRewardBox component3 = gameObject2.GetComponent<WheelOfFortuneRewardBox>();
-			component3.SetBoosterReward(isWinned: true);
-			component.SetBoosterReward(boosterReward, component3.booster, false);
-			gameObject2.GetComponent<RectTransform>().localScale = GinRummyConstants.VECTOR_ZERO;
-			GameObject gameObject3 = GenerateBox(middleCollidePosition);
-			WheelOfFortuneRewardBox component4 = gameObject3.GetComponent<WheelOfFortuneRewardBox>();
-			component4.SetChipReward(isMultiplied: true, earnedChips);
-			component.SetChipReward(earnedChips, component4.chipAmount, false);
-			gameObject3.SetActive(false);
-			Action temp = delegate
+			WheelOfFortuneRewards rewards = base.gameObject.GetComponent<WheelOfFortuneRewards>();
+			GameObject leftBox = GenerateBox(chipRewardInitialPosition);
+			WheelOfFortuneRewardBox leftBoxScript = leftBox.GetComponent<WheelOfFortuneRewardBox>();
+			leftBoxScript.SetChipReward(isMultiplied: false, chipReward);
+			rewards.SetChipReward(chipReward, leftBoxScript.chipAmount, false);
+			GameObject rightBox = GenerateBox(boostRewardInitialPosition);
+			WheelOfFortuneRewardBox rightBoxScript = rightBox.GetComponent<WheelOfFortuneRewardBox>();
+			rightBoxScript.SetBoosterReward(isWinned: true);
+			rewards.SetBoosterReward(boosterReward, rightBoxScript.booster, false);
+			rightBox.GetComponent<RectTransform>().localScale = GinRummyConstants.VECTOR_ZERO;
+			GameObject middleBox = GenerateBox(middleCollidePosition);
+			WheelOfFortuneRewardBox middleBoxScript = middleBox.GetComponent<WheelOfFortuneRewardBox>();
+			middleBoxScript.SetChipReward(isMultiplied: true, earnedChips);
+			rewards.SetChipReward(earnedChips, middleBoxScript.chipAmount, false);
+			middleBox.SetActive(false);
+			Action finishPresent = delegate
 			{
 				if (presentFinishedDelegate != null)
 				{
 					presentFinishedDelegate();
 				}
 			};
-			CoroutineChain coroutineChain = CoroutineChain.StartChain(StartCoroutine).Parallel(component2.PositionAnimation(middleLeftPosition, 5f, 0.7f)).Delay(0.3f)
-				.Add(component3.PositionAnimation(middleRightPosition, -5f, 0.7f))
-				.Add(temp);
+			CoroutineChain coroutineChain = CoroutineChain.StartChain(StartCoroutine).Parallel(leftBoxScript.PositionAnimation(middleLeftPosition, 5f, 0.7f)).Delay(0.3f)
+				.Add(rightBoxScript.PositionAnimation(middleRightPosition, -5f, 0.7f))
+				.Add(finishPresent);
 			coroutineChain.Start();
 			// The merge chain is built now but runs only when CollectRewards starts it.
-			collectChain = GetMergeChain(gameObject, gameObject2, gameObject3);
+			collectChain = GetMergeChain(leftBox, rightBox, middleBox);
 		}
 
 		private void AnimateNonMergingBoxes(long chipReward, string boosterReward, bool boosterEarned)
 		{
-			WheelOfFortuneRewards component = base.gameObject.GetComponent<WheelOfFortuneRewards>();
-			GameObject gameObject = GenerateBox(chipRewardInitialPosition);
-			WheelOfFortuneRewardBox component2 = gameObject.GetComponent<WheelOfFortuneRewardBox>();
-			component2.SetChipReward(isMultiplied: false, chipReward);
-			component.SetChipReward(chipReward, component2.chipAmount, false);
-			GameObject gameObject2 = GenerateBox(boostRewardInitialPosition);
-			WheelOfFortuneRewardBox rightBoxScript = gameObject2.GetComponent<WheelOfFortuneRewardBox>();
+			WheelOfFortuneRewards rewards = base.gameObject.GetComponent<WheelOfFortuneRewards>();
+			GameObject leftBox = GenerateBox(chipRewardInitialPosition);
+			WheelOfFortuneRewardBox leftBoxScript = leftBox.GetComponent<WheelOfFortuneRewardBox>();
+			leftBoxScript.SetChipReward(isMultiplied: false, chipReward);
+			rewards.SetChipReward(chipReward, leftBoxScript.chipAmount, false);
+			GameObject rightBox = GenerateBox(boostRewardInitialPosition);
+			WheelOfFortuneRewardBox rightBoxScript = rightBox.GetComponent<WheelOfFortuneRewardBox>();
 			rightBoxScript.SetBoosterReward(boosterEarned);
 			// When no booster was earned, the booster is shown in its unearned state, and an info
 			// bubble is animated after presenting.
-			component.SetBoosterReward(boosterReward, rightBoxScript.booster, !boosterEarned);
-			gameObject2.GetComponent<RectTransform>().localScale = GinRummyConstants.VECTOR_ZERO;
-			Action action = delegate
+			rewards.SetBoosterReward(boosterReward, rightBoxScript.booster, !boosterEarned);
+			rightBox.GetComponent<RectTransform>().localScale = GinRummyConstants.VECTOR_ZERO;
+			Action finishPresent = delegate
 			{
 				if (presentFinishedDelegate != null)
 				{
@@ -385,37 +385,37 @@ namespace net.fendenor.ginrummy.wheeloffortune
 					StartCoroutine(rightBoxScript.InfoBubbleAnimation());
 				}
 			};
-			Action temp = delegate
+			Action hideInfoBubble = delegate
 			{
 				rightBoxScript.infoBubble.SetActive(false);
 			};
 			// This chain first hides the info bubble, then continues into the collect animation
 			// linked below. It becomes collectChain.
-			CoroutineChain coroutineChain = CoroutineChain.StartChain(StartCoroutine);
-			coroutineChain.Add(temp);
-			CoroutineChain coroutineChain2 = CoroutineChain.StartChain(StartCoroutine).Parallel(component2.PositionAnimation(middleLeftPosition, 5f, 0.7f)).Delay(0.3f)
+			CoroutineChain pendingCollectChain = CoroutineChain.StartChain(StartCoroutine);
+			pendingCollectChain.Add(hideInfoBubble);
+			CoroutineChain presentChain = CoroutineChain.StartChain(StartCoroutine).Parallel(leftBoxScript.PositionAnimation(middleLeftPosition, 5f, 0.7f)).Delay(0.3f)
 				.Add(rightBoxScript.PositionAnimation(middleRightPosition, -5f, 0.7f))
 				.Delay(0.25f)
-				.Add(action);
-			coroutineChain2.Start();
+				.Add(finishPresent);
+			presentChain.Start();
 			if (boosterEarned)
 			{
 				GameObject boosterParticle = (WheelOfFortuneRewards.IsBoosterPrivateTable(boosterReward) ? ptParticle : xpParticle);
-				CoroutineChain coroutineChain3 = GetCollideChain(component2, rightBoxScript, boosterParticle);
-				coroutineChain.Link(coroutineChain3);
-				collectChain = coroutineChain;
+				CoroutineChain collideChain = GetCollideChain(leftBoxScript, rightBoxScript, boosterParticle);
+				pendingCollectChain.Link(collideChain);
+				collectChain = pendingCollectChain;
 			}
 			else
 			{
-				CoroutineChain coroutineChain4 = GetSingleRewardChain(component2, rightBoxScript);
-				coroutineChain.Link(coroutineChain4);
-				collectChain = coroutineChain;
+				CoroutineChain singleRewardChain = GetSingleRewardChain(leftBoxScript, rightBoxScript);
+				pendingCollectChain.Link(singleRewardChain);
+				collectChain = pendingCollectChain;
 			}
 		}
 
 		private CoroutineChain GetSideMergeChain(GameObject box1, GameObject box2, GameObject middleBox, Vector2 mergePosition, bool left)
 		{
-			Action temp = delegate
+			Action swapInMiddleBox = delegate
 			{
 				// DestroyImmediate removes the boxes at once, so any later use of these references
 				// fails. The middle box takes their place in the same step.
@@ -425,37 +425,37 @@ namespace net.fendenor.ginrummy.wheeloffortune
 			};
 			// Presenting counts as finished after the merged box has scaled in, before it starts
 			// floating.
-			Action temp2 = delegate
+			Action finishPresent = delegate
 			{
 				if (presentFinishedDelegate != null)
 				{
 					presentFinishedDelegate();
 				}
 			};
-			RectTransform rectTransform = box1.GetComponent<RectTransform>();
-			RectTransform rectTransform2 = box2.GetComponent<RectTransform>();
-			WheelOfFortuneRewardBox component = middleBox.GetComponent<WheelOfFortuneRewardBox>();
+			RectTransform box1Transform = box1.GetComponent<RectTransform>();
+			RectTransform box2Transform = box2.GetComponent<RectTransform>();
+			WheelOfFortuneRewardBox middleBoxScript = middleBox.GetComponent<WheelOfFortuneRewardBox>();
 			CoroutineChain coroutineChain = CoroutineChain.StartChain(StartCoroutine).Add(delegate
 			{
 				audioManager.PlaySfx("WOF reward merge");
-			}).Parallel(ViewUtil.MoveCoroutine(rectTransform, mergePosition, 0.2f, easeInEaseOut))
-				.Add(ViewUtil.MoveCoroutine(rectTransform2, mergePosition, 0.2f, easeInEaseOut))
-				.Add(temp)
-				.Add(component.ScaleAnimation(0.6f, true))
-				.Add(temp2)
-				.Add(component.StartFloatAnimation(left));
+			}).Parallel(ViewUtil.MoveCoroutine(box1Transform, mergePosition, 0.2f, easeInEaseOut))
+				.Add(ViewUtil.MoveCoroutine(box2Transform, mergePosition, 0.2f, easeInEaseOut))
+				.Add(swapInMiddleBox)
+				.Add(middleBoxScript.ScaleAnimation(0.6f, true))
+				.Add(finishPresent)
+				.Add(middleBoxScript.StartFloatAnimation(left));
 			return coroutineChain;
 		}
 
 		private CoroutineChain GetMergeChain(GameObject leftBox, GameObject rightBox, GameObject middleBox)
 		{
-			Action temp = delegate
+			Action swapInMiddleBox = delegate
 			{
 				UnityEngine.Object.DestroyImmediate(leftBox);
 				UnityEngine.Object.DestroyImmediate(rightBox);
 				middleBox.SetActive(true);
 			};
-			Action temp2 = delegate
+			Action finishCollect = delegate
 			{
 				UnityEngine.Object.DestroyImmediate(middleBox);
 				if (collectFinishedDelegate != null)
@@ -463,32 +463,32 @@ namespace net.fendenor.ginrummy.wheeloffortune
 					collectFinishedDelegate();
 				}
 			};
-			WheelOfFortuneRewardBox component = leftBox.GetComponent<WheelOfFortuneRewardBox>();
-			WheelOfFortuneRewardBox component2 = rightBox.GetComponent<WheelOfFortuneRewardBox>();
-			WheelOfFortuneRewardBox component3 = middleBox.GetComponent<WheelOfFortuneRewardBox>();
-			RectTransform component4 = leftBox.GetComponent<RectTransform>();
-			RectTransform component5 = rightBox.GetComponent<RectTransform>();
+			WheelOfFortuneRewardBox leftBoxScript = leftBox.GetComponent<WheelOfFortuneRewardBox>();
+			WheelOfFortuneRewardBox rightBoxScript = rightBox.GetComponent<WheelOfFortuneRewardBox>();
+			WheelOfFortuneRewardBox middleBoxScript = middleBox.GetComponent<WheelOfFortuneRewardBox>();
+			RectTransform leftBoxTransform = leftBox.GetComponent<RectTransform>();
+			RectTransform rightBoxTransform = rightBox.GetComponent<RectTransform>();
 			// The left box moves in parallel with the step before it, while the right box starts
 			// after. Both end at middleCollidePosition, where they are swapped for the middle box.
-			CoroutineChain coroutineChain = CoroutineChain.StartChain(StartCoroutine).Parallel(ViewUtil.MoveCoroutine(component4, middleCollidePosition, 0.2f, easeInEaseOut))
-				.Add(ViewUtil.MoveCoroutine(component5, middleCollidePosition, 0.2f, easeInEaseOut))
-				.Add(temp)
+			CoroutineChain coroutineChain = CoroutineChain.StartChain(StartCoroutine).Parallel(ViewUtil.MoveCoroutine(leftBoxTransform, middleCollidePosition, 0.2f, easeInEaseOut))
+				.Add(ViewUtil.MoveCoroutine(rightBoxTransform, middleCollidePosition, 0.2f, easeInEaseOut))
+				.Add(swapInMiddleBox)
 				.Parallel(FireworkAnimation())
 				.Parallel(CoinAnimation(7f))
-				.Add(component3.ScaleAnimation(0.4f, false))
-				.Parallel(component3.CountdownAnimation(base.gameObject.GetComponent<WheelOfFortuneRewards>(), 4f))
+				.Add(middleBoxScript.ScaleAnimation(0.4f, false))
+				.Parallel(middleBoxScript.CountdownAnimation(base.gameObject.GetComponent<WheelOfFortuneRewards>(), 4f))
 				.Add(GlowAnimation(4f))
 				.Add(WheelCloseSound)
-				.Add(component3.CollectAnimation(finalPosition, false))
-				.Add(temp2);
-			CoroutineChain preMoveChain = GetPreMoveChain(component, component2);
+				.Add(middleBoxScript.CollectAnimation(finalPosition, false))
+				.Add(finishCollect);
+			CoroutineChain preMoveChain = GetPreMoveChain(leftBoxScript, rightBoxScript);
 			// The shake pre-move always runs before the merge.
 			return preMoveChain.Link(coroutineChain);
 		}
 
 		private CoroutineChain GetCollideChain(WheelOfFortuneRewardBox leftBox, WheelOfFortuneRewardBox rightBox, GameObject boosterParticle)
 		{
-			Action temp = delegate
+			Action finishCollect = delegate
 			{
 				UnityEngine.Object.DestroyImmediate(leftBox.gameObject);
 				UnityEngine.Object.DestroyImmediate(rightBox.gameObject);
@@ -500,17 +500,17 @@ namespace net.fendenor.ginrummy.wheeloffortune
 			};
 			// Each box stops 45% of its width from the center, so two boxes overlap slightly. For
 			// example, a 200-wide box stops at x = -90 and x = +90.
-			float x = leftBox.gameObject.GetComponent<RectTransform>().sizeDelta.x;
-			float num = x * 0.45f;
-			Vector2 destination = new Vector2(middleCollidePosition.x - num, middleCollidePosition.y);
-			Vector2 destination2 = new Vector2(middleCollidePosition.x + num, middleCollidePosition.y);
-			float num2 = 0.4f;
-			CoroutineChain coroutineChain = CoroutineChain.StartChain(StartCoroutine).Parallel(leftBox.CollideAnimation(destination, 0.5f, left: true))
-				.Parallel(rightBox.CollideAnimation(destination2, 0.5f, left: false))
-				.Delay(0.5f - num2)
+			float boxWidth = leftBox.gameObject.GetComponent<RectTransform>().sizeDelta.x;
+			float collideOffset = boxWidth * 0.45f;
+			Vector2 leftDestination = new Vector2(middleCollidePosition.x - collideOffset, middleCollidePosition.y);
+			Vector2 rightDestination = new Vector2(middleCollidePosition.x + collideOffset, middleCollidePosition.y);
+			float fireworkLead = 0.4f;
+			CoroutineChain coroutineChain = CoroutineChain.StartChain(StartCoroutine).Parallel(leftBox.CollideAnimation(leftDestination, 0.5f, left: true))
+				.Parallel(rightBox.CollideAnimation(rightDestination, 0.5f, left: false))
+				.Delay(0.5f - fireworkLead)
 				.Parallel(FireworkAnimation())
 				.Parallel(CoinAnimation(7f, boosterParticle))
-				.Delay(num2)
+				.Delay(fireworkLead)
 				.Parallel(leftBox.MagnetAnimation())
 				.Parallel(rightBox.MagnetAnimation(0.5f))
 				.Parallel(leftBox.CountdownAnimation(base.gameObject.GetComponent<WheelOfFortuneRewards>()))
@@ -518,14 +518,14 @@ namespace net.fendenor.ginrummy.wheeloffortune
 				.Add(WheelCloseSound)
 				.Parallel(leftBox.CollectAnimation(finalPosition, true))
 				.Add(rightBox.CollectAnimation(finalPosition, true))
-				.Add(temp);
+				.Add(finishCollect);
 			CoroutineChain preMoveChain = GetPreMoveChain(leftBox, rightBox);
 			return preMoveChain.Link(coroutineChain);
 		}
 
 		private CoroutineChain GetSingleRewardChain(WheelOfFortuneRewardBox leftBox, WheelOfFortuneRewardBox rightBox)
 		{
-			Action temp = delegate
+			Action finishCollect = delegate
 			{
 				UnityEngine.Object.DestroyImmediate(leftBox.gameObject);
 				if (collectFinishedDelegate != null)
@@ -533,18 +533,18 @@ namespace net.fendenor.ginrummy.wheeloffortune
 					collectFinishedDelegate();
 				}
 			};
-			Action action = delegate
+			Action startSmoke = delegate
 			{
 				rightBox.StartSmokeAnimation();
 				audioManager.PlaySfx("WOF booster smoke");
 			};
-			RectTransform component = leftBox.gameObject.GetComponent<RectTransform>();
+			RectTransform leftBoxTransform = leftBox.gameObject.GetComponent<RectTransform>();
 			CoroutineChain coroutineChain = CoroutineChain.StartChain(StartCoroutine).Add(rightBox.StopFloatAnimation())
 				.Add(delegate
 				{
 					audioManager.PlaySfx("WOF booster smoke");
 				})
-				.Add(action)
+				.Add(startSmoke)
 				.Delay(1.5f)
 				.Add(delegate
 				{
@@ -552,7 +552,7 @@ namespace net.fendenor.ginrummy.wheeloffortune
 				})
 				.Add(leftBox.StopFloatAnimation())
 				.Add(leftBox.ShakeAnimation(0.8f))
-				.Add(ViewUtil.MoveCoroutine(component, middleCollidePosition, 0.2f, easeInEaseOut))
+				.Add(ViewUtil.MoveCoroutine(leftBoxTransform, middleCollidePosition, 0.2f, easeInEaseOut))
 				.Parallel(FireworkAnimation())
 				.Parallel(CoinAnimation(7f))
 				.Add(leftBox.ScaleAnimation(0.4f, false))
@@ -560,7 +560,7 @@ namespace net.fendenor.ginrummy.wheeloffortune
 				.Add(GlowAnimation(4f))
 				.Add(WheelCloseSound)
 				.Add(leftBox.CollectAnimation(finalPosition, false))
-				.Add(temp);
+				.Add(finishCollect);
 			return coroutineChain;
 		}
 
@@ -582,13 +582,13 @@ namespace net.fendenor.ginrummy.wheeloffortune
 
 		private GameObject GenerateBox(Vector2 initialPosition)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(rewardBoxPrefab);
-			RectTransform component = gameObject.GetComponent<RectTransform>();
-			component.anchoredPosition = initialPosition;
+			GameObject box = UnityEngine.Object.Instantiate(rewardBoxPrefab);
+			RectTransform boxTransform = box.GetComponent<RectTransform>();
+			boxTransform.anchoredPosition = initialPosition;
 			// With worldPositionStays false, the anchored position set above is kept relative to
 			// frontCanvas.
-			component.SetParent(frontCanvas, false);
-			return gameObject;
+			boxTransform.SetParent(frontCanvas, false);
+			return box;
 		}
 
 		private IEnumerator CoinAnimation(float duration, GameObject extraParticle = null)
