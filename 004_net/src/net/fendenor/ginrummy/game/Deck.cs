@@ -106,7 +106,7 @@ namespace net.fendenor.ginrummy.game
                     if (dummyCards[i].activeSelf)
                         ++activeDummyCardCount;
                 }
-                float z = -0.02f * activeDummyCardCount;
+                float z = -Card.THICKNESS * activeDummyCardCount;
                 return new Vector3(0, 0, z);
             }
         }
@@ -543,7 +543,7 @@ namespace net.fendenor.ginrummy.game
         {
             GameObject CardObject = Instantiate(cardGameObject, transform.position, transform.rotation);
             Card card = CardObject.GetComponent<Card>();
-            CardObject.transform.localScale = new Vector3(1.25f, 1.25f, 1.25f);
+            CardObject.transform.localScale = Card.DefaultScale;
             originalDeck.Add(card);
         }
 

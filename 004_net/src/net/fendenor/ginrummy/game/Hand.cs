@@ -220,7 +220,7 @@ namespace net.fendenor.ginrummy.game
                 Prepare(card, index);
                 card.SetShadowOffset(SHADOW_OFFSET);
                 card.Move(candidatePosition, duration);
-                card.Scale(1.25f, duration);
+                card.Scale(Card.DEFAULT_SCALE, duration);
             }
         }
 
@@ -315,7 +315,7 @@ namespace net.fendenor.ginrummy.game
             {
                 if (cards[i] != null)
                 {
-                    cards[i].Scale(1.25f, ROTATION_DURATION);
+                    cards[i].Scale(Card.DEFAULT_SCALE, ROTATION_DURATION);
                 }
             }
             playerThrewCardSignal.Dispatch();
@@ -641,11 +641,11 @@ namespace net.fendenor.ginrummy.game
         {
             if (index - 1 > -1 && cards[index - 1] != null)
             {
-                cards[index - 1].Scale(1.5f, ROTATION_DURATION);
+                cards[index - 1].Scale(Card.SIDE_SCALE, ROTATION_DURATION);
             }
             if (index + 1 < cards.Length && cards[index + 1] != null)
             {
-                cards[index + 1].Scale(1.5f, ROTATION_DURATION);
+                cards[index + 1].Scale(Card.SIDE_SCALE, ROTATION_DURATION);
             }
         }
 
@@ -653,11 +653,11 @@ namespace net.fendenor.ginrummy.game
         {
             if (index - 1 > -1 && cards[index - 1] != null)
             {
-                cards[index - 1].Scale(1.25f, ROTATION_DURATION);
+                cards[index - 1].Scale(Card.DEFAULT_SCALE, ROTATION_DURATION);
             }
             if (index + 1 < cards.Length && cards[index + 1] != null)
             {
-                cards[index + 1].Scale(1.25f, ROTATION_DURATION);
+                cards[index + 1].Scale(Card.DEFAULT_SCALE, ROTATION_DURATION);
             }
         }
 
@@ -805,7 +805,7 @@ namespace net.fendenor.ginrummy.game
             cards[dragIndex] = null;
 
             lastIndex = dragIndex;
-            card.Scale(1.75f, ROTATION_DURATION);
+            card.Scale(Card.DRAG_SCALE, ROTATION_DURATION);
             IndexScaleUp(dragIndex);
 
             cardSorter.CheckForSets(cards);
@@ -925,7 +925,7 @@ namespace net.fendenor.ginrummy.game
                 cardIndexChangedByDraggingSignal.Dispatch();
             }
 
-            card.Scale(1.25f, ROTATION_DURATION);
+            card.Scale(Card.DEFAULT_SCALE, ROTATION_DURATION);
             IndexScaleDown(lastIndex);
 
             card.Highlight = CardModel.HighlightType.DARK;

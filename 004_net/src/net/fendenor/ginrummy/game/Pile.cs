@@ -91,7 +91,7 @@ public class Pile : strange.extensions.mediation.impl.View, ICardListener, IPoin
 
 	public bool isWiggling => wiggle != null;
 
-	public Vector3 TopCardPosition => base.transform.TransformPoint(new Vector3(0f, 0f, -(pile.Count + 1) * 0.02f));
+	public Vector3 TopCardPosition => base.transform.TransformPoint(new Vector3(0f, 0f, -(pile.Count + 1) * Card.THICKNESS));
 
 	public bool IsEmpty()
 	{
@@ -108,7 +108,7 @@ public class Pile : strange.extensions.mediation.impl.View, ICardListener, IPoin
 	{
 		// Trims only once more than five cards are held, so the pile reaches seven before the
 		// oldest card goes back to the deck.
-		if (pile.Count > 5)
+		if (pile.Count > PILE_MAX_COUNT)
 		{
 			Card oldestCard = pile.First.Value;
 			pile.RemoveFirst();
@@ -120,7 +120,7 @@ public class Pile : strange.extensions.mediation.impl.View, ICardListener, IPoin
 				Vector3 localPosition = enumerator.Current.transform.localPosition;
 				// Restacks the remaining cards at 0.02 steps toward the camera so they keep
 				// drawing in order.
-				enumerator.Current.transform.localPosition = new Vector3(localPosition.x, localPosition.y, (float)(-index) * 0.02f);
+				enumerator.Current.transform.localPosition = new Vector3(localPosition.x, localPosition.y, (float)(-index) * Card.THICKNESS);
 				index++;
 			}
 		}
@@ -128,7 +128,7 @@ public class Pile : strange.extensions.mediation.impl.View, ICardListener, IPoin
 		card.gameObject.SetActive(value: true);
 		card.transform.parent = base.transform;
 		card.Highlight = CardModel.HighlightType.NORMAL;
-		card.Scale(1.25f, 0.25f);
+		card.Scale(Card.DEFAULT_SCALE, 0.25f);
 		if (knock)
 		{
 			StartCoroutine(card.BounceCoroutine());
@@ -191,7 +191,7 @@ public class Pile : strange.extensions.mediation.impl.View, ICardListener, IPoin
 		Vector3 initialPosition = card.transform.localPosition;
 		// The card has already been added, so pile.Count puts it one step above the card beneath
 		// it.
-		Vector3 finalPosition = new Vector3(0f, 0f, (float)(-pile.Count) * 0.02f);
+		Vector3 finalPosition = new Vector3(0f, 0f, (float)(-pile.Count) * Card.THICKNESS);
 		float slideC = Random.Range(0f - maxPositionDeviation, maxPositionDeviation);
 		// slideT runs from 0.9 at full proximity to 1 at zero, giving the point where the card
 		// lands and its shadow snaps under the pile.
