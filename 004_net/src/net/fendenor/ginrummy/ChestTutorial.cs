@@ -58,9 +58,6 @@ namespace net.fendenor.ginrummy
         [Inject] public UserModel UserModel { get; set; }
         [Inject] public LobbyModel LobbyModel { get; set; }
 
-        Vector3 vector0 = new Vector3(0, 0, 0);
-        Vector3 vector1 = new Vector3(1, 1, 1);
-
         public void Play()
         {
             // Parents are captured before any step reparents the handle or chests onto the
@@ -111,12 +108,12 @@ namespace net.fendenor.ginrummy
             tutorialHandRt.transform.position = tutorialHandPosition1.position;
             nextButtonText.text = "NEXT";
             nextButton.SetActive(false);
-            samRt.localScale = vector0;
-            tooltipRt.localScale = vector0;
+            samRt.localScale = GinRummyConstants.VECTOR_ZERO;
+            tooltipRt.localScale = GinRummyConstants.VECTOR_ZERO;
             tooltipCg.alpha = 0;
             tutorialHandGo.SetActive(false);
             samImage.sprite = samBlink;
-            samRt.DOScale(vector1, .2f).SetEase(Ease.OutBack);
+            samRt.DOScale(GinRummyConstants.VECTOR_ONE, .2f).SetEase(Ease.OutBack);
             yield return Timing.WaitForSeconds(.1f);
             tooltipRt.DOScale(new Vector3(1, 1, 1), .2f).SetEase(Ease.OutBack);
             tooltipCg.DOFade(1, .1f);
@@ -141,7 +138,7 @@ namespace net.fendenor.ginrummy
             // the overlay.
             canvasHandleRt.SetParent(handleParent);
             _panelView.Toggle();
-            tooltipRt.localScale = vector0;
+            tooltipRt.localScale = GinRummyConstants.VECTOR_ZERO;
             tooltipCg.alpha = 0;
             tutorialHandGo.SetActive(false);
             samImage.sprite = samExcited;
@@ -167,7 +164,7 @@ namespace net.fendenor.ginrummy
             // The first chest goes back under its parent; reaching here relies on the lobby being
             // shown again after it was opened.
             chest1Rt.SetParent(chestParent);
-            tooltipRt.localScale = vector0;
+            tooltipRt.localScale = GinRummyConstants.VECTOR_ZERO;
             tooltipCg.alpha = 0;
             tutorialHandGo.SetActive(false);
             samImage.sprite = samNormal;
@@ -188,7 +185,7 @@ namespace net.fendenor.ginrummy
             nextStage = 5;
             nextButton.SetActive(false);
             samImage.sprite = samBlink;
-            tooltipRt.localScale = vector0;
+            tooltipRt.localScale = GinRummyConstants.VECTOR_ZERO;
             tooltipCg.alpha = 0;
             tutorialText.text = "YOU THINK THIS IS AWESOME?\nBELIEVE ME IT PALES IN COMPARISON TO WINNING STREAK BONUS' SAFE.\nLET'S <color=#BD1A1AFF>START</color> SILVER SAFE.";
             tutorialText.maxVisibleCharacters = 0;
@@ -215,7 +212,7 @@ namespace net.fendenor.ginrummy
             // talking.
             chest2Cg.interactable = false;
             samImage.sprite = samSad;
-            tooltipRt.localScale = vector0;
+            tooltipRt.localScale = GinRummyConstants.VECTOR_ZERO;
             tooltipCg.alpha = 0;
             tutorialText.text = "ARRRGGGHHH, I KNEW IT!\nOF COURSE, IT TAKES TIME TO GET BIG WINS...HOWEVER THERE IS A SHORTCUT.\nYOU CAN USE GEMS INSTEAD OF WAITING...";
             tutorialText.maxVisibleCharacters = 0;
@@ -231,7 +228,7 @@ namespace net.fendenor.ginrummy
             nextStage = 7;
             nextButton.SetActive(false);
             samImage.sprite = samBlink;
-            tooltipRt.localScale = vector0;
+            tooltipRt.localScale = GinRummyConstants.VECTOR_ZERO;
             tooltipCg.alpha = 0;
             tutorialText.text = "SURPRISE! YOU DON'T NEED TO WAIT TO <color=#BD1A1AFF>OPEN</color> OR USE YOUR GEMS THIS TIME.\n<color=#BD1A1AFF>OPEN</color> FOR FREE NOW, AND PUT IT ON MY BILL!";
             tutorialText.maxVisibleCharacters = 0;
@@ -254,7 +251,7 @@ namespace net.fendenor.ginrummy
             chest2Rt.SetParent(chestParent);
             nextButton.SetActive(false);
             samImage.sprite = samExcited;
-            tooltipRt.localScale = vector0;
+            tooltipRt.localScale = GinRummyConstants.VECTOR_ZERO;
             tooltipCg.alpha = 0;
             tutorialText.text = "LOVELY, ISN'T IT?\nI CAN'T IMAGINE WHAT KIND OF BOUNTIES MAY BE IN STORE FOR US!\nTHE SUSPENSION IS KILLING ME, LET'S <color=#BD1A1AFF>START</color> NOW!";
             tutorialText.maxVisibleCharacters = 0;
@@ -276,7 +273,7 @@ namespace net.fendenor.ginrummy
             chest3Rt.SetParent(chestParent);
             tutorialHandGo.SetActive(false);
             samImage.sprite = samNormal;
-            tooltipRt.localScale = vector0;
+            tooltipRt.localScale = GinRummyConstants.VECTOR_ZERO;
             tooltipCg.alpha = 0;
             tutorialText.text = "WHY WAIT?\nIF I WERE YOU, I'D USE GEMS TO <color=#BD1A1AFF>OPEN</color> THE SAFE... BUT YOUR GEMS, YOUR DECISION!";
             tutorialText.maxVisibleCharacters = 0;
@@ -292,7 +289,7 @@ namespace net.fendenor.ginrummy
             nextStage = 10;
             nextButton.SetActive(false);
             samImage.sprite = samBlink;
-            tooltipRt.localScale = vector0;
+            tooltipRt.localScale = GinRummyConstants.VECTOR_ZERO;
             tooltipCg.alpha = 0;
             // Falls back to a generic phrase when no user is loaded, so the greeting still reads
             // as a sentence.
