@@ -409,8 +409,8 @@ namespace net.fendenor.ginrummy
 
             // This shifts a shrunken card toward the centre in proportion to its lost width, so
             // the gaps between scaled cards stay tight.
-            var sizeSubstraction = currentTransform.sizeDelta.x * (1 - currentTransform.localScale.x) * Mathf.Sign(-calculatingOffset.x) * screenPosition;
-            currentTransform.anchoredPosition = new Vector3(calculatingOffset.x + sizeSubstraction, calculatingOffset.y);
+            var sizeSubtraction = currentTransform.sizeDelta.x * (1 - currentTransform.localScale.x) * Mathf.Sign(-calculatingOffset.x) * screenPosition;
+            currentTransform.anchoredPosition = new Vector3(calculatingOffset.x + sizeSubtraction, calculatingOffset.y);
 
             HideIfCardIsOffScreen(index, screenPosition);
         }

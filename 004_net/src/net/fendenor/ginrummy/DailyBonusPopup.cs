@@ -428,15 +428,15 @@ namespace net.fendenor.ginrummy {
             var cycleCount = 40f;
             var animationDuration = 1f;
 
-            var currenDuration = 0f;
+            var currentDuration = 0f;
             var cycleDuration = animationDuration / cycleCount;
 
             var waitForSeconds = new WaitForSeconds (cycleDuration);
 
-            while (currenDuration < animationDuration) {
-                currenDuration += cycleDuration;
+            while (currentDuration < animationDuration) {
+                currentDuration += cycleDuration;
 
-                float rate = Mathf.Clamp (currenDuration / animationDuration, 0f, 1f);
+                float rate = Mathf.Clamp (currentDuration / animationDuration, 0f, 1f);
 
                 int amount = (int)(extraAmount + (extraAmount * rate));
                 doubleBonusCollectButtonText.text = amount.ToString();

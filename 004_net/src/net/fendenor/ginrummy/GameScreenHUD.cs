@@ -64,7 +64,7 @@ namespace net.fendenor.ginrummy
             PeakDirectorExtension.Register(this, SceneMeta.Type.CHEST);
             PeakDirectorExtension.GameSceneRegister(this);
             
-            socketStateChangeSignal.AddListener(OnSocketStateChage);
+            socketStateChangeSignal.AddListener(OnSocketStateChange);
             playSendFriendshipSignal.AddListener(PlaySentFriendshipAnimation);
         }
 
@@ -76,7 +76,7 @@ namespace net.fendenor.ginrummy
             
             base.OnDisable();
             
-            socketStateChangeSignal.RemoveListener(OnSocketStateChage);
+            socketStateChangeSignal.RemoveListener(OnSocketStateChange);
             playSendFriendshipSignal.RemoveListener(PlaySentFriendshipAnimation);
         }
 
@@ -110,7 +110,7 @@ namespace net.fendenor.ginrummy
             timeBonusView.popup.ClosePopup();
         }
 
-        private void OnSocketStateChage(SocketState state)
+        private void OnSocketStateChange(SocketState state)
         {
             // When the HUD is inactive, no coroutine can run, so the indicator is hidden instead
             // of glowing.

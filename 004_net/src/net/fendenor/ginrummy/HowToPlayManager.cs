@@ -101,7 +101,7 @@ namespace net.fendenor.ginrummy
         [Inject]
         public MyPickTurnEndedSignal myPickTurnEndedSignal { set; get; }
         [Inject]
-        public TurnChangeSignal turnChangeSingal { set; get; }
+        public TurnChangeSignal turnChangeSignal { set; get; }
 
         [Inject]
         public HandCardBeganDraggingSignal handCardBeganDraggingSignal { set; get; }
@@ -176,7 +176,7 @@ namespace net.fendenor.ginrummy
         {
             myPickTurnStartedSignal.AddListener(OnMyPickTurnStarted);
             myPickTurnEndedSignal.AddListener(OnMyPickTurnEnded);
-            turnChangeSingal.AddListener(OnTurnChange);
+            turnChangeSignal.AddListener(OnTurnChange);
 
             handCardBeganDraggingSignal.AddListener(OnHandCardBeganDragging);
             playerThrewCardSignal.AddListener(OnPlayerThrewCard);
@@ -195,7 +195,7 @@ namespace net.fendenor.ginrummy
         {
             myPickTurnStartedSignal.RemoveListener(OnMyPickTurnStarted);
             myPickTurnEndedSignal.RemoveListener(OnMyPickTurnEnded);
-            turnChangeSingal.RemoveListener(OnTurnChange);
+            turnChangeSignal.RemoveListener(OnTurnChange);
 
             handCardBeganDraggingSignal.RemoveListener(OnHandCardBeganDragging);
             playerThrewCardSignal.RemoveListener(OnPlayerThrewCard);

@@ -47,9 +47,9 @@ namespace net.fendenor.ginrummy
                 }
             };
 
-            ErrorCallback error = delegate(HttpError errro)
+            ErrorCallback error = delegate(HttpError httpError)
             {
-                logger.E("HttpLevelUpNotifyCommand Error: " + errro.Text);
+                logger.E("HttpLevelUpNotifyCommand Error: " + httpError.Text);
             };
 
             httpClient.Send(httpRequest, success, error);

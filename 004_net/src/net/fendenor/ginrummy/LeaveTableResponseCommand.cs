@@ -18,7 +18,7 @@ namespace net.fendenor.ginrummy
         public LeaveTableResponse leaveTableResponse { get; set; }
 
         [Inject]
-        public LeaveTableSignal leavelTableSignal { get; set; }
+        public LeaveTableSignal leaveTableSignal { get; set; }
 
         [Inject]
         public GameModel gameModel { get; set; }
@@ -115,7 +115,7 @@ namespace net.fendenor.ginrummy
                 notificationManager.ShowNotification(n);
             }
 
-            leavelTableSignal.Dispatch(leaveTableResponse);
+            leaveTableSignal.Dispatch(leaveTableResponse);
         }
 
         private void PresentConfirmPopup() {

@@ -16,7 +16,7 @@ namespace net.fendenor.ginrummy
 	public class LoginDataCommand : Command
 	{
 		private const string loginHashService = "mobile/login";
-		private const string idfaGetDevieIdService = "mobile/get_device_information_by_idfa";
+		private const string idfaGetDeviceIdService = "mobile/get_device_information_by_idfa";
 		private const string idfaSaveDevieIdService = "mobile/device_information/idfa";
 		private const string synchronizedIdfaPlayerPrefsKey = "synchronizedGameCenterIdPlayerPrefsKey";
 		private const string secretKey = "GUEST_LOGIN_SECRET_PLACEHOLDER";
@@ -102,7 +102,7 @@ namespace net.fendenor.ginrummy
 		private void SendRequestForDeviceIdWithIdfa(string idfa)
 		{
 			logger.I("Idfa Device Id request has been started for idfa: " + idfa);
-			HttpRequest request = new HttpRequest.Builder(this.appModel.GenerateServiceUrl(idfaGetDevieIdService),
+			HttpRequest request = new HttpRequest.Builder(this.appModel.GenerateServiceUrl(idfaGetDeviceIdService),
 										RequestMethod.GET)
 										.AddParameter("idfa", idfa)
 										.AddParameter("hash", CommonUtil.GetMD5FromString("IDFA_HASH_SALT_PLACEHOLDER" + idfa))

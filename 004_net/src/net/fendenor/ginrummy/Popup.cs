@@ -36,7 +36,7 @@ namespace net.fendenor.ginrummy
                 private CanvasGroup _canvasGroup;
                 private bool isModal = true;
                 private PopupPriorty priority;
-                private bool shoulDisplay = false;
+                private bool shouldDisplay = false;
                 private bool shouldPauseCountdown = false;
                 private IEnumerator timeoutCoroutine;
                 public float timeout;
@@ -117,7 +117,7 @@ namespace net.fendenor.ginrummy
                 {
                         // Covers Present called before injection; the show happens once
                         // popupManager exists.
-                        if (shoulDisplay)
+                        if (shouldDisplay)
                         {
                                 popupManager.ShowPopup(this);
                         }
@@ -127,7 +127,7 @@ namespace net.fendenor.ginrummy
                 {
                         if (popupManager == null)
                         {
-                                shoulDisplay = true;
+                                shouldDisplay = true;
                                 return;
                         }
 

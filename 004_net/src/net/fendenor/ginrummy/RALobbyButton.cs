@@ -143,15 +143,15 @@ namespace net.fendenor.ginrummy {
                 yield break;
             }
 
-            VideoAdLobbyButton.Step previouStep = videoAdModel.data.lobby_button.GetPreviousStep();
-            if (previouStep == null) {
+            VideoAdLobbyButton.Step previousStep = videoAdModel.data.lobby_button.GetPreviousStep();
+            if (previousStep == null) {
                 yield break;
             }
 
-            string previousRewardType = previouStep.reward.IsGem ? "gem" : "coin";
+            string previousRewardType = previousStep.reward.IsGem ? "gem" : "coin";
             // Plural only above one, so an amount of 1 reads "1 coin" and 5 reads "5 coins".
-            string previousPlural = previouStep.reward.amount > 1 ? "s" : string.Empty;
-            string message = string.Format("You collected {0} {1}{2}.", previouStep.reward.amount.ToString(), previousRewardType, previousPlural);
+            string previousPlural = previousStep.reward.amount > 1 ? "s" : string.Empty;
+            string message = string.Format("You collected {0} {1}{2}.", previousStep.reward.amount.ToString(), previousRewardType, previousPlural);
 
             VideoAdLobbyButton.Step currentStep = videoAdModel.data.lobby_button.GetCurrentStep();
             // A null current step means the last step was just claimed, so the "watch another"

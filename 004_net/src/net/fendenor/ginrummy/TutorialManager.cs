@@ -64,7 +64,7 @@ namespace net.fendenor.ginrummy
         public signals.MyPickTurnEndedSignal myPickTurnEndedSignal { get; set; }
 
         [Inject]
-        public signals.TurnChangeSignal turnChangeSingal { get; set; }
+        public signals.TurnChangeSignal turnChangeSignal { get; set; }
         
         [Inject]
         public signals.HandCardBeganDraggingSignal handCardBeganDraggingSignal { get; set; }
@@ -152,7 +152,7 @@ namespace net.fendenor.ginrummy
             displayPlayNowTutorialSignal.AddListener(OnDisplayPlayNowTutorial);
             myPickTurnStartedSignal.AddListener(OnMyPickTurnStarted);
             myPickTurnEndedSignal.AddListener(OnMyPickTurnEnded);
-            turnChangeSingal.AddListener(OnTurnChange);
+            turnChangeSignal.AddListener(OnTurnChange);
             handCardBeganDraggingSignal.AddListener(OnHandCardBeganDragging);
             playerThrewCardSignal.AddListener(OnPlayerThrewCard);
             playerPressedSortButtonSignal.AddListener(OnPlayerPressedSortButton);

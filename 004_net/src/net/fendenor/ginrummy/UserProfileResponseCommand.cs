@@ -21,7 +21,7 @@ namespace net.fendenor.ginrummy {
       // Automatic replies only refresh data; requested ones for ourselves show the popup unless
       // they were a statistics-only request, and the flag is cleared each time.
       if (userProfileResponse.auto) {
-        UserInfoChaged();
+        UserInfoChanged();
       }
       else if (userModel.user.uid == userProfileResponse.user.uid) {
         userModel.UpdateStatistics(userProfileResponse.user);
@@ -104,7 +104,7 @@ namespace net.fendenor.ginrummy {
       popup.Present();
     }
 
-    void UserInfoChaged() {
+    void UserInfoChanged() {
       if (userModel.user.uid.Equals(userProfileResponse.user.uid)) {
         userModel.UpdateUser(userProfileResponse.user);
         userModel.UpdateStatistics(userProfileResponse.user);

@@ -14,7 +14,7 @@ namespace net.fendenor.gaminglib.image
         private readonly Dictionary<RawImage, string> images = new Dictionary<RawImage, string>();
         private readonly Dictionary<string, ImageRequest> requests = new Dictionary<string, ImageRequest>();
 
-        private readonly Dictionary<RawImage, string> tmpDictionay = new Dictionary<RawImage, string>();
+        private readonly Dictionary<RawImage, string> tmpDictionary = new Dictionary<RawImage, string>();
 
         [Inject]
         public IImageRepository imageRepository { get; set; }
@@ -59,15 +59,15 @@ namespace net.fendenor.gaminglib.image
         {
             // Matches are copied first because images cannot be changed while it is being
             // enumerated.
-            this.tmpDictionay.Clear();
+            this.tmpDictionary.Clear();
             
             foreach (var item in this.images) {
                 if (item.Value.Equals(url)) {
-                    this.tmpDictionay[item.Key] = item.Value;
+                    this.tmpDictionary[item.Key] = item.Value;
                 }
             }
 
-            foreach (var item in this.tmpDictionay) {
+            foreach (var item in this.tmpDictionary) {
                 var img = item.Key;
                 if (!img.IsDestroyed() ) {
                     img.texture = texture;

@@ -98,7 +98,7 @@ namespace net.fendenor.ginrummy.tournament
 		/// Subtracted from the waypoint position, so the avatar starts 10 units above it before
 		/// dropping.
 		/// </summary>
-		private readonly Vector3 profileDropInitialOffet = new Vector3(0.0f, -10.0f, 0.0f);
+		private readonly Vector3 profileDropInitialOffset = new Vector3(0.0f, -10.0f, 0.0f);
 		
 		private readonly Vector3 profileOffset = new Vector3(0.0f, 1.0f, 0.0f);
 
@@ -216,7 +216,7 @@ namespace net.fendenor.ginrummy.tournament
 			var waypoint = TournamentModel.Waypoints[index];
 
 			selfTransform.localScale = new Vector3(1f, 1f, 1f);
-			selfTransform.position = waypoint.transform.position - profileDropInitialOffet;
+			selfTransform.position = waypoint.transform.position - profileDropInitialOffset;
 
 			// Completes any running drop tween before snapping to the resting position, so a
 			// leftover tween cannot move the avatar afterwards.
@@ -395,7 +395,7 @@ namespace net.fendenor.ginrummy.tournament
 			var point = TournamentModel.Waypoints[currentStep];
 
 			selfTransform.localScale = new Vector3(1f, 1f, 1f);
-			selfTransform.position = point.transform.position - profileDropInitialOffet;
+			selfTransform.position = point.transform.position - profileDropInitialOffset;
 			selfTransform.DOComplete();
 
 			selfTransform.DOMoveY(point.transform.position.y + 1, profileDropDuration).SetEase(profileDropCurve);

@@ -14,7 +14,7 @@ namespace net.fendenor.ginrummy.wheeloffortune
         /// <summary>
         /// Returns null when there are no details or no id matches. Null entries are skipped.
         /// </summary>
-        public string GetQuestInfoWithId(int missinId)
+        public string GetQuestInfoWithId(int missionId)
         {
             if (missionDetails == null)
             {
@@ -25,7 +25,7 @@ namespace net.fendenor.ginrummy.wheeloffortune
             for (var i = 0; i < length; i++)
             {
                 var questInfo = missionDetails[i];
-                if (questInfo != null && questInfo.missionId == missinId)
+                if (questInfo != null && questInfo.missionId == missionId)
                 {
                     return questInfo.text;
                 }

@@ -603,20 +603,20 @@ namespace net.fendenor.ginrummy.wheeloffortune
         private void SetInfoText()
         {
             QuestEventResponse response = gameModel.questEventResponse;
-            string completrInfoText;
+            string completeInfoText;
             if (!response.isSuccess())
             {
-                completrInfoText = "Keep Playing to reach LEVEL 7 to have exciting challenges & Amazing Rewards.";
+                completeInfoText = "Keep Playing to reach LEVEL 7 to have exciting challenges & Amazing Rewards.";
             }
             else if (response.CanSpin)
             {
-                completrInfoText = "Spin The Wheel, Please!";
+                completeInfoText = "Spin The Wheel, Please!";
             }
             else
             {
-                completrInfoText = "Keep playing to complete all challenges for amazing rewards!";
+                completeInfoText = "Keep playing to complete all challenges for amazing rewards!";
             }
-            infoText.text = completrInfoText;
+            infoText.text = completeInfoText;
         }
 
         private void ShowErrorPopup()
