@@ -93,7 +93,7 @@ namespace net.fendenor.ginrummy
 			OneSignal.SendTag (Tags.GAME_COUNT, userModel.user.gameCount.ToString());
 		}
 
-		private void OnUpdateProfileViewSignal ( long p1, bool p2 )
+		private void OnUpdateProfileViewSignal ( long amountChange, bool isCoinAmountChanged )
 		{
 			if ( userModel.user == null )
 			{
