@@ -24,7 +24,7 @@ namespace net.fendenor.ginrummy
 		{
 			loadingWidgetController.HideLoadingWidget ();
 			// No popup for error code 2, and none while a game is running.
-			if (!createTableResponse.isSuccess () && createTableResponse.error_code != 2 && !gameModel.IsGameInProgress())
+			if (!createTableResponse.isSuccess () && createTableResponse.error_code != CreateTableResponse.ERROR_ALREADY_IN_TABLE && !gameModel.IsGameInProgress())
 				DisplayCreateTableErrorPopup (createTableResponse.error_code);
 		}
 
@@ -43,7 +43,7 @@ namespace net.fendenor.ginrummy
 				return;
 
 			// Error code 99 shows the maintenance text.
-			if (errorCode == 99) {
+			if (errorCode == CreateTableResponse.ERROR_SERVER_MAINTENANCE) {
 				popupManager.FillMaintenanceInfoPopup (infoPopup);
 			} else{
 				infoPopup.headerText.text = "SORRY!";

@@ -316,7 +316,7 @@ namespace net.fendenor.ginrummy
                 return includedFriends;
             // If real friends already fill 100 or more, the list is returned without being
             // trimmed.
-            if (invitableFriends == null || invitableFriends.Count == 0 || includedFriends.Count >= 100)
+            if (invitableFriends == null || invitableFriends.Count == 0 || includedFriends.Count >= GinRummyConstants.MAX_FRIEND_COUNT)
                 return includedFriends;
 
             var set = new List<Friend>(includedFriends);
@@ -325,7 +325,7 @@ namespace net.fendenor.ginrummy
             {
                 var newInvitableFriend = Friend.CreateInvitableFriend(invitableFriends[i]);
                 set.Add(newInvitableFriend);
-                if (set.Count >= 100)
+                if (set.Count >= GinRummyConstants.MAX_FRIEND_COUNT)
                 {
                     break;
                 }

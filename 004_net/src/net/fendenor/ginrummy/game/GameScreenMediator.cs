@@ -512,7 +512,7 @@ namespace net.fendenor.ginrummy.game
 			view.DeadwoodPanel.AutoSortSwitched (true);
 			double duration = userModel.features.auto_card_sort.GetRemainingDays();
 			string message = string.Format ("Your {1} days {0} feature that you earned from the MYSTERY SAFE is ready to use now.", "AUTO SORT", duration);
-			notificationManager.ShowNotification (message, 5, Notification.NotificationId.ChestRewardAutoSort);
+			notificationManager.ShowNotification (message, Notification.defaultTimeout, Notification.NotificationId.ChestRewardAutoSort);
 		}
 
 		public void CheckChatRewardNotification ()
@@ -524,7 +524,7 @@ namespace net.fendenor.ginrummy.game
 			ChestModel.ShouldAnimateChatReward = false;
 			double duration = userModel.features.chat.GetRemainingDays();
 			string message = string.Format ("Your {1} days {0} feature that you earned from the MYSTERY SAFE is ready to use now.", "CHAT", duration);
-			notificationManager.ShowNotification (message, 5, Notification.NotificationId.ChestRewardChat);
+			notificationManager.ShowNotification (message, Notification.defaultTimeout, Notification.NotificationId.ChestRewardChat);
 		}
 
 		private void CloseOpponentView()
@@ -545,7 +545,7 @@ namespace net.fendenor.ginrummy.game
 				// A pass we did not send is a server timeout, so the user is warned and click
 				// logging is switched on.
 				if (!didSendPassRequest) { 
-					notificationManager.ShowNotification ("Missed Last Turn! If you don't play 3 times in a row, you will be kicked out from table and lost your wager.", 5, Notification.NotificationId.MissedTurn);
+					notificationManager.ShowNotification ("Missed Last Turn! If you don't play 3 times in a row, you will be kicked out from table and lost your wager.", Notification.defaultTimeout, Notification.NotificationId.MissedTurn);
 					if (!gameModel.shouldLogClicks) {
 						gameModel.shouldLogClicks = true;
 						logger.I ("Click logs are enabled.");
@@ -568,8 +568,8 @@ namespace net.fendenor.ginrummy.game
 			if (gameModel.isAutoPlayed) {
 				gameModel.StateMachine.HandleEvent(FsmEvent.SERVER_AUTO_PLAY_RESPONSE_FOR_ME, response);
 				// The warning appears only while fewer than 3 auto-plays have happened in a row.
-				if (gameModel.autoPlayCount < 3) {
-					notificationManager.ShowNotification ("Missed Last Turn! If you don't play 3 times in a row, you will be kicked out from table and lost your wager.", 5, Notification.NotificationId.MissedTurn);
+				if (gameModel.autoPlayCount < GameModel.AUTO_PLAY_LIMIT) {
+					notificationManager.ShowNotification ("Missed Last Turn! If you don't play 3 times in a row, you will be kicked out from table and lost your wager.", Notification.defaultTimeout, Notification.NotificationId.MissedTurn);
 					if (!gameModel.shouldLogClicks) {
 						gameModel.shouldLogClicks = true;
 						logger.I ("Click logs are enabled.");
@@ -656,7 +656,7 @@ namespace net.fendenor.ginrummy.game
 
 			if (questEventNotificationMessage != null && !isMyTurn)
 			{
-				notificationManager.ShowNotification (questEventNotificationMessage, 5, Notification.NotificationId.QuestEvent);
+				notificationManager.ShowNotification (questEventNotificationMessage, Notification.defaultTimeout, Notification.NotificationId.QuestEvent);
 				view.WheelPanelButton.AnimateQuestProgress ();
 				questEventNotificationMessage = null;
 			}
@@ -1131,7 +1131,7 @@ namespace net.fendenor.ginrummy.game
 			if (gameModel.IsMyTurn ()) {
 				questEventNotificationMessage = notMessage;
 			} else {
-				notificationManager.ShowNotification (notMessage, 5, Notification.NotificationId.QuestEvent);
+				notificationManager.ShowNotification (notMessage, Notification.defaultTimeout, Notification.NotificationId.QuestEvent);
 				view.WheelPanelButton.AnimateQuestProgress ();
 			}
 		}
