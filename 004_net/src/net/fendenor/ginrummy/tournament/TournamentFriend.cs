@@ -11,7 +11,7 @@ namespace net.fendenor.ginrummy.tournament
         /// <summary>
         /// Twelve wins mark a finished tournament and switch the cell to the winner look.
         /// </summary>
-        public bool IsWinner => currentWinsCount == 12;
+        public bool IsWinner => currentWinsCount == TournamentConstants.StepSize;
         public bool isOnBestRecord;
         public User info;
         

@@ -183,7 +183,7 @@ namespace net.fendenor.ginrummy.tournament
             get
             {
                 // Capped at 12: a player with 15 wins is at step 12.
-                return Mathf.Min(WinsCount, 12);
+                return Mathf.Min(WinsCount, TournamentConstants.StepSize);
             }
         }
 

@@ -324,14 +324,14 @@ namespace net.fendenor.ginrummy.tournament
 		{
 			// Three broken hearts means no lives were lost, so three hearts are animated;
 			// otherwise only the first one.
-			var brokenHeartCount = 3 - TournamentModel.LostCount;
+			var brokenHeartCount = TournamentConstants.HeartSize - TournamentModel.LostCount;
 
 			// Hide all hearts first.
 			for (var i = 0; i < heartImagesRed.Length; i++)
 			{
 				heartImagesRed[i].enabled = false;
 			}
-			if (brokenHeartCount == 3)
+			if (brokenHeartCount == TournamentConstants.HeartSize)
 			{
 				tournamentBuyHeartAnimations.AnimateTripleHearts(
 					HeartImagesBlack,

@@ -496,7 +496,7 @@ namespace net.fendenor.ginrummy.tournament
             // Only for a previous session with a win count from 0 to 11; a value of -1 or less, or
             // 12 and up, requests no friends.
             if (this.tournament.PreviousSessionWinCount > -1 &&
-                this.tournament.PreviousSessionWinCount < 12)
+                this.tournament.PreviousSessionWinCount < TournamentConstants.StepSize)
             {
                 this.friendScroller.RequestFriends();
             }

@@ -33,7 +33,7 @@ namespace net.fendenor.ginrummy.tournament
         public void ShowPath()
         {
             // The path has exactly 12 steps, so the waypoints array must hold at least 12 entries.
-            for (int step = 0; step < 12; step++)
+            for (int step = 0; step < TournamentConstants.StepSize; step++)
             {
                 var gift = TournamentModel.GetGiftModel(step);
                 if (gift != null)
