@@ -66,7 +66,7 @@ namespace Wellezo.GinRummyPlus
 
             arrowPivot.localEulerAngles = streakAngles[index];
 
-            if (winCount >= 3)
+            if (winCount >= WinStreakModel.WinCountForFire)
             {
                 // The shake loops forever and is not killed here, so calling SetData again adds
                 // another shake tween.

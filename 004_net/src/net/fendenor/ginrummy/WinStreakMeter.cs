@@ -285,7 +285,7 @@ namespace net.fendenor.ginrummy
                     int clampedValue = Mathf.Clamp(winCount, 0, streakAngles.Length - 1);
                     arrowPivot.localEulerAngles = streakAngles[clampedValue];
                     
-                    if (winCount >= 3)
+                    if (winCount >= Wellezo.GinRummyPlus.WinStreakModel.WinCountForFire)
                     {
                         if (isEnabled)
                         {
@@ -324,7 +324,7 @@ namespace net.fendenor.ginrummy
                         arrowPivot.localEulerAngles = streakAngles[pointerClampedValue];
                     }
 
-                    if (previousWinCount >= 3 && isEnabled)
+                    if (previousWinCount >= Wellezo.GinRummyPlus.WinStreakModel.WinCountForFire && isEnabled)
                     {
                         winStreakAnimator.gameObject.SetActive(true);
                         winStreakAnimator.SetInteger(stateHash, 2);
@@ -362,7 +362,7 @@ namespace net.fendenor.ginrummy
                                     })
                                     .OnComplete(() =>
                                     {
-                                        if (winCount >= 3 && isEnabled)
+                                        if (winCount >= Wellezo.GinRummyPlus.WinStreakModel.WinCountForFire && isEnabled)
                                         {
                                             arrowPivot.DOShakeRotation(2.0f, new Vector3(0f, 0f, 25f), 20, 30.0f, false)
                                                       .SetLoops(-1);
