@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Text.Json.Nodes;
 using BillingUnityLibraries;
+using GinRummy.GameServer;
 using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.billing;
 using net.fendenor.ginrummy.billing.templates;
@@ -115,6 +117,25 @@ namespace GinRummy.Tests
             Assert.True(session.RunUntil(() => lobby.profile.gemsText.text == "10", 5));
             Assert.Equal(10, session.ServerAccount().Gems);
             Assert.Contains("chat", session.ServerAccount().Features);
+        }
+
+        [Fact]
+        public void AServerUserUpdateWithNoPlaceIsHandedOnToTheScreens()
+        {
+            LoginInLobby(session);
+            bool handedOn = false;
+            session.Get<UserInfoChangeSignal>().AddListener((response, animate) => handedOn |= response.place == null);
+            Account me = session.ServerAccount();
+            lock (session.Server.World.Sync)
+            {
+                me.Chips += 300;
+                JsonObject message = World.Message(1020, "USER_INFO_CHANGE", 0);
+                message["user"] = me.ToUser(-1);
+                World.Send(me, message);
+            }
+
+            Assert.True(session.RunUntil(() => handedOn, 5));
+            Assert.Equal(me.Chips, session.Get<UserModel>().user.chips);
         }
     }
 }

@@ -413,6 +413,15 @@ namespace GinRummy.Tests
             Assert.False(autoSort.trigger);
             Assert.Equal(2, session.ServerAccount().AutoSortTrials);
             Assert.DoesNotContain("auto_card_sort", session.ServerAccount().Features);
+
+            // The next table's panel starts its own countdown with under a second of the trial
+            // left: it ends at once and hides the timer.
+            GameObject timerBackground = (GameObject)GameSession.GetField(panel, "timerBackground");
+            Assert.True(timerBackground.activeSelf);
+            GameSession.SetField(panel, "countdown", session.AddView<TextMeshProUGUI>(panel).gameObject.AddComponent<Countdown>());
+            autoSort.timestamp = DateTime.Now.AddSeconds(0.5 - autoSort.countdown);
+            session.Get<UserFeaturesUpdatedSignal>().Dispatch();
+            Assert.False(timerBackground.activeSelf);
         }
 
         [Fact]
@@ -450,6 +459,35 @@ namespace GinRummy.Tests
             Assert.Equal(250u, timeBonus.CurrentBonusValue);
             Assert.Equal(600u, timeBonus.CurrentBonusTime);
             Assert.False(timeBonus.CanClaimBonus);
+        }
+
+        [Fact]
+        public void TheLastTimeBonusStageIsCollectedAndThenAllAreClaimed()
+        {
+            session.Server.World.BotJoinSeconds = 600;
+            LobbyScreenView lobby = EnterLobby();
+            int last = World.TimeBonusStageSeconds.Length - 1;
+            lock (session.Server.World.Sync)
+            {
+                session.ServerAccount().TimeBonusStage = last;
+                session.ServerAccount().LastTimeBonus = DateTime.UtcNow.AddSeconds(-World.TimeBonusStageSeconds[last]);
+            }
+            ITimeBonusManager timeBonus = session.Get<ITimeBonusManager>();
+            bool joined = false;
+            session.Get<JoinTableSignal>().AddListener(() => joined = true);
+            lobby.PlayNow(lobby.carousel.rooms[0]);
+            Assert.True(session.RunUntil(() => joined));
+            Assert.False(timeBonus.AllBonusClaimed());
+            TimeBonusResponse collected = null;
+            session.Get<TimeBonusSignal>().AddListener(r => collected = r);
+
+            TimeBonusView view = GameScene.Find<GameScreenHUD>().timeBonusView;
+            GameSession.SetField(view, "collectButton", session.AddView<Button>(view));
+            GameScene.Find<GameScreenView>().TimeBonusButtonPressed();
+
+            Assert.True(session.RunUntil(() => collected != null, 5));
+            Assert.Equal(World.TimeBonusStageChips[last], collected.addedChips);
+            Assert.True(timeBonus.AllBonusClaimed());
         }
     }
 }

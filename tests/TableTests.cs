@@ -8,6 +8,7 @@ using net.fendenor.ginrummy.game;
 using net.fendenor.ginrummy.util.statemachine;
 using net.fendenor.ginrummy.signals;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace GinRummy.Tests
@@ -301,6 +302,39 @@ namespace GinRummy.Tests
 
             Assert.True(session.RunUntil(() => joined));
             Assert.Equal(2, session.Server.World.Tables.Single().RoomId);
+        }
+
+        [Fact]
+        public void APressOnARoomsButtonLetsTheCarouselFinishItsMove()
+        {
+            LobbyScreenView lobby = EnterLobby();
+            // A carousel of three rooms, as the lobby's scene holds it.
+            GameObject holder = new GameObject("Carousel");
+            holder.transform.SetParent(lobby.transform, false);
+            for (int i = 0; i < 3; i++)
+            {
+                GameObject room = new GameObject("Room" + i);
+                room.transform.SetParent(holder.transform, false);
+                room.AddComponent<RectTransform>();
+                room.AddComponent<CanvasGroup>();
+                room.AddComponent<LobbyRoom>();
+            }
+            CarouselController carousel = holder.AddComponent<CarouselController>();
+            GameSession.SetField(carousel, "separation", 400f);
+            GameSession.SetField(carousel, "gotoDuration", 0.5f);
+            session.RunFor(0.1);
+            bool arrived = false;
+            carousel.GoTo(2, true, () => arrived = true);
+            session.RunFor(0.1);
+
+            // The press lands on a room's Enter button, which takes it instead of the carousel.
+            PointerEventData press = new PointerEventData(null);
+            press.pointerCurrentRaycast = new RaycastResult { gameObject = new GameObject("Enter") };
+            carousel.BeginDrag(press);
+
+            Assert.True(session.RunUntil(() => arrived, 2));
+            Assert.True(carousel.isUpdating);
+            Assert.Same(carousel[2], carousel.GetFrontItem());
         }
 
         [Fact]

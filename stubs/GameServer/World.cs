@@ -549,11 +549,16 @@ namespace GinRummy.GameServer
             }
         }
 
+        /// <summary>The key that a guest's socket login token hashes before its uid (GuestLoginRequest).</summary>
+        public const string GuestTokenSecret = "GUEST_SECRET_KEY_PLACEHOLDER";
+
         private void Login(Session session, JsonObject request)
         {
             Account account = Find(Str(request, "uid"));
             string secret = Str(request, "secret");
-            if (account == null || account.IsBot || string.IsNullOrEmpty(secret) || secret != account.Hash || account.BanCode > 0)
+            bool guestTokenWrong = account != null && account.IsGuest
+                && !string.Equals(Str(request, "guestToken"), Md5(GuestTokenSecret + Str(request, "uid")), StringComparison.OrdinalIgnoreCase);
+            if (account == null || account.IsBot || string.IsNullOrEmpty(secret) || secret != account.Hash || guestTokenWrong || account.BanCode > 0)
             {
                 JsonObject refused = Message(1000, "LOGIN", account != null && account.BanCode > 0 ? account.BanCode : 1);
                 session.Send(refused);

@@ -438,6 +438,13 @@ namespace net.fendenor.ginrummy
 
         public void BeginDrag(BaseEventData data)
         {
+            // Stored for the whole gesture, so OnDrag and EndDrag also do nothing when the press
+            // started on a blocked object; a running snap or goto then goes on.
+            dragBlocked = ShouldBlockDrag(data);
+            if (dragBlocked)
+            {
+                return;
+            }
             // Stops any running snap or goto so the user's drag takes control of scrollPosition
             // immediately.
             if (snapCoroutine != null)
@@ -448,13 +455,6 @@ namespace net.fendenor.ginrummy
             {
                 StopCoroutine(gotoCoroutine);
                 gotoCoroutine = null;
-            }
-            // Stored for the whole gesture, so OnDrag and EndDrag also do nothing when the press
-            // started on a blocked object.
-            dragBlocked = ShouldBlockDrag(data);
-            if (dragBlocked)
-            {
-                return;
             }
             InformFrontObjectForMovement();
             state = State.DRAGGING;

@@ -78,9 +78,9 @@ namespace net.fendenor.ginrummy
             textFormat = format;
             // Stops any earlier run so two loops do not each subtract a second.
             Timing.KillCoroutines(countdownCoroutine);
-            countdownCoroutine = Timing.RunCoroutine(CountdownCoroutine());
             onComplete = onCompleteAction;
             onUpdate = onUpdateAction;
+            countdownCoroutine = Timing.RunCoroutine(CountdownCoroutine());
         }
 
         private void OnApplicationPause(bool isPaused)

@@ -15,9 +15,9 @@ namespace net.fendenor.ginrummy {
             loginResponseSignal.AddListener(OnLoginEstablished);
             var req = new GuestLoginRequest {
                 secret = appModel.hash,
-                uid = userModel.UserId,
-                guestToken = "111111"
+                uid = userModel.UserId
             };
+            req.guestToken = req.GetGuestToken();
 
             networkService.Send(req);
         }

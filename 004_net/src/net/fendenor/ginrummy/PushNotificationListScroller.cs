@@ -235,13 +235,11 @@ namespace net.fendenor.ginrummy
                 UnfilteredList[i].selected = selected;
             }
 
-            // With no visible rows no toggle listener fires, so sound and counter are updated here
-            // instead.
-            if (scroller.NumberOfCells == 0)
-            {
-                PlayToggleSound();
-                UpdateSelectAllToggle();
-            }
+            // With no visible rows, or visible toggles that already hold the new state, no toggle
+            // listener fires, so sound and counter are updated here; the sound interval keeps it
+            // to one play.
+            PlayToggleSound();
+            UpdateSelectAllToggle();
         }
     }
 }

@@ -79,9 +79,9 @@ namespace net.fendenor.ginrummy
             GuestLoginRequest request = new GuestLoginRequest {
                 secret = appModel.hash,
                 uid = userModel.httpLoginUserId,
-                guestToken = "111111",
                 payload = appModel.payload
             };
+            request.guestToken = request.GetGuestToken();
             networkService.Send(request);
         }
 

@@ -96,19 +96,19 @@ namespace net.fendenor.ginrummy
 		}
 
 		/// <summary>
-		/// Advances to the stage after the claimed value and stays at the last stage once reached;
-		/// an unknown value advances from the current stage.
+		/// Advances to the stage after the claimed value; claiming the last stage moves one past
+		/// it, which marks all claimed. An unknown value advances from the current stage.
 		/// </summary>
 		public void ClaimBonus(uint addedChips)
 		{
 			ResetCountdown();
 			SetCurrentIndexWithValue(addedChips);
-			currentBonusIndex = Mathf.Clamp(currentBonusIndex + 1, 0, bonusValues.Length - 1);  
+			currentBonusIndex = Mathf.Clamp(currentBonusIndex + 1, 0, bonusValues.Length);  
 		}
 
 		public bool AllBonusClaimed()
 		{
-			return currentBonusIndex == bonusValues.Length - 1;
+			return currentBonusIndex == bonusValues.Length;
 		}
 		
 		public void SetCurrentIndexWithValue(uint bonusValue)

@@ -49,7 +49,7 @@ namespace net.fendenor.ginrummy
         /// </summary>
         public bool IsRewardedAd
         {
-            get { return place.Contains(REWARDED_AD); }
+            get { return place != null && place.Contains(REWARDED_AD); }
         }
 
         public bool IsGiftReceived

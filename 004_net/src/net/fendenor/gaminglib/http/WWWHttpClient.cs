@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Threading;
+using net.fendenor.gaminglib.image;
 using net.fendenor.gaminglib.logger;
 using net.fendenor.gaminglib.util;
 using UnityEngine;
@@ -162,7 +163,12 @@ namespace net.fendenor.gaminglib.http
                     error(error2);
                 }
             } else {
-                var response2 = new HttpResponse(www.url, request.RequestId, www.text, www.bytes, www.texture,
+                // Each read of www.texture makes a new texture, so it is read only for the JPEG or
+                // PNG bytes that the image repository takes; for other responses none would be
+                // destroyed.
+                var imageType = ImageUtil.GetImageType(www.bytes);
+                var response2 = new HttpResponse(www.url, request.RequestId, www.text, www.bytes,
+                    imageType == ImageUtil.ImageType.JPEG || imageType == ImageUtil.ImageType.PNG ? www.texture : null,
                     www.responseHeaders);
 
                 if (request.LogEnabled) {

@@ -39,6 +39,7 @@ namespace net.fendenor.gaminglib.image
                 .DontDestroyOnCacheRemove(dontDestroy)
                 .PostProcess(post)
                 .OnSuccess(delegate(Texture2D texture) { Render(url, texture); })
+                .OnError(delegate(string error) { this.requests.Remove(url); })
                 .Build();
             
             this.requests[url] = request;
@@ -76,8 +77,6 @@ namespace net.fendenor.gaminglib.image
                 this.images.Remove(img);
             }
             
-            // With no error callback, a failed download leaves its url here, so later Request
-            // calls for that url never start a new one.
             this.requests.Remove(url);
         }
     }

@@ -23,7 +23,7 @@ namespace net.fendenor.ginrummy.test
             var actions = new IEnumerator[]
             {
                 LoginAsGuest(),
-                WaitForGameScreen(30),
+                WaitForLobbyScreen(30),
 
                 ClickButton("GetCoinsButton", 50),
                 AssertActive("BuyCoinsWidget/Coins", true, 20),
