@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.Concurrent;
 using System.Net.Sockets;
 using System.Text.Json.Nodes;
@@ -7,6 +8,9 @@ using GinRummy.GameServer;
 using net.fendenor.ginrummy;
 using net.fendenor.ginrummy.director;
 using net.fendenor.ginrummy.signals;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace GinRummy.Tests
@@ -311,6 +315,63 @@ namespace GinRummy.Tests
                 Assert.Equal(ann.Uid, shown.uid);
                 Assert.True(shown.IsFlagEnabled);
                 Assert.Equal("TR", shown.Flag);
+            }
+        }
+
+        [Fact]
+        public void APictureThatFailedToLoadIsAskedForAgainWhenTheProfileOpensAgain()
+        {
+            session.LoginAsGuest();
+            using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
+            {
+                // The server stand-in holds no pictures, so each download of Ann's fails.
+                int asked = 0;
+                session.Server.World.Logger = line => { if (line.StartsWith("http <- GET " + ann.Uid + "/picture")) Interlocked.Increment(ref asked); };
+                Close(OpenProfile(ann.Uid));
+                Assert.True(session.RunUntil(() => asked == 1, 5));
+                session.RunFor(1);
+
+                OpenProfile(ann.Uid);
+
+                Assert.True(session.RunUntil(() => asked == 2, 5));
+            }
+        }
+
+        [Fact]
+        public void SelectAllCountsTheFriendsThatTheSearchHides()
+        {
+            session.LoginAsGuest();
+            using (OtherPlayer ann = new OtherPlayer(session, "Ann"))
+            using (OtherPlayer bob = new OtherPlayer(session, "Bob"))
+            {
+                ann.BecomeFriends();
+                bob.BecomeFriends();
+                lock (session.Server.World.Sync)
+                {
+                    session.ServerAccount().PushFriends.Add(ann.Uid);
+                }
+                // The lobby's friend list panel with its row of three friends, as the scene holds it.
+                PushNotificationListView view = (PushNotificationListView)GameSession.GetField(ShowLobby(session), "pushNotificationListView");
+                PushNotificationListScroller scroller = (PushNotificationListScroller)GameSession.GetField(view, "scroller");
+                PushNotificationListCell row = session.AddView<PushNotificationListCell>(scroller);
+                row.cellToggles = new[] { session.AddView<Toggle>(row), session.AddView<Toggle>(row), session.AddView<Toggle>(row) };
+                row.playerImages = new[] { session.AddView<RawImage>(row), session.AddView<RawImage>(row), session.AddView<RawImage>(row) };
+                GameSession.SetField(row, "subCells", row.cellToggles.Select(t => t.gameObject).ToArray());
+                GameSession.SetField(row, "playerNames", new[] { session.AddView<TextMeshProUGUI>(row), session.AddView<TextMeshProUGUI>(row), session.AddView<TextMeshProUGUI>(row) });
+                GameSession.SetField(row, "playerChips", new[] { session.AddView<TextMeshProUGUI>(row), session.AddView<TextMeshProUGUI>(row), session.AddView<TextMeshProUGUI>(row) });
+                GameSession.SetField(row, "playerLevels", new[] { session.AddView<TextMeshProUGUI>(row), session.AddView<TextMeshProUGUI>(row), session.AddView<TextMeshProUGUI>(row) });
+                GameSession.SetField(row, "cellBackgrounds", new[] { session.AddView<Image>(row), session.AddView<Image>(row), session.AddView<Image>(row) });
+                GameSession.SetField(row, "cellColors", new[] { Color.white });
+                GameSession.SetField(scroller, "pushNotificationListCellPrefab", row);
+                TextMeshProUGUI count = (TextMeshProUGUI)GameSession.GetField(scroller, "selectAllText");
+
+                session.Get<ShowPushNotificationListSignal>().Dispatch(false);
+                Assert.True(session.RunUntil(() => count.text == "Select all (1/2)", 5));
+                // Only Ann, already on the list, is shown; select all takes Bob too.
+                view.OnSearchTextEntered("Ann");
+                view.OnSelectAllPressed(true);
+
+                Assert.Equal("Select all (2/2)", count.text);
             }
         }
 
