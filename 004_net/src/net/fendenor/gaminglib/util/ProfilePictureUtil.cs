@@ -190,7 +190,7 @@ namespace net.fendenor.gaminglib.util
                 return;
 
             // The head equals the in-flight request, so its download is pending and later entries
-            // are served when it lands.
+            // are served when it lands or fails.
             if (profilePictureRequest.Equals(activeProfilePictureRequest))
                 return;
 
@@ -221,6 +221,7 @@ namespace net.fendenor.gaminglib.util
         {
             ImageRequest imageRequest = new ImageRequest.Builder(profilePictureUrl)
                 .OnSuccess(texture => SetProfilePictureOfUser(texture.EncodeToPNG(), request, otherSameRequests))
+                .OnError(error => activeProfilePictureRequest = null)
                 .PostProcess(request.postProcess)
                 .Build();
             imageRepository.RequestImage(imageRequest);
