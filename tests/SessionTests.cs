@@ -309,7 +309,8 @@ namespace GinRummy.Tests
             using (System.Net.Sockets.TcpClient other = new System.Net.Sockets.TcpClient("127.0.0.1", session.Server.SocketPort))
             {
                 FrameCipher cipher = new FrameCipher(ServerSettings.ClientEncryptionKey);
-                cipher.WriteFrame(other.GetStream(), "{\"command\":1000,\"uid\":\"" + user.UserId + "\",\"secret\":\"" + account.Hash + "\"}");
+                string token = new GuestLoginRequest { uid = user.UserId }.GetGuestToken();
+                cipher.WriteFrame(other.GetStream(), "{\"command\":1000,\"uid\":\"" + user.UserId + "\",\"secret\":\"" + account.Hash + "\",\"guestToken\":\"" + token + "\"}");
                 Assert.Contains("\"error_code\":0", cipher.ReadFrame(other.GetStream()));
 
                 InfoPopup popup = null;
