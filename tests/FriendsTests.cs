@@ -1,6 +1,6 @@
 using System;
-using System.Linq;
 using System.Collections.Concurrent;
+using System.Linq;
 using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using System.Threading;
